@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class FriendCountAlert : MonoBehaviour 
+{	
+	public GameObject alert;
+	public UILabel lblAlertNum;
+
+	public void Awake () 
+	{
+		alert.SetActive(false);		
+	}
+	public void OnDestroy()
+	{
+	}
+	/// <summary>
+	/// Shows the count of incoming requests, or hides the badge when there are none.
+	/// </summary>
+	private void FriendSystemManager_OnInviteDatasUpdate()
+	{
+		if(alert != null && lblAlertNum != null)
+		{
+			int count = FriendSystemManager.InviteRequestList.Count;
+			if(count > 0)
+			{
+				alert.SetActive(true);
+				lblAlertNum.text = count.ToString();
+			}
+			else
+			{
+				alert.SetActive(false);
+			}
+		}
+	}
+
+   
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+public class MarketFactoryControl : MonoBehaviour {
+
+    public SVDialog GoodsUpGradeDialog;
+
+    private  int FactoryUnlockLevel = 7;
+    private string PriceUnlockNeddTip = "PriceUnlockNeedTip";
+
+    void Awake()
+    {
+
+    }
+
+	// Use this for initialization
+	void Start () {
+                    UIForwardEvents eventForwarder = this.GetComponent<UIForwardEvents>();
+        
+                    if (eventForwarder != null && eventForwarder.target == null)
+        
+                    {
+        
+                        eventForwarder.target = MarketDragBg.instance.gameObject;
+        
+                    }
+	}
+
+    void OnFactory()
+    {
+        if (MarketDecorationSetting.Instance.isEditor.Value)
+        {
+            return;
+        }
+        if (DalsaVan.Singleton<SuperMarketMgr>.Instance.curPriseLevel < FactoryUnlockLevel)
+        {
+            ToasterHelper.ShowUnockInfoToaster(FactoryUnlockLevel, 1.5f);
+        }
+        else
+        {
+            MarketHudTween.RaiseTween(HUDTweenType.disperse);
+            SVUIManager.Instance.OpenDialog(GoodsUpGradeDialog, false);
+            OnTap();
+        }
+    }
+    bool OnTap()
+    {
+
+        TapReactionAnimation tap = this.GetComponent<TapReactionAnimation>();
+        if (tap != null)
+        {
+            if (tap.animComponents.Length > 0 && tap.animComponents[0] != null && tap.defaultAnimation != null)
+                tap.animComponents[0].Play(tap.defaultAnimation.name);
+            if (tap.particleSystems.Length > 0 && tap.particleSystems[0] != null)
+                tap.particleSystems[0].Play();
+        }
+        
+        return true;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using DalsaVan;
+
+[RequireComponent(typeof(iTweenPath))]
+public class MarketPathTest : MonoBehaviour {
+	
+}

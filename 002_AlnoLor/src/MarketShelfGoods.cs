@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/********************************
+ * 描述：货架
+ * ******************************/
+public class MarketShelfGoods : MonoBehaviour {
+}

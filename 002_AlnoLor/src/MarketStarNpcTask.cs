@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using LTUnityComm.SimpleLogicViewerData;
+
+[System.Serializable]
+public class MarketStarNpcTask
+{
+	/// <summary>
+	/// -1 marks a task that has not been assigned a config index.
+	/// </summary>
+	public int index = -1;
+	public List<MarketStarNpcTaskItem> taskList = new List<MarketStarNpcTaskItem>();
+}

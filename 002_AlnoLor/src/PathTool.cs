@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(iTweenPath))]
+public class PathTool : MonoBehaviour {
+
+}

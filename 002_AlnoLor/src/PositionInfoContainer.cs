@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PositionInfoContainer : MonoBehaviour
+{
+    public List<GameObject> _posList;
+}

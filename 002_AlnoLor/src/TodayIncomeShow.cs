@@ -1,0 +1,41 @@
+using UnityEngine;
+using System;
+
+public class TodayIncomeShow : MonoBehaviour {
+
+    public UILabel incomeLabel;
+
+	// Use this for initialization
+	void Start () {
+        // The stored date is written as yyyy-MM-dd, so a new calendar day shows as a positive
+        // whole-day difference from its midnight.
+        string date = PlayerPrefs.GetString("incomeDate", string.Empty);
+        DateTime time = SVTime.Epoch;
+        if (DateTime.TryParse(date, out time))
+        {   
+            if ((DateTime.Now - time).Days > 0)
+            {
+                PlayerPrefs.SetString("incomeDate", DateTime.Now.ToString("yyyy-MM-dd"));
+                SuperMarketMgr.Instance.mTodayIncome = 0;
+            }
+        }
+        // A first run has no stored date, so the day starts here and income resets to zero.
+        if (string.IsNullOrEmpty(date))
+        {
+            PlayerPrefs.SetString("incomeDate", DateTime.Now.ToString("yyyy-MM-dd"));
+            SuperMarketMgr.Instance.mTodayIncome = 0;
+        }
+        // The first call shows the stored total before subscribing, so later changes tween from
+        // it.
+        OnTodayIncomeChange(SuperMarketMgr.Instance.mTodayIncome);
+        MarketNotifications.MarketTodayIncomeChange += OnTodayIncomeChange;
+	}
+    void OnTodayIncomeChange(int value)
+    {
+        TweenText.Begin(incomeLabel, 1, value);
+    }
+    void OnDestroy()
+    {
+        MarketNotifications.MarketTodayIncomeChange -= OnTodayIncomeChange;
+    }
+}
