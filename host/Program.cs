@@ -1,28 +1,111 @@
-// The start: does Unity's part. Runs frames at a fixed step and reads commands from standard input:
-// `show` prints the screen as text, `quit` (or the end of input) ends the run.
+// The start: does Unity's part and no more. Starts the game server stand-in (StartServer, host/GameServerStart.cs),
+// loads the main view Scenes/Main, runs frames at a fixed step of 1/30 s of game time (kept level with the clock)
+// and reads commands from standard input, one per frame:
+//   tap PATH    taps the active object at PATH (as GameObject.Find) the way NGUI's UICamera does: SendMessage("OnClick")
+//   show        prints the screen as text: every active object's path, with the text of its labels
+//   frames N    runs N frames at once
+//   quit        (or the end of input) ends the run as Unity does: OnApplicationQuit to all, then exit 0
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
+using UnityEngine;
 
-static class Program
+static partial class Program
 {
+    const float Step = 1f / 30;
+
+    static partial void StartServer();
+
     static int Main(string[] args)
     {
-        var lines = new System.Collections.Concurrent.BlockingCollection<string>();
-        var reader = new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true };
+        StartServer();
+        EngineLoop.LoadScene("Main");
+        var lines = new BlockingCollection<string>();
+        var reader = new Thread(() =>
+        {
+            string l;
+            while ((l = Console.In.ReadLine()) != null) lines.Add(l);
+            lines.CompleteAdding();
+        }) { IsBackground = true };
         reader.Start();
-        int frames = 0;
+        var clock = Stopwatch.StartNew();
+        double gameTime = 0;
         while (true)
         {
-            frames++;
-            if (!lines.TryTake(out var line, 20))
+            EngineLoop.Frame(Step);
+            gameTime += Step;
+            double ahead = gameTime - clock.Elapsed.TotalSeconds;
+            if (lines.TryTake(out var line, ahead > 0 ? (int)(ahead * 1000) : 0))
             {
-                if (lines.IsCompleted) break;
-                continue;
+                if (!Command(line.Trim())) break;
             }
-            line = line.Trim();
-            if (line == "quit") break;
-            if (line == "show") Console.WriteLine("frame " + frames);
+            else if (lines.IsCompleted) break;
         }
+        EngineLoop.Quit();
+        Console.Out.Flush();
         return 0;
+    }
+
+    static bool Command(string line)
+    {
+        int sp = line.IndexOf(' ');
+        string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+        switch (cmd)
+        {
+            case "": break;
+            case "quit": return false;
+            case "show": Show(); break;
+            case "tap":
+                var go = GameObject.Find(arg);
+                if (go == null) Console.WriteLine("tap: no active object " + arg);
+                else go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                break;
+            case "frames":
+                int n = int.TryParse(arg, out var k) ? k : 1;
+                for (int i = 0; i < n; i++) EngineLoop.Frame(Step);
+                break;
+            default: Console.WriteLine("unknown command: " + line + " (tap PATH, show, frames N, quit)"); break;
+        }
+        return true;
+    }
+
+    static void Show()
+    {
+        Console.WriteLine("-- screen, frame " + Time.frameCount + " --");
+        foreach (var root in EngineLoop.Roots()) Print(root.transform, "");
+        Console.WriteLine("--");
+    }
+
+    static void Print(Transform t, string parentPath)
+    {
+        if (!t.gameObject.activeSelf) return;
+        string path = parentPath.Length == 0 ? t.name : parentPath + "/" + t.name;
+        var texts = new List<string>();
+        foreach (var c in t.GetComponents<Component>())
+        {
+            var text = TextOf(c);
+            if (text != null) texts.Add("\"" + text.Replace("\n", "\\n") + "\"");
+        }
+        Console.WriteLine(texts.Count == 0 ? path : path + "  " + string.Join(" ", texts));
+        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), path);
+    }
+
+    // A component's public string `text` (NGUI's UILabel), found by reflection.
+    static readonly Dictionary<Type, MemberInfo> textMembers = new Dictionary<Type, MemberInfo>();
+    static string TextOf(Component c)
+    {
+        var type = c.GetType();
+        if (!textMembers.TryGetValue(type, out var m))
+        {
+            m = (MemberInfo)type.GetProperty("text", BindingFlags.Public | BindingFlags.Instance) ?? type.GetField("text", BindingFlags.Public | BindingFlags.Instance);
+            if (m is PropertyInfo p && (p.PropertyType != typeof(string) || !p.CanRead || p.GetIndexParameters().Length > 0)) m = null;
+            if (m is FieldInfo f && f.FieldType != typeof(string)) m = null;
+            textMembers[type] = m;
+        }
+        try { return m is PropertyInfo pi ? (string)pi.GetValue(c) : m is FieldInfo fi ? (string)fi.GetValue(c) : null; }
+        catch (Exception) { return null; }
     }
 }

@@ -562,7 +562,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || t.Assembly == stubsAssembly) l.Add(f);
                 }
             return fieldCache[type] = l;
@@ -600,7 +600,7 @@ namespace UnityEngine
                 foreach (var x in (IList)v) { var e = CloneValue(x, et, map, depth + 1, false); nl.Add(ReferenceEquals(e, Skip) ? x : e); }
                 return nl;
             }
-            if (depth < 8 && (asRoot || (t.IsSerializable && t.Assembly != typeof(object).Assembly && !typeof(IEnumerable).IsAssignableFrom(t))))
+            if (depth < 8 && (asRoot || (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(IEnumerable).IsAssignableFrom(t))))
             {
                 var n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 if (asRoot) { foreach (var f in AllFields(t)) f.SetValue(n, f.GetValue(v)); return n; }
