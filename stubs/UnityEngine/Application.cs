@@ -127,39 +127,33 @@ namespace UnityEngine
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 
-    /// <summary>Key-value store kept in a JSON file (playerprefs.json) under Application.persistentDataPath; written on Save and on quit.</summary>
+    /// <summary>Key-value store kept in a JSON file (playerprefs.json: ints, floats, strings) under
+    /// Application.persistentDataPath; written on Save and on quit.</summary>
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> data;
-        static string File => Path.Combine(EngineLoop.PersistentDataPath, "playerprefs.json");
-        static Dictionary<string, object> Data
+        class Store
         {
-            get
-            {
-                if (data != null) return data;
-                data = new Dictionary<string, object>();
-                if (System.IO.File.Exists(File))
-                    foreach (var p in JsonDocument.Parse(System.IO.File.ReadAllText(File)).RootElement.EnumerateObject())
-                        data[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString()
-                            : p.Value.TryGetInt32(out int i) ? i : (object)p.Value.GetSingle();
-                return data;
-            }
+            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
+        static Store data;
+        static string File => Path.Combine(EngineLoop.PersistentDataPath, "playerprefs.json");
+        static Store Data => data ??= System.IO.File.Exists(File) ? JsonSerializer.Deserialize<Store>(System.IO.File.ReadAllText(File)) : new Store();
         internal static void Reload() { data = null; }
-        public static void SetInt(string key, int value) => Data[key] = value;
-        public static void SetFloat(string key, float value) => Data[key] = value;
-        public static void SetString(string key, string value) => Data[key] = value ?? "";
-        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) => Data.Remove(key);
-        public static void DeleteAll() => Data.Clear();
+        static void Drop(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
+        public static void SetInt(string key, int value) { Drop(key); Data.ints[key] = value; }
+        public static void SetFloat(string key, float value) { Drop(key); Data.floats[key] = value; }
+        public static void SetString(string key, string value) { Drop(key); Data.strings[key] = value ?? ""; }
+        public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
+        public static void DeleteKey(string key) => Drop(key);
+        public static void DeleteAll() { data = new Store(); }
         public static void Save()
         {
-            if (data == null) return;
-            var sb = new Dictionary<string, object>(data);
-            System.IO.File.WriteAllText(File, JsonSerializer.Serialize(sb));
+            if (data != null) System.IO.File.WriteAllText(File, JsonSerializer.Serialize(data));
         }
     }
 

@@ -44,6 +44,19 @@ public class EngineTests : IDisposable
         Assert.Equal("Next", Application.loadedLevelName);
     }
 
+    public class ParkTimer : MarketParkTimer { public int Times => parkTimes; }
+
+    [Fact]
+    public void ParkTimerCountsWholeSecondsUpToItsMax()
+    {
+        var timer = new GameObject("park").AddComponent<ParkTimer>();
+        timer.ParkTimer(3);
+        for (int i = 0; i < 29; i++) EngineLoop.Frame(0.1f);
+        Assert.Equal(2, timer.Times);
+        for (int i = 0; i < 20; i++) EngineLoop.Frame(0.1f);
+        Assert.Equal(3, timer.Times);
+    }
+
     public class Probe : MonoBehaviour
     {
         public static List<string> log = new List<string>();
