@@ -94,6 +94,7 @@ namespace UnityEngine
             bool wantsComponent = typeof(Component).IsAssignableFrom(type);
             bool wantsView = wantsComponent || type == typeof(GameObject);
             Object asset = LoadAsset(path, wantsView ? typeof(GameObject) : type);
+            if (asset == null && wantsView) Debug.LogWarning("Resources.Load: no view " + path);
             if (asset is GameObject g && wantsComponent) return g.GetComponent(type);
             return asset != null && type.IsInstanceOfType(asset) ? asset : null;
         }
@@ -207,6 +208,8 @@ namespace UnityEngine
                 if (f == null) prop = type.GetProperty(p.Name, Members);
                 var mt = f?.FieldType ?? (prop != null && prop.CanWrite ? prop.PropertyType : null);
                 if (mt == null) { Debug.LogError("view " + path + ": " + type.Name + " has no field " + p.Name); continue; }
+                if (target is Component && type.Assembly != typeof(View).Assembly && (f != null ? !EngineLoop.SerializedFields(type).Contains(f) : true))
+                    Debug.LogWarning("view " + path + ": " + type.Name + "." + p.Name + " isn't a serialized field (public or [SerializeField]); Instantiate won't copy it");
                 try
                 {
                     var v = Convert(p.Value, mt, root, path);
