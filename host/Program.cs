@@ -4,6 +4,7 @@
 //   tap PATH    taps the active object at PATH (as GameObject.Find) the way NGUI's UICamera does: SendMessage("OnClick")
 //   show        prints the screen as text: every active object's path, with the text of its labels
 //   frames N    runs N frames at once
+//   pause / resume   the phone sends the app to the background and back (OnApplicationPause)
 //   quit        (or the end of input) ends the run as Unity does: OnApplicationQuit to all, then exit 0
 using System;
 using System.Collections.Concurrent;
@@ -63,11 +64,13 @@ static partial class Program
                 if (go == null) Console.WriteLine("tap: no active object " + arg);
                 else go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                 break;
+            case "pause": EngineLoop.Pause(true); break;
+            case "resume": EngineLoop.Pause(false); break;
             case "frames":
                 int n = int.TryParse(arg, out var k) ? k : 1;
                 for (int i = 0; i < n; i++) EngineLoop.Frame(Step);
                 break;
-            default: Console.WriteLine("unknown command: " + line + " (tap PATH, show, frames N, quit)"); break;
+            default: Console.WriteLine("unknown command: " + line + " (tap PATH, show, frames N, pause, resume, quit)"); break;
         }
         return true;
     }

@@ -3,6 +3,8 @@
 //                                 LateUpdate, WaitForEndOfFrame, then Destroy and a pending LoadLevel.
 //   EngineLoop.LoadScene(name)    loads the view Scenes/<name> now (the view root's children become the
 //                                 scene's root objects; DontDestroyOnLoad objects stay).
+//   EngineLoop.Pause(paused)      the phone sends the app to the background (true) or back (false):
+//                                 OnApplicationPause(paused) and OnApplicationFocus(!paused) to all.
 //   EngineLoop.Quit()             OnApplicationQuit to all, then everything is destroyed and PlayerPrefs saved.
 //   EngineLoop.Reset()            destroys the scene and clears time, coroutines, invokes and caches (tests).
 //   EngineLoop.ResourcesRoot / PersistentDataPath / Identifier   settable paths and the app id.
@@ -149,6 +151,19 @@ namespace UnityEngine
             foreach (var b in behaviours.ToArray()) if (!b.destroyed && b.awoken) Call(b, "OnApplicationQuit");
             foreach (var r in roots.ToArray()) DestroyNow(r);
             PlayerPrefs.Save();
+        }
+
+        public static void Pause(bool paused)
+        {
+            foreach (var b in behaviours.ToArray())
+                if (!b.destroyed && b.awoken)
+                {
+                    var m = FindMethod(b.GetType(), "OnApplicationPause", paused);
+                    if (m != null) Run(m, b, m.GetParameters().Length == 0 ? null : new object[] { paused });
+                    m = FindMethod(b.GetType(), "OnApplicationFocus", !paused);
+                    if (m != null) Run(m, b, m.GetParameters().Length == 0 ? null : new object[] { !paused });
+                }
+            if (paused) PlayerPrefs.Save();
         }
 
         public static void Reset()
