@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The SDK's facade for the game: the store's totals and monthly check (through PaymentSDK), the
+/// player's account (a local guest), local push reminders, and the SDK's logs (to LAnalytics).
+/// </summary>
+public static class GMGSDK
+{
+    /// <summary>Raised with the store's unfinished orders (a JSON object of item id to count).</summary>
+    public static event Action<string> OnGMGMissOrderEvent;
+
+    /// <summary>Raised with the SDK server's package list and switches.</summary>
+    public static event Action<string> OnGotPackageListDataEvent;
+
+    public static readonly User user = new User();
+
+    /// <summary>All money this device has paid in the store.</summary>
+    public static float TotalPay
+    {
+        get { return PaymentSDK.getInstance.payment.TotalPay; }
+    }
+
+    public static void CheckMonthValidate(int chargeId, Action<bool> callback)
+    {
+        PaymentSDK.getInstance.payment.CheckMonthValidate(chargeId, callback);
+    }
+
+    /// <summary>Sets a reminder sec seconds from now; callback gets its id, or -1 when none was set.</summary>
+    public static void sendPushDelay(string title, string msg, int sec, Action<int> callback)
+    {
+        callback(LT.Zdk.LTLocalNotifications.Schedule(title, msg, DateTime.Now.AddSeconds(sec)));
+    }
+
+    /// <summary>Sets a reminder at the time; callback gets its id, or -1 when none was set.</summary>
+    public static void sendPushAtTime(string title, string msg, DateTime time, Action<int> callback)
+    {
+        callback(LT.Zdk.LTLocalNotifications.Schedule(title, msg, time));
+    }
+
+    /// <summary>There is no Facebook account on this phone, so nothing is shared.</summary>
+    public static void ShareFacebookDynmic(Action<bool> callback)
+    {
+        if (callback != null)
+            callback(false);
+    }
+
+    /// <summary>Opens the game's page in the Google Play store.</summary>
+    public static void jumpToGP()
+    {
+        Application.OpenURL("market://details?id=" + Application.identifier);
+    }
+
+    public static void SendGameOverLog(bool isGame, int coins, int diamonds, int allCoins, int allDiamonds, int level)
+    {
+        Log("gameover", "coins", coins, "diamonds", diamonds, "allCoins", allCoins, "allDiamonds", allDiamonds, "level", level);
+    }
+
+    public static void SendConsumeLog(bool isGame, int amount, int isCoin, int itemId, int distance)
+    {
+        Log("consume", "amount", amount, "isCoin", isCoin, "itemId", itemId, "distance", distance);
+    }
+
+    public static void SendPageLog(bool isGame, string from, string to, string message)
+    {
+        Log("page", "from", from, "to", to, "message", message);
+    }
+
+    static void Log(string eventName, params object[] pairs)
+    {
+        Dictionary<string, object> args = new Dictionary<string, object>();
+        for (int i = 0; i < pairs.Length; i += 2)
+            args.Add((string)pairs[i], pairs[i + 1]);
+        LAnalytics.LogUploader.sendGameLog(eventName, __Json.Serialize(args));
+    }
+
+    /// <summary>
+    /// The player's account: a local guest, its id made once and kept in PlayerPrefs. The SDK's
+    /// server (CD keys, mail, ad pages) is not reachable from here.
+    /// </summary>
+    public class User
+    {
+        const string UidKey = "GMGSDK_GuestUid";
+        const string NameKey = "GMGSDK_GuestName";
+
+        public string getUid()
+        {
+            string uid = PlayerPrefs.GetString(UidKey, string.Empty);
+            if (uid == string.Empty)
+            {
+                uid = new System.Random().Next(100000000, int.MaxValue).ToString();
+                PlayerPrefs.SetString(UidKey, uid);
+                PlayerPrefs.Save();
+            }
+            return uid;
+        }
+
+        /// <summary>Answers status 5 (the server could not be asked), with no rewards.</summary>
+        public void getCDKey(string cdkey, Action<string, List<GRewardItem>> callback)
+        {
+            if (callback != null)
+                callback("{\"status\":5}", null);
+        }
+
+        public void showMailDialog()
+        {
+            Debug.Log("GMGSDK: no mail server, no mail to show");
+        }
+
+        public int getNeverReadMailNum()
+        {
+            return 0;
+        }
+
+        public void getAdPage()
+        {
+            Debug.Log("GMGSDK: no ad page server, no page to show");
+        }
+
+        /// <summary>Keeps the guest's nickname on the phone.</summary>
+        public void updateUserInfo(string nickname, string phone, Action<bool, string> callback)
+        {
+            PlayerPrefs.SetString(NameKey, nickname);
+            PlayerPrefs.Save();
+            if (callback != null)
+                callback(true, nickname);
+        }
+    }
+}
