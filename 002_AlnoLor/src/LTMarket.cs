@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GMGSDK;
 using BestHTTP;
 using System.Text;
 using LitJson;

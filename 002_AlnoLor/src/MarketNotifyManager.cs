@@ -2,7 +2,6 @@ using UnityEngine;
 using BestHTTP;
 using System;
 using System.Collections.Generic;
-using GMGSDK;
 
 public class MarketNotifyManager : MonoBehaviour,IUserBlobCallbacks2
 {

@@ -3,7 +3,6 @@ using DalsaVan;
 using System;
 using LitJson;
 using System.Collections.Generic;
-using GMGSDK;
 
 /// <summary>
 /// One row in the shop upgrade panel. It shows cost, stars, income and progress, and it runs the

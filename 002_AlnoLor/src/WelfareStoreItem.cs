@@ -1,5 +1,4 @@
 using UnityEngine;
-using GMGSDK;
 using DalsaVan;
 using BundleSystem;
 using System;
