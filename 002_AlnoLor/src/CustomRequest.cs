@@ -10,6 +10,11 @@ public class CustomRequest : MonoBehaviour
 {
 
 	public static CustomRequest Instance;
+
+	// The state a request's callback gets: SUCCESS when the server answered with status 1,
+	// the server's status code otherwise (RequestResult), FAIL when no answer came.
+	public enum HttpState { FAIL = 0, SUCCESS = 1 }
+	public enum RequestResult { FriendToMax = 24, WeFriendFull = 25, FriendRequests = 94 }
 	// 请求地址
 	public static string ip = "http://gameserver.example";
     private string uId;

@@ -1,0 +1,202 @@
+// Stand-in for the game's server (part of stubs/GameServer): the socket protocol. A message is
+// [protocol byte][16-bit message id][16-bit destination][body]; an answer is
+// [protocol byte][16-bit message id][body]. Game logic requests (GAME_NETLOGIC) carry a 32-bit
+// code and its values and are answered by a "lite" message: result byte, the code, and UI
+// module blocks (module 50, a 16-bit UI id, its data).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace GameServer
+{
+    public class Session
+    {
+        private readonly TcpClient client;
+        private readonly NetworkStream stream;
+        public ulong Uid;
+
+        public Session(TcpClient client)
+        {
+            this.client = client;
+            stream = client.GetStream();
+        }
+
+        public void Send(byte[] frame)
+        {
+            try { lock (this) stream.Write(frame, 0, frame.Length); }
+            catch (Exception) { Close(); }
+        }
+
+        public byte[] Read()
+        {
+            byte[] head = ReadExactly(4);
+            if (head == null) return null;
+            return ReadExactly((head[0] << 24) | (head[1] << 16) | (head[2] << 8) | head[3]);
+        }
+
+        private byte[] ReadExactly(int n)
+        {
+            var b = new byte[n];
+            for (int got = 0, r; got < n; got += r)
+                if ((r = stream.Read(b, got, n - got)) <= 0) return null;
+            return b;
+        }
+
+        public void Close() => client.Close();
+    }
+
+    public partial class Server
+    {
+        public const byte MESSAGE_PROTOCOL = 1, STATELESS_MESSAGE_PROTOCOL = 2;
+        public const ushort LOGIN_GAME = 0x10, GAME_NETLOGIC = 0x20, CHAT = 0xcc, CHAT_BROADCAST = 0xee, WORLD_CHAT_CACHE = 0xef;
+        // UI module ids of the lite answers.
+        public const ushort UI_FRIEND_LIST = 600, UI_AWARD_MSG_NUMS = 680, UI_CHAT_GROUP = 0x2c, UI_BLACKLIST = 0x3d4;
+
+        public delegate void Command(Session s, WireReader r);
+        // Game logic commands by code; the family part adds its own in AddFamilyCommands.
+        public readonly Dictionary<uint, Command> commands = new Dictionary<uint, Command>();
+        private readonly List<Session> sessions = new List<Session>();
+
+        partial void AddFamilyCommands();
+
+        private void AcceptLoop()
+        {
+            while (true)
+            {
+                TcpClient c;
+                try { c = tcp.AcceptTcpClient(); } catch (Exception) { return; }
+                var s = new Session(c);
+                lock (world) sessions.Add(s);
+                new Thread(() => SessionLoop(s)) { IsBackground = true }.Start();
+            }
+        }
+
+        private void SessionLoop(Session s)
+        {
+            try
+            {
+                byte[] frame;
+                while ((frame = s.Read()) != null)
+                {
+                    var r = new WireReader(frame);
+                    byte protocol = r.Byte();
+                    ushort id = r.UInt16();
+                    r.UInt16();
+                    lock (world) Handle(s, protocol, id, r);
+                }
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+            lock (world) sessions.Remove(s);
+            s.Close();
+        }
+
+        private void Handle(Session s, byte protocol, ushort id, WireReader r)
+        {
+            if (protocol == MESSAGE_PROTOCOL && id == LOGIN_GAME)
+            {
+                ulong uid = r.UInt64();
+                string token = r.String16();
+                bool ok = uid != 0 && token.Length > 0;
+                if (ok)
+                {
+                    s.Uid = uid;
+                    world.Get(uid);
+                }
+                s.Send(new WireWriter().Byte(MESSAGE_PROTOCOL).UInt16(LOGIN_GAME).Byte((byte)(ok ? 0 : 1)).Frame());
+                return;
+            }
+            if (protocol != STATELESS_MESSAGE_PROTOCOL || s.Uid == 0) return;
+            switch (id)
+            {
+                case GAME_NETLOGIC:
+                    uint code = r.UInt32();
+                    if (commands.TryGetValue(code, out Command cmd)) cmd(s, r);
+                    else s.Send(Lite(code, 1));
+                    break;
+                case CHAT:
+                {
+                    ulong to = r.UInt64();
+                    r.UInt32();
+                    r.UInt32();
+                    string msg = r.String16();
+                    byte[] frame = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(CHAT).Byte(0).String16(msg).Frame();
+                    foreach (Session t in sessions.Where(x => x.Uid == to)) t.Send(frame);
+                    break;
+                }
+                case CHAT_BROADCAST:
+                {
+                    string group = r.String16();
+                    string msg = r.String16();
+                    world.AddChat(group, System.Text.Json.Nodes.JsonNode.Parse(msg));
+                    byte[] frame = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(CHAT_BROADCAST).Byte(0).String16(msg).Frame();
+                    foreach (Session t in sessions.Where(x => world.Find(x.Uid)?.Group == group)) t.Send(frame);
+                    break;
+                }
+            }
+        }
+
+        /// <summary>A lite answer: result, code, then one UI module block per writer.</summary>
+        public static byte[] Lite(uint code, byte result, params Action<WireWriter>[] uiModules)
+        {
+            var w = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(GAME_NETLOGIC).Byte(result).UInt32(code).Byte((byte)uiModules.Length);
+            foreach (var m in uiModules)
+            {
+                w.Int16(50);
+                m(w);
+            }
+            return w.Frame();
+        }
+
+        private void AddCommands()
+        {
+            // Logging in to the game logic server (language, register flag): the chat group, then
+            // the group's recent world chat.
+            commands[0x1a0207] = (s, r) =>
+            {
+                Player p = world.Get(s.Uid);
+                s.Send(Lite(0x1a0207, 0, w => w.UInt16(UI_CHAT_GROUP).String16(p.Group)));
+                var cache = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(WORLD_CHAT_CACHE);
+                List<System.Text.Json.Nodes.JsonNode> chat = world.Chat(p.Group);
+                cache.Byte((byte)chat.Count);
+                foreach (var m in chat) cache.String16(m.ToJsonString());
+                s.Send(cache.Frame());
+            };
+            // Entering the server (app id, channel id): asks the game for its market data.
+            commands[0x1a0205] = (s, r) => s.Send(Lite(0x1a0209, 0));
+            // Verification (level, coins, keys, app id, channel id): the blacklist flag.
+            commands[0x1a0201] = (s, r) =>
+            {
+                world.Get(s.Uid).Level = r.Int16();
+                s.Send(Lite(0x1a0201, 0, w => w.UInt16(UI_BLACKLIST).Byte(0)));
+            };
+            commands[0x10050014] = (s, r) => s.Send(Lite(0x10050014, 0));
+            // The market's praise and the player's name.
+            commands[0xa072c] = (s, r) =>
+            {
+                Player p = world.Get(s.Uid);
+                p.Praise = r.Int32();
+                p.Name = r.String16();
+                s.Send(Lite(0xa072c, 0));
+            };
+            // The friend list, after login.
+            commands[0xA0904] = (s, r) =>
+            {
+                List<Player> friends = world.Get(s.Uid).Friends.Select(world.Find).ToList();
+                s.Send(Lite(0xA0904, 0, w =>
+                {
+                    w.UInt16(UI_FRIEND_LIST).Byte((byte)MaxFriends).Byte((byte)friends.Count);
+                    foreach (Player f in friends)
+                        w.Int64((long)f.Uid).Byte((byte)f.Sex).String16(f.Name).Int32(f.Icon).Int32(f.Level).Byte(0)
+                         .Byte((byte)f.Lots.Values.Count(l => l.Unlock && l.Car == null)).String16(f.Birthday);
+                }));
+            };
+            // How many award mails wait.
+            commands[0xA0978] = (s, r) => s.Send(Lite(0xA0978, 0, w => w.UInt16(UI_AWARD_MSG_NUMS).Int32(world.Get(s.Uid).Mails.Count)));
+            AddFamilyCommands();
+        }
+    }
+}
