@@ -31,6 +31,7 @@ public partial class SocialNet : MonoBehaviour
 
     public static string webipAbroad = "game-global.example";
     public static string webHostAbroad = "game-global.example";
+    public static string resUrl = "http://res.example/";
 
     public const int HTTP_TIME_OUT_SECONDS = 6;
     public static string ip
@@ -437,7 +438,7 @@ public partial class SocialNet : MonoBehaviour
     private static void request_GetShopMaterailXml()
     {
         string path = Application.persistentDataPath + "/Files/MaterialShop.xml";
-        string url = "http://res.example/" + GameID + "/MaterialShop.xml";
+        string url = resUrl + GameID + "/MaterialShop.xml";
         instance.StartCoroutine(instance.downloadFileRoutine(url, path, () =>
         {
             request_GetShopStoreXml();
@@ -447,7 +448,7 @@ public partial class SocialNet : MonoBehaviour
     private static void request_GetShopStoreXml()
     {
         string path = Application.persistentDataPath + "/Files/StoreShop.xml";
-        string url = "http://res.example/" + GameID + "/StoreShop2.xml";
+        string url = resUrl + GameID + "/StoreShop2.xml";
         instance.StartCoroutine(instance.downloadFileRoutine(url, path, () =>
         {
             request_GetShopStoreAtlas();
@@ -461,7 +462,7 @@ public partial class SocialNet : MonoBehaviour
         string url = string.Empty;
         string bundleName = bundle.androidbundle;
         path = Application.persistentDataPath + "//Android//" + bundleName;
-        url = "http://res.example/" + GameID + "/" + bundleName;
+        url = resUrl + GameID + "/" + bundleName;
 
         instance.StartCoroutine(instance.downloadFileRoutine(url, path, () =>
         {
@@ -484,7 +485,7 @@ public partial class SocialNet : MonoBehaviour
     private static void request_GetShopXml()
     {
         string path = Application.persistentDataPath + "/Files/Shop.xml";
-        string url = "http://res.example/" + GameID + "/Shop.xml";
+        string url = resUrl + GameID + "/Shop.xml";
         instance.StartCoroutine(instance.downloadFileRoutine(url, path, () =>
         {
             IAPManager_New.Instance.ReadCurrencyXml();

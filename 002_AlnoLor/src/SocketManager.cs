@@ -220,10 +220,10 @@ public class SocketManager : MonoBehaviour
         });
     }
 
-    static readonly string ESB_SERVER_ADDR =
+    public static string ESB_SERVER_ADDR =
         "esb1.game.example:60000";
 
-    static readonly string ESB_SERVER_ADDR_ABROAD =
+    public static string ESB_SERVER_ADDR_ABROAD =
         "esb.abroad.example:60000";
 
     /// <summary>
@@ -267,6 +267,7 @@ public class SocketManager : MonoBehaviour
             if (NetworkManager.Connector.IsConnected())
             {
                 LtLog.Info("socket", "Connection successfully");
+                new LoginRequest(GameCenter.Instance.joyId, GameCenter.Instance.token).Send(NetworkManager.Connector);
             }
             else
             {
