@@ -39,13 +39,18 @@ namespace AlnoLor
                 return;
             }
             connector = new Connector();
+            byte p = NetProtocols.STATELESS_MESSAGE_PROTOCOL;
+            connector.Messages.Register<ChatResponse>(p, CHAT_RESP);
+            connector.Messages.Register<ChatBroardcastResponse>(p, CHAT_BROADCAST_RESP);
             RegisterLogin(connector.Messages);
             RegisterGame(connector.Messages);
+            RegisterWorldChat(connector.Messages);
             RegisterFamily(connector.Messages);
         }
 
         static partial void RegisterLogin(MessageFactory messages);
         static partial void RegisterGame(MessageFactory messages);
+        static partial void RegisterWorldChat(MessageFactory messages);
         static partial void RegisterFamily(MessageFactory messages);
 
         private void Update()
