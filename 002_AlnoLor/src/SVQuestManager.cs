@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum ProtoQuestState
+{
+    Ready,
+    Start,
+    Complete,
+    PQS_COMPLETED = Complete
+}
+
+/// <summary>A quest: its actions to run when it starts, and where it stands.</summary>
+public class ProtoQuest
+{
+    public string id;
+    public List<SVProtoAction> onStartActions = new List<SVProtoAction>();
+    public SVActionSequence onStartActionSequence;
+    public ProtoQuestState runtimeState = ProtoQuestState.Ready;
+}
+
+/// <summary>The quests by id: one runtime quest per id, its actions from the proto database.</summary>
+public class SVQuestManager
+{
+    static SVQuestManager instance;
+    public static SVQuestManager Instance
+    {
+        get
+        {
+            if (instance == null) instance = new SVQuestManager();
+            return instance;
+        }
+    }
+
+    readonly Dictionary<string, ProtoQuest> quests = new Dictionary<string, ProtoQuest>();
+
+    public ProtoQuest GetQuest(string id)
+    {
+        ProtoQuest quest;
+        if (!quests.TryGetValue(id, out quest))
+        {
+            quest = SVProtoDatabase.GetDataByTypeAndId<ProtoQuest>(id) ?? new ProtoQuest();
+            quest.id = id;
+            quests[id] = quest;
+        }
+        return quest;
+    }
+
+    public static bool isQuestCompleted(string id)
+    {
+        return Instance.GetQuest(id).runtimeState == ProtoQuestState.Complete;
+    }
+}
+
+/// <summary>One action of a quest: the controller class to run (type) and its parameters.</summary>
+public class SVProtoAction
+{
+    public string type;
+    public string param1;
+    public string param2;
+}
+
+/// <summary>Runs one action; it is done when _isComplete is set.</summary>
+public class SVProtoActionController
+{
+    protected SVProtoAction data;
+    protected bool _isComplete;
+
+    public SVProtoActionController(SVProtoAction data)
+    {
+        this.data = data;
+    }
+
+    public bool IsComplete
+    {
+        get { return _isComplete; }
+    }
+
+    public virtual void Start()
+    {
+        _isComplete = true;
+    }
+}
+
+/// <summary>The controllers started for a list of actions.</summary>
+public class SVActionSequence
+{
+    public string ownerId;
+    public List<SVProtoActionController> controllers = new List<SVProtoActionController>();
+
+    public bool IsComplete
+    {
+        get { return controllers.TrueForAll(c => c.IsComplete); }
+    }
+}
+
+/// <summary>Starts a quest's actions: each action's type names its controller class.</summary>
+public class SVActionManager
+{
+    static SVActionManager instance;
+    public static SVActionManager Instance
+    {
+        get
+        {
+            if (instance == null) instance = new SVActionManager();
+            return instance;
+        }
+    }
+
+    public SVActionSequence Execute(List<SVProtoAction> actions, string ownerId)
+    {
+        SVActionSequence sequence = new SVActionSequence { ownerId = ownerId };
+        if (actions == null) return sequence;
+        foreach (SVProtoAction action in actions)
+        {
+            Type type = Type.GetType(action.type);
+            if (type == null || !typeof(SVProtoActionController).IsAssignableFrom(type))
+            {
+                Debug.LogError("Unknown quest action " + action.type + " in " + ownerId);
+                continue;
+            }
+            SVProtoActionController controller = (SVProtoActionController)Activator.CreateInstance(type, action);
+            sequence.controllers.Add(controller);
+            controller.Start();
+        }
+        return sequence;
+    }
+}
+
+/// <summary>The actions quests run on the game.</summary>
+public static class GameProtoActions
+{
+    /// <summary>Shows or hides the current HUD, or all of its children but exception.</summary>
+    public static void ToggleHUD(bool visible, GameObject exception)
+    {
+        GameObject hud = SVUIManager.Instance == null ? null : SVUIManager.Instance.CurrentHud;
+        if (hud == null) return;
+        if (exception == null)
+        {
+            hud.SetActive(visible);
+            return;
+        }
+        foreach (Transform child in hud.transform)
+        {
+            if (child.gameObject != exception) child.gameObject.SetActive(visible);
+        }
+    }
+}
