@@ -24,10 +24,8 @@ public class BouncyArrow : MonoBehaviour
     public static void AttachArrow(GameObject target, ArrowDirection direction)
     {
         DetachArrow(target);
-        BouncyArrow arrow = (BouncyArrow)Object.Instantiate(Resources.Load<BouncyArrow>(ArrowPrefabPath));
-        arrow.transform.parent = target.transform;
+        BouncyArrow arrow = Instantiate(Resources.Load<BouncyArrow>(ArrowPrefabPath), target.transform);
         arrow.direction = direction;
-        arrow.transform.localPosition = -arrow.Pointing() * arrow.distance;
     }
 
     public static void DetachArrow(GameObject target)
