@@ -33,7 +33,7 @@ public class EmployeeBtn : MonoBehaviour
         listener.onClick += (go) =>
         {
             var mode = SuperMarket.Instance.curDecorateMode;
-            if (mode == SuperMarket.DecorateMode.Close)
+            if (mode == DecorateMode.Decorate)
             {
                 return;
             }

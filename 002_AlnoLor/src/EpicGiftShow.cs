@@ -39,7 +39,7 @@ public class EpicGiftShow : MonoBehaviour
 				if (!this.target.activeSelf)
 				{
 					this.target.SetActive(true);
-					EpicGiftManager.instance.RecordTask(RecordType.CurPriseLevelReach, 0);
+					EpicGiftManager.instance.RecordTask((int)RecordType.CurPriseLevelReach, 0);
 				}
 			}
 			else

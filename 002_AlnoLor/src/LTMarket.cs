@@ -102,7 +102,7 @@ public class MarketMissionManager : MonoBehaviour, IUserBlobCallbacks2
         return MarketConfManager.instance.marketMisssionList.Find(v => v.id == id);
     }
 
-    public void OnMissionProcessChanged(int id, int num)
+    public void OnMissionProcessChanged(int id, int num = 1)
     {
         MarketMission mission = GetMissionById(id);
         // Adds to the progress, so repeated calls stack and a negative num lowers it.

@@ -82,9 +82,9 @@ public class MarketCarParking : MonoBehaviour {
     }
 
     public void OnParkDetail() {
-        // Details open only outside normal decorate mode, and only for your own lot or your car in
+        // Details open only outside decorate mode, and only for your own lot or your car in
         // a friend's lot.
-        if(SuperMarket.Instance.curDecorateMode == Decorate.normal) {
+        if(SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate) {
             return;
         }
         if(parkOwner == ParkOwner.Self || (parkOwner == ParkOwner.Friend && parkData.carUid == (long)ParkSystemManager.Instance.SelfUid)) {

@@ -219,7 +219,7 @@ public class MarketDecorationSetting : MonoBehaviour {
         if (m_DecorateConf == null)
             return;
 
-        if (SuperMarket.Instance.curDecorateMode != DecorateMode.Normal)
+        if (SuperMarket.Instance.curDecorateMode != DecorateMode.Decorate)
             return;
         Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
         // The raycast is limited to the UI layer and only reacts to hits on the collider named

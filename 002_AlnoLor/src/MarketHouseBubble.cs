@@ -41,7 +41,7 @@ public class MarketHouseBubble : MonoBehaviour
     void OnClick()
     {
 
-        if (SuperMarket.Instance.curDecorateMode == MarketDecorationMode.in_decorate)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }
@@ -92,7 +92,7 @@ public class MarketHouseBubble : MonoBehaviour
             };
             DooberReward(MarketResourceType.PRISE, this.transform, "market_prise", outputList[0].amount, doorAmount: 1, reachCallback: callback);
 
-            var mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == Proto.RandomMission.RandomMissionType.PriseMission);
+            var mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == RandomMission.RandomMissionType.PriseMission);
             if (mission != null)
             {
                 mission.completeNum += outputList[0].amount;

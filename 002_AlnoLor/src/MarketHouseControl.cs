@@ -235,7 +235,7 @@ public class MarketHouseControl : MonoBehaviour
 
     void OnClick()
     {
-        if (SuperMarket.Instance.curDecorateMode == MarketDecorationMode.in_decorate)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }
@@ -312,7 +312,7 @@ public class MarketHouseControl : MonoBehaviour
             GameCenter.Instance.SendPageTypeLog((int)GuildLogHelper.MajorType.SuperMarket, GuildLogHelper.MarketFirstAdvanceType.HouseLevel.ToString(),
                 string.Format("住宅:{0} 等级:{1}", LanguageConfManager.Instance.GetStrByLanguage(string.Format("ZHouseName_{0}", HouseData.id), SystemLanguage.Chinese), HouseData.level), string.Empty);
 
-            var mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == Proto.RandomMission.RandomMissionType.HouseUp);
+            var mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == RandomMission.RandomMissionType.HouseUp);
             if (mission != null)
             {
                 mission.completeNum++;

@@ -10,7 +10,7 @@ public class MarketLevelShow : MonoBehaviour
 	{
         // The label is filled once at start with the current level and is then updated on each
         // level-up event.
-        OnLevelUp(DalsaVan.SuperMarketMgr.Instance.mMarketLevel);
+        OnLevelUp(SuperMarketMgr.Instance.mMarketLevel);
 
         MarketNotifications.MarketLevelUp += OnLevelUp;
 	}

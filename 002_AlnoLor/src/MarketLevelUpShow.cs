@@ -20,7 +20,7 @@ public class MarketLevelUpShow : MonoBehaviour {
                 levelUpContent.SetActive(true);
 			    ShouQuanContent.SetActive(false);
 
-				int prise = DalsaVan.SuperMarketMgr.Instance.mPrise;
+				int prise = SuperMarketMgr.Instance.mPrise;
 
                 // The level data is looked up from the current prise rather than from the desc
                 // argument.

@@ -188,7 +188,7 @@ public class MarketParkControl : MonoBehaviour
     private void OnUnlockPark()
     {
         // Spot taps are ignored while decorating.
-        if (SuperMarket.Instance.curDecorateMode == SuperDecorateMode.DecorateMode)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }
@@ -234,7 +234,7 @@ public class MarketParkControl : MonoBehaviour
 
     private void OnPark()
     {
-        if (SuperMarket.Instance.curDecorateMode == SuperDecorateMode.DecorateMode)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }

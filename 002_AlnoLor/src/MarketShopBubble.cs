@@ -65,7 +65,7 @@ public class MarketShopBubble : MonoBehaviour
     /// </summary>
     void OnClick()
     {
-        if (SuperMarket.Instance.curDecorateMode == DecotateMode.Fitment) return;
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate) return;
 
 
         FamilyNetTip.Open();
@@ -105,7 +105,7 @@ public class MarketShopBubble : MonoBehaviour
                 DooberReward(pos, awards[i].key, awards[i].amount, awards.Count, i);
                 if (awards[i].key == "coin")
                 {
-                    RandomMission mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == 5);
+                    RandomMission mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => (int)v.missionType == 5);
                     if (mission != null)
                         mission.completeNum += awards[i].amount;
                     coin += awards[i].amount;

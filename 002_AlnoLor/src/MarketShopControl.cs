@@ -240,7 +240,7 @@ public class MarketShopControl : MonoBehaviour
     {
         // Taps are ignored while installing decorations, in editor mode or while visiting, and
         // below shopUnlockLevel only the unlock-level toaster is shown.
-        if (SuperMarket.Instance.curDecorateMode == MarketDecorationSetting.DecorateMode.Install)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }
@@ -571,7 +571,7 @@ public class MarketShopControl : MonoBehaviour
             ShopsMissionProcessChanged(ShopData);
             // Each upgrade event counts once toward the daily mission of type 9, if that mission
             // exists today.
-            RandomMission randomMission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == 9);
+            RandomMission randomMission = RandomMissionManager.instance.dailyMissionDatas.Find(v => (int)v.missionType == 9);
 
             if (randomMission != null)
             {

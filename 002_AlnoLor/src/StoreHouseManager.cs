@@ -481,7 +481,7 @@ public class StoreHouseManager : MonoBehaviour, IUserBlobCallbacks2
                     MainTaskManager.instance.setTaskGoodsJinhuo(item.GoodsId, 1);
                 }
             }
-            var missionData = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == RandomMissionType.MARKET_FINISF_ORDER);
+            var missionData = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == RandomMission.RandomMissionType.MARKET_FINISF_ORDER);
             if (missionData != null)
             {
                 missionData.completeNum += StockCount;

@@ -1174,7 +1174,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
             startBuy.hasPay = npcUnit.hasPay;
 
             // Idle buyers stay hidden and are not counted in the active total.
-            if (startBuy.startState == StartState.Idle)
+            if (startBuy.startState == BuyState.Null)
             {
                 startBuy.gameObject.SetActive(false);
             }

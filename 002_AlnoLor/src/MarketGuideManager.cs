@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using UnityEngine;
+using DalsaVan;
+
+/// <summary>
+/// 超市引导: the market's tutorial quests, in the order they run. A quest is running when it is
+/// Ready or Started; SuperMarket.ProcessQuest takes the first such one.
+/// </summary>
+public static class MarketGuideManager
+{
+    public static readonly string[] MarketQuests =
+    {
+        "QST_FTUE_SuperMarket_04",
+        "QST_FTUE_StorageHouse_1",
+        "QST_FTUE_StorageHouse_2",
+        "QST_FTUE_SuperMarket_Shops",
+        "QST_FTUE_SuperMarket_House",
+        "QST_FTUE_SuperMarket_Factory_01",
+        "QST_FTUE_SuperMarket_StarNpc",
+        "QST_FTUE_SuperMarket_StarNpc_1",
+        "QST_FTUE_SuperMarket_RobotEnd",
+    };
+
+    static ProtoQuest Get(string id)
+    {
+        return SVQuestManager.Instance == null ? null : SVQuestManager.Instance.GetQuest(id);
+    }
+
+    /// <summary>The first market quest started or ready to start; null when none runs.</summary>
+    public static ProtoQuest GetUnConmletedQuest()
+    {
+        foreach (string id in MarketQuests)
+        {
+            ProtoQuest quest = Get(id);
+            if (quest != null && (quest.runtimeState == ProtoQuestState.Ready || quest.runtimeState == ProtoQuestState.Start))
+            {
+                return quest;
+            }
+        }
+        return null;
+    }
+
+    public static bool IsQuestCompleted(string id)
+    {
+        return IsQuestCompleted(Get(id));
+    }
+
+    /// <summary>A quest that does not exist counts as done, so its guide never blocks.</summary>
+    public static bool IsQuestCompleted(ProtoQuest quest)
+    {
+        return quest == null || quest.runtimeState == ProtoQuestState.Complete;
+    }
+
+    public static bool IsFactoryComplete()
+    {
+        return IsQuestCompleted("QST_FTUE_SuperMarket_Factory_01");
+    }
+
+    /// <summary>Starts a quest: the market's quest loop runs its start actions next.</summary>
+    public static void StartQuest(ProtoQuest quest)
+    {
+        if (quest == null) return;
+        quest.runtimeState = ProtoQuestState.Start;
+        if (SuperMarket.Instance != null) SuperMarket.Instance._quest = quest;
+    }
+
+    /// <summary>Makes every market quest ready again, so the tutorial runs from the start.</summary>
+    public static void ClearAll()
+    {
+        foreach (string id in MarketQuests)
+        {
+            ProtoQuest quest = Get(id);
+            if (quest != null) quest.runtimeState = ProtoQuestState.Ready;
+        }
+    }
+}
+
+/// <summary>
+/// 任务引导: takes the player to where a mission is done: the shelf to restock, the shop or
+/// house to collect.
+/// </summary>
+public class MarketMissionGuideManager : Singleton<MarketMissionGuideManager>
+{
+    /// <summary>Restock guide: opens the storehouse at the good, or follows an empty shelf of its kind.</summary>
+    public void GuideMainMissionGoodsJinHuo(MarketGoodConf good)
+    {
+        if (good == null || SuperMarket.Instance == null) return;
+        MarketShelf shelf = SuperMarket.Instance.GetShelfEmpty(good);
+        if (shelf != null)
+        {
+            SuperMarket.Instance.CameraFollow(shelf.gameObject);
+        }
+        StoreHouseManager.ShowStoreHousePanel(good);
+    }
+
+    public void GuideDailyMission(RandomMission mission)
+    {
+        if (mission == null || SuperMarket.Instance == null) return;
+        int goodId;
+        if (int.TryParse(mission.missionName, out goodId))
+        {
+            MarketGoodConf good = MarketConfManager.instance.GetGoodDataById(goodId);
+            if (good != null)
+            {
+                GuideMainMissionGoodsJinHuo(good);
+                return;
+            }
+        }
+        StoreHouseManager.ShowStoreHousePanel();
+    }
+}

@@ -1,0 +1,275 @@
+using UnityEngine;
+
+/// <summary>
+/// 超市HUD: the market's heads-up display. It opens the player's market (or a friend's in visit
+/// mode), shows energy, the black-friday countdown and pop-ups, and opens the market's panels.
+/// The static fields are the market's session state, kept across HUD reloads.
+/// </summary>
+public class MarketHud : MonoBehaviour
+{
+    public static MarketHud Instance;
+
+    public static bool isVisitMode;
+    public static bool upgrade;
+    public static bool AtHome = true;
+    public static bool isCreateNew;
+    public static bool showAllDoober = true;
+    public static MarketLevel cur_level = MarketLevel.Market_LV_1;
+    public static int cur_Prise;
+    public static int cur_Energy;
+    public static Vector3 backMarketPos;
+    public static float backCamSize = 2f;
+
+    public const string MarketPrefabPath = "prefab_res/Resources/supermarket/";
+
+    public UISlider normalEnergyProgress;
+    public UISlider burstCounDown;
+    public GameObject burstEffect;
+    public GameObject energyCdTips;
+    public GameObject LevelUpShow;
+    public GameObject StarNpcIncomming;
+    public GameObject StarNpcRelation;
+    public GameObject StarNpcUnlock;
+    public GameObject upgradeSpeedEffect;
+    public GameObject upgradeSpeedEffect2;
+    public GameObject guitarPickPrefab;
+    public GameObject skillInfoTipsPrefab;
+    public SVDialog sellWindow;
+    public SVDialog buildDialog;
+    public SVDialog jzPanelDialog;
+    public SVDialog skillDialog;
+    public SVDialog starNpcDialog;
+    public SVDialog carDialog;
+    public SVDialog friendDialog;
+    public SVDialog limitGiftDialog;
+    public bool openMarketOnStart = true;
+
+    [HideInInspector]
+    public SuperMarket cur_Market;
+    [HideInInspector]
+    public SuperMarket friend_Market;
+    [HideInInspector]
+    public float clickCDTime;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    void Start()
+    {
+        if (openMarketOnStart && !isVisitMode && cur_Market == null)
+        {
+            OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
+            Init();
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (Instance == this) Instance = null;
+    }
+
+    void Update()
+    {
+        if (clickCDTime > 0) clickCDTime -= Time.deltaTime;
+    }
+
+    /// <summary>Shows the resources of the market now open (own or friend's).</summary>
+    public void Init()
+    {
+        int energy = isVisitMode ? cur_Energy : SuperMarketMgr.Instance.mEnergy;
+        SetResourceAmount("market_energy", energy, 0);
+        if (burstCounDown != null) burstCounDown.gameObject.SetActive(false);
+        if (energyCdTips != null) energyCdTips.SetActive(false);
+    }
+
+    /// <summary>Opens the market view of the level: the player's, or in visit mode a friend's.</summary>
+    public void OpenSuperMarket(MarketLevel level)
+    {
+        GameObject go = SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>(MarketPrefabPath + level.ToString()));
+        SuperMarket market = go.GetComponent<SuperMarket>();
+        if (isVisitMode) friend_Market = market;
+        else cur_Market = market;
+    }
+
+    /// <summary>Back home from a friend's market.</summary>
+    public void OnBack()
+    {
+        if (friend_Market != null)
+        {
+            SVUIManager.Instance.CloseDialog(friend_Market.gameObject);
+            friend_Market = null;
+        }
+        isVisitMode = false;
+        AtHome = true;
+        showAllDoober = true;
+        if (cur_Market != null)
+        {
+            SVDialog dialog = cur_Market.GetComponent<SVDialog>();
+            dialog.dialogContainer.transform.localPosition -= new Vector3(10000, 0, 0);
+            cur_Market.transform.localPosition = backMarketPos;
+            SVUIManager.Instance.HudCamera.orthographicSize = backCamSize;
+        }
+        else
+        {
+            OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
+        }
+        Init();
+    }
+
+    #region 能量 暴走
+    public void SetResourceAmount(string resourceName, int amount, int tweenFrom)
+    {
+        if (resourceName == "market_energy" && normalEnergyProgress != null)
+        {
+            normalEnergyProgress.sliderValue = Mathf.Clamp01((float)amount / MarketConst.burstNeedEnergy);
+            HudEnergyDisplay display = normalEnergyProgress.GetComponent<HudEnergyDisplay>();
+            if (display != null && display.AmountLabel != null)
+            {
+                display.AmountLabel.text = amount + "/" + MarketConst.burstNeedEnergy;
+            }
+        }
+    }
+
+    public static void DisplayBurst(bool burst)
+    {
+        if (Instance == null) return;
+        if (Instance.burstCounDown != null) Instance.burstCounDown.gameObject.SetActive(burst);
+        if (Instance.burstEffect != null) Instance.burstEffect.SetActive(burst);
+        if (Instance.normalEnergyProgress != null) Instance.normalEnergyProgress.gameObject.SetActive(!burst);
+    }
+    #endregion
+
+    #region 提示
+    /// <summary>Puts the empty-shelf pick over a shelf.</summary>
+    public static MarketGuitarPick AddGuitarPick2Shelf(GameObject parent)
+    {
+        return NGUITools.AddChild(parent, Instance.guitarPickPrefab).GetComponent<MarketGuitarPick>();
+    }
+
+    /// <summary>Shows, beside target, how much a learnt skill speeds up or adds to that effect.</summary>
+    public void ShowSkillInfoTips(GameObject target, SkillEffectType type, Vector3 offset, float delay)
+    {
+        int rate = MarketSkillManager.Instance.GetRate(type);
+        if (rate <= 0 || skillInfoTipsPrefab == null) return;
+        GameObject tips = NGUITools.AddChild(target, skillInfoTipsPrefab);
+        tips.transform.localPosition = offset;
+        UILabel label = tips.GetComponentInChildren<UILabel>();
+        if (label != null) label.text = "+" + rate + "%";
+        Destroy(tips, delay + 2f);
+    }
+
+    /// <summary>Dialogs opened from the market take the HUD camera's layer and depth.</summary>
+    public static void SetCurHudCamera(SVDialog dialog)
+    {
+        if (dialog == null) return;
+        NGUITools.SetLayer(dialog.gameObject, LayerMask.NameToLayer("UI"));
+    }
+
+    public void SetLevelUpShowLayer(string layer)
+    {
+        if (LevelUpShow != null) NGUITools.SetLayer(LevelUpShow, LayerMask.NameToLayer(layer));
+    }
+
+    public void SetStarNpcIncommingLayer(string layer)
+    {
+        if (StarNpcIncomming != null) NGUITools.SetLayer(StarNpcIncomming, LayerMask.NameToLayer(layer));
+    }
+
+    public void ShowStarNpcIncomming(MarketStarNpcTaskItem item)
+    {
+        if (StarNpcIncomming == null) return;
+        StarNpcIncomming.SetActive(true);
+        UILabel label = StarNpcIncomming.GetComponentInChildren<UILabel>();
+        if (label != null) label.text = item.npcConfig.name;
+    }
+
+    public void ShowStarNpcRelation(MarketStarNpcConf conf)
+    {
+        ShowNotice(StarNpcRelation, conf.name);
+    }
+
+    public void ShowStarNpcUnlock(MarketStarNpcConf conf)
+    {
+        ShowNotice(StarNpcUnlock, conf.name);
+    }
+
+    void ShowNotice(GameObject notice, string text)
+    {
+        if (notice == null) return;
+        notice.SetActive(true);
+        UILabel label = notice.GetComponentInChildren<UILabel>();
+        if (label != null) label.text = text;
+    }
+
+    public void SGotRedPacket(int count)
+    {
+        MarketTools.ShowMarketToaster(string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("FamilyRedPacket"), count), 1.5f);
+    }
+    #endregion
+
+    #region 面板
+    GameObject Open(SVDialog prefab)
+    {
+        if (prefab == null) return null;
+        GameObject go = SVUIManager.Instance.OpenDialog(prefab);
+        SetCurHudCamera(go.GetComponent<SVDialog>());
+        return go;
+    }
+
+    public void OpenMarketBuildDialog()
+    {
+        Open(buildDialog);
+    }
+
+    public void OnBuid()
+    {
+        OpenMarketBuildDialog();
+    }
+
+    public void OnJz(MarketJzCategory category)
+    {
+        GameObject go = Open(jzPanelDialog);
+        if (go != null) go.GetComponent<MarketJzUpGradePanel>().SetUp(category);
+    }
+
+    public void OpenJzPanel<T>(MarketJzCategory category, T data)
+    {
+        GameObject go = Open(jzPanelDialog);
+        if (go != null) go.GetComponent<MarketJzUpGradePanel>().SetUp<T>(category, data);
+    }
+
+    public void OnSkill()
+    {
+        Open(skillDialog);
+    }
+
+    public void OnStarNpcClick()
+    {
+        Open(starNpcDialog);
+    }
+
+    public void OpenCarDialog()
+    {
+        Open(carDialog);
+    }
+
+    public void OpendFriendDialog()
+    {
+        Open(friendDialog);
+    }
+
+    public void OnLimitGiftBtnClick()
+    {
+        Open(limitGiftDialog);
+    }
+    #endregion
+}
+
+/// <summary>The energy bar of the market HUD: its amount label and the collider that opens black friday.</summary>
+public class HudEnergyDisplay : MonoBehaviour
+{
+    public UILabel AmountLabel;
+    public GameObject boxCollider;
+}
