@@ -41,7 +41,7 @@ public class MarketHouseBubble : MonoBehaviour
     void OnClick()
     {
 
-        if (SuperMarket.Instance.curDecorateMode == MarketDecorationMode.in_decorate)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }

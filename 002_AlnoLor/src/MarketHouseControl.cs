@@ -235,7 +235,7 @@ public class MarketHouseControl : MonoBehaviour
 
     void OnClick()
     {
-        if (SuperMarket.Instance.curDecorateMode == MarketDecorationMode.in_decorate)
+        if (SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate)
         {
             return;
         }
