@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GMGSDK;
 using BestHTTP;
 using System.Text;
 using LitJson;
@@ -102,7 +101,7 @@ public class MarketMissionManager : MonoBehaviour, IUserBlobCallbacks2
         return MarketConfManager.instance.marketMisssionList.Find(v => v.id == id);
     }
 
-    public void OnMissionProcessChanged(int id, int num)
+    public void OnMissionProcessChanged(int id, int num = 1)
     {
         MarketMission mission = GetMissionById(id);
         // Adds to the progress, so repeated calls stack and a negative num lowers it.
