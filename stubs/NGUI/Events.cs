@@ -1,7 +1,7 @@
 // Stand-in for NGUI's input side (UICamera, UIEventListener, UIButtonMessage, UIForwardEvents).
 // A tap reaches an object as Unity's SendMessage("OnClick"), as NGUI's camera sends it; these
 // components turn it into the delegate call or message the game set up. UICamera keeps the static
-// touch state the game reads.
+// touch state the game reads; the camera it sits on is the current camera.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -23,6 +23,12 @@ public class UICamera : MonoBehaviour
     public static Camera currentCamera;
     public static MouseOrTouch currentTouch = new MouseOrTouch();
     public static RaycastHit lastHit;
+
+    /// <summary>The camera this sits on sends the UI's events, so it is the current one.</summary>
+    void Awake()
+    {
+        if (currentCamera == null) currentCamera = GetComponent<Camera>();
+    }
 }
 
 public class UIEventListener : MonoBehaviour
