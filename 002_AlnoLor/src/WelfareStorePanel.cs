@@ -35,7 +35,7 @@ public class WelfareStorePanel : MonoBehaviour {
 
 	public void ClearGrid() {
 		while (grid.transform.childCount > 0) {
-			NGUITools.Destroy(grid.transform.GetChild(0));
+			NGUITools.Destroy(grid.transform.GetChild(0).gameObject);
 		}
 	}
 
