@@ -142,6 +142,7 @@ namespace Holoville.HOTween
             if (driver == null)
             {
                 var go = new GameObject("HOTween");
+                go.hideFlags = HideFlags.HideAndDontSave;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 driver = go.AddComponent<HOTweenComponent>();
             }
