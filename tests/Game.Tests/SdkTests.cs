@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using PhoneBilling = com.games.gp.sdks.pay.Payment;
+using PhoneAnalytics = com.games.gp.sdks.applog.AppLog;
+
+[Collection("engine")]
+public class SdkTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "sdk-tests-" + Guid.NewGuid().ToString("N"));
+
+    public SdkTests()
+    {
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        if (Directory.Exists(dir))
+            Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void ChargeReachesBillingAndComesBackUnpaid()
+    {
+        float total = GMGSDK.TotalPay;
+        int charges = PhoneBilling.Charges.Count;
+        bool paid = false;
+        PaymentUnityManager.PaymentCallback = () => paid = true;
+
+        PaymentSDK.getInstance.doCharge(33, 1);
+
+        Assert.Equal(charges + 1, PhoneBilling.Charges.Count);
+        Assert.Contains("\"cId\":\"33\"", PhoneBilling.Charges[charges]);
+        Assert.False(paid);
+        Assert.Equal(total, GMGSDK.TotalPay);
+        PaymentUnityManager.PaymentCallback = null;
+    }
+
+    [Fact]
+    public void PaidMonthlyChargeRunsCallbackOnceAddsPriceAndCountsAsValid()
+    {
+        float total = GMGSDK.TotalPay;
+        int calls = 0;
+        bool valid = false;
+        PhoneBilling.PayForTests = true;
+        try
+        {
+            PaymentUnityManager.PaymentCallback = () => calls++;
+            PaymentSDK.getInstance.doCharge(30, 1);
+            PaymentSDK.getInstance.doCharge(30, 1);
+            GMGSDK.CheckMonthValidate(30, v => valid = v);
+        }
+        finally
+        {
+            PhoneBilling.PayForTests = false;
+        }
+        Assert.Equal(1, calls);
+        Assert.Equal(total + 2 * 4.99f, GMGSDK.TotalPay, 3);
+        Assert.True(valid);
+    }
+
+    [Fact]
+    public void GameLogReachesAnalyticsWithKeyAndValue()
+    {
+        LAnalytics.LogUploader.sendGameLog("level", "{\"mlevel\":\"3\"}");
+
+        Assert.Contains(new KeyValuePair<string, string>("level", "{\"mlevel\":\"3\"}"), PhoneAnalytics.Events);
+    }
+}
