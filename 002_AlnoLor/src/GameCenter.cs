@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using DalsaVan;
 using System;
-using CoffeeShop;
 using LT.Zdk;
 using LT.Zdk.ZMiniJSON;
-using LT.UtilPackage;
 using URankModule;
 
 public class GameCenter : MonoBehaviour
