@@ -65,6 +65,18 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
+    public void VideoRewardIsNotGivenWhenThePhoneHasNoAd()
+    {
+        bool rewarded = false;
+
+        GMGSDKAssist.ShowCommonDomobVideo(-3, () => rewarded = true, string.Empty);
+        EngineLoop.Frame(0.02f);
+
+        Assert.False(rewarded);
+        Assert.False(GMGSDKAssist.shouldHaveVideo());
+    }
+
+    [Fact]
     public void GameLogReachesAnalyticsWithKeyAndValue()
     {
         LAnalytics.LogUploader.sendGameLog("level", "{\"mlevel\":\"3\"}");
