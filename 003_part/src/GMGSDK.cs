@@ -118,6 +118,12 @@ public static class GMGSDK
             Debug.Log("GMGSDK: no ad page server, no page to show");
         }
 
+        /// <summary>The guest's nickname, as updateUserInfo last kept it.</summary>
+        public string getNickname()
+        {
+            return PlayerPrefs.GetString(NameKey, string.Empty);
+        }
+
         /// <summary>Keeps the guest's nickname on the phone.</summary>
         public void updateUserInfo(string nickname, string phone, Action<bool, string> callback)
         {

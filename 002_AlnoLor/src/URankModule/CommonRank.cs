@@ -49,7 +49,10 @@ namespace URankModule
                 item.uid = rows[i].Key;
                 item.score = rows[i].Value;
                 if (item.uid == uid)
+                {
+                    item.name = GMGSDK.user.getNickname();
                     result.myRank = item;
+                }
                 if (i < limit)
                     result.ranks.Add(item);
             }
