@@ -33,6 +33,7 @@ public class SdkTests : IDisposable
         PaymentUnityManager.PaymentCallback = () => paid = true;
 
         PaymentSDK.getInstance.doCharge(33, 1);
+        EngineLoop.Frame(0.02f);
 
         Assert.Equal(charges + 1, PhoneBilling.Charges.Count);
         Assert.Contains("\"cId\":\"33\"", PhoneBilling.Charges[charges]);
@@ -53,7 +54,9 @@ public class SdkTests : IDisposable
             PaymentUnityManager.PaymentCallback = () => calls++;
             PaymentSDK.getInstance.doCharge(30, 1);
             PaymentSDK.getInstance.doCharge(30, 1);
+            EngineLoop.Frame(0.02f);
             GMGSDK.CheckMonthValidate(30, v => valid = v);
+            EngineLoop.Frame(0.02f);
         }
         finally
         {
