@@ -2,7 +2,6 @@ using System;
 using LTNet;
 using UnityEngine;
 using System.Net.Sockets;
-using ThirdPlatform;
 
 public class ServerManager : MonoBehaviour
 {

@@ -10,9 +10,7 @@ using LTNet;
 using LTNet.NetMessages;
 using FarmLib;
 using System.IO;
-using LTUIFramework;
 using LitJson;
-using LTSDKClient;
 using DalsaVan;
 /// <summary>
 /// 处理和好友请求相关的网络逻辑

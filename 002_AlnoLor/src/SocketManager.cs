@@ -5,11 +5,7 @@ using System.Net.Sockets;
 using LTNet;
 using UnityEngine;
 using AlnoLor;
-using SharedData;
-using enums;
-using LTDreams;
 using LTFamily;
-using LTBackpack;
 
 /// <summary>
 /// Owns the game socket: connect and login states, heartbeat, and user-facing retry flows.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LTNet;
 using DalsaVan;
-using enums;
 using LTFamily;
 using LTRanking;
 
