@@ -89,11 +89,6 @@ public class EntityPlacementController : IGestureListener
     }
 }
 
-/// <summary>The buyer state a restored buyer starts idle in.</summary>
-public static class StartState
-{
-    public const BuyState Idle = BuyState.Null;
-}
 
 /// <summary>A mill of the farm map: when its production started and how long it takes.</summary>
 public class MillStage : MonoBehaviour

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DalsaVan;
-using LTUtil;
 using UnityEngine;
 
 /// <summary>

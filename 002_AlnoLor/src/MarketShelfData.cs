@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DalsaVan;
-using LTUtil;
 
 /// <summary>
 /// 货架相关数据和公式

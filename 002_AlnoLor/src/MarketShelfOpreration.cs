@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using DalsaVan;
-using LTUtil;
 
 /// <summary>
 /// Shelf action popup; the latest instance sets Instance, and the market's blocking layer is off

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Assets.Scripts.UI.EpicGift;
 using MelraTix.Core.QualityManager;
 using DalsaVan;
-using LTUtil;
 using LTFamily;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using MelraTix.Core.QualityManager;
 using LTClient;
 using DalsaVan;
-using LTUtil;
 using UnityEngine;
 using LTFamily;
 

@@ -66,7 +66,12 @@ public class SVGameManager : MonoBehaviour
 
     void Awake()
     {
-        if (instance == null) instance = this;
+        if (instance != null && instance != this)
+        {
+            Destroy(this);
+            return;
+        }
+        instance = this;
         RegisterComponentForUserBlob(SVPlayer.Instance);
     }
 
