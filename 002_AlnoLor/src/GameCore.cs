@@ -236,11 +236,15 @@ public enum GenderType
     FEMALE
 }
 
-public static class GameStat
+namespace SvGame
 {
-    public static class StatTypes
+    /// <summary>Kinds of statistics the game records.</summary>
+    public static class GameStat
     {
-        public const int NewDecorationPurchaseTimes = 31;
+        public static class StatTypes
+        {
+            public const int NewDecorationPurchaseTimes = 31;
+        }
     }
 }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween;
 using PlayerSuitClothHelper;
-using StellarVoyage;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StellarVoyage;
 
 public class MarketUIManager : MonoBehaviour
 {
