@@ -81,7 +81,7 @@ public class Employee : MonoBehaviour
             // Tells EmployeeFriend whether the worker is already on the friend list.
             bool isZhiYou = FriendSystemManager.FriendList.Find(obj => obj.uid == info.WorkerUid) != null;
             SVDialog dialogPrefab = Resources.Load<SVDialog>("prefab_res/Resources/supermarket/EmployeeFriend");
-            SVDialog d = SVUIManager.Instance.OpenDialog(dialogPrefab);
+            SVDialog d = SVUIManager.Instance.OpenDialog(dialogPrefab).GetComponent<SVDialog>();
             d.GetComponent<EmployeeFriend>().Init(fInfo, isZhiYou);
         });
 

@@ -155,16 +155,15 @@ public class SVUIManager : MonoBehaviour
         return dialogRoot.TransformPoint(local);
     }
 
-    /// <summary>A reward that flies to the HUD; the item is granted at once.</summary>
+    /// <summary>A reward that flies to the HUD; the item is granted when it arrives, unless addInventory is cleared.</summary>
     public GameObject CreateDooberForResource(string item, int amount, Vector3 position, float delay, int index, bool fromReward = false)
     {
         SVDoober doober = NewDoober<SVDoober>(item, amount, position);
         doober.PauseTime = delay;
-        InventoryHelper.Currency.Add(item, amount, "doober");
         return doober.gameObject;
     }
 
-    /// <summary>A reward that flies to the HUD; the item is granted as the doober's settings say.</summary>
+    /// <summary>The market's reward doober: granted when it arrives (or at once), as its settings say.</summary>
     public GameObject CreateMyDoober(string item, int amount, Vector3 position, float delay, bool dobberFromreward, int doorAmount, int index, bool inHud = false)
     {
         MyDoober doober = NewDoober<MyDoober>(item, amount, position);
@@ -315,6 +314,7 @@ public class SVTooltip : MonoBehaviour
 public class SVLabelFit : MonoBehaviour
 {
     public UILabel label;
+    public int DesiredFontSize;
 }
 
 /// <summary>The HUD: its resource displays by resource name.</summary>
@@ -361,12 +361,18 @@ public class SVDoober : MonoBehaviour
     public bool inStoreBuy;
     public SystemLanguage sysLanguage;
     public Action reachOutAction;
+    public bool addInventory = true;
 
     float elapsed;
 
     protected virtual float Pause
     {
         get { return PauseTime; }
+    }
+
+    protected virtual bool GrantOnArrival
+    {
+        get { return addInventory; }
     }
 
     void Update()
@@ -382,6 +388,7 @@ public class SVDoober : MonoBehaviour
 
     protected virtual void ReachOut()
     {
+        if (GrantOnArrival) InventoryHelper.Currency.Add(item, amount, "dooberAnimFinished");
         if (reachOutAction != null) reachOutAction();
     }
 }
@@ -391,7 +398,6 @@ public class MyDoober : SVDoober
 {
     public float pauseTime;
     public bool enableDooberSize;
-    public bool addInventory = true;
     public bool grantImmediately;
     public string spriteName;
     public Vector3 flyPos;
@@ -405,6 +411,11 @@ public class MyDoober : SVDoober
         get { return pauseTime; }
     }
 
+    protected override bool GrantOnArrival
+    {
+        get { return addInventory && !grantImmediately; }
+    }
+
     void Start()
     {
         if (addInventory && grantImmediately) InventoryHelper.Currency.Add(item, amount, "dooberAnimFinished");
@@ -412,7 +423,7 @@ public class MyDoober : SVDoober
 
     protected override void ReachOut()
     {
-        if (addInventory && !grantImmediately) InventoryHelper.Currency.Add(item, amount, "dooberAnimFinished");
+        base.ReachOut();
         if (ReachOutCallback != null) ReachOutCallback();
     }
 }
