@@ -66,4 +66,53 @@ public class CoreTests : IDisposable
         Assert.Equal(before - 40, currency.GetCount("coin"));
         Assert.Equal(new List<int> { -40 }, changes);
     }
+
+    [Fact]
+    public void MainViewStartsTheManagersAndDialogsOpenAboveTheHud()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        Assert.NotNull(SVUIManager.Instance);
+        Assert.NotNull(GlobalConfigSingleton.config);
+        Assert.NotNull(FreeVideoManager.instance);
+
+        bool confirmed = false;
+        SVGenericMultifunctionDialog dialog = SVGenericMultifunctionDialog.Open("Title", "Sure?", new[] { "Cancel", "OK" });
+        dialog.DismissOnAnyButton = true;
+        dialog.SetButtonCallbacks(() => { }, () => confirmed = true);
+        Assert.Same(SVUIManager.Instance.dialogRoot, dialog.transform.parent);
+        Assert.True(SVUIManager.Instance.AnyOpenDialogs());
+
+        GameObject.Find("Dialogs/SVGenericMultifunctionDialog/Container/Button1").SendMessage("OnClick");
+        EngineLoop.Frame(0.02f);
+
+        Assert.True(confirmed);
+        Assert.False(SVUIManager.Instance.AnyOpenDialogs());
+        Assert.Null(GameObject.Find("Dialogs/SVGenericMultifunctionDialog"));
+    }
+
+    class LoggedState : SVGameState
+    {
+        public static readonly List<string> log = new List<string>();
+        public override void OnEnterState() { log.Add(name + " enter"); }
+        public override void OnExitState() { log.Add(name + " exit"); }
+    }
+
+    [Fact]
+    public void PoppingTheTopStateEntersTheOneBelowAgain()
+    {
+        LoggedState.log.Clear();
+        var play = new GameObject("play").AddComponent<LoggedState>();
+        var market = new GameObject("market").AddComponent<LoggedState>();
+        SVGameStateManager states = new SVGameStateManager();
+
+        states.PushGameState(play);
+        states.PushGameState(market);
+        states.PopGameState(play);
+        Assert.Same(market, states.CurrentState());
+        states.PopGameState(market);
+
+        Assert.Same(play, states.CurrentState());
+        Assert.Equal(new[] { "play enter", "play exit", "market enter", "market exit", "play enter" }, LoggedState.log);
+    }
 }
