@@ -21,9 +21,15 @@ public static class MarketGuideManager
         "QST_FTUE_SuperMarket_RobotEnd",
     };
 
+    /// <summary>A quest the quest data defines; null for an id it has no entry for.</summary>
     static ProtoQuest Get(string id)
     {
-        return SVQuestManager.Instance == null ? null : SVQuestManager.Instance.GetQuest(id);
+        return Defined(id) ? SVQuestManager.Instance.GetQuest(id) : null;
+    }
+
+    static bool Defined(string id)
+    {
+        return SVProtoDatabase.GetDataByTypeAndId<ProtoQuest>(id) != null;
     }
 
     /// <summary>The first market quest started or ready to start; null when none runs.</summary>
@@ -45,10 +51,10 @@ public static class MarketGuideManager
         return IsQuestCompleted(Get(id));
     }
 
-    /// <summary>A quest that does not exist counts as done, so its guide never blocks.</summary>
+    /// <summary>A quest the quest data does not define counts as done, so its guide never blocks.</summary>
     public static bool IsQuestCompleted(ProtoQuest quest)
     {
-        return quest == null || quest.runtimeState == ProtoQuestState.Complete;
+        return quest == null || quest.runtimeState == ProtoQuestState.Complete || !Defined(quest.id);
     }
 
     public static bool IsFactoryComplete()
@@ -59,7 +65,7 @@ public static class MarketGuideManager
     /// <summary>Starts a quest: the market's quest loop runs its start actions next.</summary>
     public static void StartQuest(ProtoQuest quest)
     {
-        if (quest == null) return;
+        if (IsQuestCompleted(quest)) return;
         quest.runtimeState = ProtoQuestState.Start;
         if (SuperMarket.Instance != null) SuperMarket.Instance._quest = quest;
     }

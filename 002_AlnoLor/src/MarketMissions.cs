@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DalsaVan;
-using LTUtil;
 
 /// <summary>
 /// 成就任务: an achievement with three tiers. Progress is missonCompleteNum; tier i is reached at

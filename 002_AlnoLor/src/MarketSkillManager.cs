@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DalsaVan;
-using LTUtil;
 
 /// <summary>
 /// 技能: the market skills (faster restock, more units per stock order, faster checkout). Each

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>停车详情: who parked in a lot, which car, and what it earns an hour.</summary>
+public class MarketCarInParkDetails : MonoBehaviour
+{
+    public UILabel lblOwner;
+    public UILabel lblEarnings;
+    public UISprite carIcon;
+
+    public void SetUp(Park park, ParkOwner owner)
+    {
+        if (park == null) return;
+        if (lblOwner != null) lblOwner.text = park.carUserName;
+        if (lblEarnings != null) lblEarnings.text = park.earnings.ToString();
+        if (carIcon != null && park.car != null)
+        {
+            CarConf conf = MarketConfManager.instance.marketCars.Find(v => v.id == park.car.id && v.level == park.car.level);
+            if (conf != null) carIcon.spriteName = conf.image;
+        }
+    }
+
+    void OnClose()
+    {
+        SVUIManager.Instance.CloseDialog(gameObject);
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>商城: the store dialog; the open one is Instance.</summary>
+public class StorePanel : MonoBehaviour
+{
+    public static StorePanel Instance;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    void OnDestroy()
+    {
+        if (Instance == this) Instance = null;
+    }
+
+    /// <summary>Closes the store; resetHud puts the HUD back in place.</summary>
+    public void CloseStorePanel(bool resetHud)
+    {
+        if (resetHud) MarketHudTween.RaiseReset(HUDTweenType.disperse);
+        SVUIManager.Instance.CloseDialog(gameObject);
+    }
+}
