@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obsanex.JsonContracts;
 using DalsaVan;
 using UnityEngine;
 

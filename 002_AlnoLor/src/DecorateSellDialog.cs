@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 
 /// <summary>
 /// Dialog for choosing how many of one owned item to sell; exactly one of the two conf fields is

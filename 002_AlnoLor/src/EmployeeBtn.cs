@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Game.item;
-using GFrameWork;
 
 /// <summary>
 /// Badge over one shop's worker slot: shows the worker's face and a countdown while a shift runs,

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using System;
-using Game.item;
-using GFrameWork;
 
 /// <summary>
 /// Drives the shift system: places worker badges on shops, tracks the local player's own shift at a

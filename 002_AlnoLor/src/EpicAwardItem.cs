@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 using System;
 
 /// <summary>
@@ -15,7 +16,7 @@ public class EpicAwardItem : MonoBehaviour {
     string itemKey;
     int count;
 
-    public void Setup(string key, int count, int rewardId, GameObject dragObj)
+    public void Setup(string key, int count, int rewardId, GameObject dragObj = null)
     {
         this.itemKey = key;  
         this.count = count;

@@ -755,7 +755,7 @@ public class EpicGiftManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCall
 		this.SetOnGetRewardHandler();
 	}
 
-	public void OnOnceGet(Action callback)
+	public void OnOnceGet(Action callback = null)
 	{
 		int epicLevel = this.EpicLevel;
 		// Rewards are merged by item name, so identical items from many levels are shown as one

@@ -4,6 +4,7 @@ purpose:   每日工作条目挂载类
 
 ********************************************************************/
 using UnityEngine;
+using DalsaVan;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using DalsaVan;
 
 /// <summary>
 /// Daily pick-a-cell reward dialog. The picked cell gets the next award in the daily sequence, and

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using DalsaVan;
 using System;
-using CoffeeShop;
 using LT.Zdk;
 using LT.Zdk.ZMiniJSON;
-using LT.UtilPackage;
 using URankModule;
 
 public class GameCenter : MonoBehaviour
@@ -927,6 +925,10 @@ public class GameCenter : MonoBehaviour
     }
     #endregion
     #region 统计接口
+    /// <summary>Pages and actions of the page log (SendPageTypeLog).</summary>
+    public enum GamePage { DetailPage = 2 }
+    public enum Action { ShouQuan = 1, JiaSuJinHuo = 2 }
+
     private enum LOGTYPE
     {
         DEATH = 1,
@@ -1004,7 +1006,7 @@ public class GameCenter : MonoBehaviour
         }
     }
 
-    public void SendPageTypeLog(int type, string from, string to, string message)
+    public void SendPageTypeLog(int type, string from, string to, string message = "")
     {
         if (GoogleSymble.isGoogle)
         {
@@ -1309,7 +1311,7 @@ public class GameCenter : MonoBehaviour
     }
 
     #region 统一排行榜
-    public void SetRanksT(RankType rank_type, float score, float score_ext, string black_ext_rules)
+    public void SetRanksT(RankType rank_type, float score, float score_ext = 0, string black_ext_rules = "")
     {
         if (!GlobalConfigSingleton.config.UseNewRank) return;
         if (!PaymentSDK.getInstance.IsHaveInternet())

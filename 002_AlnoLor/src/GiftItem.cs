@@ -1,8 +1,5 @@
 using UnityEngine;
-using LTUnityComm;
-using LTUnityComm.SimpleLogicViewerData;
 using System.Collections.Generic;
-using LT.DataAnalysis;
 
 /// <summary>
 /// One purchasable gift: it shows its price and a countdown to its disappearance, and logs a page

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJson;
-using LibTman.Interface;
-using URanking.DataInfos;
 
 public static class WeightForProbabilityHelper
 {

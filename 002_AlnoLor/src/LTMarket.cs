@@ -4,7 +4,6 @@ using System;
 using BestHTTP;
 using System.Text;
 using LitJson;
-using LTLogin;
 
 /// <summary>
 /// Achievement missions live in MarketConfManager's list; this class only changes their progress

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LTUnityComm;
-using LTUnityComm.SimpleLogicViewerData;
 
 /// <summary>
 /// A daily claim item: it can be bought or claimed once per server calendar day.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LTUnityComm;
-using LTUnityComm.SimpleLogicViewerData;
 
 /// <summary>
 /// PlayerPrefs-backed state for one limited gift. Timestamps use the "reason_time" format, so

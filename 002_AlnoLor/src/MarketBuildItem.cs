@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 
 /// <summary>
 /// One row in the build menu; isBox decides whether it shows sell and place buttons or a buy

@@ -141,7 +141,7 @@ public class BuyerEnter : BuyerWalkState
 public class BuyerGotoBuy : BuyerWalkState
 {
     /// <summary>Raised when a buyer takes goods from a shelf.</summary>
-    public static event Action<MarketNpcBuyer> OnBuyerVisitEvt;
+    public static event Action OnBuyerVisitEvt;
 
     public override BuyState state { get { return BuyState.BuyerGotoBuy; } }
 
@@ -162,7 +162,7 @@ public class BuyerGotoBuy : BuyerWalkState
     {
         if (buyer.TakeGoods())
         {
-            if (OnBuyerVisitEvt != null) OnBuyerVisitEvt(buyer);
+            if (OnBuyerVisitEvt != null) OnBuyerVisitEvt();
             buyer.ChangeState(NextState());
         }
         else

@@ -29,7 +29,7 @@ public static class MarketConst
     public static bool ParkOpen = true;
     public static bool EmployeeOpen = true;
     public static bool MissionOpen = true;
-    public static int ParkSysUnlock = 3;            // 停车场解锁的声望等级
+    public static bool ParkSysUnlock = true;        // 停车场系统开放
     public static bool MarketShopDebug = false;
     public static bool MarketHouseDebug = false;
 

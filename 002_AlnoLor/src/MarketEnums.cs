@@ -122,7 +122,10 @@ public enum WelfareGiftType { Xinshou = 1, Jingxuan, Meigui, Cangku, Chengzhang 
 
 public enum GiftLayout { Top, Center, Horzion }
 
-public enum storeType { Cash, Gem }
+public enum storeType { Cash, Gem, WelfareStoreType }
 
 
 public delegate void EpicEvent();
+
+/// <summary>Ids of the market's buttons in the page click log.</summary>
+public enum eClickLogType { StockChonfirmBtn = 1, DecorationConfirmBtn = 2 }

@@ -1,4 +1,3 @@
-using BeeSDK;
 using LTFamily;
 using System;
 using System.Collections.Generic;

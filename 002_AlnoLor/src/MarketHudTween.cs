@@ -1,6 +1,5 @@
 using UnityEngine;
 using Holoville.HOTween;
-using LTInfo;
 
 public class MarketHudTween : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DalsaVan;
-using LTInfo;
 
 public class MarketIconCell : MonoBehaviour
 {

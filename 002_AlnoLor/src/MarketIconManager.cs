@@ -1,5 +1,4 @@
 using UnityEngine;
-using LTInfo;
 using System;
 using DalsaVan;
 

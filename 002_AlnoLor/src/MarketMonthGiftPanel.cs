@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 using System.Collections.Generic;
 using LitJson;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 
 public class MarketNpcBubble : MonoBehaviour {
 	public UISprite bg;

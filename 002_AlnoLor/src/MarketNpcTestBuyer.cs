@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Frameworks;
-using Guide;
 using SimpleJson;
 using UnityEngine;
 

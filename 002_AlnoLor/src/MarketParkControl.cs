@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 
 /// <summary>
 /// Shows one parking spot in three states: Lock, Idle (empty) or Work (car parked).
@@ -203,7 +204,7 @@ public class MarketParkControl : MonoBehaviour
             // Spots unlock in order: the previous one must be unlocked, then the market level must
             // be reached.
             bool canUnlock = DalsaVan.Singleton<ParkSystemManager>.Instance.PrevParkUnlock(m_park.id);
-            bool marketCanUnlock = DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel >= MarketConfManager.instance.GetParkConf(m_park.id, m_park.level).upgradeMarketLevel;
+            bool marketCanUnlock = (int)DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel >= MarketConfManager.instance.GetParkConf(m_park.id, m_park.level).upgradeMarketLevel;
 
 
             if (!canUnlock)
@@ -269,7 +270,7 @@ public class MarketParkControl : MonoBehaviour
         }
 
         bool parkCanUnlock = DalsaVan.Singleton<ParkSystemManager>.Instance.PrevParkUnlock(m_park.id);
-        bool marketCanUnlock = DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel >= MarketConfManager.instance.GetParkConf(m_park.id, m_park.level).upgradeMarketLevel;
+        bool marketCanUnlock = (int)DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel >= MarketConfManager.instance.GetParkConf(m_park.id, m_park.level).upgradeMarketLevel;
         // The "can unlock" look needs both conditions that OnUnlockPark checks.
         if (parkCanUnlock && marketCanUnlock)
         {

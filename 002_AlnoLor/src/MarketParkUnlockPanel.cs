@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DalsaVan;
 
 public class MarketParkUnlockPanel : MonoBehaviour
 {
@@ -71,7 +72,7 @@ public class MarketParkUnlockPanel : MonoBehaviour
             MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey("ZParkUnlockTip_1"));
             return;
         }
-        if (DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel < parkConf.upgradeMarketLevel)
+        if ((int)DalsaVan.Singleton<SuperMarketMgr>.Instance.mMarketLevel < parkConf.upgradeMarketLevel)
         {
             MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey("ZParkUnlockTip_2"));
             return;

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using DalsaVan;
 
 /// <summary>
 /// Dialog to upgrade an owned spot up to level 10 and show its current and next earn rates.

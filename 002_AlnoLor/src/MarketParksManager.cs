@@ -80,7 +80,7 @@ public class MarketParksManager : MonoBehaviour
             && MarketVisitOthersManager.Instance.FocusArea == VisitFocusArea.Parks)
         {
             MarketVisitOthersManager.Instance.CameraFocusArea(gameObject, 1.0f, false, null, false,
-                zoomSize: 2f, offset: 1.1f);
+                oldCameraSize: 2f, targetCameraSize: 1.1f);
         }
     }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.UI.EpicGift;
-using MelraTix.Core.QualityManager;
 using DalsaVan;
 using LTFamily;
 using UnityEngine;

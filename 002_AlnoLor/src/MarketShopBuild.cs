@@ -1,6 +1,4 @@
 using System;
-using MelraTix.Core.QualityManager;
-using LTClient;
 using DalsaVan;
 using UnityEngine;
 using LTFamily;

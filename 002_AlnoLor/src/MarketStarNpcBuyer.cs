@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 /// <summary>
 /// MarketStarNpcBuyer market的明星npc的购买者.
 /// </summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using LTUnityComm;
-using LTUnityComm.SimpleLogicViewerData;
 
 public class MarketStarNpcFans : MarketNpcBuyer, INPCStroll
 {

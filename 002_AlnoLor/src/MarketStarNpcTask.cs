@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LTUnityComm.SimpleLogicViewerData;
 
 [System.Serializable]
 public class MarketStarNpcTask

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using LTUnityComm;
-using LT.DataAnalysis;
 
 /// <summary>
 /// Tracks one celebrity NPC's countdown and state; the countdown is stored as an absolute target

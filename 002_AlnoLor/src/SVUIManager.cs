@@ -337,7 +337,7 @@ public class SVHudResourceDisplay : MonoBehaviour
     public UILabel label;
     public int tweenedAmount;
 
-    public void SetDisplayAmount(int amount, int maxAmount, bool tween)
+    public void SetDisplayAmount(string resourceName, int amount, int tweenFrom)
     {
         tweenedAmount = amount;
         if (label != null) label.text = amount.ToString();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalsaVan;
 
 public class StarNpcIncommingShow : MonoBehaviour
 {

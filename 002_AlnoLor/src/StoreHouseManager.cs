@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using Ver3;
 
 /// <summary>
 /// Owns the restock shelves and storage as static state shared by every instance; saved and
@@ -534,7 +533,7 @@ public class StoreHouseManager : MonoBehaviour, IUserBlobCallbacks2
     /// Assumes the goods are already in storage; a missing entry causes a NullReferenceException.
     /// Returns how many were actually removed, capped by the stock held.
     /// </summary>
-    internal static int removeFromStorage(MarketGoodConf cur_conf, int maxCount)
+    internal static int removeFromStorage(MarketGoodConf cur_conf, int maxCount = 1)
     {
         var item = StoreHouseStorageList.Find((StoreHouseGoods m) => { return m.GoodsId == cur_conf.id; });
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using TableUtil;
 
 /// <summary>
 /// Storage list cell for one stored good; shows count, restock time, total sell price and total

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
-using PCustomDataType;
 using System.Collections;
 using System.Collections.Generic;
-using libx;
 using DalsaVan;
 using LitJson;
 using LTFamily;
@@ -1972,8 +1970,8 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         AutoRestockDetail detail = autoRestockDetails[0];
         for (int i = 0; i < autoRestockDetails.Count; i++)
         {
-            List<MarketPathWaypoint> oldway = MarketPathFinder.GetPathNodes(character, currentPoint, (MarketPathWaypoint)autoRestockDetails[i].TargetShelf.wayPoint, ignoreDistance: true);
-            List<MarketPathWaypoint> way = MarketPathFinder.GetPathNodes(character, currentPoint, (MarketPathWaypoint)detail.TargetShelf.wayPoint, ignoreDistance: true);
+            List<MarketPathWaypoint> oldway = MarketPathFinder.GetPathNodes(character, currentPoint, (MarketPathWaypoint)autoRestockDetails[i].TargetShelf.wayPoint, minPath: true);
+            List<MarketPathWaypoint> way = MarketPathFinder.GetPathNodes(character, currentPoint, (MarketPathWaypoint)detail.TargetShelf.wayPoint, minPath: true);
             if (oldway.Count <= way.Count)
             {
                 detail = autoRestockDetails[i];
@@ -2235,7 +2233,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         {
             for (int i = 0; i < upgradeList.Count; i++)
             {
-                if (upgradeList[i].shelfOffer.level == targetLevel - 1)
+                if ((int)upgradeList[i].shelfOffer.level == targetLevel - 1)
                 {
                     useShelf = upgradeList[i];
                     break;

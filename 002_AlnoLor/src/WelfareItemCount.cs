@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using FarmLib;
 using UnityEngine;
+using DalsaVan;
 
 public class WelfareItemCount : MonoBehaviour
 {

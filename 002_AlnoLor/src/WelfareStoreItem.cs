@@ -1,6 +1,5 @@
 using UnityEngine;
 using DalsaVan;
-using BundleSystem;
 using System;
 
 /// <summary>

@@ -332,6 +332,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public static float Exp(float p) { return (float)System.Math.Exp(p); }
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float NegativeInfinity = float.NegativeInfinity;
