@@ -64,7 +64,7 @@ public class RankTitle : MonoBehaviour
     public void SetupNew(RankType type, URankModule.CommonRankItem item)
     {
         rantype = type;
-        Show(item.rankNum, item.name, string.Empty, item.score.ToString());
+        Show(item.rankNum, string.Empty, item.uid, item.score.ToString());
     }
 
     private void Show(int place, string name, string id, string score)

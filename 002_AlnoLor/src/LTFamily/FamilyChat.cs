@@ -4,34 +4,6 @@ using UnityEngine;
 namespace LTFamily
 {
     /// <summary>
-    /// The family chat history and the red packet it last announced (FamilyChatResponse).
-    /// </summary>
-    public class FamilyChatManager : MonoBehaviour
-    {
-        public static FamilyChatManager Instance;
-
-        public List<ChatMsg> mFamilyChats = new List<ChatMsg>();
-        public byte mFamilyRedpackId;
-
-        void Awake()
-        {
-            Instance = this;
-        }
-
-        /// <summary>
-        /// A new message (not one of a history batch) also refreshes the open chat window.
-        /// </summary>
-        public void AddFamilyChat(ChatMsg msg, bool isNew)
-        {
-            mFamilyChats.Add(msg);
-            if (isNew && FamilyChatScript.instance != null)
-            {
-                FamilyChatScript.instance.Refresh();
-            }
-        }
-    }
-
-    /// <summary>
     /// The family chat window: the messages, the red packet being looked at and which packets the
     /// player already claimed.
     /// </summary>
