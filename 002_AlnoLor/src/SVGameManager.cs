@@ -31,7 +31,7 @@ public class BlobSaveList : List<object>
 /// storage ("MarketRecord"), and on load each part gets its members back under its class name.
 /// Layout: { "entities": { "static": [ { "members": { "MarketDataManager": {...}, ... } } ] } }.
 /// </summary>
-public class SVGameManager : MonoBehaviour
+public partial class SVGameManager : MonoBehaviour
 {
     public const string UserBlobName = "MarketRecord";
 
@@ -120,7 +120,7 @@ public class SVGameManager : MonoBehaviour
         }
     }
 
-    /// <summary>Writes every part's members to the local user blob.</summary>
+    /// <summary>Writes every part's members to the local user blob, and to the server when asked.</summary>
     public void SaveUserBlob(bool saveToServer = false, bool showState = true)
     {
         Dictionary<string, object> members = new Dictionary<string, object>();
@@ -138,7 +138,14 @@ public class SVGameManager : MonoBehaviour
         SVBlobIO blobIO = new SVBlobIO(UserBlobName, true);
         blobIO.Contents = SVBlobIO.ToJson(blob);
         blobIO.WriteContentsToLocalStorageImmediate();
+        if (saveToServer)
+        {
+            SendUserBlobToServer();
+        }
     }
+
+    /// <summary>Uploads the saved blob (SVGameManager.Server.cs).</summary>
+    partial void SendUserBlobToServer();
 
     void OnApplicationQuit()
     {
