@@ -162,8 +162,8 @@ public class BuyerGotoBuy : BuyerWalkState
     {
         if (buyer.TakeGoods())
         {
-            if (OnBuyerVisitEvt != null) OnBuyerVisitEvt();
             buyer.ChangeState(NextState());
+            if (OnBuyerVisitEvt != null) OnBuyerVisitEvt();
         }
         else
         {

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -56,12 +57,18 @@ public class MarketHud : MonoBehaviour
         Instance = this;
     }
 
-    void Start()
+    /// <summary>
+    /// After the first frame (the config tables load in their Start), the player's market opens and a
+    /// new player gets the free goods of the storehouse.
+    /// </summary>
+    IEnumerator Start()
     {
+        yield return null;
         if (openMarketOnStart && !isVisitMode && cur_Market == null)
         {
             OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
             Init();
+            StoreHouseManager.freeItem();
         }
     }
 

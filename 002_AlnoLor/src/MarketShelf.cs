@@ -104,7 +104,7 @@ public class MarketShelf : MonoBehaviour
         {
             MarketGoodConf conf = cur_GoodsConf;
             goodsSprite.gameObject.SetActive(num > 0 && conf != null);
-            if (num > 0 && conf != null) goodsSprite.spriteName = conf.IconShelfForCurrentLanguage();
+            if (num > 0 && conf != null) goodsSprite.spriteName = conf.shelfIcon;
         }
     }
 
