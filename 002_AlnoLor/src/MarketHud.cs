@@ -63,6 +63,14 @@ public class MarketHud : MonoBehaviour
     /// </summary>
     IEnumerator Start()
     {
+        if (normalEnergyProgress != null)
+        {
+            HudEnergyDisplay display = normalEnergyProgress.GetComponent<HudEnergyDisplay>();
+            if (display != null && display.boxCollider != null)
+            {
+                UIEventListener.Get(display.boxCollider).onClick += go => OnBurst();
+            }
+        }
         yield return null;
         if (openMarketOnStart && !isVisitMode && cur_Market == null)
         {
@@ -70,6 +78,21 @@ public class MarketHud : MonoBehaviour
             Init();
             StoreHouseManager.freeItem();
         }
+    }
+
+    void OnEnable()
+    {
+        MarketNotifications.MarketPopularityChange += OnEnergyChange;
+    }
+
+    void OnDisable()
+    {
+        MarketNotifications.MarketPopularityChange -= OnEnergyChange;
+    }
+
+    void OnEnergyChange(int energy)
+    {
+        if (!isVisitMode) SetResourceAmount("market_energy", energy, 0);
     }
 
     void OnDestroy()
@@ -136,7 +159,26 @@ public class MarketHud : MonoBehaviour
             {
                 display.AmountLabel.text = amount + "/" + MarketConst.burstNeedEnergy;
             }
+            if (display != null && display.boxCollider != null)
+            {
+                display.boxCollider.SetActive(amount >= MarketConst.burstNeedEnergy);
+            }
         }
+    }
+
+    /// <summary>
+    /// 黑色星期五: a full energy bar starts the rush; its end time is kept so that a rush still
+    /// running resumes when the market opens again.
+    /// </summary>
+    public void OnBurst()
+    {
+        SuperMarket market = SuperMarket.Instance;
+        if (isVisitMode || market == null || market.mode == MarketMode.Burst) return;
+        if (SuperMarketMgr.Instance.mEnergy < MarketConst.burstNeedEnergy) return;
+        int duration = MarketConst.arrBurstAheadTime[(int)market.marketLevel - 1];
+        SuperMarketMgr.Instance.mBurstRemainTime = duration;
+        SuperMarketMgr.Instance.mBurstEndTime = SVTime.ServerTimeUnix() + duration;
+        market.ChangeMode(MarketMode.Burst, true, 0);
     }
 
     public static void DisplayBurst(bool burst)

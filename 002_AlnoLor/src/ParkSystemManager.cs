@@ -146,6 +146,12 @@ public class ParkSystemManager : Singleton<ParkSystemManager>
         return false;
     }
 
+    /// <summary>The parking-lots message (MarketParkLotsResponse): the lots of one player.</summary>
+    public void UpdateParksMsg(LTNet.DataStream reader)
+    {
+        HandleModule((ushort)PbProtocol.WareHouseCmdProtoType.GET_PARKINGLOT_INFO_S2C, reader);
+    }
+
     #region 刷新信息
 
     /// <summary>
