@@ -32,12 +32,12 @@ public class EngineTests : IDisposable
     [Fact]
     public void SplashScreenLoadsTheNextSceneAfterItsDuration()
     {
-        View("Scenes/Splash", "{ \"children\": [ { \"name\": \"Splash\", \"components\": [ { \"type\": \"SplashScreen\", \"fields\": { \"LoadScenes\": \"Next\", \"duration\": 0.2 } } ] } ] }");
+        View("Scenes/Splash", "{ \"children\": [ { \"name\": \"Splash\", \"components\": [ { \"type\": \"SplashScreen\", \"fields\": { \"LoadScenes\": \"Next\", \"duration\": 0.5 } } ] } ] }");
         View("Scenes/Next", "{ \"children\": [ { \"name\": \"Market\" } ] }");
         EngineLoop.LoadScene("Splash");
         EngineLoop.Frame(0.05f);
         Assert.NotNull(GameObject.Find("Splash"));
-        System.Threading.Thread.Sleep(250);
+        System.Threading.Thread.Sleep(600);
         EngineLoop.Frame(0.05f);
         Assert.Null(GameObject.Find("Splash"));
         Assert.NotNull(GameObject.Find("Market"));
