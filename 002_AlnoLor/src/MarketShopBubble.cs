@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.UI.EpicGift;
-using MelraTix.Core.QualityManager;
 using DalsaVan;
-using LTUtil;
 using LTFamily;
 using UnityEngine;
 

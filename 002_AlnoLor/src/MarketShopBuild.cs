@@ -1,8 +1,5 @@
 using System;
-using MelraTix.Core.QualityManager;
-using LTClient;
 using DalsaVan;
-using LTUtil;
 using UnityEngine;
 using LTFamily;
 

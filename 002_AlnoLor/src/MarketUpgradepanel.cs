@@ -1,5 +1,5 @@
 using UnityEngine;
-using StellarVoyage;
+using DalsaVan;
 
 public class MarketUpgradepanel : MonoBehaviour
 {
