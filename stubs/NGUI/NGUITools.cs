@@ -53,7 +53,7 @@ public static class NGUIMath
     /// <summary>The fraction of the way a spring of this strength closes in deltaTime seconds.</summary>
     static float SpringFactor(float strength, float deltaTime)
     {
-        return 1f - (float)System.Math.Exp(-strength * deltaTime);
+        return 1f - Mathf.Exp(-strength * deltaTime);
     }
 
     public static float SpringLerp(float from, float to, float strength, float deltaTime)
