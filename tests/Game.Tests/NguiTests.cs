@@ -85,6 +85,22 @@ public class NguiTests : IDisposable
     }
 
     [Fact]
+    public void HudElementTweensToItsDeployedPlaceAndScaleInTheFrameLoop()
+    {
+        Scene("Hud", "{ \"children\": [ { \"name\": \"Tweens\", \"components\": [ { \"type\": \"MarketHUDTweenManager\" } ] }," +
+            " { \"name\": \"Coins\", \"components\": [ { \"type\": \"MarketHudTween\", \"fields\": { \"isPositionLocal\": true, \"performScaleTransition\": true," +
+            " \"deployScale\": [2, 2, 1], \"defaultPosition\": \"#Home\", \"deployPosition\": \"#Away\", \"deployEase\": \"EaseOutSine\" } } ] }," +
+            " { \"name\": \"Home\" }, { \"name\": \"Away\", \"position\": [0, 100, 0] } ] }");
+        var coins = GameObject.Find("Coins").transform;
+        MarketHudTween.RaiseTween(HUDTweenType.disperse);
+        for (int i = 0; i < 5; i++) EngineLoop.Frame(0.05f);
+        Assert.Equal(100f * Mathf.Sin(Mathf.PI / 4), coins.localPosition.y, 2);   // half way, eased out
+        for (int i = 0; i < 6; i++) EngineLoop.Frame(0.05f);
+        Assert.Equal(new Vector3(0, 100, 0), coins.localPosition);
+        Assert.Equal(new Vector3(2, 2, 1), coins.localScale);
+    }
+
+    [Fact]
     public void SpringPanelItemCenterScrollsTheItemToTheMiddleButNotPastTheContentsEnd()
     {
         var cells = new List<string>();
