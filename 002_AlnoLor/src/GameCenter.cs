@@ -1342,7 +1342,7 @@ public class GameCenter : MonoBehaviour
         Debug.Log("SetRanksTCallback : " + arg1+" "+arg2+" "+arg3);
     }
 
-    public void GetRanksT(RankType rank_type, int limit, string black_ext_rules)
+    public void GetRanksT(RankType rank_type, int limit, string black_ext_rules = "")
     {
         if (!GlobalConfigSingleton.config.UseNewRank) return;
         if (!PaymentSDK.getInstance.IsHaveInternet())
