@@ -135,6 +135,18 @@ public class InventoryHelper
         return GetRemainingItems(items, inventory).Count == 0;
     }
 
+    /// <summary>What the missing items cost in the hard currency.</summary>
+    public static int GetRemainingItemsCost(Dictionary<string, int> items, SVInventory inventory)
+    {
+        int cost = 0;
+        foreach (KeyValuePair<string, int> pair in GetRemainingItems(items, inventory))
+        {
+            ProtoInventoryItem proto = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(pair.Key);
+            cost += pair.Value * (proto == null ? 0 : proto.premiumCost);
+        }
+        return cost;
+    }
+
     /// <summary>What is still missing of items in inventory.</summary>
     public static Dictionary<string, int> GetRemainingItems(Dictionary<string, int> items, SVInventory inventory)
     {

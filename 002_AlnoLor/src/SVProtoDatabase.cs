@@ -65,10 +65,10 @@ public class SVProtoDatabase
         return GetDataByTypeAndId<ProtoLevel>("Level_" + level);
     }
 
-    public static object GetSetting(string name)
+    public static string GetSetting(string name)
     {
         object value;
-        return instance.settings.TryGetValue(name, out value) ? value : null;
+        return instance.settings.TryGetValue(name, out value) && value != null ? value.ToString() : null;
     }
 }
 
@@ -215,6 +215,8 @@ public class ProtoInventoryItem
     public string icon;
     public string hint;
     public int levelUnlock;
+    /// <summary>What one of it costs in the hard currency.</summary>
+    public int premiumCost;
 
     public string GetItemName()
     {

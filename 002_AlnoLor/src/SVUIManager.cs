@@ -296,17 +296,20 @@ public class SVTooltip : MonoBehaviour
 {
     public UILabel label;
 
-    public static SVTooltip AddTooltip(GameObject target, string text, Vector3 offset)
+    /// <summary>Puts an instance of the tooltip view under container, with the text.</summary>
+    public static SVTooltip AddTooltip(GameObject container, GameObject tooltipPrefab, string text)
     {
-        SVTooltip tooltip = target.GetComponent<SVTooltip>();
-        if (tooltip == null) tooltip = target.AddComponent<SVTooltip>();
-        if (tooltip.label != null) tooltip.label.text = text;
+        GameObject go = (GameObject)Instantiate(tooltipPrefab, container.transform);
+        go.SetActive(true);
+        SVTooltip tooltip = go.GetComponent<SVTooltip>();
+        UILabel textLabel = tooltip.label != null ? tooltip.label : go.GetComponentInChildren<UILabel>();
+        if (textLabel != null) textLabel.text = text;
         return tooltip;
     }
 
     public void Hide()
     {
-        gameObject.SetActive(false);
+        Destroy(gameObject);
     }
 }
 

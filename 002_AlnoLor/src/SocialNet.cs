@@ -315,7 +315,7 @@ public partial class SocialNet : MonoBehaviour
     /// <param name="protoLevel"></param>
     private void OnLevelUp(SVLevelManager levelManager, ProtoLevel protoLevel)
     {
-        sendUserBlob();
+        SVGameManager.Instance.SaveUserBlob(true);
     }
 
     public static SocialNet Instance
@@ -354,7 +354,7 @@ public partial class SocialNet : MonoBehaviour
         HaoYouBangZhuDialog.saveSteal();
 
         SVGameManager.Instance.SaveUserBlob(true, false);
-        sendUserBlob();
+        SVGameManager.Instance.SaveUserBlob(true);
         log(20, loginTime + "|" + DateTime.Now);
         sendLog();
     }
@@ -596,7 +596,7 @@ public partial class SocialNet : MonoBehaviour
 
         HaoYouBangZhuDialog.loadSteal();
 
-        sendUserBlob();
+        SVGameManager.Instance.SaveUserBlob(true);
 
         request_GetShopMaterailXml();
 
