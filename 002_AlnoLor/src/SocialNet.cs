@@ -315,7 +315,7 @@ public partial class SocialNet : MonoBehaviour
     /// <param name="protoLevel"></param>
     private void OnLevelUp(SVLevelManager levelManager, ProtoLevel protoLevel)
     {
-        SVGameManager.Instance.SaveUserBlob(true);
+        SendUserInfo();
     }
 
     public static SocialNet Instance
@@ -354,7 +354,7 @@ public partial class SocialNet : MonoBehaviour
         HaoYouBangZhuDialog.saveSteal();
 
         SVGameManager.Instance.SaveUserBlob(true, false);
-        SVGameManager.Instance.SaveUserBlob(true);
+        SendUserInfo();
         log(20, loginTime + "|" + DateTime.Now);
         sendLog();
     }
@@ -596,7 +596,7 @@ public partial class SocialNet : MonoBehaviour
 
         HaoYouBangZhuDialog.loadSteal();
 
-        SVGameManager.Instance.SaveUserBlob(true);
+        SendUserInfo();
 
         request_GetShopMaterailXml();
 
