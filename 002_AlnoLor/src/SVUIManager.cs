@@ -61,14 +61,15 @@ public class SVUIManager : MonoBehaviour
         if (onOpened != null) onOpened(dialog);
     }
 
+    /// <summary>Whether a dialog is open, not counting those marked IgnoreOpen (views that stay, like a visit's HUD).</summary>
     public bool AnyOpenDialogs()
     {
         openDialogs.RemoveAll(d => d == null);
-        return openDialogs.Count > 0;
+        return openDialogs.Exists(d => d.GetComponent<SVDialog>() == null || !d.GetComponent<SVDialog>().IgnoreOpen);
     }
 
-    /// <summary>Takes the dialog out of the tree.</summary>
-    public void CloseDialog(GameObject dialog, bool animate = true, bool openQueued = true)
+    /// <summary>Takes the dialog out of the tree; when no other is open, a queued one opens.</summary>
+    public void CloseDialog(GameObject dialog, bool animate = true, bool instant = false)
     {
         if (dialog == null) return;
         openDialogs.Remove(dialog);
@@ -76,16 +77,16 @@ public class SVUIManager : MonoBehaviour
         if (svDialog != null && svDialog.CloseDelegate != null) svDialog.CloseDelegate();
         dialog.SetActive(false);
         Destroy(dialog);
-        if (openQueued && !AnyOpenDialogs() && queuedDialogs.Count > 0)
+        if (!AnyOpenDialogs() && queuedDialogs.Count > 0)
         {
             KeyValuePair<SVDialog, Action<GameObject>> next = queuedDialogs.Dequeue();
             QueueOrOpenDialog(next.Key, false, next.Value);
         }
     }
 
-    public void CloseDialog(SVDialog dialog, bool animate = true, bool openQueued = true)
+    public void CloseDialog(SVDialog dialog, bool animate = true, bool instant = false)
     {
-        if (dialog != null) CloseDialog(dialog.gameObject, animate, openQueued);
+        if (dialog != null) CloseDialog(dialog.gameObject, animate, instant);
     }
 
     public void CloseAllDialogs(bool closeBackground = true)
@@ -93,7 +94,7 @@ public class SVUIManager : MonoBehaviour
         queuedDialogs.Clear();
         foreach (GameObject dialog in openDialogs.ToArray())
         {
-            CloseDialog(dialog, false, false);
+            CloseDialog(dialog, false, true);
         }
     }
 

@@ -115,4 +115,21 @@ public class CoreTests : IDisposable
         Assert.Same(play, states.CurrentState());
         Assert.Equal(new[] { "play enter", "play exit", "market enter", "market exit", "play enter" }, LoggedState.log);
     }
+
+    [Fact]
+    public void QueuedDialogOpensWhenTheOpenOneCloses()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        SVDialog view = Resources.Load<SVDialog>(SVGenericMultifunctionDialog.ViewPath);
+        GameObject first = SVUIManager.Instance.OpenDialog(view);
+        GameObject queued = null;
+
+        SVUIManager.Instance.QueueDialog(view, go => queued = go);
+        Assert.Null(queued);
+        SVUIManager.Instance.CloseDialog(first, false, false);
+
+        Assert.NotNull(queued);
+        Assert.Same(SVUIManager.Instance.dialogRoot, queued.transform.parent);
+    }
 }
