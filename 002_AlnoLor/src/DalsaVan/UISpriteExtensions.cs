@@ -5,13 +5,18 @@ namespace DalsaVan
     public static class UISpriteExtensions
     {
         /// <summary>
-        /// Shows the named sprite: from atlas, or else from the atlas that holds it (the current
-        /// atlas stays when none does). makePixelPerfect sizes it as in its atlas, keepAspect gives
-        /// it the sprite's width to height at its current height, hideIfMissing hides it when no
-        /// atlas has it.
+        /// Shows the named sprite: from the UI atlas named atlasName, or else from the atlas that
+        /// holds it (the current atlas stays when none does). makePixelPerfect sizes it as in its
+        /// atlas, keepAspect gives it the sprite's width to height at its current height,
+        /// hideIfMissing hides it when no atlas has it.
         /// </summary>
-        public static void SetSprite(this UISprite sprite, string spriteName, bool makePixelPerfect = false, bool keepAspect = false, bool hideIfMissing = false, UIAtlas atlas = null)
+        public static void SetSprite(this UISprite sprite, string spriteName, bool makePixelPerfect = false, bool keepAspect = false, bool hideIfMissing = false, string atlasName = null)
         {
+            UIAtlas atlas = null;
+            if (atlasName != null)
+            {
+                atlas = SVUIManager.Instance.Atlases.Find(a => a != null && a.name == atlasName);
+            }
             if (atlas == null)
             {
                 atlas = SVUIManager.Instance.GetAtlasForSpriteName(spriteName);
