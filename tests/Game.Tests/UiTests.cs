@@ -34,4 +34,33 @@ public class UiTests
         Assert.Null(InfoToaster.Instance);
         Assert.Empty(SVUIManager.Instance.dialogRoot.GetComponentsInChildren<InfoToaster>(true));
     }
+
+    [Fact]
+    public void TheMissionPanelOpensOnItsFirstTabAndATapOnAnotherTabSwitchesPages()
+    {
+        EngineLoop.Reset();
+        GameObject row = new GameObject("Tabs");
+        GameSettingsTab main = NewTab(row, "Main");
+        GameSettingsTab daily = NewTab(row, "Daily");
+        MarketMissionPanel panel = new GameObject("MarketMissionPanel").AddComponent<MarketMissionPanel>();
+        panel.tabs = new[] { main, daily };
+
+        EngineLoop.Frame(0.02f);
+        Assert.True(main.content.activeSelf && main.selectedState.activeSelf);
+        Assert.False(daily.content.activeSelf || daily.selectedState.activeSelf);
+
+        daily.gameObject.SendMessage("OnClick");
+        Assert.False(main.content.activeSelf || main.selectedState.activeSelf);
+        Assert.True(daily.content.activeSelf && daily.selectedState.activeSelf);
+    }
+
+    static GameSettingsTab NewTab(GameObject row, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = row.transform;
+        GameSettingsTab tab = go.AddComponent<GameSettingsTab>();
+        tab.selectedState = new GameObject(name + "Selected");
+        tab.content = new GameObject(name + "Page");
+        return tab;
+    }
 }
