@@ -407,7 +407,8 @@ public class MyDoober : SVDoober
     public Vector3 flyPos;
     public Vector3 desPos;
     public Transform sourceTran;
-    public string logAction;
+    /// <summary>Told the item and amount when the doober arrives.</summary>
+    public Action<string, int> logAction;
     public Action ReachOutCallback;
 
     protected override float Pause
@@ -428,6 +429,7 @@ public class MyDoober : SVDoober
     protected override void ReachOut()
     {
         base.ReachOut();
+        if (logAction != null) logAction(item, amount);
         if (ReachOutCallback != null) ReachOutCallback();
     }
 }
