@@ -3,7 +3,17 @@ using UnityEngine;
 /// <summary>The game's global settings, set in the main view.</summary>
 public class GlobalConfigSingleton : MonoBehaviour
 {
-    public static GlobalConfigSingleton config;
+    static GlobalConfigSingleton instance;
+
+    /// <summary>The main view's settings, also before its Awake has run.</summary>
+    public static GlobalConfigSingleton config
+    {
+        get
+        {
+            if (instance == null) instance = FindObjectOfType<GlobalConfigSingleton>();
+            return instance;
+        }
+    }
 
     public int FistAuthGoodsCount = 20;
     public int DefaultAuthGoodsCount = 10;
@@ -19,7 +29,7 @@ public class GlobalConfigSingleton : MonoBehaviour
 
     void Awake()
     {
-        config = this;
+        instance = this;
     }
 
     public Vector3 GetShopEmployeePos(MarketLevel marketLevel, ShopCategory category)

@@ -9,7 +9,21 @@ using UnityEngine;
 /// </summary>
 public class SVUIManager : MonoBehaviour
 {
-    public static SVUIManager Instance;
+    static SVUIManager instance;
+
+    /// <summary>The main view's UI manager, also before its Awake has run.</summary>
+    public static SVUIManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = FindObjectOfType<SVUIManager>();
+                if (instance != null) instance.SetRoots();
+            }
+            return instance;
+        }
+    }
 
     public Camera HudCamera;
     /// <summary>Parent of the HUDs.</summary>
@@ -29,7 +43,12 @@ public class SVUIManager : MonoBehaviour
 
     void Awake()
     {
-        Instance = this;
+        instance = this;
+        SetRoots();
+    }
+
+    void SetRoots()
+    {
         if (hudRoot == null) hudRoot = transform;
         if (dialogRoot == null) dialogRoot = transform;
     }
