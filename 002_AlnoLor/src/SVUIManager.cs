@@ -9,7 +9,21 @@ using UnityEngine;
 /// </summary>
 public class SVUIManager : MonoBehaviour
 {
-    public static SVUIManager Instance;
+    static SVUIManager instance;
+
+    /// <summary>The main view's UI manager, also before its Awake has run.</summary>
+    public static SVUIManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = FindObjectOfType<SVUIManager>();
+                if (instance != null) instance.SetRoots();
+            }
+            return instance;
+        }
+    }
 
     public Camera HudCamera;
     /// <summary>Parent of the HUDs.</summary>
@@ -29,7 +43,12 @@ public class SVUIManager : MonoBehaviour
 
     void Awake()
     {
-        Instance = this;
+        instance = this;
+        SetRoots();
+    }
+
+    void SetRoots()
+    {
         if (hudRoot == null) hudRoot = transform;
         if (dialogRoot == null) dialogRoot = transform;
     }
@@ -61,14 +80,15 @@ public class SVUIManager : MonoBehaviour
         if (onOpened != null) onOpened(dialog);
     }
 
+    /// <summary>Whether a dialog is open, not counting those marked IgnoreOpen (views that stay, like a visit's HUD).</summary>
     public bool AnyOpenDialogs()
     {
         openDialogs.RemoveAll(d => d == null);
-        return openDialogs.Count > 0;
+        return openDialogs.Exists(d => d.GetComponent<SVDialog>() == null || !d.GetComponent<SVDialog>().IgnoreOpen);
     }
 
-    /// <summary>Takes the dialog out of the tree.</summary>
-    public void CloseDialog(GameObject dialog, bool animate = true, bool openQueued = true)
+    /// <summary>Takes the dialog out of the tree; when no other is open, a queued one opens.</summary>
+    public void CloseDialog(GameObject dialog, bool animate = true, bool instant = false)
     {
         if (dialog == null) return;
         openDialogs.Remove(dialog);
@@ -76,16 +96,16 @@ public class SVUIManager : MonoBehaviour
         if (svDialog != null && svDialog.CloseDelegate != null) svDialog.CloseDelegate();
         dialog.SetActive(false);
         Destroy(dialog);
-        if (openQueued && !AnyOpenDialogs() && queuedDialogs.Count > 0)
+        if (!AnyOpenDialogs() && queuedDialogs.Count > 0)
         {
             KeyValuePair<SVDialog, Action<GameObject>> next = queuedDialogs.Dequeue();
             QueueOrOpenDialog(next.Key, false, next.Value);
         }
     }
 
-    public void CloseDialog(SVDialog dialog, bool animate = true, bool openQueued = true)
+    public void CloseDialog(SVDialog dialog, bool animate = true, bool instant = false)
     {
-        if (dialog != null) CloseDialog(dialog.gameObject, animate, openQueued);
+        if (dialog != null) CloseDialog(dialog.gameObject, animate, instant);
     }
 
     public void CloseAllDialogs(bool closeBackground = true)
@@ -93,7 +113,7 @@ public class SVUIManager : MonoBehaviour
         queuedDialogs.Clear();
         foreach (GameObject dialog in openDialogs.ToArray())
         {
-            CloseDialog(dialog, false, false);
+            CloseDialog(dialog, false, true);
         }
     }
 
@@ -296,17 +316,20 @@ public class SVTooltip : MonoBehaviour
 {
     public UILabel label;
 
-    public static SVTooltip AddTooltip(GameObject target, string text, Vector3 offset)
+    /// <summary>Puts an instance of the tooltip view under container, with the text.</summary>
+    public static SVTooltip AddTooltip(GameObject container, GameObject tooltipPrefab, string text)
     {
-        SVTooltip tooltip = target.GetComponent<SVTooltip>();
-        if (tooltip == null) tooltip = target.AddComponent<SVTooltip>();
-        if (tooltip.label != null) tooltip.label.text = text;
+        GameObject go = (GameObject)Instantiate(tooltipPrefab, container.transform);
+        go.SetActive(true);
+        SVTooltip tooltip = go.GetComponent<SVTooltip>();
+        UILabel textLabel = tooltip.label != null ? tooltip.label : go.GetComponentInChildren<UILabel>();
+        if (textLabel != null) textLabel.text = text;
         return tooltip;
     }
 
     public void Hide()
     {
-        gameObject.SetActive(false);
+        Destroy(gameObject);
     }
 }
 
@@ -403,7 +426,8 @@ public class MyDoober : SVDoober
     public Vector3 flyPos;
     public Vector3 desPos;
     public Transform sourceTran;
-    public string logAction;
+    /// <summary>Told the item and amount when the doober arrives.</summary>
+    public Action<string, int> logAction;
     public Action ReachOutCallback;
 
     protected override float Pause
@@ -424,6 +448,7 @@ public class MyDoober : SVDoober
     protected override void ReachOut()
     {
         base.ReachOut();
+        if (logAction != null) logAction(item, amount);
         if (ReachOutCallback != null) ReachOutCallback();
     }
 }
