@@ -74,12 +74,12 @@ public class Employee : MonoBehaviour
                 uid = info.WorkerUid,
             };
             // No friend card is opened for the player's own worker.
-            if (fInfo.uid == SocialNet.UserID)
+            if (fInfo.uid == (long)SocialNet.UserID)
             {
                 return;
             }
             // Tells EmployeeFriend whether the worker is already on the friend list.
-            bool isZhiYou = FriendSystemManager.FriendList.Find(obj => obj.uid == info.WorkerUid) != null;
+            bool isZhiYou = FriendSystemManager.FriendList.Find(obj => obj.uid == (ulong)info.WorkerUid) != null;
             SVDialog dialogPrefab = Resources.Load<SVDialog>("prefab_res/Resources/supermarket/EmployeeFriend");
             SVDialog d = SVUIManager.Instance.OpenDialog(dialogPrefab).GetComponent<SVDialog>();
             d.GetComponent<EmployeeFriend>().Init(fInfo, isZhiYou);

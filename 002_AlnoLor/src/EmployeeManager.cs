@@ -122,7 +122,7 @@ public class EmployeeManager : MonoBehaviour
         }
         StartCoroutine(ReConnet());
         // Places empty badges for all open shops before any server data arrives.
-        EmployeeInit(new List<ShopWorkInfo>(), SocialNet.UserID);
+        EmployeeInit(new List<ShopWorkInfo>(), (long)SocialNet.UserID);
     }
 
     void OnApplicationPause(bool pause)
@@ -175,7 +175,7 @@ public class EmployeeManager : MonoBehaviour
     /// </summary>
     public void EmployeeUpdate(ShopWorkInfo info)
     {
-        var isSelf = info.Capitalist == SocialNet.UserID;
+        var isSelf = info.Capitalist == (long)SocialNet.UserID;
         var shopControl = isSelf ? MarketShopsManager.Instance.MarketShops : MarketShopsManager.VisitInstance.MarketShops;
         var cache = isSelf ? Btn_cache : VisitBtn_cache;
         // Shops with no badge yet are ignored.
@@ -193,7 +193,7 @@ public class EmployeeManager : MonoBehaviour
         }
 
         // The local player is the worker, so their own shift countdown starts here.
-        if (info.WorkerUid == SocialNet.UserID)
+        if (info.WorkerUid == (long)SocialNet.UserID)
         {
             FriendId = info.Capitalist;
             _run = true;
@@ -221,7 +221,7 @@ public class EmployeeManager : MonoBehaviour
     /// </summary>
     public void AwardUpdate(ShopAwardInfo info)
     {
-        if (info.WorkerId != SocialNet.UserID)
+        if (info.WorkerId != (long)SocialNet.UserID)
         {
             return;
         }
@@ -286,7 +286,7 @@ public class EmployeeManager : MonoBehaviour
             Vector3 pos = GlobalConfigSingleton.config.GetShopEmployeePos(marketLevel, (ShopCategory)shop.ShopData.category);
             emp.localPosition = pos;
             // A uid other than the local user's marks the badges as visit-only.
-            emp.GetComponent<EmployeeBtn>().SetInfo(info, shop.ShopID, !(uid == SocialNet.UserID));
+            emp.GetComponent<EmployeeBtn>().SetInfo(info, shop.ShopID, !(uid == (long)SocialNet.UserID));
             if (info != null)
             {
                 shop.CoinAddition = info.CoinAddition;

@@ -114,10 +114,16 @@ public class MarketHud : MonoBehaviour
         if (energyCdTips != null) energyCdTips.SetActive(false);
     }
 
-    /// <summary>Opens the market view of the level: the player's, or in visit mode a friend's.</summary>
+    /// <summary>
+    /// Opens the market view of the level (the player's, or in visit mode a friend's) under the
+    /// dialog root. It is the screen the dialogs open over, so it is not one of the open dialogs
+    /// that queued dialogs wait for.
+    /// </summary>
     public void OpenSuperMarket(MarketLevel level)
     {
-        GameObject go = SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>(MarketPrefabPath + level.ToString()));
+        SVDialog prefab = Resources.Load<SVDialog>(MarketPrefabPath + level.ToString());
+        GameObject go = (GameObject)Instantiate(prefab.gameObject, SVUIManager.Instance.dialogRoot);
+        go.name = prefab.name;
         SuperMarket market = go.GetComponent<SuperMarket>();
         if (isVisitMode) friend_Market = market;
         else cur_Market = market;
@@ -252,9 +258,10 @@ public class MarketHud : MonoBehaviour
         if (label != null) label.text = text;
     }
 
-    public void SGotRedPacket(int count)
+    /// <summary>A family red packet reached the player (the world chat has read the packet).</summary>
+    public void SGotRedPacket(LTNet.DataStream reader)
     {
-        MarketTools.ShowMarketToaster(string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("FamilyRedPacket"), count), 1.5f);
+        MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey("FamilyRedPacket"), 1.5f);
     }
     #endregion
 

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class MarketTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "market-tests-" + Guid.NewGuid().ToString("N"));
+
+    public MarketTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.shelfDatas.Clear();
+        mgr.shelfGoodsDatas.Clear();
+        mgr.soldUnitDatas.Clear();
+        mgr.mPrise = 0;
+        mgr.mEnergy = 0;
+        mgr.mTodayIncome = 0;
+        mgr.mBurstEndTime = 0;
+        mgr.mBurstRemainTime = 0;
+        mgr.mOfflineTime = 0;
+        mgr.mPauseTime = 0;
+        MarketTools.NpcBuyerNumber_SelfMarket = 0;
+        MarketHud.isVisitMode = false;
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>A saved shelf holding count units of a good, as the save blob restores it.</summary>
+    static MarketShelfGoodData StockShelf(int shelfId, int kind, int goodId, int count)
+    {
+        MarketShelfData shelf = new MarketShelfData(shelfId, kind);
+        shelf.cur_goodId = goodId;
+        shelf.state = MarketShelfState.OnSell;
+        SuperMarketMgr.Instance.shelfDatas.Add(shelf);
+        MarketShelfGoodData goods = new MarketShelfGoodData { id = goodId, shelfId = shelfId, authorize = true, totalNum = count, remainNum = count };
+        SuperMarketMgr.Instance.shelfGoodsDatas.Add(goods);
+        return goods;
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
+    [Fact]
+    public void ShoppersTakeGoodsFromAShelfAndPayAtTheCashier()
+    {
+        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => SuperMarket.Instance != null);
+        Assert.NotNull(SuperMarket.Instance);
+        Assert.NotEmpty(MarketConfManager.instance.markeGoods);
+        int coins = InventoryHelper.Currency.GetCount("coin");
+
+        Run(60f, () => SuperMarketMgr.Instance.mTodayIncome >= 20);
+
+        Assert.NotEmpty(SuperMarket.Instance.buyersPool);
+        Assert.True(cola.remainNum < 10);
+        MarketGoodConf conf = MarketConfManager.instance.GetGoodDataById(1001);
+        Assert.True(SuperMarketMgr.Instance.mTodayIncome >= 2 * conf.sellPrice);
+        Assert.Equal(coins + SuperMarketMgr.Instance.mTodayIncome, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(SuperMarketMgr.Instance.mPrise > 0);
+    }
+
+    [Fact]
+    public void SalesMadeWhileAwayArePaidOnReturn()
+    {
+        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        SuperMarketMgr.Instance.mOfflineTime = SVTime.CurrentUnix() - 3600;
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarketMgr.Instance.mOfflineTime == 0);
+
+        Assert.Equal(0, SuperMarketMgr.Instance.mOfflineTime);
+        int sold = 10 - cola.remainNum;
+        Assert.True(sold > 0);
+        int price = MarketConfManager.instance.GetGoodDataById(1001).sellPrice;
+        Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * price);
+        Assert.True(MarketOfflineManager.Instance.AllCoin >= sold * price);
+    }
+
+    [Fact]
+    public void AFullEnergyBarStartsATimedRushThatEndsInACooldown()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null && MarketHud.Instance != null);
+        Run(1f);
+        MarketHud.Instance.OnBurst();
+        Assert.Equal(MarketMode.Normal, SuperMarket.Instance.mode);
+
+        SuperMarketMgr.AddEnergy(MarketConst.burstNeedEnergy, true);
+        HudEnergyDisplay display = MarketHud.Instance.normalEnergyProgress.GetComponent<HudEnergyDisplay>();
+        Assert.True(display.boxCollider.activeSelf);
+        display.boxCollider.SendMessage("OnClick");
+
+        Assert.Equal(MarketMode.Burst, SuperMarket.Instance.mode);
+        Assert.Equal(0, SuperMarketMgr.Instance.mEnergy);
+        Run(MarketConst.arrBurstAheadTime[0] + 2, () => SuperMarket.Instance.mode == MarketMode.Normal);
+        Assert.Equal(MarketMode.Normal, SuperMarket.Instance.mode);
+        Assert.False(SuperMarket.CanAddEnergy());
+    }
+}
