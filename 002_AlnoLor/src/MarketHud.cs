@@ -58,8 +58,9 @@ public class MarketHud : MonoBehaviour
     }
 
     /// <summary>
-    /// After the first frame (the config tables load in their Start), the player's market opens and a
-    /// new player gets the free goods of the storehouse.
+    /// Opens the player's market as the game starts (the managers that start after the HUD find its
+    /// shops); after the first frame, when the config tables have loaded, a new player gets the
+    /// free goods of the storehouse.
     /// </summary>
     IEnumerator Start()
     {
@@ -71,13 +72,11 @@ public class MarketHud : MonoBehaviour
                 UIEventListener.Get(display.boxCollider).onClick += go => OnBurst();
             }
         }
+        if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
+        OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
+        Init();
         yield return null;
-        if (openMarketOnStart && !isVisitMode && cur_Market == null)
-        {
-            OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
-            Init();
-            StoreHouseManager.freeItem();
-        }
+        StoreHouseManager.freeItem();
     }
 
     void OnEnable()

@@ -112,4 +112,24 @@ public class MarketTests : IDisposable
         Assert.Equal(MarketMode.Normal, SuperMarket.Instance.mode);
         Assert.False(SuperMarket.CanAddEnergy());
     }
+
+    [Fact]
+    public void AStockOrderFillsTheStorehouseWhenItEnds()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        int before = StoreHouseManager.TotalItemCount;
+        StoreHouseManager.RaiseStockGoods(juice);
+        StoreHouseManager.StockProgress order = StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
+        Assert.NotNull(order);
+        Run(1f);
+        Assert.Contains(order, StoreHouseManager.StoreHouseStockList);
+
+        order.StockEndLeftSec = 0;
+        Run(0.5f);
+        Assert.DoesNotContain(order, StoreHouseManager.StoreHouseStockList);
+        Assert.Equal(before + StoreHouseManager.StockCount, StoreHouseManager.TotalItemCount);
+        Assert.True(StoreHouseManager.IsHaveStorage(juice));
+    }
 }
