@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,6 +41,7 @@ public partial class SVGameManager : MonoBehaviour
     {
         get
         {
+            if (instance == null) instance = FindObjectOfType<SVGameManager>();
             if (instance == null)
             {
                 instance = new GameObject("SVGameManager").AddComponent<SVGameManager>();
@@ -75,8 +77,10 @@ public partial class SVGameManager : MonoBehaviour
         RegisterComponentForUserBlob(SVPlayer.Instance);
     }
 
-    void Start()
+    /// <summary>The blob is loaded once every manager of the scene has started (their configs are read).</summary>
+    IEnumerator Start()
     {
+        yield return null;
         LoadUserBlob();
     }
 

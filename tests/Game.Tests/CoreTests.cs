@@ -22,10 +22,11 @@ public class CoreTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    /// <summary>A start of the game: the manager wakes, and the first frame loads the user blob.</summary>
+    /// <summary>A start of the game: the manager wakes, and once all have started the user blob loads.</summary>
     static T Start<T>() where T : MonoBehaviour
     {
         T manager = new GameObject(typeof(T).Name).AddComponent<T>();
+        EngineLoop.Frame(0.02f);
         EngineLoop.Frame(0.02f);
         return manager;
     }
