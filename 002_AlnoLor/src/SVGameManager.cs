@@ -75,6 +75,7 @@ public partial class SVGameManager : MonoBehaviour
         }
         instance = this;
         RegisterComponentForUserBlob(SVPlayer.Instance);
+        RegisterComponentForUserBlob(SVQuestManager.Instance);
     }
 
     /// <summary>The blob is loaded once every manager of the scene has started (their configs are read).</summary>

@@ -10,17 +10,34 @@ public enum ProtoQuestState
     PQS_COMPLETED = Complete
 }
 
-/// <summary>A quest: its actions to run when it starts, and where it stands.</summary>
+/// <summary>A quest: its actions to run when it starts, and where it stands. A started quest is complete once its start actions are.</summary>
 public class ProtoQuest
 {
     public string id;
     public List<SVProtoAction> onStartActions = new List<SVProtoAction>();
     public SVActionSequence onStartActionSequence;
-    public ProtoQuestState runtimeState = ProtoQuestState.Ready;
+    ProtoQuestState state = ProtoQuestState.Ready;
+
+    public ProtoQuestState runtimeState
+    {
+        get
+        {
+            if (state == ProtoQuestState.Start && onStartActionSequence != null && onStartActionSequence.IsComplete)
+            {
+                state = ProtoQuestState.Complete;
+            }
+            return state;
+        }
+        set
+        {
+            state = value;
+            if (value != ProtoQuestState.Start) onStartActionSequence = null;
+        }
+    }
 }
 
-/// <summary>The quests by id: one runtime quest per id, its actions from the proto database.</summary>
-public class SVQuestManager
+/// <summary>The quests by id: one runtime quest per id, its actions from the proto database; their states are kept in the user blob.</summary>
+public class SVQuestManager : IUserBlobCallbacks2
 {
     static SVQuestManager instance;
     public static SVQuestManager Instance
@@ -49,6 +66,24 @@ public class SVQuestManager
     public static bool isQuestCompleted(string id)
     {
         return Instance.GetQuest(id).runtimeState == ProtoQuestState.Complete;
+    }
+
+    public BlobSaveDictionary GetBlobDataToSave()
+    {
+        BlobSaveDictionary states = new BlobSaveDictionary();
+        foreach (ProtoQuest quest in quests.Values)
+        {
+            states.Add(quest.id, (int)quest.runtimeState);
+        }
+        return states;
+    }
+
+    public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
+    {
+        foreach (string id in membersAndValues.Keys)
+        {
+            GetQuest(id).runtimeState = (ProtoQuestState)membersAndValues.GetOrDefault(id, 0);
+        }
     }
 }
 
