@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,6 +41,7 @@ public partial class SVGameManager : MonoBehaviour
     {
         get
         {
+            if (instance == null) instance = FindObjectOfType<SVGameManager>();
             if (instance == null)
             {
                 instance = new GameObject("SVGameManager").AddComponent<SVGameManager>();
@@ -73,10 +75,13 @@ public partial class SVGameManager : MonoBehaviour
         }
         instance = this;
         RegisterComponentForUserBlob(SVPlayer.Instance);
+        RegisterComponentForUserBlob(SVQuestManager.Instance);
     }
 
-    void Start()
+    /// <summary>The blob is loaded once every manager of the scene has started (their configs are read).</summary>
+    IEnumerator Start()
     {
+        yield return null;
         LoadUserBlob();
     }
 
