@@ -74,4 +74,101 @@ public class FamilyTests : IDisposable
         lock (server.world) Assert.Equal(new[] { 2002ul }, server.families.Single().Applicants);
         other.Disconnect();
     }
+
+    // The main view, with the web requests of one player (LtAddressKey) going to the stand-in.
+    CustomRequest OpenMain()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        if (LogAnalyticsManager.instance == null)
+        {
+            new GameObject("LogAnalyticsManager").AddComponent<LogAnalyticsManager>();
+        }
+        CustomRequest.ip = server.HttpUrl;
+        return Player(3001, "Ann");
+    }
+
+    CustomRequest Player(ulong uid, string name)
+    {
+        lock (server.world) server.world.Get(uid).Name = name;
+        PlayerPrefs.SetString("LtAddressKey", uid.ToString());
+        CustomRequest c = new GameObject("CustomRequest" + uid).AddComponent<CustomRequest>();
+        EngineLoop.Frame(0.02f);
+        return c;
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.NotNull(go);
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    [Fact]
+    public void FriendRequestAcceptedAndTheFriendListed()
+    {
+        CustomRequest ann = OpenMain();
+        CustomRequest bea = Player(3002, "Bea");
+
+        // Ann sends Bea a friend request from the request dialog.
+        CustomRequest.Instance = ann;
+        bool sent = false;
+        FriendQuestMessage.OpenPanel().Init(new MarketFriend("Bea", 3) { uid = 3002 }, () => sent = true);
+        Tap("Dialogs/FriendQuestMessage/Container/Send");
+        Assert.True(Pump(() => sent));
+
+        // Bea opens her friends, accepts the invite and finds Ann on her list.
+        CustomRequest.Instance = bea;
+        FriendSystemManager.OpendFriendDialog();
+        Tap("Dialogs/friendPanel/Container/Tabs/Invites");
+        Assert.True(Pump(() => GameObject.Find("Dialogs/friendPanel/Container/Pages/Invite/Scroll/Grid/FriendSystemCell(Clone)") != null));
+        Tap("Dialogs/friendPanel/Container/Pages/Invite/Scroll/Grid/FriendSystemCell(Clone)/InviteArea/Accept");
+        Assert.True(Pump(() => FriendSystemManager.InviteRequestList.Count == 0));
+
+        Tap("Dialogs/friendPanel/Container/Tabs/Friends");
+        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 1));
+        Assert.Equal(3001ul, FriendSystemManager.FriendList[0].uid);
+        FriendListContent list = GameObject.Find("Dialogs/friendPanel/Container/Pages/FriendList").GetComponent<FriendListContent>();
+        Assert.Equal("Ann", list.itemList.Single().nameText.text);
+        Assert.Equal("1|" + FriendSystemManager.frienCountLimit, list.friendCountText.text);
+    }
+
+    [Fact]
+    public void MarketRankingFetchedAndShownInOrder()
+    {
+        CustomRequest ann = OpenMain();
+        if (GameCenter.Instance == null)
+        {
+            new GameObject("GameCenter").AddComponent<GameCenter>();
+            EngineLoop.Frame(0.02f);
+        }
+        // Ann's market reports its praise, as the market itself does; two other players with cloud
+        // saves have more.
+        long praise = SuperMarketMgr.Instance.mPrise;
+        bool reported = false;
+        ann.UpdateMarketLevel(praise.ToString(), (state, msg, text) => reported = state == 1);
+        Assert.True(Pump(() => reported));
+        lock (server.world)
+        {
+            foreach (var (uid, name, more) in new[] { (3002ul, "Bea", 300L), (3003ul, "Cy", 900L) })
+            {
+                GameServer.Player p = server.world.Get(uid);
+                p.Name = name;
+                p.Praise = praise + more;
+                p.Role = new System.Text.Json.Nodes.JsonObject();
+            }
+        }
+
+        SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>("uiprefabfolder/RanklistPanel"));
+        EngineLoop.Frame(0.02f);
+        Tap("Dialogs/RanklistPanel/Container/Tabs/SuperMarket");
+        RanklistPanel panel = RanklistPanel.instance;
+        Assert.True(Pump(() => panel.grid.GetComponentsInChildren<RankTitle>().Length == 3));
+
+        RankTitle[] rows = panel.grid.GetComponentsInChildren<RankTitle>();
+        Assert.Equal(new[] { "Cy", "Bea", "Ann" }, rows.Select(r => r.tileJiazuming.text));
+        Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r.tilePaiming.text));
+        Assert.Equal(new[] { praise + 900, praise + 300, praise }.Select(v => v.ToString()), rows.Select(r => r.tileFanrongdu.text));
+        Assert.Equal("3", panel.offRank.tilePaiming.text);
+    }
 }
