@@ -18,9 +18,6 @@ public class FamilyTests : IDisposable
     {
         EngineLoop.Reset();
         new GameObject("NetworkManager").AddComponent<NetworkManager>();
-        // As NetworkManager.Family registers them, while that file waits for the market's types.
-        NetworkManager.Connector.Messages.Register<FamilyCreationResponse>(NetProtocols.STATELESS_MESSAGE_PROTOCOL, NetworkManager.FAMILY_CREATION_RESP);
-        NetworkManager.Connector.Messages.Register<FamilyInfoResponse>(NetProtocols.STATELESS_MESSAGE_PROTOCOL, NetworkManager.FAMILY_INFO_RESP);
     }
 
     public void Dispose()
