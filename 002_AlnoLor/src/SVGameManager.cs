@@ -128,6 +128,8 @@ public partial class SVGameManager : MonoBehaviour
     /// <summary>Writes every part's members to the local user blob, and to the server when asked.</summary>
     public void SaveUserBlob(bool saveToServer = false, bool showState = true)
     {
+        // Until the saved blob has been handed out, a save would write over the player's game.
+        if (loadedMembers == null) return;
         Dictionary<string, object> members = new Dictionary<string, object>();
         foreach (IUserBlobCallbacks2 component in blobComponents)
         {

@@ -47,6 +47,22 @@ public class CoreTests : IDisposable
     }
 
     [Fact]
+    public void ASaveBeforeTheBlobHasLoadedKeepsTheSavedGame()
+    {
+        Start<FreeVideoManager>();
+        FreeVideoManager.LastCollectCount = 5;
+        SVGameManager.Instance.SaveUserBlob();
+
+        EngineLoop.Reset();
+        new GameObject("FreeVideoManager").AddComponent<FreeVideoManager>();
+        SVGameManager.Instance.SaveUserBlob();
+        EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
+
+        Assert.Equal(5, FreeVideoManager.LastCollectCount);
+    }
+
+    [Fact]
     public void SpendingMoreThanTheBalanceLeavesItUntouched()
     {
         SVInventory currency = InventoryHelper.Currency;
