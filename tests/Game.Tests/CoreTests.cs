@@ -32,21 +32,6 @@ public class CoreTests : IDisposable
     }
 
     [Fact]
-    public void SavedManagerIsRestoredAtTheNextStart()
-    {
-        Start<FreeVideoManager>();
-        FreeVideoManager.LastCollectCount = 3;
-        FreeVideoManager.LastCollectTime = "2026-12-13";
-        SVGameManager.Instance.SaveUserBlob();
-
-        EngineLoop.Reset();
-        Start<FreeVideoManager>();
-
-        Assert.Equal(3, FreeVideoManager.LastCollectCount);
-        Assert.Equal("2026-12-13", FreeVideoManager.LastCollectTime);
-    }
-
-    [Fact]
     public void ASaveBeforeTheBlobHasLoadedKeepsTheSavedGame()
     {
         Start<FreeVideoManager>();
@@ -148,5 +133,32 @@ public class CoreTests : IDisposable
 
         Assert.NotNull(queued);
         Assert.Same(SVUIManager.Instance.dialogRoot, queued.transform.parent);
+    }
+
+    /// <summary>The game starts from the main view; the frames run until the user blob has loaded.</summary>
+    static void StartGame()
+    {
+        EngineLoop.LoadScene("Main");
+        for (int i = 0; i < 5; i++) EngineLoop.Frame(0.1f);
+    }
+
+    [Fact]
+    public void MissionProgressIsRestoredAtTheNextStart()
+    {
+        StartGame();
+        MarketMission mission = MarketConfManager.instance.marketMisssionList[0];
+        mission.level = 2;
+        mission.missonCompleteNum = 7;
+        mission.isCollect0 = true;
+        SVGameManager.Instance.SaveUserBlob();
+
+        EngineLoop.Reset();
+        StartGame();
+
+        MarketMission restored = MarketMissionManager.instance.GetMissionById(mission.id);
+        Assert.NotSame(mission, restored);
+        Assert.Equal(2, restored.level);
+        Assert.Equal(7, restored.missonCompleteNum);
+        Assert.True(restored.isCollect0);
     }
 }
