@@ -1,13 +1,17 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Tells the screens whether dialogs are open or waiting to open. The dialogs themselves are opened,
-/// queued and closed by SVUIManager; a dialog queued there waits only while another is open, so
-/// an open dialog is the sign of both.
+/// The dialog queue: a dialog asked to open while another one is up waits here, first in first out,
+/// until the UI manager opens it. AnyQueuedDialogs tells the screens that another dialog is still
+/// to come, so that they keep the HUD out of the way and take no gestures.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
     public static DialogManager Instance;
+
+    private readonly Queue<KeyValuePair<SVDialog, Action<GameObject>>> queuedDialogs = new Queue<KeyValuePair<SVDialog, Action<GameObject>>>();
 
     void Awake()
     {
@@ -22,8 +26,25 @@ public class DialogManager : MonoBehaviour
         }
     }
 
+    /// <summary>Queues a dialog view; onOpened gets the opened dialog.</summary>
+    public void PushDialog(SVDialog dialogPrefab, Action<GameObject> onOpened)
+    {
+        queuedDialogs.Enqueue(new KeyValuePair<SVDialog, Action<GameObject>>(dialogPrefab, onOpened));
+    }
+
+    /// <summary>Takes the dialog that has waited longest off the queue.</summary>
+    public KeyValuePair<SVDialog, Action<GameObject>> PopDialog()
+    {
+        return queuedDialogs.Dequeue();
+    }
+
+    public void ClearQueuedDialogs()
+    {
+        queuedDialogs.Clear();
+    }
+
     public bool AnyQueuedDialogs()
     {
-        return SVUIManager.Instance.AnyOpenDialogs();
+        return queuedDialogs.Count > 0;
     }
 }
