@@ -650,6 +650,11 @@ public class StoreHouseManager : MonoBehaviour, IUserBlobCallbacks2
     /// <param name="membersAndValues"></param>
      public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
      {
+        // The saved record replaces what is held now (the record is loaded again after login).
+        StoreHouseStockList.Clear();
+        StoreHouseStorageList.Clear();
+        stockTotalCount = 0;
+        storageTotalCount = 0;
         StockUnlockCount = membersAndValues.GetOrDefault("StockUnlockCount", DefaultStockUnlockCount);
 
         List<Dictionary<string, object>> itemsStockList = membersAndValues.GetList("StockItemList");

@@ -58,7 +58,7 @@ public class MarketTests : IDisposable
     [Fact]
     public void ShoppersTakeGoodsFromAShelfAndPayAtTheCashier()
     {
-        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        StockShelf(1, 1, 1001, 10);
         EngineLoop.LoadScene("Main");
         Run(1f, () => SuperMarket.Instance != null);
         Assert.NotNull(SuperMarket.Instance);
@@ -68,7 +68,7 @@ public class MarketTests : IDisposable
         Run(60f, () => SuperMarketMgr.Instance.mTodayIncome >= 20);
 
         Assert.NotEmpty(SuperMarket.Instance.buyersPool);
-        Assert.True(cola.remainNum < 10);
+        Assert.True(SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum < 10);
         MarketGoodConf conf = MarketConfManager.instance.GetGoodDataById(1001);
         Assert.True(SuperMarketMgr.Instance.mTodayIncome >= 2 * conf.sellPrice);
         Assert.Equal(coins + SuperMarketMgr.Instance.mTodayIncome, InventoryHelper.Currency.GetCount("coin"));
@@ -78,13 +78,13 @@ public class MarketTests : IDisposable
     [Fact]
     public void SalesMadeWhileAwayArePaidOnReturn()
     {
-        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        StockShelf(1, 1, 1001, 10);
         SuperMarketMgr.Instance.mOfflineTime = SVTime.CurrentUnix() - 3600;
         EngineLoop.LoadScene("Main");
         Run(3f, () => SuperMarketMgr.Instance.mOfflineTime == 0);
 
         Assert.Equal(0, SuperMarketMgr.Instance.mOfflineTime);
-        int sold = 10 - cola.remainNum;
+        int sold = 10 - SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
         Assert.True(sold > 0);
         int price = MarketConfManager.instance.GetGoodDataById(1001).sellPrice;
         Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * price);
@@ -118,17 +118,19 @@ public class MarketTests : IDisposable
     {
         EngineLoop.LoadScene("Main");
         Run(2f, () => SuperMarket.Instance != null);
+        Run(1f);
         MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        Func<StoreHouseManager.StockProgress> order = () => StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
         int before = StoreHouseManager.TotalItemCount;
         StoreHouseManager.RaiseStockGoods(juice);
-        StoreHouseManager.StockProgress order = StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
-        Assert.NotNull(order);
+        Assert.NotNull(order());
         Run(1f);
-        Assert.Contains(order, StoreHouseManager.StoreHouseStockList);
+        Assert.NotNull(order());
+        Assert.False(StoreHouseManager.IsHaveStorage(juice));
 
-        order.StockEndLeftSec = 0;
+        order().StockEndLeftSec = 0;
         Run(0.5f);
-        Assert.DoesNotContain(order, StoreHouseManager.StoreHouseStockList);
+        Assert.Null(order());
         Assert.Equal(before + StoreHouseManager.StockCount, StoreHouseManager.TotalItemCount);
         Assert.True(StoreHouseManager.IsHaveStorage(juice));
     }
