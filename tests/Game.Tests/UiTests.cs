@@ -63,4 +63,24 @@ public class UiTests
         tab.content = new GameObject(name + "Page");
         return tab;
     }
+
+    [Fact]
+    public void TheHudTweenOfADialogHidesTheToggledHudWidgetsUntilTheReset()
+    {
+        EngineLoop.Reset();
+        new GameObject("Tweens").AddComponent<MarketHUDTweenManager>();
+        GameObject button = new GameObject("Button");
+        UISprite sprite = button.AddComponent<UISprite>();
+        BoxCollider box = button.AddComponent<BoxCollider>();
+        MarketHudTween tween = button.AddComponent<MarketHudTween>();
+        tween.performPositionTransition = false;
+        tween.performActivationToggle = true;
+        EngineLoop.Frame(0.02f);
+
+        // As EverydayWorkDialog and RanklistPanel do when they open.
+        HUDTween.RaiseTween(HUDTweenType.disperse);
+        Assert.False(sprite.enabled || box.enabled);
+        MarketHudTween.RaiseReset(HUDTweenType.disperse);
+        Assert.True(sprite.enabled && box.enabled);
+    }
 }
