@@ -138,7 +138,7 @@ namespace GameServer
                 ["dreammarket/friendSearch"] = (me, f) =>
                 {
                     Player p = world.Find(U(f, "fJoyId"));
-                    return Answer(OK, Friends(p == null || p.Role == null ? new Player[0] : new[] { p }));
+                    return p == null || p.Role == null ? Answer(FAIL) : Answer(OK, new JsonObject { ["friend"] = FriendNew(p) });
                 },
                 ["dreammarket/friendVisit"] = (me, f) =>
                 {
@@ -231,7 +231,7 @@ namespace GameServer
                 ["dreammarket/updateMarketMoney"] = (me, f) => { me.Money = L(f, "money"); return Answer(OK); },
                 ["dreammarket/rankView"] = (me, f) =>
                 {
-                    Func<Player, long> score = S(f, "type") == "2" ? p => p.Money : p => p.Praise;
+                    Func<Player, long> score = S(f, "type") == "1" ? p => p.Money : p => p.Praise;
                     List<Player> ranked = world.Players.Values.Where(p => p.Role != null || p == me)
                         .OrderByDescending(score).ThenBy(p => p.Uid).ToList();
                     var list = new JsonArray(ranked.Take(50).Select((p, i) => (JsonNode)new JsonObject

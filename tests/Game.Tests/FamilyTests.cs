@@ -168,4 +168,29 @@ public class FamilyTests : IDisposable
         Assert.Equal(new[] { praise + 900, praise + 300, praise }.Select(v => v.ToString()), rows.Select(r => r.tileFanrongdu.text));
         Assert.Equal("3", panel.offRank.tilePaiming.text);
     }
+
+    [Fact]
+    public void SearchByIdFindsAPlayerWithACloudSave()
+    {
+        CustomRequest.Instance = OpenMain();
+        lock (server.world)
+        {
+            foreach (var (uid, name) in new[] { (3004ul, "Dee"), (3005ul, "Eve") })
+            {
+                server.world.Get(uid).Name = name;
+                server.world.Get(uid).Role = new System.Text.Json.Nodes.JsonObject();
+            }
+        }
+
+        // The tab opens on the recommended players; the search shows the one asked for.
+        FriendSystemManager.OpendFriendDialog();
+        Tap("Dialogs/friendPanel/Container/Tabs/Search");
+        Assert.True(Pump(() => FriendSystemManager.SearchTempList.Count == 2));
+        GameObject search = GameObject.Find("Dialogs/friendPanel/Container/Pages/Search");
+        search.GetComponent<FriendSearchContent>().input.text = "3004";
+        Tap("Dialogs/friendPanel/Container/Pages/Search/SearchBtn");
+
+        Assert.True(Pump(() => FriendSystemManager.SearchTempList.Count == 1 && FriendSystemManager.SearchTempList[0].uid == 3004));
+        Assert.Equal("Dee", search.GetComponent<FriendSearchContent>().itemList.Single().nameText.text);
+    }
 }
