@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -59,12 +58,7 @@ public class RankAwardPanle : MonoBehaviour
 
     public void OnCollect(GameObject go)
     {
-        List<MarketReward> rewards = new List<MarketReward>();
-        foreach (Currency.Item item in conf.bonus)
-        {
-            rewards.Add(new MarketReward(item.key, item.amount, false));
-        }
-        MarketRewardsManager.Instance.ShowRewards(rewards, false);
+        MarketRewardsManager.Instance.ShowRewards(conf.bonus, false);
         if (onOk != null)
         {
             onOk();

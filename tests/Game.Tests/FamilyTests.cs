@@ -193,4 +193,52 @@ public class FamilyTests : IDisposable
         Assert.True(Pump(() => FriendSystemManager.SearchTempList.Count == 1 && FriendSystemManager.SearchTempList[0].uid == 3004));
         Assert.Equal("Dee", search.GetComponent<FriendSearchContent>().itemList.Single().nameText.text);
     }
+
+    [Fact]
+    public void RankRewardOfTheLastSeasonIsCollectedOnce()
+    {
+        OpenMain();
+        if (GameCenter.Instance == null)
+        {
+            new GameObject("GameCenter").AddComponent<GameCenter>();
+            EngineLoop.Frame(0.02f);
+        }
+        // The server's notice: second place of the market level ranking (RankType 4).
+        NotifyManager.Instance.Add(new FmMessage(0, 3001, FmMessage.MSG_TYPE_RANK, "4|2"));
+        int coins = InventoryHelper.Currency.GetCount("coin");
+        int keys = InventoryHelper.Currency.GetCount("key");
+
+        SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>("uiprefabfolder/RanklistPanel"));
+        EngineLoop.Frame(0.02f);
+        Tap("Dialogs/RanklistPanel/Container/Tabs/SuperMarket");
+        RankAwardPanle award = GameObject.Find("Dialogs/RankAwardPanle").GetComponent<RankAwardPanle>();
+        Assert.True(award.tip2.activeSelf);
+        Assert.Equal(new[] { "X10000", "X20" }, award.tip2.GetComponentsInChildren<RankAwardItem>().Select(i => i.numlabel.text));
+
+        Tap("Dialogs/RankAwardPanle/Container/Collect");
+        Assert.Equal(coins + 10000, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(keys + 20, InventoryHelper.Currency.GetCount("key"));
+        Assert.Null(NotifyManager.Instance.GetRankMessageByType(RankType.MARKETLEVEL));
+    }
+
+    [Fact]
+    public void MailsListedAndAllTheirAwardsTaken()
+    {
+        OpenMain();
+        // A friend's shift in Ann's shop left her a mail with its pay.
+        lock (server.world) server.world.Get(3001).Mails.Add(new GameServer.Mail { Id = "m1", Title = "work|Bea|", Coin = 300, CreateTime = GameServer.World.Now() });
+        int coins = InventoryHelper.Currency.GetCount("coin");
+
+        FriendSystemManager.OpendFriendDialog();
+        Tap("Dialogs/friendPanel/Container/Tabs/Messages");
+        SystemMsgContent mailbox = SystemMsgContent.instance;
+        Assert.True(Pump(() => mailbox.gridDic.Count == 1));
+        Assert.Equal("1", mailbox.lblMsgCount.text);
+        Assert.Contains("Bea", mailbox.gridDic["m1"].GetComponent<SystemMsgCell>().lblContent.text);
+
+        Tap("Dialogs/friendPanel/Container/Pages/Messages/AllEarn");
+        Assert.True(Pump(() => mailbox.gridDic.Count == 0));
+        Assert.Equal(coins + 300, InventoryHelper.Currency.GetCount("coin"));
+        lock (server.world) Assert.Empty(server.world.Get(3001).Mails);
+    }
 }
