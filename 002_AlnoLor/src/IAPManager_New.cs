@@ -19,11 +19,28 @@ public class IAPManager_New
     public List<StoreCurrency> StoreCurrencyList = new List<StoreCurrency>();
     public Dictionary<int, Items> ItemsList = new Dictionary<int, Items>();
 
+    /// <summary>Starts with the tables the game ships; the downloaded ones replace them.</summary>
+    IAPManager_New()
+    {
+        ReadStoreCurrencyXml();
+        ReadCurrencyXml();
+    }
+
+    /// <summary>The downloaded file (persistentDataPath/Files), else the shipped one (config/).</summary>
     static XMLNode ReadXml(string fileName)
     {
         string path = Application.persistentDataPath + "/Files/" + fileName;
-        if (!File.Exists(path)) return null;
-        return new XMLParser().Parse(File.ReadAllText(path));
+        string text = null;
+        if (File.Exists(path))
+        {
+            text = File.ReadAllText(path);
+        }
+        else
+        {
+            TextAsset shipped = Resources.Load<TextAsset>("config/" + Path.GetFileNameWithoutExtension(fileName));
+            if (shipped != null) text = shipped.text;
+        }
+        return text == null ? null : new XMLParser().Parse(text);
     }
 
     /// <summary>StoreShop2.xml: the currency packs.</summary>
