@@ -65,12 +65,12 @@ public class AwardManager
     }
 }
 
-/// <summary>Whether this player is marked as a cheat (the market's anti-cheat counters went wrong).</summary>
+/// <summary>Whether this player is a cheat: the server has put the account on its black list.</summary>
 public static class PlayerManager
 {
     public static bool isCheatPlayer()
     {
-        return PlayerPrefs.GetInt("LtCheatPlayer", 0) == 1;
+        return SuperMarketMgr.Instance.IsBlack != 0;
     }
 }
 
