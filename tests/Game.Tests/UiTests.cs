@@ -1,3 +1,4 @@
+using System.Linq;
 using LTNet;
 using UnityEngine;
 using Xunit;
@@ -82,5 +83,33 @@ public class UiTests
         Assert.False(sprite.enabled || box.enabled);
         MarketHudTween.RaiseReset(HUDTweenType.disperse);
         Assert.True(sprite.enabled && box.enabled);
+    }
+
+    [Fact]
+    public void TheRestockSlotDialogOpensAboveTheHudWithACellPerSlotAndCloses()
+    {
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StockUnlockCount = 3;
+
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        EngineLoop.Frame(0.02f);
+
+        GridItemCreator_StoreHouseStock slots = Object.FindObjectOfType<GridItemCreator_StoreHouseStock>();
+        GameObject dialog = slots.GetComponentInParent<SVDialog>().gameObject;
+        Assert.True(dialog.transform.position.z < SVUIManager.Instance.hudRoot.position.z);
+        Assert.Equal(new[] { 0, 1, 2 }, slots.itemList.Select(cell => cell.m_param));
+        foreach (StoreHousePanelCell_Stock cell in slots.itemList)
+        {
+            Assert.Same(slots.GridObj.transform, cell.transform.parent);
+            Assert.True(cell.gameObject.activeInHierarchy && cell.emptyItem.activeSelf && !cell.haveItem.activeSelf);
+        }
+
+        SVUIManager.Instance.CloseDialog(dialog);
+        EngineLoop.Frame(0.02f);
+        Assert.True(dialog == null);
+        Assert.Null(Object.FindObjectOfType<GridItemCreator_StoreHouseStock>());
     }
 }
