@@ -134,4 +134,64 @@ public class MarketTests : IDisposable
         Assert.Equal(before + StoreHouseManager.StockCount, StoreHouseManager.TotalItemCount);
         Assert.True(StoreHouseManager.IsHaveStorage(juice));
     }
+
+    [Fact]
+    public void TheMarketIsSavedAndComesBackFromTheUserBlob()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.AddPrise(7, true);
+        string saved = SVBlobIO.ToJson(MarketDataManager.Instance.GetBlobDataToSave());
+
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        SuperMarketMgr.Instance.mPrise = 0;
+        MarketDataManager.Instance.RestoreFromBlobData((System.Collections.Generic.Dictionary<string, object>)SVBlobIO.ParseJson(saved));
+
+        MarketShelfGoodData goods = SuperMarketMgr.GetGoodData2ShelfData(1001, 1);
+        Assert.NotNull(goods);
+        Assert.True(goods.authorize);
+        Assert.Equal(7, SuperMarketMgr.Instance.mPrise);
+        Assert.Equal(1001, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1).cur_goodId);
+    }
+
+    [Fact]
+    public void DailyWorkPointsUnlockARewardThatIsClaimedOnce()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => EverydayWorkConfigManager.instance != null && EverydayWorkConfigManager.instance.workConfig != null);
+        EverydayWorkManager work = EverydayWorkManager.instance;
+        int points = work.getPoint();
+
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.超市上货);
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
+
+        Assert.Equal(1, work.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
+        Assert.Equal(points + 30, work.getPoint());
+        Assert.True(work.isCanRewardGet());
+        work.SetWrokRewardGet(1);
+        Assert.True(work.isWorkRewardGet(1));
+        Assert.False(work.isCanRewardGet());
+    }
+
+    [Fact]
+    public void AnAchievementTierIsClaimedOnceWhenReached()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => MarketConfManager.instance != null && MarketConfManager.instance.marketMisssionList.Count > 0);
+        MarketMission mission = MarketMissionManager.instance.GetMissionById(Missions2Def.LR_GetMarketItem);
+        int keys = InventoryHelper.Currency.GetCount("coin");
+
+        MarketMissionManager.instance.OnMissionProcessChanged(Missions2Def.LR_GetMarketItem, mission.targets[0] - 1);
+        Assert.False(mission.ableEarn());
+        MarketMissionManager.instance.OnMissionProcessChanged(Missions2Def.LR_GetMarketItem, 1);
+        Assert.True(mission.ableEarn());
+
+        mission.Earn();
+        Assert.True(mission.isCollect0);
+        Assert.False(mission.ableEarn());
+        Assert.Equal(keys + mission.rewards[0].amount, InventoryHelper.Currency.GetCount("coin"));
+    }
 }
