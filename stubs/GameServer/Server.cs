@@ -96,11 +96,17 @@ namespace GameServer
                 text = e.Message;
             }
             byte[] body = Encoding.UTF8.GetBytes(text);
-            ctx.Response.StatusCode = code;
-            ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.ContentLength64 = body.Length;
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
-            ctx.Response.Close();
+            try
+            {
+                ctx.Response.StatusCode = code;
+                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.ContentLength64 = body.Length;
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }
+            // The server was stopped while it answered: the answer is dropped.
+            catch (ObjectDisposedException) { }
+            catch (HttpListenerException) { }
         }
 
         /// <summary>The query and the posted form, urlencoded or multipart.</summary>
