@@ -281,7 +281,38 @@ public class MarketShelf : MonoBehaviour
     void OpenUpgradePanel()
     {
         GameObject go = SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>(UpgradePanelPrefab));
-        go.GetComponent<MarketUpgradepanel>().Init(this);
+        MarketUpgradepanel panel = go.GetComponent<MarketUpgradepanel>();
+        panel.onOk = () =>
+        {
+            if (Upgrade()) SVUIManager.Instance.CloseDialog(go);
+        };
+        panel.onCancle = () => SVUIManager.Instance.CloseDialog(go);
+        panel.Init(this);
+    }
+
+    /// <summary>
+    /// 升级: pays the level's cost ("currency|amount"; free on the tutorial rails) and raises the
+    /// shelf one level, which gives it its next capacity.
+    /// </summary>
+    public bool Upgrade()
+    {
+        if (!CanUpGrade()) return false;
+        string[] cost = shelfConf.upgradeCostItem.Split('|');
+        int amount = Convert.ToInt32(cost[1]);
+        if (!FTUEManager.IsOnRails())
+        {
+            if (InventoryHelper.Currency.GetCount(cost[0]) < amount)
+            {
+                SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, amount, null, false, cost[0]);
+                return false;
+            }
+            InventoryHelper.Currency.Remove(cost[0], amount);
+        }
+        shelfOffer.level++;
+        MarketNotifications.RaiseMarketShelveLevelUp(Kind, shelfOffer.level);
+        RefreshGoodsNum();
+        SVGameManager.Instance.SaveUserBlob();
+        return true;
     }
 
     void OpenHotSell()

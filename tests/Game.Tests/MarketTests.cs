@@ -194,4 +194,23 @@ public class MarketTests : IDisposable
         Assert.False(mission.ableEarn());
         Assert.Equal(keys + mission.rewards[0].amount, InventoryHelper.Currency.GetCount("coin"));
     }
+
+    [Fact]
+    public void AShelfUpgradeCostsItsLevelPriceAndRaisesItsCapacity()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        int capacity = shelf.shelfConf.restockNum;
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        Assert.False(shelf.Upgrade());
+        Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+
+        InventoryHelper.Currency.Add("coin", 250, "test");
+        Assert.True(shelf.Upgrade());
+        Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
+        Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(shelf.shelfConf.restockNum > capacity);
+        Assert.False(shelf.CanUpGrade());
+    }
 }
