@@ -80,10 +80,13 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
-    public void GameLogReachesAnalyticsWithKeyAndValue()
+    public void PageLogReachesAnalyticsWithKeyAndValue()
     {
-        LAnalytics.LogUploader.sendGameLog("level", "{\"mlevel\":\"3\"}");
+        LogAnalyticsManager logs = new GameObject("Analytics").AddComponent<LogAnalyticsManager>();
+        string pay = GMGSDK.TotalPay.ToString();
 
-        Assert.Contains(new KeyValuePair<string, string>("level", "{\"mlevel\":\"3\"}"), PhoneAnalytics.Events);
+        logs.SendShowPageLog(7, true);
+
+        Assert.Contains(new KeyValuePair<string, string>("showPage", "{\"page\":\"7\",\"pay\":\"" + pay + "\"}"), PhoneAnalytics.Events);
     }
 }
