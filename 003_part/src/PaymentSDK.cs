@@ -16,8 +16,9 @@ public class PaymentSDK
         {
             if (mInstance == null)
             {
-                mInstance = new PaymentSDK();
-                mInstance.payment.Init();
+                PaymentSDK sdk = new PaymentSDK();
+                sdk.payment.Init();
+                mInstance = sdk;
             }
             return mInstance;
         }
