@@ -102,7 +102,7 @@ public class FamilyTests : IDisposable
     }
 
     [Fact]
-    public void FriendRequestAcceptedAndTheFriendListed()
+    public void FriendRequestAcceptedTheFriendListedThenDeleted()
     {
         CustomRequest ann = OpenMain();
         CustomRequest bea = Player(3002, "Bea");
@@ -128,6 +128,15 @@ public class FamilyTests : IDisposable
         FriendListContent list = GameObject.Find("Dialogs/friendPanel/Container/Pages/FriendList").GetComponent<FriendListContent>();
         Assert.Equal("Ann", list.itemList.Single().nameText.text);
         Assert.Equal("1|" + FriendSystemManager.frienCountLimit, list.friendCountText.text);
+
+        // From Ann's details Bea deletes her again, after confirming.
+        Tap("Dialogs/friendPanel/Container/Pages/FriendList/Scroll/Grid/FriendSystemCell(Clone)/Details");
+        Assert.Equal("3001", GameObject.Find("Dialogs/FriendDetails/Container/No").GetComponent<UILabel>().text);
+        Tap("Dialogs/FriendDetails/Container/Delete");
+        Tap("Dialogs/SVGenericMultifunctionDialog/Container/Button1");
+        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 0));
+        Assert.Empty(list.itemList);
+        lock (server.world) Assert.Empty(server.world.Get(3002).Friends);
     }
 
     [Fact]
