@@ -58,7 +58,7 @@ public class MarketTests : IDisposable
     [Fact]
     public void ShoppersTakeGoodsFromAShelfAndPayAtTheCashier()
     {
-        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        StockShelf(1, 1, 1001, 10);
         EngineLoop.LoadScene("Main");
         Run(1f, () => SuperMarket.Instance != null);
         Assert.NotNull(SuperMarket.Instance);
@@ -68,7 +68,7 @@ public class MarketTests : IDisposable
         Run(60f, () => SuperMarketMgr.Instance.mTodayIncome >= 20);
 
         Assert.NotEmpty(SuperMarket.Instance.buyersPool);
-        Assert.True(cola.remainNum < 10);
+        Assert.True(SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum < 10);
         MarketGoodConf conf = MarketConfManager.instance.GetGoodDataById(1001);
         Assert.True(SuperMarketMgr.Instance.mTodayIncome >= 2 * conf.sellPrice);
         Assert.Equal(coins + SuperMarketMgr.Instance.mTodayIncome, InventoryHelper.Currency.GetCount("coin"));
@@ -78,13 +78,13 @@ public class MarketTests : IDisposable
     [Fact]
     public void SalesMadeWhileAwayArePaidOnReturn()
     {
-        MarketShelfGoodData cola = StockShelf(1, 1, 1001, 10);
+        StockShelf(1, 1, 1001, 10);
         SuperMarketMgr.Instance.mOfflineTime = SVTime.CurrentUnix() - 3600;
         EngineLoop.LoadScene("Main");
         Run(3f, () => SuperMarketMgr.Instance.mOfflineTime == 0);
 
         Assert.Equal(0, SuperMarketMgr.Instance.mOfflineTime);
-        int sold = 10 - cola.remainNum;
+        int sold = 10 - SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
         Assert.True(sold > 0);
         int price = MarketConfManager.instance.GetGoodDataById(1001).sellPrice;
         Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * price);
@@ -111,5 +111,106 @@ public class MarketTests : IDisposable
         Run(MarketConst.arrBurstAheadTime[0] + 2, () => SuperMarket.Instance.mode == MarketMode.Normal);
         Assert.Equal(MarketMode.Normal, SuperMarket.Instance.mode);
         Assert.False(SuperMarket.CanAddEnergy());
+    }
+
+    [Fact]
+    public void AStockOrderFillsTheStorehouseWhenItEnds()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Run(1f);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        Func<StoreHouseManager.StockProgress> order = () => StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
+        int before = StoreHouseManager.TotalItemCount;
+        StoreHouseManager.RaiseStockGoods(juice);
+        Assert.NotNull(order());
+        Run(1f);
+        Assert.NotNull(order());
+        Assert.False(StoreHouseManager.IsHaveStorage(juice));
+
+        order().StockEndLeftSec = 0;
+        Run(0.5f);
+        Assert.Null(order());
+        Assert.Equal(before + StoreHouseManager.StockCount, StoreHouseManager.TotalItemCount);
+        Assert.True(StoreHouseManager.IsHaveStorage(juice));
+    }
+
+    [Fact]
+    public void TheMarketIsSavedAndComesBackFromTheUserBlob()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.AddPrise(7, true);
+        string saved = SVBlobIO.ToJson(MarketDataManager.Instance.GetBlobDataToSave());
+
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        SuperMarketMgr.Instance.mPrise = 0;
+        MarketDataManager.Instance.RestoreFromBlobData((System.Collections.Generic.Dictionary<string, object>)SVBlobIO.ParseJson(saved));
+
+        MarketShelfGoodData goods = SuperMarketMgr.GetGoodData2ShelfData(1001, 1);
+        Assert.NotNull(goods);
+        Assert.True(goods.authorize);
+        Assert.Equal(7, SuperMarketMgr.Instance.mPrise);
+        Assert.Equal(1001, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1).cur_goodId);
+    }
+
+    [Fact]
+    public void DailyWorkPointsUnlockARewardThatIsClaimedOnce()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => EverydayWorkConfigManager.instance != null && EverydayWorkConfigManager.instance.workConfig != null);
+        EverydayWorkManager work = EverydayWorkManager.instance;
+        int points = work.getPoint();
+
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.超市上货);
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
+        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
+
+        Assert.Equal(1, work.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
+        Assert.Equal(points + 30, work.getPoint());
+        Assert.True(work.isCanRewardGet());
+        work.SetWrokRewardGet(1);
+        Assert.True(work.isWorkRewardGet(1));
+        Assert.False(work.isCanRewardGet());
+    }
+
+    [Fact]
+    public void AnAchievementTierIsClaimedOnceWhenReached()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => MarketConfManager.instance != null && MarketConfManager.instance.marketMisssionList.Count > 0);
+        MarketMission mission = MarketMissionManager.instance.GetMissionById(Missions2Def.LR_GetMarketItem);
+        int keys = InventoryHelper.Currency.GetCount("coin");
+
+        MarketMissionManager.instance.OnMissionProcessChanged(Missions2Def.LR_GetMarketItem, mission.targets[0] - 1);
+        Assert.False(mission.ableEarn());
+        MarketMissionManager.instance.OnMissionProcessChanged(Missions2Def.LR_GetMarketItem, 1);
+        Assert.True(mission.ableEarn());
+
+        mission.Earn();
+        Assert.True(mission.isCollect0);
+        Assert.False(mission.ableEarn());
+        Assert.Equal(keys + mission.rewards[0].amount, InventoryHelper.Currency.GetCount("coin"));
+    }
+
+    [Fact]
+    public void AShelfUpgradeCostsItsLevelPriceAndRaisesItsCapacity()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        int capacity = shelf.shelfConf.restockNum;
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        Assert.False(shelf.Upgrade());
+        Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+
+        InventoryHelper.Currency.Add("coin", 250, "test");
+        Assert.True(shelf.Upgrade());
+        Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
+        Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(shelf.shelfConf.restockNum > capacity);
+        Assert.False(shelf.CanUpGrade());
     }
 }
