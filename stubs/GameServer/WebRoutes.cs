@@ -91,12 +91,13 @@ namespace GameServer
                     JsonNode d = JsonNode.Parse(S(f, "data"));
                     JsonNode role = d["role"];
                     me.Role = role?.DeepClone();
-                    me.Name = (string)role?["name"] ?? me.Name;
+                    // A save without a name or birthday keeps the ones the server knows.
+                    me.Name = string.IsNullOrEmpty((string)role?["name"]) ? me.Name : (string)role["name"];
                     me.Level = (int?)role?["level"] ?? me.Level;
                     me.Icon = (int?)role?["icon"] ?? me.Icon;
                     me.Vip = (int?)role?["vip"] ?? me.Vip;
                     me.Sex = (int?)role?["sex"] ?? me.Sex;
-                    me.Birthday = (string)role?["birthday"] ?? me.Birthday;
+                    me.Birthday = string.IsNullOrEmpty((string)role?["birthday"]) ? me.Birthday : (string)role["birthday"];
                     if (d["memory"] != null) me.Memory = d["memory"].DeepClone();
                     return Answer(OK);
                 },

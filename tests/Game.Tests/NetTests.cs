@@ -1,9 +1,21 @@
 using System;
 using System.Threading;
 using AlnoLor;
+using LitJson;
 using LTNet;
 using UnityEngine;
 using Xunit;
+
+// Every test run has the game server stand-in up and the game's server settings pointing at it,
+// as the host does at start, so no test calls the hosts the code names.
+static class TestServer
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Start()
+    {
+        Type.GetType("Program, Host").GetMethod("StartServer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+    }
+}
 
 // The network layer against the game server stand-in, on the engine's frame loop.
 [Collection("engine")]
@@ -69,5 +81,57 @@ public class NetTests : IDisposable
         Assert.Equal("Bea", got.srcName);
         Assert.Equal("hello market", got.msg);
         other.Disconnect();
+    }
+
+    // Game code joined: SocketManager logs in to the stand-in (gate login, then the game logic
+    // server's) and goes online.
+    [Fact]
+    public void SocketManagerConnectsAndLogsIn()
+    {
+        SocketManager.ESB_SERVER_ADDR = "127.0.0.1:" + server.SocketPort;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = SocketManager.ESB_SERVER_ADDR;
+        var center = new GameObject("GameCenter");
+        center.SetActive(false);
+        GameCenter.Instance = center.AddComponent<GameCenter>();
+        GameCenter.Instance.joyId = 1001;
+        GameCenter.Instance.token = "token";
+        new GameObject("SocketManager").AddComponent<SocketManager>();
+        EngineLoop.Frame(0.02f);
+
+        int result = SocketManager.CON_FREE;
+        SocketManager.Instance.Connect(r => result = r);
+
+        Assert.True(Pump(() => result != SocketManager.CON_FREE));
+        Assert.Equal(SocketManager.CON_SUCCESS, result);
+        Assert.True(SocketManager.Game_Enter_Server_Response);
+        Assert.Equal("world", ChatManager.Instance.GroupId);
+    }
+
+    // A CustomRequest call goes out over HTTP and its answer reaches the caller: player 1002 asks
+    // 1001 to be friends, 1001 accepts, and 1001's friend list holds 1002.
+    [Fact]
+    public void FriendListAfterAnAcceptedInvite()
+    {
+        CustomRequest.ip = server.HttpUrl;
+        new GameObject("CustomRequest").AddComponent<CustomRequest>();
+        JsonData answer = null;
+        Action<int, string, string> got = (state, msg, text) => answer = JsonMapper.ToObject(text);
+        void As(ulong uid, Action<Action<int, string, string>> call)
+        {
+            PlayerPrefs.SetString("LtAddressKey", uid.ToString());
+            CustomRequest.Instance.Start();
+            answer = null;
+            call(got);
+            Assert.True(Pump(() => answer != null));
+        }
+
+        As(1001, cb => CustomRequest.Instance.GetFriendList(cb));
+        Assert.Equal(0, answer["data"]["friend"].Count);
+        As(1002, cb => CustomRequest.Instance.SendAddFriendMsg("1001", cb));
+        As(1002, cb => CustomRequest.Instance.SendAddFriendMsg("1001", cb));
+        Assert.Equal((int)CustomRequest.RequestResult.FriendRequests, (int)answer["status"]);
+        As(1001, cb => CustomRequest.Instance.HandleFriendRequest("1002", 1, cb));
+        As(1001, cb => CustomRequest.Instance.GetFriendList(cb));
+        Assert.Equal(1002ul, ulong.Parse(answer["data"]["friend"][0]["joyId"].ToString()));
     }
 }

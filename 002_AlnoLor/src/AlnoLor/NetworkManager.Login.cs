@@ -12,7 +12,12 @@ namespace AlnoLor
         static partial void RegisterLogin(MessageFactory messages)
         {
             messages.Register<LoginResponse>(NetProtocols.MESSAGE_PROTOCOL, NetProtocols.LOGIN_GAME_REQ, r =>
-                SocketManager.Instance.SetConnectResult(r.mResult == 0 ? SocketManager.CON_SUCCESS_LOGIN : SocketManager.CON_FAIL_LOGIN));
+            {
+                if (SocketManager.Instance != null)
+                {
+                    SocketManager.Instance.SetConnectResult(r.mResult == 0 ? SocketManager.CON_SUCCESS_LOGIN : SocketManager.CON_FAIL_LOGIN);
+                }
+            });
         }
     }
 }

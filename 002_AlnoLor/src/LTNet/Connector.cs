@@ -75,6 +75,11 @@ namespace LTNet
             }
             mMainThread.Enqueue(() =>
             {
+                // A result for a socket that has since been replaced is stale.
+                if (socket != mSocket)
+                {
+                    return;
+                }
                 foreach (Action<object> cb in mConnectCallbacks.ToArray())
                 {
                     cb(error);
@@ -90,7 +95,13 @@ namespace LTNet
                 while ((frame = socket.ReadFrame()) != null)
                 {
                     byte[] message = frame;
-                    mMainThread.Enqueue(() => Dispatch(message));
+                    mMainThread.Enqueue(() =>
+                    {
+                        if (socket == mSocket)
+                        {
+                            Dispatch(message);
+                        }
+                    });
                 }
             }
             catch (Exception e)
