@@ -99,8 +99,8 @@ namespace GameServer
             if (protocol == MESSAGE_PROTOCOL && id == LOGIN_GAME)
             {
                 ulong uid = r.UInt64();
-                string token = r.String16();
-                bool ok = uid != 0 && token.Length > 0;
+                r.String16();   // the token: the stand-in knows no accounts to check it against
+                bool ok = uid != 0;
                 if (ok)
                 {
                     s.Uid = uid;
