@@ -55,6 +55,16 @@ public class MarketTests : IDisposable
         }
     }
 
+    /// <summary>Frames that also give the server stand-in's answers time to arrive.</summary>
+    static void RunReal(float seconds, Func<bool> until)
+    {
+        for (float t = 0; t < seconds && !until(); t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
     [Fact]
     public void ShoppersTakeGoodsFromAShelfAndPayAtTheCashier()
     {
@@ -212,5 +222,40 @@ public class MarketTests : IDisposable
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);
         Assert.False(shelf.CanUpGrade());
+    }
+
+    [Fact]
+    public void AHouseMakesPraiseThatItsBubbleCollects()
+    {
+        GameServer.Server server = GameServer.Server.Start();
+        CustomRequest.ip = server.HttpUrl;
+        try
+        {
+            HouseOutput();
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    void HouseOutput()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => MarketHousesManager.Instance != null && MarketHousesManager.Instance.GetMarketHouses()[0].HouseData != null);
+        MarketHouseControl house = MarketHousesManager.Instance.GetMarketHouses()[0];
+        house.HouseData.level = 1;
+        house.HouseData.state = 1;
+        house.HouseData.produceStartTime = SVTime.ServerTimeUnix() - 2 * house.HouseData.CurHouseConf.ProduceTime - 1;
+        RunReal(10f, () => house.GetComponentInChildren<MarketHouseBubble>() != null);
+        MarketHouseBubble bubble = house.GetComponentInChildren<MarketHouseBubble>();
+        Assert.NotNull(bubble);
+        int prise = SuperMarketMgr.Instance.mPrise;
+
+        bubble.SendMessage("OnClick");
+        RunReal(10f, () => SuperMarketMgr.Instance.mPrise > prise);
+
+        Assert.Equal(prise + 2 * house.HouseData.CurHouseConf.haoping, SuperMarketMgr.Instance.mPrise);
+        Assert.False(house.bubbleReward);
     }
 }
