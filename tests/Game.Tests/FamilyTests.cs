@@ -77,10 +77,6 @@ public class FamilyTests : IDisposable
     {
         EngineLoop.LoadScene("Main");
         EngineLoop.Frame(0.02f);
-        if (LogAnalyticsManager.instance == null)
-        {
-            new GameObject("LogAnalyticsManager").AddComponent<LogAnalyticsManager>();
-        }
         CustomRequest.ip = server.HttpUrl;
         return Player(3001, "Ann");
     }
@@ -143,11 +139,6 @@ public class FamilyTests : IDisposable
     public void MarketRankingFetchedAndShownInOrder()
     {
         CustomRequest ann = OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // Ann's market reports its praise, as the market itself does; two other players with cloud
         // saves have more.
         long praise = SuperMarketMgr.Instance.mPrise;
@@ -207,11 +198,6 @@ public class FamilyTests : IDisposable
     public void RankRewardOfTheLastSeasonIsCollectedOnce()
     {
         OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // The server's notice: second place of the market level ranking (RankType 4).
         NotifyManager.Instance.Add(new FmMessage(0, 3001, FmMessage.MSG_TYPE_RANK, "4|2"));
         int coins = InventoryHelper.Currency.GetCount("coin");
