@@ -1,7 +1,8 @@
 // Stand-in for the game's server (part of stubs/GameServer): families and the socket ranking.
 // A player creates a family (0xa0401) or applies to one (0xa0402); the family keeps its members,
 // applicants and news in memory, and its members are sent the family's info (FamilyInfoResponse)
-// whenever it changes. 0xa080a answers a ranking list by type (RankingResponse).
+// whenever it changes. A member's family chat (0x100a0504) goes to every member online
+// (FamilyChatResponse). 0xa080a answers a ranking list by type (RankingResponse).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,9 +21,9 @@ namespace GameServer
 
     public partial class Server
     {
-        public const uint FAMILY_CREATE = 0xa0401, FAMILY_APPLY = 0xa0402, RANK_VIEW = 0xa080a;
+        public const uint FAMILY_CREATE = 0xa0401, FAMILY_APPLY = 0xa0402, FAMILY_CHAT = 0x100a0504, RANK_VIEW = 0xa080a;
         // Message ids of the family answers (AlnoLor.NetworkManager).
-        public const ushort FAMILY_CREATION_RESP = 0x31, FAMILY_INFO_RESP = 0x34, RANKING_RESP = 0x39;
+        public const ushort FAMILY_CHAT_RESP = 0x30, FAMILY_CREATION_RESP = 0x31, FAMILY_INFO_RESP = 0x34, RANKING_RESP = 0x39;
         public const int FamilyMemberLimit = 30;
         // RankType values the socket ranking answers.
         private const byte RANK_FARMLEVEL = 1;
@@ -63,6 +64,22 @@ namespace GameServer
                 family.News.Add("FamilyNewsApply|" + world.Get(s.Uid).Name);
                 s.Send(Lite(FAMILY_APPLY, 0));
                 SendFamilyInfo(family);
+            };
+            // The chat message (its JSON, 16-bit string), to the members with the sender's face; no
+            // red packet goes with it (id 0).
+            commands[FAMILY_CHAT] = (s, r) =>
+            {
+                string json = r.String16();
+                Family family = FamilyOf(s.Uid);
+                if (family == null)
+                {
+                    s.Send(Lite(FAMILY_CHAT, 1));
+                    return;
+                }
+                Player p = world.Get(s.Uid);
+                byte[] frame = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(FAMILY_CHAT_RESP).Byte(0).Byte(1)
+                    .UInt64(p.Uid).String8(p.Name).Int16((short)p.Level).Int32(p.Icon).String16(json).Frame();
+                foreach (Session t in sessions.Where(x => family.Members.Contains(x.Uid))) t.Send(frame);
             };
             // Ranking type (byte): the farm level ranking of all players, then the asker's place
             // (-1 when not listed).

@@ -50,7 +50,7 @@ public class FamilyTests : IDisposable
     }
 
     [Fact]
-    public void FamilyCreatedAndASecondPlayerAppliesToIt()
+    public void FamilyCreatedASecondPlayerAppliesAndTheFamilyChats()
     {
         FamilyInfoMgr mgr = Singleton<FamilyInfoMgr>.Instance;
         mgr.mFamilyInfo = new FamilyInfo();
@@ -69,6 +69,12 @@ public class FamilyTests : IDisposable
         Assert.True(Pump(() => mgr.mFamilyInfo.familyNews.Count == 1));
         Assert.Equal("FamilyNewsApply|Bea", mgr.mFamilyInfo.familyNews[0]);
         lock (server.world) Assert.Equal(new[] { 2002ul }, server.families.Single().Applicants);
+
+        // The founder's family chat comes back to the family's members.
+        FamilyChatManager chat = new GameObject("FamilyChatManager").AddComponent<FamilyChatManager>();
+        new FmChatRequest(new ChatMsg { srcUserId = 2001, srcName = "Ann", msg = "welcome" }).Send();
+        Assert.True(Pump(() => chat.mFamilyChats.Count == 1));
+        Assert.Equal("welcome", chat.mFamilyChats[0].msg);
         other.Disconnect();
     }
 
