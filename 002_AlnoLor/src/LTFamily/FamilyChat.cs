@@ -67,13 +67,5 @@ namespace LTFamily
         {
             instance = this;
         }
-
-        void OnDestroy()
-        {
-            if (instance == this)
-            {
-                instance = null;
-            }
-        }
     }
 }
