@@ -35,7 +35,7 @@ public class MarketTests : IDisposable
     }
 
     /// <summary>A saved shelf holding count units of a good, as the save blob restores it.</summary>
-    static MarketShelfGoodData StockShelf(int shelfId, int kind, int goodId, int count)
+    static void StockShelf(int shelfId, int kind, int goodId, int count)
     {
         MarketShelfData shelf = new MarketShelfData(shelfId, kind);
         shelf.cur_goodId = goodId;
@@ -43,7 +43,6 @@ public class MarketTests : IDisposable
         SuperMarketMgr.Instance.shelfDatas.Add(shelf);
         MarketShelfGoodData goods = new MarketShelfGoodData { id = goodId, shelfId = shelfId, authorize = true, totalNum = count, remainNum = count };
         SuperMarketMgr.Instance.shelfGoodsDatas.Add(goods);
-        return goods;
     }
 
     static void Run(float seconds, Func<bool> until = null)
