@@ -257,4 +257,24 @@ public class MarketTests : IDisposable
         Assert.Equal(prise + 2 * house.HouseData.CurHouseConf.haoping, SuperMarketMgr.Instance.mPrise);
         Assert.False(house.bubbleReward);
     }
+
+    [Fact]
+    public void AHiredRobotRestocksAnEmptyShelfFromTheStorehouse()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+        MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
+        Assert.True(StoreHouseManager.IsHaveStorage(cola));
+        Assert.Null(GameObject.FindObjectOfType(typeof(MarketNpcRobot)));
+
+        SuperMarketMgr.Instance.RobotEndTime = SVTime.CurrentUnix() + 86400;
+        MarketNotifications.RaiseBuyRobot();
+        Assert.NotNull(GameObject.FindObjectOfType(typeof(MarketNpcRobot)));
+        Run(30f, () => SuperMarketMgr.Instance.shelfDatas.Exists(v => v.cur_goodId == cola.id));
+
+        MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.cur_goodId == cola.id);
+        Assert.NotNull(shelf);
+        Assert.Equal(MarketShelfState.OnSell, shelf.state);
+        Assert.True(SuperMarketMgr.GetGoodData2ShelfData(cola.id, shelf.id).remainNum > 0);
+    }
 }
