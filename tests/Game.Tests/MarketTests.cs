@@ -169,16 +169,16 @@ public class MarketTests : IDisposable
     public void DailyWorkPointsUnlockARewardThatIsClaimedOnce()
     {
         EngineLoop.LoadScene("Main");
-        Run(1f, () => EverydayWorkConfigManager.instance != null && EverydayWorkConfigManager.instance.workConfig != null);
+        // The login task counts once the game has loaded (SocialNet).
+        Run(1f, () => EverydayWorkManager.instance != null && EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏) == 1);
         EverydayWorkManager work = EverydayWorkManager.instance;
         int points = work.getPoint();
 
         work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.超市上货);
         work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
-        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
 
         Assert.Equal(1, work.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
-        Assert.Equal(points + 30, work.getPoint());
+        Assert.Equal(points + 10, work.getPoint());
         Assert.True(work.isCanRewardGet());
         work.SetWrokRewardGet(1);
         Assert.True(work.isWorkRewardGet(1));

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The game's service jobs (cloud save, avatar, mail, order recovery, reminders, config) as the main view starts them.
+[Collection("engine")]
+public class ServiceJobsTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "jobs-tests-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer.Server server = GameServer.Server.Start();
+
+    public ServiceJobsTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        CustomRequest.ip = server.HttpUrl;
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static bool Pump(Func<bool> done)
+    {
+        for (int i = 0; i < 400 && !done(); i++)
+        {
+            EngineLoop.Frame(0.02f);
+            Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    GameServer.Player Me { get { lock (server.world) return server.world.Find(ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"))); } }
+
+    [Fact]
+    public void TheSavedMarketIsUploadedEveryMinute()
+    {
+        EngineLoop.LoadScene("Main");
+        // The game, once loaded, sends the player's info (no market record yet: none is saved).
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        Assert.Null(Me.Memory);
+        SuperMarketMgr.Instance.mPrise = 77;
+        SVGameManager.Instance.SaveUserBlob();
+
+        for (int i = 0; i < 61; i++) EngineLoop.Frame(1f);
+        Assert.True(Pump(() => Me.Memory != null));
+        lock (server.world) Assert.Contains("\"prise\":77", Me.Memory.ToJsonString());
+    }
+}
