@@ -9,8 +9,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class AndroidJavaException : Exception { public AndroidJavaException(string message) : base(message) { } }
-
     public class AndroidJavaObject : IDisposable
     {
         internal readonly string className;
@@ -49,8 +47,6 @@ namespace UnityEngine
         public void Set<T>(string fieldName, T value) => Field(fieldName, instance, true, value);
         public T GetStatic<T>(string fieldName) => Convert<T>(Field(fieldName, null, false, null));
         public void SetStatic<T>(string fieldName, T value) => Field(fieldName, null, true, value);
-        public IntPtr GetRawObject() => IntPtr.Zero;
-        public IntPtr GetRawClass() => IntPtr.Zero;
         public void Dispose() { }
 
         object CallInstance(string name, object[] args)
@@ -151,12 +147,5 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className, true) { }
-    }
-
-    /// <summary>A C# object the Java side calls back through an interface (callers subclass it).</summary>
-    public class AndroidJavaProxy
-    {
-        public readonly string javaInterface;
-        public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
     }
 }

@@ -24,20 +24,13 @@ namespace UnityEngine
     {
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string identifier => EngineLoop.Identifier;
-        public static string bundleIdentifier => EngineLoop.Identifier;
-        public static string version = "1.0";
-        public static string productName = "AlnoLor";
         public static string persistentDataPath => EngineLoop.PersistentDataPath;
-        public static string temporaryCachePath => Path.GetTempPath();
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(EngineLoop.ResourcesRoot, "StreamingAssets");
-        public static int targetFrameRate = 30;
-        public static bool runInBackground;
         public static string loadedLevelName => EngineLoop.LoadedScene;
         public static void LoadLevel(string name) => EngineLoop.LoadLevel(name);
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
@@ -48,11 +41,9 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
@@ -61,12 +52,12 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt; unscaledTime += dt; realtimeSinceStartup += dt;
+            unscaledDeltaTime = dt; realtimeSinceStartup += dt;
             deltaTime = dt * timeScale; time += deltaTime;
         }
         internal static void ResetClock()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0;
             frameCount = 0; timeScale = 1;
         }
     }
@@ -75,56 +66,29 @@ namespace UnityEngine
     {
         public static int width = 1280;
         public static int height = 720;
-        public static float dpi = 320;
-        public static bool fullScreen = true;
-        public static int sleepTimeout;
     }
-
-    public struct Touch { public int fingerId; public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; public int tapCount; }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
 
     // No touch screen or keyboard: the host taps objects directly.
     public static class Input
     {
         public static int touchCount => 0;
-        public static Touch GetTouch(int index) => default;
-        public static Touch[] touches => new Touch[0];
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetMouseButton(int b) => false;
-        public static bool GetMouseButtonDown(int b) => false;
-        public static bool GetMouseButtonUp(int b) => false;
-        public static bool GetKey(KeyCode k) => false;
-        public static bool GetKeyDown(KeyCode k) => false;
-        public static bool GetKeyUp(KeyCode k) => false;
-        public static float GetAxis(string name) => 0;
-        public static bool multiTouchEnabled = true;
     }
 
     public static class SystemInfo
     {
         public static int systemMemorySize => 4096;
-        public static string deviceUniqueIdentifier => "00000000-0000-0000-0000-000000000000";
-        public static string deviceModel => "Android stand-in";
-        public static string operatingSystem => "Android OS 10";
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => false;
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) { Console.Error.WriteLine("exception: " + e); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 
     /// <summary>Key-value store kept in a JSON file (playerprefs.json: ints, floats, strings) under
@@ -149,8 +113,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key) => Drop(key);
-        public static void DeleteAll() { data = new Store(); }
         public static void Save()
         {
             if (data != null) System.IO.File.WriteAllText(File, JsonSerializer.Serialize(data));
@@ -161,7 +123,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner; internal IEnumerator routine; internal string methodName;
@@ -175,43 +136,17 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal float seconds; float until = -1;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-        public override bool keepWaiting { get { if (until < 0) until = Time.realtimeSinceStartup + seconds; return Time.realtimeSinceStartup < until; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public virtual float progress => isDone ? 1 : 0;
-        public bool allowSceneActivation = true;
-        public int priority;
     }
 
     // ---- attributes (kept for the fields and classes that carry them; the views and Instantiate read SerializeField) ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -7,19 +7,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float orthographicSize = 1;
-        public bool orthographic = true;
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-        public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public CameraClearFlags clearFlags = CameraClearFlags.Depth;
-        public Color backgroundColor = Color.black;
-        public RenderTexture targetTexture;
-        public bool useOcclusionCulling;
 
         public static Camera main
         {
@@ -29,63 +20,32 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera current => main;
-        public static Camera[] allCameras => Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled);
-        public static int allCamerasCount => allCameras.Length;
 
-        public float aspect => (Screen.width * rect.width) / Math.Max(1f, Screen.height * rect.height);
-        public int pixelWidth => (int)(Screen.width * rect.width);
-        public int pixelHeight => (int)(Screen.height * rect.height);
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight);
+        float aspect => (Screen.width * rect.width) / Math.Max(1f, Screen.height * rect.height);
 
         // An orthographic view: viewport (0..1, 0..1) spans 2*size*aspect by 2*size around the camera.
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            var t = transform;
-            return t.position + t.right * ((v.x - 0.5f) * 2 * orthographicSize * aspect) + t.up * ((v.y - 0.5f) * 2 * orthographicSize) + t.forward * v.z;
-        }
         public Vector3 WorldToViewportPoint(Vector3 w)
         {
             var t = transform; Vector3 d = w - t.position;
             return new Vector3(Vector3.Dot(d, t.right) / (2 * orthographicSize * aspect) + 0.5f, Vector3.Dot(d, t.up) / (2 * orthographicSize) + 0.5f, Vector3.Dot(d, t.forward));
         }
-        public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3((s.x - pixelRect.x) / pixelWidth, (s.y - pixelRect.y) / pixelHeight, s.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth + pixelRect.x, v.y * pixelHeight + pixelRect.y, v.z);
-        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
-        public Vector3 WorldToScreenPoint(Vector3 w) => ViewportToScreenPoint(WorldToViewportPoint(w));
-        public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
-        public Ray ViewportPointToRay(Vector3 v) => new Ray(ViewportToWorldPoint(new Vector3(v.x, v.y, 0)), transform.forward);
-        public void Render() { }
-    }
-
-    public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active;
-        public bool Create() => true;
-        public void Release() { }
+        public Ray ScreenPointToRay(Vector3 s)
+        {
+            var t = transform;
+            float vx = (s.x / Screen.width - rect.x) / rect.width, vy = (s.y / Screen.height - rect.y) / rect.height;
+            Vector3 origin = t.position + t.right * ((vx - 0.5f) * 2 * orthographicSize * aspect) + t.up * ((vy - 0.5f) * 2 * orthographicSize);
+            return new Ray(origin, t.forward);
+        }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material, sharedMaterial;
-        public Material[] materials = new Material[0], sharedMaterials = new Material[0];
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
-    public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX, flipY; }
-    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = default; return false; }
     }
 
@@ -93,7 +53,6 @@ namespace UnityEngine
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
         internal override bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
         {
             hit = default;
@@ -115,16 +74,6 @@ namespace UnityEngine
             return hit.distance <= maxDistance;
         }
     }
-    public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-    public class BoxCollider2D : Collider { public Vector2 size = Vector2.one; public Vector2 offset; }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic, useGravity = true;
-        public Vector3 velocity;
-        public float mass = 1;
-    }
-
     public struct LayerMask
     {
         public int value;
@@ -142,8 +91,6 @@ namespace UnityEngine
             names.Add(name);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] : "";
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     public static class Physics
@@ -171,15 +118,11 @@ namespace UnityEngine
 
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     public class AnimationClip : Object
     {
         public float length = 1;
-        public float frameRate = 30;
         public WrapMode wrapMode;
-        public bool legacy = true;
         public void SampleAnimation(GameObject go, float time) { }
     }
 
@@ -188,13 +131,10 @@ namespace UnityEngine
         internal Animation owner;
         public AnimationClip clip;
         public string name;
-        public float time, speed = 1, weight, normalizedSpeed = 1;
+        public float time, speed = 1;
         public bool enabled;
         public WrapMode wrapMode;
-        public int layer;
-        public AnimationBlendMode blendMode;
         public float length => clip.length;
-        public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -203,7 +143,6 @@ namespace UnityEngine
         public AnimationClip[] clips = new AnimationClip[0];
         public bool playAutomatically = true;
         public WrapMode wrapMode;
-        public bool animatePhysics;
         [NonSerialized] readonly List<AnimationState> states = new List<AnimationState>();
 
         AnimationState State(string name, bool create)
@@ -226,8 +165,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { AllStates(); return states.ToArray().GetEnumerator(); }
         public int GetClipCount() { AllStates(); return states.Count; }
         public AnimationClip GetClip(string name) => State(name, true).clip;
-        public void AddClip(AnimationClip c, string newName) { var s = State(newName, true); s.clip = c; }
-        public void RemoveClip(string name) => states.RemoveAll(s => s.name == name);
 
         public bool isPlaying => states.Exists(s => s.enabled);
         public bool IsPlaying(string name) { var s = State(name, false); return s != null && s.enabled; }
@@ -238,19 +175,15 @@ namespace UnityEngine
         {
             var st = State(name, true);
             foreach (var s in states) if (s != st) { s.enabled = false; s.time = 0; }
-            st.enabled = true; st.weight = 1;
+            st.enabled = true;
             if (st.time >= st.length && st.speed > 0) st.time = 0;
             return true;
         }
         public void CrossFade(string name) => Play(name);
         public void CrossFade(string name, float fadeLength) => Play(name);
-        public void CrossFade(string name, float fadeLength, PlayMode mode) => Play(name);
-        public AnimationState PlayQueued(string name) { Play(name); return State(name, true); }
+        public void Sample() { }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0; } }
         public void Stop(string name) { var s = State(name, false); if (s != null) { s.enabled = false; s.time = 0; } }
-        public void Rewind() { foreach (var s in states) s.time = 0; }
-        public void Rewind(string name) { var s = State(name, false); if (s != null) s.time = 0; }
-        public void Sample() { }
 
         void Start() { if (playAutomatically && clip != null) Play(); }
 
@@ -267,113 +200,53 @@ namespace UnityEngine
         }
     }
 
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-    }
-
+    // Kept as the serialized field it is; nothing evaluates it.
     [Serializable]
-    public class AnimationCurve
-    {
-        public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public int length => keys.Length;
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
-        // Piecewise linear between the keys.
-        public float Evaluate(float t)
-        {
-            if (keys == null || keys.Length == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time)
-                {
-                    var a = keys[i - 1]; var b = keys[i];
-                    return b.time > a.time ? a.value + (b.value - a.value) * (t - a.time) / (b.time - a.time) : b.value;
-                }
-            return keys[keys.Length - 1].value;
-        }
-    }
-
-    public class AudioListener : Behaviour { public static float volume = 1; public static bool pause; }
+    public class AnimationCurve { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1, pitch = 1, time;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, mute;
         [NonSerialized] float endsAt = -1;
         public bool isPlaying => endsAt >= 0 && (loop || Time.time < endsAt);
         public void Play() { endsAt = Time.time + (clip != null ? clip.length / Math.Max(0.01f, Math.Abs(pitch)) : 0); }
         public void Play(ulong delay) => Play();
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { endsAt = -1; }
         public void Pause() { endsAt = -1; }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool loop, playOnAwake = true;
-        public float duration = 1, startDelay, startSpeed, startSize = 1, startLifetime = 1;
-        public Color startColor = Color.white;
-        [NonSerialized] bool playing, paused;
+        [NonSerialized] bool playing;
         public bool isPlaying => playing;
-        public bool isStopped => !playing && !paused;
-        public bool isPaused => paused;
-        public int particleCount => 0;
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
-            playing = true; paused = false;
+            playing = true;
             if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Play(false);
         }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren)
         {
-            playing = false; paused = false;
+            playing = false;
             if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Stop(false);
         }
-        public void Pause() { paused = playing; playing = false; }
-        public void Clear() { }
-        public void Simulate(float t) { }
-        public bool IsAlive() => playing;
     }
-
-    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
 
     public static class Gizmos
     {
         public static Color color = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
     // Immediate-mode GUI: nothing is drawn and no button is ever pressed.
     public sealed class GUILayoutOption { internal GUILayoutOption() { } }
-    public class GUIStyle { public int fontSize; public GUIStyle() { } public GUIStyle(GUIStyle other) { } }
-    public class GUIContent { public string text; public GUIContent(string text) { this.text = text; } }
     public static class GUILayout
     {
         public static GUILayoutOption Width(float w) => new GUILayoutOption();
         public static GUILayoutOption Height(float h) => new GUILayoutOption();
         public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-    }
-    public static class GUI
-    {
-        public static Color color = Color.white;
-        public static int depth;
-        public static bool Button(Rect r, string text) => false;
-        public static void Label(Rect r, string text) { }
     }
 }

@@ -92,7 +92,6 @@ namespace UnityEngine
                 {
                     WaitKind.NextFrame => Time.frameCount > c.frame,
                     WaitKind.Seconds => Time.frameCount > c.frame && Time.time >= c.resumeAt,
-                    WaitKind.RealSeconds => Time.frameCount > c.frame && Time.realtimeSinceStartup >= c.resumeAt,
                     WaitKind.Poll => c.ready(),
                     _ => false
                 };
@@ -179,7 +178,6 @@ namespace UnityEngine
 
         // ---------------- tree and lifecycle ----------------
         internal static void AddRoot(GameObject g) { if (!roots.Contains(g)) roots.Add(g); }
-        internal static int RootIndex(GameObject g) => roots.IndexOf(g);
         public static List<GameObject> Roots() => roots.FindAll(r => !r.destroyed);
 
         internal static Component AddComponent(GameObject go, Type type)
@@ -455,7 +453,7 @@ namespace UnityEngine
         }
 
         // ---------------- coroutines ----------------
-        internal enum WaitKind { NextFrame, Seconds, RealSeconds, EndOfFrame, Child, Poll }
+        internal enum WaitKind { NextFrame, Seconds, EndOfFrame, Child, Poll }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
@@ -489,7 +487,6 @@ namespace UnityEngine
             switch (y)
             {
                 case WaitForSeconds w: c.kind = WaitKind.Seconds; c.resumeAt = Time.time + w.seconds; break;
-                case WaitForSecondsRealtime w: c.kind = WaitKind.RealSeconds; c.resumeAt = Time.realtimeSinceStartup + w.seconds; break;
                 case WaitForEndOfFrame _: c.kind = WaitKind.EndOfFrame; break;
                 case Coroutine child: WaitFor(c, child); break;
                 case CustomYieldInstruction cy: c.kind = WaitKind.Poll; c.ready = () => !cy.keepWaiting; break;
@@ -541,7 +538,7 @@ namespace UnityEngine
         {
             var g = new GameObject(src.name, false)
             {
-                activeSelfField = src.activeSelfField, layer = src.layer, tag = src.tag, isStatic = src.isStatic
+                activeSelfField = src.activeSelfField, layer = src.layer, tag = src.tag
             };
             var st = src.transform;
             g.transform.localPosition = st.localPosition; g.transform.localRotation = st.localRotation; g.transform.localScale = st.localScale;

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
     {
@@ -104,7 +103,6 @@ namespace UnityEngine
         public Collider collider => GetComponent<Collider>();
         public Animation animation => GetComponent<Animation>();
         public AudioSource audio => GetComponent<AudioSource>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
     }
 
     public class Behaviour : Component
@@ -121,7 +119,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine, null);
@@ -133,7 +130,6 @@ namespace UnityEngine
             var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return EngineLoop.StartCoroutine(this, routine, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.routine == routine);
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, c => c.methodName == methodName);
@@ -157,7 +153,6 @@ namespace UnityEngine
 
         public int layer;
         public string tag = "Untagged";
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -180,11 +175,6 @@ namespace UnityEngine
         public bool activeInHierarchy => activeSelfField && !destroyed && (trans.parentT == null || trans.parentT.go.activeInHierarchy);
         [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
         public void SetActive(bool value) => EngineLoop.SetActive(this, value);
-        [Obsolete] public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform c in trans) c.go.SetActiveRecursively(state);
-            SetActive(state);
-        }
         public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -272,20 +262,5 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => EngineLoop.Find(name);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var r in EngineLoop.Roots()) r.Walk(false, g => { if (g.tag == tag) l.Add(g); });
-            return l.ToArray();
-        }
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var g = new GameObject(type.ToString());
-            g.AddComponent<MeshRenderer>();
-            g.AddComponent<BoxCollider>();
-            return g;
-        }
     }
 }

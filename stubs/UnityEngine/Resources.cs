@@ -1,8 +1,8 @@
 // Stand-in for Unity's Resources and its assets. Resources.Load(path) reads EngineLoop.ResourcesRoot/<path>.*:
 //   .prefab       a view: a JSON GameObject tree (format: BRIEF.md 'Views'), built once as an asset (no messages)
 //   .txt .xml .json .bytes .csv   a TextAsset
-//   art and sound (any other file, or none when the caller asks for a Texture, Sprite, AudioClip, ...):
-//                 a blank placeholder named after the path.
+//   sound (.mp3 .wav .ogg, or none when the caller asks for an AudioClip or AnimationClip):
+//                 a blank placeholder named after the path. The game loads no other art by itself.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,52 +31,13 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-        public static ScriptableObject CreateInstance(Type t) => (ScriptableObject)Activator.CreateInstance(t, true);
-    }
-
-    // Blank art and sound.
-    public class Texture : Object { public int width = 2, height = 2; public FilterMode filterMode; public TextureWrapMode wrapMode; }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
-        public void Apply() { }
-        public Color GetPixel(int x, int y) => Color.clear;
-        public void SetPixel(int x, int y, Color c) { }
-        public byte[] EncodeToPNG() => new byte[0];
-    }
-    public class Sprite : Object { public Texture2D texture; public Rect rect; }
-    public class Material : Object
-    {
-        public Shader shader; public Texture mainTexture; public Color color = Color.white; public int renderQueue = 3000;
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
-        public void SetColor(string prop, Color c) { color = c; }
-        public void SetTexture(string prop, Texture t) { mainTexture = t; }
-        public void SetFloat(string prop, float v) { }
-    }
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-    public class Font : Object { public Material material; public bool dynamic = true; }
-    public class Mesh : Object { public Vector3[] vertices = new Vector3[0]; public int[] triangles = new int[0]; public void Clear() { } }
-    public class AudioClip : Object { public float length = 1; public int samples, channels = 1, frequency = 44100; }
+    // Blank sound; an asset bundle that holds nothing.
+    public class AudioClip : Object { public float length = 1; }
     public class AssetBundle : Object
     {
         public Object mainAsset;
         public Object LoadAsset(string name) => null;
-        public T LoadAsset<T>(string name) where T : Object => null;
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
     public static class Resources
     {
@@ -110,18 +71,16 @@ namespace UnityEngine
                 string ext = Path.GetExtension(file).ToLowerInvariant();
                 if (ext == ".prefab") asset = View.Build(File.ReadAllText(file), path);
                 else if (Array.IndexOf(textExts, ext) >= 0) asset = new TextAsset(File.ReadAllBytes(file));
-                else if (type != typeof(Object) && !type.IsAbstract && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type != typeof(TextAsset))
-                    asset = Placeholder(type);
-                else asset = IsSound(ext) ? new AudioClip() : new Texture2D(2, 2);
+                else if (IsPlaceholderType(type)) asset = (Object)Activator.CreateInstance(type);
+                else if (IsSound(ext)) asset = new AudioClip();
             }
-            else if (IsPlaceholderType(type)) asset = Placeholder(type);
+            else if (IsPlaceholderType(type)) asset = (Object)Activator.CreateInstance(type);
             if (asset != null) asset.name = Path.GetFileName(path);
             return cache[key] = asset;
         }
 
         static bool IsSound(string ext) => ext == ".mp3" || ext == ".wav" || ext == ".ogg";
-        static bool IsPlaceholderType(Type t) => typeof(Texture).IsAssignableFrom(t) || t == typeof(Sprite) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Font) || t == typeof(Mesh) || t == typeof(AnimationClip);
-        static Object Placeholder(Type t) => t == typeof(Texture) || t == typeof(Texture2D) ? new Texture2D(2, 2) : t == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(t, true);
+        static bool IsPlaceholderType(Type t) => t == typeof(AudioClip) || t == typeof(AnimationClip);
 
         static string FindFile(string path, Type type)
         {
@@ -138,21 +97,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var l = new List<T>();
-            string dir = Path.Combine(EngineLoop.ResourcesRoot, path);
-            if (Directory.Exists(dir))
-                foreach (var f in Directory.GetFiles(dir))
-                    if (!f.EndsWith(".meta") && Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f))) is T t && !l.Contains(t)) l.Add(t);
-            return l.ToArray();
-        }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type), isDone = true };
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
     }
 
     /// <summary>Builds a view (BRIEF.md 'Views') into a GameObject tree outside the scene.</summary>
