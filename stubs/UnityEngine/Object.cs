@@ -99,7 +99,6 @@ namespace UnityEngine
 
         // Old shortcut properties some scripts still read.
         public Camera camera => GetComponent<Camera>();
-        public Renderer renderer => GetComponent<Renderer>();
         public Collider collider => GetComponent<Collider>();
         public Animation animation => GetComponent<Animation>();
         public AudioSource audio => GetComponent<AudioSource>();
@@ -119,7 +118,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
