@@ -80,6 +80,23 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
+    public void FirstLoadOfTheDaySetsTheTwoDailyReminders()
+    {
+        int before = LT.Zdk.LTLocalNotifications.scheduled.Count;
+
+        EngineLoop.LoadScene("Main");
+        for (int i = 0; i < 30 && LT.Zdk.LTLocalNotifications.scheduled.Count < before + 2; i++)
+            EngineLoop.Frame(0.1f);
+
+        List<LT.Zdk.LTLocalNotifications.Notification> set = LT.Zdk.LTLocalNotifications.scheduled.GetRange(before, LT.Zdk.LTLocalNotifications.scheduled.Count - before);
+        Assert.Equal(2, set.Count);
+        Assert.Equal(DateTime.Today.AddHours(12), set[0].time);
+        Assert.Equal(DateTime.Today.AddHours(20), set[1].time);
+        Assert.NotEqual(set[0].title, set[1].title);
+        Assert.Equal(new List<int> { set[0].id, set[1].id }, MarketNotifyManager.instance.pushFixedIDs);
+    }
+
+    [Fact]
     public void PageLogReachesAnalyticsWithKeyAndValue()
     {
         LogAnalyticsManager logs = new GameObject("Analytics").AddComponent<LogAnalyticsManager>();
