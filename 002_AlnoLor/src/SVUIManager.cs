@@ -36,7 +36,6 @@ public class SVUIManager : MonoBehaviour
     public Vector2 FullScreenDimensions = new Vector2(1280, 720);
 
     readonly List<GameObject> openDialogs = new List<GameObject>();
-    readonly Queue<KeyValuePair<SVDialog, Action<GameObject>>> queuedDialogs = new Queue<KeyValuePair<SVDialog, Action<GameObject>>>();
     readonly Dictionary<GameObject, GameObject> huds = new Dictionary<GameObject, GameObject>();
 
     public GameObject CurrentHud { get; private set; }
@@ -73,7 +72,7 @@ public class SVUIManager : MonoBehaviour
     {
         if (queue && AnyOpenDialogs())
         {
-            queuedDialogs.Enqueue(new KeyValuePair<SVDialog, Action<GameObject>>(dialogPrefab, onOpened));
+            DialogManager.Instance.PushDialog(dialogPrefab, onOpened);
             return;
         }
         GameObject dialog = OpenDialog(dialogPrefab);
@@ -96,9 +95,9 @@ public class SVUIManager : MonoBehaviour
         if (svDialog != null && svDialog.CloseDelegate != null) svDialog.CloseDelegate();
         dialog.SetActive(false);
         Destroy(dialog);
-        if (!AnyOpenDialogs() && queuedDialogs.Count > 0)
+        if (!AnyOpenDialogs() && DialogManager.Instance != null && DialogManager.Instance.AnyQueuedDialogs())
         {
-            KeyValuePair<SVDialog, Action<GameObject>> next = queuedDialogs.Dequeue();
+            KeyValuePair<SVDialog, Action<GameObject>> next = DialogManager.Instance.PopDialog();
             QueueOrOpenDialog(next.Key, false, next.Value);
         }
     }
@@ -110,7 +109,7 @@ public class SVUIManager : MonoBehaviour
 
     public void CloseAllDialogs(bool closeBackground = true)
     {
-        queuedDialogs.Clear();
+        if (DialogManager.Instance != null) DialogManager.Instance.ClearQueuedDialogs();
         foreach (GameObject dialog in openDialogs.ToArray())
         {
             CloseDialog(dialog, false, true);
