@@ -50,7 +50,7 @@ public class FamilyTests : IDisposable
     }
 
     [Fact]
-    public void FamilyCreatedAndASecondPlayerAppliesToIt()
+    public void FamilyCreatedASecondPlayerAppliesAndTheFamilyChats()
     {
         FamilyInfoMgr mgr = Singleton<FamilyInfoMgr>.Instance;
         mgr.mFamilyInfo = new FamilyInfo();
@@ -69,6 +69,12 @@ public class FamilyTests : IDisposable
         Assert.True(Pump(() => mgr.mFamilyInfo.familyNews.Count == 1));
         Assert.Equal("FamilyNewsApply|Bea", mgr.mFamilyInfo.familyNews[0]);
         lock (server.world) Assert.Equal(new[] { 2002ul }, server.families.Single().Applicants);
+
+        // The founder's family chat comes back to the family's members.
+        FamilyChatManager chat = new GameObject("FamilyChatManager").AddComponent<FamilyChatManager>();
+        new FmChatRequest(new ChatMsg { srcUserId = 2001, srcName = "Ann", msg = "welcome" }).Send();
+        Assert.True(Pump(() => chat.mFamilyChats.Count == 1));
+        Assert.Equal("welcome", chat.mFamilyChats[0].msg);
         other.Disconnect();
     }
 
@@ -77,10 +83,6 @@ public class FamilyTests : IDisposable
     {
         EngineLoop.LoadScene("Main");
         EngineLoop.Frame(0.02f);
-        if (LogAnalyticsManager.instance == null)
-        {
-            new GameObject("LogAnalyticsManager").AddComponent<LogAnalyticsManager>();
-        }
         CustomRequest.ip = server.HttpUrl;
         return Player(3001, "Ann");
     }
@@ -102,7 +104,7 @@ public class FamilyTests : IDisposable
     }
 
     [Fact]
-    public void FriendRequestAcceptedAndTheFriendListed()
+    public void FriendRequestAcceptedTheFriendListedThenDeleted()
     {
         CustomRequest ann = OpenMain();
         CustomRequest bea = Player(3002, "Bea");
@@ -128,17 +130,21 @@ public class FamilyTests : IDisposable
         FriendListContent list = GameObject.Find("Dialogs/friendPanel/Container/Pages/FriendList").GetComponent<FriendListContent>();
         Assert.Equal("Ann", list.itemList.Single().nameText.text);
         Assert.Equal("1|" + FriendSystemManager.frienCountLimit, list.friendCountText.text);
+
+        // From Ann's details Bea deletes her again, after confirming.
+        Tap("Dialogs/friendPanel/Container/Pages/FriendList/Scroll/Grid/FriendSystemCell(Clone)/Details");
+        Assert.Equal("3001", GameObject.Find("Dialogs/FriendDetails/Container/No").GetComponent<UILabel>().text);
+        Tap("Dialogs/FriendDetails/Container/Delete");
+        Tap("Dialogs/SVGenericMultifunctionDialog/Container/Button1");
+        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 0));
+        Assert.Empty(list.itemList);
+        lock (server.world) Assert.Empty(server.world.Get(3002).Friends);
     }
 
     [Fact]
     public void MarketRankingFetchedAndShownInOrder()
     {
         CustomRequest ann = OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // Ann's market reports its praise, as the market itself does; two other players with cloud
         // saves have more.
         long praise = SuperMarketMgr.Instance.mPrise;
@@ -198,11 +204,6 @@ public class FamilyTests : IDisposable
     public void RankRewardOfTheLastSeasonIsCollectedOnce()
     {
         OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // The server's notice: second place of the market level ranking (RankType 4).
         NotifyManager.Instance.Add(new FmMessage(0, 3001, FmMessage.MSG_TYPE_RANK, "4|2"));
         int coins = InventoryHelper.Currency.GetCount("coin");

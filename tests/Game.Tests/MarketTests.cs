@@ -35,7 +35,7 @@ public class MarketTests : IDisposable
     }
 
     /// <summary>A saved shelf holding count units of a good, as the save blob restores it.</summary>
-    static MarketShelfGoodData StockShelf(int shelfId, int kind, int goodId, int count)
+    static void StockShelf(int shelfId, int kind, int goodId, int count)
     {
         MarketShelfData shelf = new MarketShelfData(shelfId, kind);
         shelf.cur_goodId = goodId;
@@ -43,7 +43,6 @@ public class MarketTests : IDisposable
         SuperMarketMgr.Instance.shelfDatas.Add(shelf);
         MarketShelfGoodData goods = new MarketShelfGoodData { id = goodId, shelfId = shelfId, authorize = true, totalNum = count, remainNum = count };
         SuperMarketMgr.Instance.shelfGoodsDatas.Add(goods);
-        return goods;
     }
 
     static void Run(float seconds, Func<bool> until = null)
@@ -52,6 +51,16 @@ public class MarketTests : IDisposable
         {
             EngineLoop.Frame(0.1f);
             if (until != null && until()) return;
+        }
+    }
+
+    /// <summary>Frames that also give the server stand-in's answers time to arrive.</summary>
+    static void RunReal(float seconds, Func<bool> until)
+    {
+        for (float t = 0; t < seconds && !until(); t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            System.Threading.Thread.Sleep(10);
         }
     }
 
@@ -212,5 +221,60 @@ public class MarketTests : IDisposable
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);
         Assert.False(shelf.CanUpGrade());
+    }
+
+    [Fact]
+    public void AHouseMakesPraiseThatItsBubbleCollects()
+    {
+        GameServer.Server server = GameServer.Server.Start();
+        CustomRequest.ip = server.HttpUrl;
+        try
+        {
+            HouseOutput();
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    void HouseOutput()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => MarketHousesManager.Instance != null && MarketHousesManager.Instance.GetMarketHouses()[0].HouseData != null);
+        MarketHouseControl house = MarketHousesManager.Instance.GetMarketHouses()[0];
+        house.HouseData.level = 1;
+        house.HouseData.state = 1;
+        house.HouseData.produceStartTime = SVTime.ServerTimeUnix() - 2 * house.HouseData.CurHouseConf.ProduceTime - 1;
+        RunReal(10f, () => house.GetComponentInChildren<MarketHouseBubble>() != null);
+        MarketHouseBubble bubble = house.GetComponentInChildren<MarketHouseBubble>();
+        Assert.NotNull(bubble);
+        int prise = SuperMarketMgr.Instance.mPrise;
+
+        bubble.SendMessage("OnClick");
+        RunReal(10f, () => SuperMarketMgr.Instance.mPrise > prise);
+
+        Assert.Equal(prise + 2 * house.HouseData.CurHouseConf.haoping, SuperMarketMgr.Instance.mPrise);
+        Assert.False(house.bubbleReward);
+    }
+
+    [Fact]
+    public void AHiredRobotRestocksAnEmptyShelfFromTheStorehouse()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+        MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
+        Assert.True(StoreHouseManager.IsHaveStorage(cola));
+        Assert.Null(GameObject.FindObjectOfType(typeof(MarketNpcRobot)));
+
+        SuperMarketMgr.Instance.RobotEndTime = SVTime.CurrentUnix() + 86400;
+        MarketNotifications.RaiseBuyRobot();
+        Assert.NotNull(GameObject.FindObjectOfType(typeof(MarketNpcRobot)));
+        Run(30f, () => SuperMarketMgr.Instance.shelfDatas.Exists(v => v.cur_goodId == cola.id));
+
+        MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.cur_goodId == cola.id);
+        Assert.NotNull(shelf);
+        Assert.Equal(MarketShelfState.OnSell, shelf.state);
+        Assert.True(SuperMarketMgr.GetGoodData2ShelfData(cola.id, shelf.id).remainNum > 0);
     }
 }
