@@ -84,10 +84,16 @@ public class NetTests : IDisposable
     }
 
     // Game code joined: SocketManager logs in to the stand-in (gate login, then the game logic
-    // server's) and goes online.
+    // server's) and goes online; the world chat's history then replaces what ChatManager held.
     [Fact]
     public void SocketManagerConnectsAndLogsIn()
     {
+        Connector other = Login(new Connector(), 1002);
+        new ChatBroardcastRequest { groupId = "world", content = new ChatMsg { srcUserId = 1002, msg = "hiring" } }.Send(other);
+        Assert.True(Pump(() => { lock (server.world) return server.world.Chat("world").Count == 1; }));
+        ChatManager.Instance.ClearChatData();
+        ChatManager.Instance.AddWorldChat(new ChatMsg { msg = "old" });
+
         SocketManager.ESB_SERVER_ADDR = "127.0.0.1:" + server.SocketPort;
         SocketManager.ESB_SERVER_ADDR_ABROAD = SocketManager.ESB_SERVER_ADDR;
         var center = new GameObject("GameCenter");
@@ -105,6 +111,9 @@ public class NetTests : IDisposable
         Assert.Equal(SocketManager.CON_SUCCESS, result);
         Assert.True(SocketManager.Game_Enter_Server_Response);
         Assert.Equal("world", ChatManager.Instance.GroupId);
+        Assert.True(Pump(() => ChatManager.Instance.worldChats.Exists(m => m.msg == "hiring")));
+        Assert.Equal(new[] { "hiring" }, ChatManager.Instance.worldChats.ConvertAll(m => m.msg));
+        other.Disconnect();
     }
 
     // A CustomRequest call goes out over HTTP and its answer reaches the caller: player 1002 asks
