@@ -1,14 +1,13 @@
 using LTNet;
-using LTNet.NetMessages;
 using UnityEngine;
 
 namespace AlnoLor
 {
     /// <summary>
     /// Holds the game's socket link and hands its messages to the game each frame. Lives on the
-    /// main scene; each part of the game registers the responses it reads, by protocol and id.
+    /// main scene; it knows which response reads each message the server sends, by protocol and id.
     /// </summary>
-    public partial class NetworkManager : MonoBehaviour
+    public class NetworkManager : MonoBehaviour
     {
         // Message ids of the server's answers (the requests' own ids where one answers one).
         public const ushort CHAT_RESP = 0xcc;
@@ -39,19 +38,31 @@ namespace AlnoLor
                 return;
             }
             connector = new Connector();
+            // The gate's answer to LoginRequest: success moves SocketManager on to the game logic
+            // server's login.
+            connector.Messages.Register<LoginResponse>(NetProtocols.MESSAGE_PROTOCOL, NetProtocols.LOGIN_GAME_REQ, r =>
+            {
+                if (SocketManager.Instance != null)
+                {
+                    SocketManager.Instance.SetConnectResult(r.mResult == 0 ? SocketManager.CON_SUCCESS_LOGIN : SocketManager.CON_FAIL_LOGIN);
+                }
+            });
             byte p = NetProtocols.STATELESS_MESSAGE_PROTOCOL;
+            connector.Messages.Register<LiteResponse>(p, NetProtocols.GAME_NETLOGIC_REQ);
             connector.Messages.Register<ChatResponse>(p, CHAT_RESP);
             connector.Messages.Register<ChatBroardcastResponse>(p, CHAT_BROADCAST_RESP);
-            RegisterLogin(connector.Messages);
-            RegisterGame(connector.Messages);
-            RegisterWorldChat(connector.Messages);
-            RegisterFamily(connector.Messages);
+            connector.Messages.Register<WorldChatCacheMessageResponse>(p, WORLD_CHAT_CACHE_RESP);
+            connector.Messages.Register<FamilyChatResponse>(p, FAMILY_CHAT_RESP);
+            connector.Messages.Register<FamilyCreationResponse>(p, FAMILY_CREATION_RESP);
+            connector.Messages.Register<FamilyGetListResponse>(p, FAMILY_LIST_RESP);
+            connector.Messages.Register<FamilyHintResponse>(p, FAMILY_HINT_RESP);
+            connector.Messages.Register<FamilyInfoResponse>(p, FAMILY_INFO_RESP);
+            connector.Messages.Register<FamilyMemberInfoResponse>(p, FAMILY_MEMBER_RESP);
+            connector.Messages.Register<FamilyRedPackResponse>(p, FAMILY_REDPACK_RESP);
+            connector.Messages.Register<FamilyTaskResponse>(p, FAMILY_TASK_RESP);
+            connector.Messages.Register<MarketParkLotsResponse>(p, PARK_LOTS_RESP);
+            connector.Messages.Register<RankingResponse>(p, RANKING_RESP);
         }
-
-        static partial void RegisterLogin(MessageFactory messages);
-        static partial void RegisterGame(MessageFactory messages);
-        static partial void RegisterWorldChat(MessageFactory messages);
-        static partial void RegisterFamily(MessageFactory messages);
 
         private void Update()
         {
