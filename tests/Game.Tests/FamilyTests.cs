@@ -50,7 +50,7 @@ public class FamilyTests : IDisposable
     }
 
     [Fact]
-    public void FamilyCreatedAndASecondPlayerAppliesToIt()
+    public void FamilyCreatedASecondPlayerAppliesAndTheFamilyChats()
     {
         FamilyInfoMgr mgr = Singleton<FamilyInfoMgr>.Instance;
         mgr.mFamilyInfo = new FamilyInfo();
@@ -69,6 +69,12 @@ public class FamilyTests : IDisposable
         Assert.True(Pump(() => mgr.mFamilyInfo.familyNews.Count == 1));
         Assert.Equal("FamilyNewsApply|Bea", mgr.mFamilyInfo.familyNews[0]);
         lock (server.world) Assert.Equal(new[] { 2002ul }, server.families.Single().Applicants);
+
+        // The founder's family chat comes back to the family's members.
+        FamilyChatManager chat = new GameObject("FamilyChatManager").AddComponent<FamilyChatManager>();
+        new FmChatRequest(new ChatMsg { srcUserId = 2001, srcName = "Ann", msg = "welcome" }).Send();
+        Assert.True(Pump(() => chat.mFamilyChats.Count == 1));
+        Assert.Equal("welcome", chat.mFamilyChats[0].msg);
         other.Disconnect();
     }
 
@@ -77,10 +83,6 @@ public class FamilyTests : IDisposable
     {
         EngineLoop.LoadScene("Main");
         EngineLoop.Frame(0.02f);
-        if (LogAnalyticsManager.instance == null)
-        {
-            new GameObject("LogAnalyticsManager").AddComponent<LogAnalyticsManager>();
-        }
         CustomRequest.ip = server.HttpUrl;
         return Player(3001, "Ann");
     }
@@ -143,11 +145,6 @@ public class FamilyTests : IDisposable
     public void MarketRankingFetchedAndShownInOrder()
     {
         CustomRequest ann = OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // Ann's market reports its praise, as the market itself does; two other players with cloud
         // saves have more.
         long praise = SuperMarketMgr.Instance.mPrise;
@@ -207,11 +204,6 @@ public class FamilyTests : IDisposable
     public void RankRewardOfTheLastSeasonIsCollectedOnce()
     {
         OpenMain();
-        if (GameCenter.Instance == null)
-        {
-            new GameObject("GameCenter").AddComponent<GameCenter>();
-            EngineLoop.Frame(0.02f);
-        }
         // The server's notice: second place of the market level ranking (RankType 4).
         NotifyManager.Instance.Add(new FmMessage(0, 3001, FmMessage.MSG_TYPE_RANK, "4|2"));
         int coins = InventoryHelper.Currency.GetCount("coin");
