@@ -26,6 +26,8 @@ public class MarketTests : IDisposable
         mgr.mPauseTime = 0;
         MarketTools.NpcBuyerNumber_SelfMarket = 0;
         MarketHud.isVisitMode = false;
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
     }
 
     public void Dispose()
@@ -276,5 +278,36 @@ public class MarketTests : IDisposable
         Assert.NotNull(shelf);
         Assert.Equal(MarketShelfState.OnSell, shelf.state);
         Assert.True(SuperMarketMgr.GetGoodData2ShelfData(cola.id, shelf.id).remainNum > 0);
+    }
+
+    [Fact]
+    public void AShelfIsRestockedFromStorageAndANewGoodIsLicensedInTheRestockPanel()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+        SuperMarketMgr.Instance.mPrise = 10;
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        Assert.NotNull(MarketRestockPanel.Instance);
+
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola").SendMessage("OnClick");
+        MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1);
+        Assert.Equal(1001, shelf.cur_goodId);
+        Assert.Equal(MarketShelfState.OnSell, shelf.state);
+        Assert.Equal(10, SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum);
+        Assert.False(StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        InventoryHelper.Currency.Add("coin", juice.authorizeCoin - InventoryHelper.Currency.GetCount("coin") + 5, "test");
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)juice/btn_ShouQuan_juice").SendMessage("OnClick");
+
+        Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(SuperMarketMgr.Instance.isGoodsAuthorize(1002));
+        Assert.True(StoreHouseManager.IsHaveStorage(juice));
     }
 }
