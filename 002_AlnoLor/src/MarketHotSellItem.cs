@@ -125,6 +125,7 @@ public class MarketHotSellItem : MonoBehaviour {
             // The state is set before the bar animation, so the jinduGo check and ShelfState check
             // reject clicks during and after it.
             cur_shelf.shelfOffer.state = MarketShelfState.HotSell;
+            GotCurrentTime();
             jinduGo.SetActive(true);
             var scale = unHotsell.transform.localScale;
             // The label is shrunk to 60% and raised to y=5 while the bar fills; SetRemai restores

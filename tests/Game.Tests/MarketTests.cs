@@ -310,4 +310,28 @@ public class MarketTests : IDisposable
         Assert.True(SuperMarketMgr.Instance.isGoodsAuthorize(1002));
         Assert.True(StoreHouseManager.IsHaveStorage(juice));
     }
+
+    [Fact]
+    public void AHotSellRunsForTheShelfLevelsTimeAndCallsTheShoppersToIt()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && SuperMarket.Instance.buyersPool.Count > 0);
+        Run(0.5f);
+        StockShelf(2, 2, 2001, 10);
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/HotSell").SendMessage("OnClick");
+        MarketHotSellItem item = (MarketHotSellItem)GameObject.FindObjectOfType(typeof(MarketHotSellItem));
+        Assert.NotNull(item);
+
+        item.SendMessage("OnClick");
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        Assert.Equal(MarketShelfState.HotSell, shelf.ShelfState());
+        Assert.True(shelf.shelfOffer.hotSellEndTime > SVTime.CurrentUnix());
+        Assert.Contains(SuperMarket.Instance.buyersPool, b => b.targetShelf == shelf);
+
+        shelf.shelfOffer.hotSellEndTime = SVTime.CurrentUnix() - 1;
+        Assert.Equal(MarketShelfState.OnSell, shelf.ShelfState());
+    }
 }
