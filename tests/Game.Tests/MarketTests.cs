@@ -214,14 +214,22 @@ public class MarketTests : IDisposable
         MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
         int capacity = shelf.shelfConf.restockNum;
         InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
-        Assert.False(shelf.Upgrade());
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        const string confirm = "UI Root/Dialogs/MarketUpgradepanel/Confirm";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Upgrade").SendMessage("OnClick");
+        Run(0.1f);
+        GameObject.Find(confirm).SendMessage("OnClick");
         Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+        Assert.NotNull(GameObject.Find(confirm));
 
         InventoryHelper.Currency.Add("coin", 250, "test");
-        Assert.True(shelf.Upgrade());
+        GameObject.Find(confirm).SendMessage("OnClick");
+        Run(0.1f);
         Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);
+        Assert.Null(GameObject.Find(confirm));
         Assert.False(shelf.CanUpGrade());
     }
 
