@@ -107,6 +107,7 @@ namespace GameServer
             // The server was stopped while it answered: the answer is dropped.
             catch (ObjectDisposedException) { }
             catch (HttpListenerException) { }
+            catch (InvalidOperationException) { }
         }
 
         /// <summary>The query and the posted form, urlencoded or multipart.</summary>
