@@ -26,6 +26,8 @@ public class MarketTests : IDisposable
         mgr.mPauseTime = 0;
         MarketTools.NpcBuyerNumber_SelfMarket = 0;
         MarketHud.isVisitMode = false;
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
     }
 
     public void Dispose()
@@ -212,14 +214,22 @@ public class MarketTests : IDisposable
         MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
         int capacity = shelf.shelfConf.restockNum;
         InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
-        Assert.False(shelf.Upgrade());
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        const string confirm = "UI Root/Dialogs/MarketUpgradepanel/Confirm";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Upgrade").SendMessage("OnClick");
+        Run(0.1f);
+        GameObject.Find(confirm).SendMessage("OnClick");
         Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+        Assert.NotNull(GameObject.Find(confirm));
 
         InventoryHelper.Currency.Add("coin", 250, "test");
-        Assert.True(shelf.Upgrade());
+        GameObject.Find(confirm).SendMessage("OnClick");
+        Run(0.1f);
         Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);
+        Assert.Null(GameObject.Find(confirm));
         Assert.False(shelf.CanUpGrade());
     }
 
@@ -276,5 +286,60 @@ public class MarketTests : IDisposable
         Assert.NotNull(shelf);
         Assert.Equal(MarketShelfState.OnSell, shelf.state);
         Assert.True(SuperMarketMgr.GetGoodData2ShelfData(cola.id, shelf.id).remainNum > 0);
+    }
+
+    [Fact]
+    public void AShelfIsRestockedFromStorageAndANewGoodIsLicensedInTheRestockPanel()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+        SuperMarketMgr.Instance.mPrise = 10;
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        Assert.NotNull(MarketRestockPanel.Instance);
+
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola").SendMessage("OnClick");
+        MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1);
+        Assert.Equal(1001, shelf.cur_goodId);
+        Assert.Equal(MarketShelfState.OnSell, shelf.state);
+        Assert.Equal(10, SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum);
+        Assert.False(StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        InventoryHelper.Currency.Add("coin", juice.authorizeCoin - InventoryHelper.Currency.GetCount("coin") + 5, "test");
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)juice/btn_ShouQuan_juice").SendMessage("OnClick");
+
+        Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(SuperMarketMgr.Instance.isGoodsAuthorize(1002));
+        Assert.True(StoreHouseManager.IsHaveStorage(juice));
+    }
+
+    [Fact]
+    public void AHotSellRunsForTheShelfLevelsTimeAndCallsTheShoppersToIt()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && SuperMarket.Instance.buyersPool.Count > 0);
+        Run(0.5f);
+        StockShelf(2, 2, 2001, 10);
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/HotSell").SendMessage("OnClick");
+        MarketHotSellItem item = (MarketHotSellItem)GameObject.FindObjectOfType(typeof(MarketHotSellItem));
+        Assert.NotNull(item);
+
+        item.SendMessage("OnClick");
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        Assert.Equal(MarketShelfState.HotSell, shelf.ShelfState());
+        Assert.True(shelf.shelfOffer.hotSellEndTime > SVTime.CurrentUnix());
+        Assert.Contains(SuperMarket.Instance.buyersPool, b => b.targetShelf == shelf);
+
+        shelf.shelfOffer.hotSellEndTime = SVTime.CurrentUnix() - 1;
+        Assert.Equal(MarketShelfState.OnSell, shelf.ShelfState());
     }
 }
