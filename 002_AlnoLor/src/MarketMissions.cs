@@ -319,18 +319,18 @@ public class RandomMissionManager : MonoBehaviour, IUserBlobCallbacks2
         dailyMissionDatas.Clear();
         for (int i = 0; i < DailyCount; i++)
         {
-            RandomMission mission = GetRandommision();
-            if (mission == null) break;
-            dailyMissionDatas.Add(mission);
+            if (GetRandommision() == null) break;
         }
     }
 
-    /// <summary>A new mission of a type not on today's list; null when none is left.</summary>
+    /// <summary>Adds a new mission of a type not on today's list (DailyRandomMissin's replacement); null when none is left.</summary>
     public RandomMission GetRandommision()
     {
         List<RandomMission> free = pool.FindAll(p => !dailyMissionDatas.Exists(d => d.missionType == p.missionType));
         if (free.Count == 0) return null;
-        return free[UnityEngine.Random.Range(0, free.Count)].Copy();
+        RandomMission mission = free[UnityEngine.Random.Range(0, free.Count)].Copy();
+        dailyMissionDatas.Add(mission);
+        return mission;
     }
 
     public BlobSaveDictionary GetBlobDataToSave()
