@@ -36,9 +36,7 @@ public class WelfareDialog : MonoBehaviour
         }
 		Btn_Double.onClick += (go) =>
 		{
-            // Each click adds another payment handler that is never removed, so clicking again
-            // before paying can run BuyDouble more than once.
-            PaymentUnityManager.PaymentCallback += () =>
+            PaymentUnityManager.PaymentCallback = () =>
             {
                 BuyDouble();
             };
