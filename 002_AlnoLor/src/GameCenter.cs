@@ -167,6 +167,7 @@ public class GameCenter : MonoBehaviour
             status = null;
             initCallback("1");
             GMGSDK.OnGMGMissOrderEvent += MissionOrders;
+            SVEntityChunkManager.LoadAddedEntitiesComplete += MissionOrdersLogic;
             UpdateMonthValidateGP();
             
            
@@ -1511,6 +1512,7 @@ public class GameCenter : MonoBehaviour
     /// </summary>
     public void MissionOrdersLogic()
     {
+        SVEntityChunkManager.LoadAddedEntitiesComplete -= MissionOrdersLogic;
         string Missioinstr = MissionOrdersData;
         if (Missioinstr == String.Empty) return;
 

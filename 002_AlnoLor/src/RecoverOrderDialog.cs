@@ -9,4 +9,9 @@ public class RecoverOrderDialog : MonoBehaviour
     public UILabel title;
     public UILabel orderName;
     public UILabel orderAmount;
+
+    void OnClose()
+    {
+        SVUIManager.Instance.CloseDialog(gameObject, false);
+    }
 }

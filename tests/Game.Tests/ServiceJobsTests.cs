@@ -54,4 +54,20 @@ public class ServiceJobsTests : IDisposable
         Assert.True(Pump(() => Me.Memory != null));
         lock (server.world) Assert.Contains("\"prise\":77", Me.Memory.ToJsonString());
     }
+
+    [Fact]
+    public void AnUnfinishedCoinOrderIsGivenAtLoadAndShown()
+    {
+        // The store told of two paid 5000-coin packs (charge id 1) that the game never gave.
+        PlayerPrefs.SetString("Mission_Orders_Data", "{\"1\":\"2\"}");
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => GameObject.Find("Dialogs/RecoverOrderDialog") != null));
+
+        RecoverOrderDialog dialog = GameObject.Find("Dialogs/RecoverOrderDialog").GetComponent<RecoverOrderDialog>();
+        Assert.Equal("5000 Coin", dialog.orderName.text);
+        Assert.Equal("2", dialog.orderAmount.text);
+        Assert.True(InventoryHelper.Currency.GetCount("coin") >= 10000);
+        GameObject.Find("Dialogs/RecoverOrderDialog/Container/OK").SendMessage("OnClick");
+        Assert.False(dialog.gameObject.activeSelf);
+    }
 }
