@@ -68,6 +68,7 @@ namespace GameServer
     public class World
     {
         public const int FirstCarCount = 2;
+        public const int LotCount = 6;     // a market's parking lots, locked until bought
         public const string WorldGroup = "world";
 
         public readonly Dictionary<ulong, Player> Players = new Dictionary<ulong, Player>();
@@ -85,6 +86,7 @@ namespace GameServer
             if (!Players.TryGetValue(uid, out var p))
             {
                 p = new Player { Uid = uid };
+                for (int i = 1; i <= LotCount; i++) p.Lots[i] = new Lot { Id = i };
                 Players[uid] = p;
             }
             return p;

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the parking lots, friends' markets, helpers and building, through the game's own code
+// against the server stand-in.
+[Collection("engine")]
+public class ParkAndBuildJobsTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "park-tests-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer.Server server = GameServer.Server.Start();
+
+    public ParkAndBuildJobsTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        CustomRequest.ip = server.HttpUrl;
+        ParkSystemManager.Instance.SelfParks.Clear();
+        ParkSystemManager.Instance.SelfCars.Clear();
+        MarketHud.isVisitMode = false;
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(float seconds, Func<bool> until)
+    {
+        for (float t = 0; t < seconds && !until(); t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    static void Tap(GameObject go, string path)
+    {
+        go.transform.Find(path).gameObject.SendMessage("OnClick");
+    }
+
+    static MarketParkControl Lot(int id)
+    {
+        return MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().First(v => v.ParkId == id);
+    }
+
+    static void StartMarket()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(10f, () => MarketParksManager.Instance != null && MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().Length > 0);
+    }
+
+    [Fact]
+    public void J22_AnOwnLotIsUnlockedThenUpgradedForItsPrice()
+    {
+        StartMarket();
+        MarketParkControl lot = Lot(1);
+        Assert.True(lot.Lock.activeSelf);
+        InventoryHelper.Currency.Set("coin", 1200);
+
+        Tap(lot.gameObject, "Lock");
+        Tap(lot.GetComponentInChildren<MarketParkUnlockPanel>().gameObject, "Unlock");
+        Run(10f, () => ParkSystemManager.Instance.GetParkById(1).isUnlock);
+
+        Assert.True(lot.Idle.activeSelf);
+        Assert.Equal(700, InventoryHelper.Currency.GetCount("coin"));
+
+        Tap(lot.gameObject, "Idle");
+        MarketParkUpGradePanel upgrade = MarketParkUpGradePanel.Instance;
+        Tap(upgrade.gameObject, "BtnUpGrade");
+        Run(10f, () => ParkSystemManager.Instance.GetParkById(1).level == 2);
+
+        Assert.Equal(2, ParkSystemManager.Instance.GetParkById(1).level);
+        Assert.Equal(200, InventoryHelper.Currency.GetCount("coin"));
+        lock (server.world) Assert.Equal(2, server.world.Players.Values.Single().Lots[1].Level);
+    }
+}
