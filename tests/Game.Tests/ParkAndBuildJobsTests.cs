@@ -79,4 +79,41 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.Equal(200, InventoryHelper.Currency.GetCount("coin"));
         lock (server.world) Assert.Equal(2, server.world.Players.Values.Single().Lots[1].Level);
     }
+
+    static void Confirm()
+    {
+        SVGenericMultifunctionDialog dialog = GameObject.FindObjectOfType(typeof(SVGenericMultifunctionDialog)) as SVGenericMultifunctionDialog;
+        dialog.buttons[1].SendMessage("OnClick");
+    }
+
+    [Fact]
+    public void J23_ACarIsBoughtSoldAndTheGarageExpanded()
+    {
+        StartMarket();
+        InventoryHelper.Currency.Set("coin", 1500);
+        InventoryHelper.Currency.Set("key", 10);
+        MarketHud.Instance.OpenCarDialog();
+        EngineLoop.Frame(0.1f);
+        MarketCarsPanel panel = MarketCarsPanel.Instance;
+
+        Tap(panel.Grid.GetComponentInChildren<MarketCarItem>().gameObject, "Lock/Buy");
+        Confirm();
+        Run(10f, () => InventoryHelper.Currency.GetCount("coin") < 1500);
+        Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
+
+        Tap(panel.gameObject, "Tabs/Storage");
+        Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 1 && panel.Grid.transform.childCount == 1);
+        Assert.Equal("1/2", panel.lblCarNum.text);
+        Tap(panel.Grid.GetComponentInChildren<MarketCarItem>().gameObject, "Idle/Sell");
+        Confirm();
+        Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 0);
+        Assert.Equal(600, InventoryHelper.Currency.GetCount("coin"));
+
+        Tap(panel.gameObject, "Capacity/Expand");
+        Tap(GameObject.FindObjectOfType(typeof(MarketCarportExpandPanel)) is MarketCarportExpandPanel expand ? expand.gameObject : null, "Expand");
+        Run(10f, () => ParkSystemManager.Instance.CarCountLimit == 3);
+        Assert.Equal("0/3", panel.lblCarNum.text);
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("key"));
+        lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
+    }
 }
