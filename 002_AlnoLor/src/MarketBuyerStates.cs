@@ -222,7 +222,7 @@ public class BuyerPay : IBuyerState
     public BuyState state { get { return BuyState.BuyerPay; } }
     public bool StateChange(ICharacter character, float stateLast) { return canStateChange; }
 
-    public void Enter(ICharacter character)
+    public virtual void Enter(ICharacter character)
     {
         buyer = (MarketNpcBuyer)character;
         remain = MarketConst.CashierTime;
@@ -267,6 +267,13 @@ public class BuyerLeave : BuyerWalkState
 /// <summary>明星进店: the star walks in, then goes to buy.</summary>
 public class StarBuyerEnter : BuyerEnter
 {
+    public override void Enter(ICharacter character)
+    {
+        MarketStarNpcManager.CreateStarNpcFans();
+        MarketStarNpcManager.ResetFansTarget(Vector3.zero);
+        base.Enter(character);
+    }
+
     protected override IBuyerState NextState() { return new StarBuyerGotoBuy(); }
 }
 
@@ -276,9 +283,19 @@ public class StarBuyerGotoBuy : BuyerGotoBuy
     protected override IBuyerState NextState() { return new StarBuyerPay(); }
 }
 
-/// <summary>明星付款: the star pays at once at the counter, then leaves.</summary>
+/// <summary>明星付款: the star pays at the counter and gives its coins, heat and energy; the visit is a success.</summary>
 public class StarBuyerPay : BuyerPay
 {
+    public override void Enter(ICharacter character)
+    {
+        base.Enter(character);
+        MarketStarNpcBuyer star = (MarketStarNpcBuyer)character;
+        MarketStarNpcConf conf = star.getNpcConfig();
+        InventoryHelper.AddItem("currency", "coin", conf.addCoinValue, "StarNpc");
+        SuperMarketMgr.AddPrise(conf.addHeartValue, true);
+        if (SuperMarket.CanAddEnergy()) SuperMarketMgr.AddEnergy(conf.addEnergyValue, true);
+        star.SetTaskState(StarNpcTaskState.DoneSuccess);
+    }
 }
 
 /// <summary>粉丝到来: a fan follows its star at its offset.</summary>
@@ -298,7 +315,13 @@ public class StarNpcFanComming : IBuyerState
 
     public void Process(ICharacter character)
     {
-        if (fan.curStar == null) return;
+        if (fan.curStar == null)
+        {
+            // The star has gone: its fans go with it.
+            MarketStarNpcManager.instance.GetStarNpcs().Remove(fan);
+            fan.PushInPool();
+            return;
+        }
         fan.MoveTowards(fan.curStar.transform.position + fan.starOffset);
     }
 

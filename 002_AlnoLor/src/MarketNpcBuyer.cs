@@ -191,6 +191,8 @@ public class MarketNpcBuyer : MonoBehaviour, ICharacter
         targetShelf = null;
         if (stocked.Count == 0)
         {
+            // The star NPC walks to a shelf of its good's kind even when it is empty.
+            if (shelves != null && shelves.Count > 0) targetShelf = shelves[0];
             return;
         }
         int total = 0;

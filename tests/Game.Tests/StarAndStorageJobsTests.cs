@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class StarAndStorageJobsTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "star-tests-" + Guid.NewGuid().ToString("N"));
+
+    public StarAndStorageJobsTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.shelfDatas.Clear();
+        mgr.shelfGoodsDatas.Clear();
+        mgr.mPrise = 0;
+        mgr.mEnergy = 0;
+        MarketStarNpcManager.coolDown2Time = 0;
+        MarketStarNpcManager.NpcRecord.Clear();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
+    static void LoadMarket(int cola)
+    {
+        MarketShelfData shelf = new MarketShelfData(1, 1);
+        shelf.cur_goodId = 1001;
+        shelf.state = MarketShelfState.OnSell;
+        SuperMarketMgr.Instance.shelfDatas.Add(shelf);
+        SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 1, authorize = true, totalNum = cola, remainNum = cola });
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null && MarketStarNpcManager.instance != null);
+    }
+
+    [Fact]
+    public void AnUnlockedCelebrityVisitsWithFansBuysAndPays()
+    {
+        LoadMarket(10);
+        SuperMarketMgr.AddPrise(1000, true);
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Complete;
+        MarketStarNpcManager.instance.setNpcUnlock(1);
+        Run(3f, () => MarketStarNpcManager.instance.taskList.taskList.Count > 0);
+        MarketStarNpcTaskItem task = MarketStarNpcManager.instance.taskList.taskList[0];
+        Assert.Equal(StarNpcTaskState.Wait, task.TaskState);
+        task.leftSeconds = 0;
+        Run(1f, () => MarketStarNpcBuyer.instance != null);
+        Assert.NotNull(MarketStarNpcBuyer.instance);
+        Run(1f);
+        Assert.Equal(task.npcConfig.starFanCount, MarketStarNpcManager.instance.GetStarNpcs().Count);
+        int prise = SuperMarketMgr.Instance.mPrise;
+
+        Run(60f, () => task.TaskState == StarNpcTaskState.DoneSuccess);
+        Assert.Equal(StarNpcTaskState.DoneSuccess, task.TaskState);
+        Assert.True(SuperMarketMgr.Instance.mPrise >= prise + task.npcConfig.addHeartValue);
+        Run(60f, () => MarketStarNpcManager.coolDown2Time != 0);
+        Assert.True(MarketStarNpcBuyer.instance == null);
+        Assert.Empty(MarketStarNpcManager.instance.GetStarNpcs());
+        Assert.True(MarketStarNpcManager.isCoolingDown);
+    }
+}
