@@ -229,11 +229,12 @@ public enum ItemUseType
     IUT_Expand = 2
 }
 
-public enum GenderType
+/// <summary>The gender of a user icon row (UserIcons.xml @gender, an int): 0 boy, 1 girl, 2 both.</summary>
+public static class GenderType
 {
-    ALL,
-    MALE,
-    FEMALE
+    public const int MALE = 0;
+    public const int FEMALE = 1;
+    public const int ALL = 2;
 }
 
 namespace SvGame

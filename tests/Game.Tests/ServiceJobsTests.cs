@@ -70,4 +70,23 @@ public class ServiceJobsTests : IDisposable
         GameObject.Find("Dialogs/RecoverOrderDialog/Container/OK").SendMessage("OnClick");
         Assert.False(dialog.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void AChosenAvatarIsUsedAndSentToTheServer()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        GameObject panel = SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>("uiprefabfolder/MarketIconPanel"));
+        EngineLoop.Frame(0.02f);
+        MarketIconCell[] cells = panel.GetComponentsInChildren<MarketIconCell>();
+        Assert.Equal(2, cells.Length);
+
+        cells[1].SendMessage("OnClick");
+        Assert.Equal("Market avatar", panel.GetComponent<MarketIconPanel>().lblIconDesc.text);
+        GameObject.Find("Dialogs/MarketIconPanel/Container/Use").SendMessage("OnClick");
+
+        Assert.Equal(16, PlayerPrefs.GetInt("LtIconId", 14));
+        Assert.True(panel.GetComponent<MarketIconPanel>().iconCheck.activeSelf);
+        Assert.True(Pump(() => Me.Icon == 16));
+    }
 }
