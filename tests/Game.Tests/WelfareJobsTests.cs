@@ -16,6 +16,7 @@ public class WelfareJobsTests : IDisposable
         EngineLoop.Reset();
         EngineLoop.LoadScene("Main");
         Run(2f, () => SuperMarket.Instance != null);
+        Run(0.5f);
     }
 
     public void Dispose()
@@ -308,5 +309,42 @@ public class WelfareJobsTests : IDisposable
         Run(3f);
         Assert.True(first.AlreadyGet);
         Assert.Equal(keys + first.items[0].amount, Keys);
+    }
+
+    [Fact]
+    public void ALimitedGiftIsCountedAndPaidOutOnlyWhenPaid()
+    {
+        Gift gift = LimitGiftMgr.Instance.GetGiftById(1);
+        Assert.NotNull(gift);
+        GiftItem item = NewCell<GiftItem>("Gift");
+        item.Init(gift, item.titleLabel);
+        int coins = Coins;
+
+        item.OnBuyBtnClick();
+        Run(0.5f);
+        Assert.Equal(0, gift.GetBuyNum());
+        Assert.Equal(coins, Coins);
+        PhoneBilling.PayForTests = true;
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(1, gift.GetBuyNum());
+        Assert.Equal(coins + gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount, Coins);
+    }
+
+    [Fact]
+    public void ACurrencyPackGivesItsKeysOnlyWhenPaid()
+    {
+        StoreCurrency pack = IAPManager_New.Instance.StoreCurrencyList.Find(v => v.items.Exists(i => i.key == "key"));
+        WelfareStoreItem item = NewCell<WelfareStoreItem>("Pack");
+        item.SetData(pack);
+        int keys = Keys;
+
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(keys, Keys);
+        PhoneBilling.PayForTests = true;
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(keys + pack.items.Find(i => i.key == "key").amount, Keys);
     }
 }
