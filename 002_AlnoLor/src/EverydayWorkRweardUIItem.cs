@@ -237,9 +237,9 @@ public class EverydayWorkRweardUIItem : MonoBehaviour
 
                 LogAnalyticsManager.instance.SendTaskCompeleteLog(1043, 1043, key, coin);
                 MarketRewardsManager.Instance.ShowRewards(showReward.rewardItem, showReward.rewardCount, false);
+                EverydayWorkManager.instance.SetWrokRewardGet(showReward.id);
             }
-        // Marks the tier as claimed, refreshes this item, and saves the user data.
-        EverydayWorkManager.instance.SetWrokRewardGet(showReward.id);
+        // Refreshes this item and saves the user data.
         Init();
         SVGameManager.Instance.SaveUserBlob(true, false);
 

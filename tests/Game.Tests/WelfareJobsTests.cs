@@ -49,13 +49,15 @@ public class WelfareJobsTests : IDisposable
     }
 
     [Fact]
-    public void TheDailyWorkDialogPaysAReachedRewardOnce()
+    public void TheDailyWorkDialogPaysARewardOnceAndOnlyWhenReached()
     {
         new GameObject("Enter").AddComponent<EverydayWorkDialogEnter>().OnEverydayWork();
         EverydayWorkDialog dialog = Open<EverydayWorkDialog>();
+        EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
+        first.gameObject.SendMessage("OnClick");
+        Assert.False(EverydayWorkManager.instance.isWorkRewardGet(1));
         EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
         Run(0.3f);
-        EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
         int coins = Coins;
 
         first.gameObject.SendMessage("OnClick");
@@ -346,5 +348,19 @@ public class WelfareJobsTests : IDisposable
         item.OnBuyBtnClick();
         Run(3f);
         Assert.Equal(keys + pack.items.Find(i => i.key == "key").amount, Keys);
+    }
+
+    [Fact]
+    public void TheVideoGiftGivesNothingWhenThePhoneShowsNoAd()
+    {
+        int keys = Keys;
+        int videos = SuperMarketMgr.Instance.VideoNum;
+
+        SuperMarket.Instance.SendMessage("OnVideoGift");
+        Run(3f);
+
+        Assert.Equal(keys, Keys);
+        Assert.Equal(videos, SuperMarketMgr.Instance.VideoNum);
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FreeVideoDialog)));
     }
 }
