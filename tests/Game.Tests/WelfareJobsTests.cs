@@ -151,7 +151,7 @@ public class WelfareJobsTests : IDisposable
     }
 
     [Fact]
-    public void EpicTasksGivePointsOnceAndALevelRewardIsClaimedOnce()
+    public void EpicTasksGivePointsOnceAndTheirBoxAndALevelRewardOpenOnce()
     {
         SeasonRunning(() =>
         {
@@ -174,6 +174,14 @@ public class WelfareJobsTests : IDisposable
             row.SendMessage("OnFinish");
             row.SendMessage("OnFinish");
             Assert.Equal(points + stock.point, epic.EpicPoint);
+
+            EpicTaskBox box = NewCell<EpicTaskBox>("DailyBox");
+            box.Setup(epic.GetTaskPointBox(1));
+            int boxCoins = Coins;
+            box.SendMessage("OnOpen");
+            box.SendMessage("OnOpen");
+            Run(3f);
+            Assert.Equal(boxCoins + 200, Coins);
 
             EpicAwardItem level1 = NewAward("Level1");
             level1.Setup("coin", 100, 1);
