@@ -82,11 +82,24 @@ public class MarketHud : MonoBehaviour
     void OnEnable()
     {
         MarketNotifications.MarketPopularityChange += OnEnergyChange;
+        MarketNotifications.MarketLevelUp += OnMarketLevelUp;
     }
 
     void OnDisable()
     {
         MarketNotifications.MarketPopularityChange -= OnEnergyChange;
+        MarketNotifications.MarketLevelUp -= OnMarketLevelUp;
+    }
+
+    /// <summary>扩建: the expansion is paid; the market of the next level replaces this one.</summary>
+    void OnMarketLevelUp(MarketLevel level)
+    {
+        MarketLevel next = level + 1;
+        if (isVisitMode || Resources.Load<SVDialog>(MarketPrefabPath + next.ToString()) == null) return;
+        if (cur_Market != null) Destroy(cur_Market.gameObject);
+        cur_Market = null;
+        OpenSuperMarket(next);
+        Init();
     }
 
     void OnEnergyChange(int energy)

@@ -342,4 +342,21 @@ public class MarketTests : IDisposable
         shelf.shelfOffer.hotSellEndTime = SVTime.CurrentUnix() - 1;
         Assert.Equal(MarketShelfState.OnSell, shelf.ShelfState());
     }
+
+    [Fact]
+    public void AnExpansionReplacesTheMarketWithTheNextLevel()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Assert.Equal(MarketLevel.Market_LV_1, SuperMarket.Instance.marketLevel);
+
+        MarketNotifications.RaiseMarketLevelUp(SuperMarket.Instance.marketLevel);
+        Run(2f);
+
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarket.Instance.marketLevel);
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarketMgr.Instance.mMarketLevel);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_1"));
+        Assert.Equal(1001, SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1).shelfOffer.cur_goodId);
+    }
 }
