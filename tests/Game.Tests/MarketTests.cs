@@ -14,6 +14,7 @@ public class MarketTests : IDisposable
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.mMarketLevel = MarketLevel.Market_LV_1;
         mgr.shelfDatas.Clear();
         mgr.shelfGoodsDatas.Clear();
         mgr.soldUnitDatas.Clear();
