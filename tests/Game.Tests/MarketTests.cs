@@ -360,4 +360,24 @@ public class MarketTests : IDisposable
         Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_1"));
         Assert.Equal(1001, SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1).shelfOffer.cur_goodId);
     }
+
+    [Fact]
+    public void SalesMadeWhileInTheBackgroundArePaidOnResume()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.Instance.mTodayIncome = 0;
+        int left = SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+
+        EngineLoop.Pause(true);
+        Assert.True(SuperMarketMgr.Instance.mPauseTime > 0);
+        SuperMarketMgr.Instance.mPauseTime -= 3600;
+        EngineLoop.Pause(false);
+
+        Assert.Equal(0, SuperMarketMgr.Instance.mPauseTime);
+        int sold = left - SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+        Assert.True(sold > 0);
+        Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * MarketConfManager.instance.GetGoodDataById(1001).sellPrice);
+    }
 }
