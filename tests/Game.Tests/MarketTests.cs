@@ -14,6 +14,7 @@ public class MarketTests : IDisposable
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.mMarketLevel = MarketLevel.Market_LV_1;
         mgr.shelfDatas.Clear();
         mgr.shelfGoodsDatas.Clear();
         mgr.soldUnitDatas.Clear();
@@ -341,5 +342,42 @@ public class MarketTests : IDisposable
 
         shelf.shelfOffer.hotSellEndTime = SVTime.CurrentUnix() - 1;
         Assert.Equal(MarketShelfState.OnSell, shelf.ShelfState());
+    }
+
+    [Fact]
+    public void AnExpansionReplacesTheMarketWithTheNextLevel()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Assert.Equal(MarketLevel.Market_LV_1, SuperMarket.Instance.marketLevel);
+
+        MarketNotifications.RaiseMarketLevelUp(SuperMarket.Instance.marketLevel);
+        Run(2f);
+
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarket.Instance.marketLevel);
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarketMgr.Instance.mMarketLevel);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_1"));
+        Assert.Equal(1001, SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1).shelfOffer.cur_goodId);
+    }
+
+    [Fact]
+    public void SalesMadeWhileInTheBackgroundArePaidOnResume()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.Instance.mTodayIncome = 0;
+        int left = SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+
+        EngineLoop.Pause(true);
+        Assert.True(SuperMarketMgr.Instance.mPauseTime > 0);
+        SuperMarketMgr.Instance.mPauseTime -= 3600;
+        EngineLoop.Pause(false);
+
+        Assert.Equal(0, SuperMarketMgr.Instance.mPauseTime);
+        int sold = left - SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+        Assert.True(sold > 0);
+        Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * MarketConfManager.instance.GetGoodDataById(1001).sellPrice);
     }
 }
