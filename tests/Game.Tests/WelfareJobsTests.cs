@@ -16,6 +16,7 @@ public class WelfareJobsTests : IDisposable
         EngineLoop.Reset();
         EngineLoop.LoadScene("Main");
         Run(2f, () => SuperMarket.Instance != null);
+        Run(0.5f);
     }
 
     public void Dispose()
@@ -48,13 +49,15 @@ public class WelfareJobsTests : IDisposable
     }
 
     [Fact]
-    public void TheDailyWorkDialogPaysAReachedRewardOnce()
+    public void TheDailyWorkDialogPaysARewardOnceAndOnlyWhenReached()
     {
         new GameObject("Enter").AddComponent<EverydayWorkDialogEnter>().OnEverydayWork();
         EverydayWorkDialog dialog = Open<EverydayWorkDialog>();
+        EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
+        first.gameObject.SendMessage("OnClick");
+        Assert.False(EverydayWorkManager.instance.isWorkRewardGet(1));
         EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
         Run(0.3f);
-        EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
         int coins = Coins;
 
         first.gameObject.SendMessage("OnClick");
@@ -148,7 +151,7 @@ public class WelfareJobsTests : IDisposable
     }
 
     [Fact]
-    public void EpicTasksGivePointsOnceAndALevelRewardIsClaimedOnce()
+    public void EpicTasksGivePointsOnceAndTheirBoxAndALevelRewardOpenOnce()
     {
         SeasonRunning(() =>
         {
@@ -171,6 +174,14 @@ public class WelfareJobsTests : IDisposable
             row.SendMessage("OnFinish");
             row.SendMessage("OnFinish");
             Assert.Equal(points + stock.point, epic.EpicPoint);
+
+            EpicTaskBox box = NewCell<EpicTaskBox>("DailyBox");
+            box.Setup(epic.GetTaskPointBox(1));
+            int boxCoins = Coins;
+            box.SendMessage("OnOpen");
+            box.SendMessage("OnOpen");
+            Run(3f);
+            Assert.Equal(boxCoins + 200, Coins);
 
             EpicAwardItem level1 = NewAward("Level1");
             level1.Setup("coin", 100, 1);
@@ -308,5 +319,56 @@ public class WelfareJobsTests : IDisposable
         Run(3f);
         Assert.True(first.AlreadyGet);
         Assert.Equal(keys + first.items[0].amount, Keys);
+    }
+
+    [Fact]
+    public void ALimitedGiftIsCountedAndPaidOutOnlyWhenPaid()
+    {
+        Gift gift = LimitGiftMgr.Instance.GetGiftById(1);
+        Assert.NotNull(gift);
+        GiftItem item = NewCell<GiftItem>("Gift");
+        item.Init(gift, item.titleLabel);
+        int coins = Coins;
+
+        item.OnBuyBtnClick();
+        Run(0.5f);
+        Assert.Equal(0, gift.GetBuyNum());
+        Assert.Equal(coins, Coins);
+        PhoneBilling.PayForTests = true;
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(1, gift.GetBuyNum());
+        Assert.Equal(coins + gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount, Coins);
+    }
+
+    [Fact]
+    public void ACurrencyPackGivesItsKeysOnlyWhenPaid()
+    {
+        StoreCurrency pack = IAPManager_New.Instance.StoreCurrencyList.Find(v => v.items.Exists(i => i.key == "key"));
+        WelfareStoreItem item = NewCell<WelfareStoreItem>("Pack");
+        item.SetData(pack);
+        int keys = Keys;
+
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(keys, Keys);
+        PhoneBilling.PayForTests = true;
+        item.OnBuyBtnClick();
+        Run(3f);
+        Assert.Equal(keys + pack.items.Find(i => i.key == "key").amount, Keys);
+    }
+
+    [Fact]
+    public void TheVideoGiftGivesNothingWhenThePhoneShowsNoAd()
+    {
+        int keys = Keys;
+        int videos = SuperMarketMgr.Instance.VideoNum;
+
+        SuperMarket.Instance.SendMessage("OnVideoGift");
+        Run(3f);
+
+        Assert.Equal(keys, Keys);
+        Assert.Equal(videos, SuperMarketMgr.Instance.VideoNum);
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(FreeVideoDialog)));
     }
 }
