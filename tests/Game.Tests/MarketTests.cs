@@ -171,6 +171,8 @@ public class MarketTests : IDisposable
     [Fact]
     public void DailyWorkPointsUnlockARewardThatIsClaimedOnce()
     {
+        EverydayWorkManager.instance.taskData.tasksDone.Clear();
+        EverydayWorkManager.instance.taskData.tasksRwdGet.Clear();
         EngineLoop.LoadScene("Main");
         // The login task counts once the game has loaded (SocialNet).
         Run(1f, () => EverydayWorkManager.instance != null && EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏) == 1);

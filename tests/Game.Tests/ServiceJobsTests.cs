@@ -89,4 +89,23 @@ public class ServiceJobsTests : IDisposable
         Assert.True(panel.GetComponent<MarketIconPanel>().iconCheck.activeSelf);
         Assert.True(Pump(() => Me.Icon == 16));
     }
+
+    [Fact]
+    public void TheHudMailButtonShowsNoUnreadMailAndACdKeyTheSdkCannotCheckGivesNothing()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        MailBoxBtnOnUI mail = GameObject.Find("UI Root/HUD/MarketHud/MailBox").GetComponent<MailBoxBtnOnUI>();
+        Assert.Equal("0", mail.AlertCountText.text);
+        Assert.False(mail.Alert.activeSelf);
+        mail.SendMessage("OnClick");
+
+        int coins = InventoryHelper.Currency.GetCount("coin");
+        bool? exchanged = null;
+        GameCenter.Instance.ExchangeCDkeyCallback = ok => exchanged = ok;
+        GameCenter.Instance.ExchangeCDKey("GIFT-2026");
+        Assert.False(exchanged);
+        Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(0, EngineLoop.ErrorCount);
+    }
 }

@@ -51,6 +51,9 @@ public class WelfareJobsTests : IDisposable
     [Fact]
     public void TheDailyWorkDialogPaysARewardOnceAndOnlyWhenReached()
     {
+        // The load counted the login task (SocialNet); the day starts over.
+        EverydayWorkManager.instance.taskData.tasksDone.Clear();
+        EverydayWorkManager.instance.taskData.tasksRwdGet.Clear();
         new GameObject("Enter").AddComponent<EverydayWorkDialogEnter>().OnEverydayWork();
         EverydayWorkDialog dialog = Open<EverydayWorkDialog>();
         EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
