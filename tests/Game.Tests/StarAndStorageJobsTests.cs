@@ -73,4 +73,44 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Empty(MarketStarNpcManager.instance.GetStarNpcs());
         Assert.True(MarketStarNpcManager.isCoolingDown);
     }
+
+    static GameObject OpenStarPanel()
+    {
+        LoadMarket(10);
+        SuperMarketMgr.AddPrise(1000, true);
+        GameObject.Find("StarNpc").SendMessage("OnClick");
+        Run(0.3f);
+        return GameObject.Find("MarketStarNpcPanel");
+    }
+
+    [Fact]
+    public void ACelebrityIsUnlockedThenUpgradedFromItsPanelCell()
+    {
+        GameObject panel = OpenStarPanel();
+        Assert.NotNull(panel);
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", 1500, "test");
+        MarketStarNpcConf conf = MarketConfManager.instance.marketStarNpcs[1];
+
+        GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
+        Assert.True(MarketStarNpcManager.instance.isNpcUnlocked(1));
+        Assert.Equal(1000, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(GameObject.Find("Cell(Clone)/Upgrade").activeSelf);
+
+        GameObject.Find("Cell(Clone)/Upgrade").SendMessage("OnClick");
+        Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(conf.upgradeGiveXpConfig[0], MarketStarNpcManager.instance.getNpcXp(1));
+    }
+
+    [Fact]
+    public void UnlockingACelebrityWithoutTheCoinsChangesNothing()
+    {
+        OpenStarPanel();
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", 499, "test");
+
+        GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
+        Assert.False(MarketStarNpcManager.instance.isNpcUnlocked(1));
+        Assert.Equal(499, InventoryHelper.Currency.GetCount("coin"));
+    }
 }
