@@ -20,6 +20,8 @@ public class StarAndStorageJobsTests : IDisposable
         mgr.mEnergy = 0;
         MarketStarNpcManager.coolDown2Time = 0;
         MarketStarNpcManager.NpcRecord.Clear();
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
     }
 
     public void Dispose()
@@ -112,5 +114,48 @@ public class StarAndStorageJobsTests : IDisposable
         GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
         Assert.False(MarketStarNpcManager.instance.isNpcUnlocked(1));
         Assert.Equal(499, InventoryHelper.Currency.GetCount("coin"));
+    }
+
+    static StoreHouseManager.StockProgress OpenStockOrder()
+    {
+        LoadMarket(10);
+        StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        Run(0.3f);
+        return StoreHouseManager.StoreHouseStockList[0];
+    }
+
+    [Fact]
+    public void KeysSpeedUpAStockOrderToItsEnd()
+    {
+        StoreHouseManager.StockProgress order = OpenStockOrder();
+        InventoryHelper.Currency.Add("key", 100, "test");
+        int keys = InventoryHelper.Currency.GetCount("key");
+        StoreHousePanelCell_Stock cell = GameObject.FindObjectOfType<StoreHousePanelCell_Stock>();
+        int cost = int.Parse(cell.SpUpText.text);
+        Assert.True(cost > 0);
+
+        cell.transform.Find("haveItem/anniu").SendMessage("OnClick");
+        GameObject.FindObjectOfType<SVGenericMultifunctionDialog>().buttons[1].SendMessage("OnClick");
+        Assert.Equal(keys - cost, InventoryHelper.Currency.GetCount("key"));
+        Assert.True(order.StockEndLeftSec <= 0);
+        Run(0.5f);
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
+    }
+
+    [Fact]
+    public void WithoutKeysOrAnAdShownAStockOrderKeepsItsTime()
+    {
+        StoreHouseManager.StockProgress order = OpenStockOrder();
+        InventoryHelper.Currency.Remove("key", InventoryHelper.Currency.GetCount("key"));
+        long end = order.StockEndDateTime;
+        StoreHousePanelCell_Stock cell = GameObject.FindObjectOfType<StoreHousePanelCell_Stock>();
+
+        cell.transform.Find("haveItem/anniu").SendMessage("OnClick");
+        GameObject.FindObjectOfType<SVGenericMultifunctionDialog>().buttons[1].SendMessage("OnClick");
+        cell.transform.Find("haveItem/Video").SendMessage("OnClick");
+        Run(0.5f);
+        Assert.Equal(end, order.StockEndDateTime);
+        Assert.Single(StoreHouseManager.StoreHouseStockList);
     }
 }
