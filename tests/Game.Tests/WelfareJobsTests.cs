@@ -51,6 +51,8 @@ public class WelfareJobsTests : IDisposable
     [Fact]
     public void TheDailyWorkDialogPaysARewardOnceAndOnlyWhenReached()
     {
+        // The login task counted as the game loaded; start from no points so the reward isn't reached.
+        EverydayWorkManager.instance.taskData.tasksDone.Clear();
         new GameObject("Enter").AddComponent<EverydayWorkDialogEnter>().OnEverydayWork();
         EverydayWorkDialog dialog = Open<EverydayWorkDialog>();
         EverydayWorkRweardUIItem first = Array.Find(dialog.GetComponentsInChildren<EverydayWorkRweardUIItem>(), v => v.rewardId == 1);
