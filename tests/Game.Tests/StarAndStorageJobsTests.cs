@@ -20,6 +20,8 @@ public class StarAndStorageJobsTests : IDisposable
         mgr.mEnergy = 0;
         MarketStarNpcManager.coolDown2Time = 0;
         MarketStarNpcManager.NpcRecord.Clear();
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
     }
 
     public void Dispose()
@@ -72,5 +74,88 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(MarketStarNpcBuyer.instance == null);
         Assert.Empty(MarketStarNpcManager.instance.GetStarNpcs());
         Assert.True(MarketStarNpcManager.isCoolingDown);
+    }
+
+    static GameObject OpenStarPanel()
+    {
+        LoadMarket(10);
+        SuperMarketMgr.AddPrise(1000, true);
+        GameObject.Find("StarNpc").SendMessage("OnClick");
+        Run(0.3f);
+        return GameObject.Find("MarketStarNpcPanel");
+    }
+
+    [Fact]
+    public void ACelebrityIsUnlockedThenUpgradedFromItsPanelCell()
+    {
+        GameObject panel = OpenStarPanel();
+        Assert.NotNull(panel);
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", 1500, "test");
+        MarketStarNpcConf conf = MarketConfManager.instance.marketStarNpcs[1];
+
+        GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
+        Assert.True(MarketStarNpcManager.instance.isNpcUnlocked(1));
+        Assert.Equal(1000, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(GameObject.Find("Cell(Clone)/Upgrade").activeSelf);
+
+        GameObject.Find("Cell(Clone)/Upgrade").SendMessage("OnClick");
+        Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(conf.upgradeGiveXpConfig[0], MarketStarNpcManager.instance.getNpcXp(1));
+    }
+
+    [Fact]
+    public void UnlockingACelebrityWithoutTheCoinsChangesNothing()
+    {
+        OpenStarPanel();
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", 499, "test");
+
+        GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
+        Assert.False(MarketStarNpcManager.instance.isNpcUnlocked(1));
+        Assert.Equal(499, InventoryHelper.Currency.GetCount("coin"));
+    }
+
+    static StoreHouseManager.StockProgress OpenStockOrder()
+    {
+        LoadMarket(10);
+        StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        Run(0.3f);
+        return StoreHouseManager.StoreHouseStockList[0];
+    }
+
+    [Fact]
+    public void KeysSpeedUpAStockOrderToItsEnd()
+    {
+        StoreHouseManager.StockProgress order = OpenStockOrder();
+        InventoryHelper.Currency.Add("key", 100, "test");
+        int keys = InventoryHelper.Currency.GetCount("key");
+        StoreHousePanelCell_Stock cell = GameObject.FindObjectOfType<StoreHousePanelCell_Stock>();
+        int cost = int.Parse(cell.SpUpText.text);
+        Assert.True(cost > 0);
+
+        cell.transform.Find("haveItem/anniu").SendMessage("OnClick");
+        GameObject.FindObjectOfType<SVGenericMultifunctionDialog>().buttons[1].SendMessage("OnClick");
+        Assert.Equal(keys - cost, InventoryHelper.Currency.GetCount("key"));
+        Assert.True(order.StockEndLeftSec <= 0);
+        Run(0.5f);
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
+    }
+
+    [Fact]
+    public void WithoutKeysOrAnAdShownAStockOrderKeepsItsTime()
+    {
+        StoreHouseManager.StockProgress order = OpenStockOrder();
+        InventoryHelper.Currency.Remove("key", InventoryHelper.Currency.GetCount("key"));
+        long end = order.StockEndDateTime;
+        StoreHousePanelCell_Stock cell = GameObject.FindObjectOfType<StoreHousePanelCell_Stock>();
+
+        cell.transform.Find("haveItem/anniu").SendMessage("OnClick");
+        GameObject.FindObjectOfType<SVGenericMultifunctionDialog>().buttons[1].SendMessage("OnClick");
+        cell.transform.Find("haveItem/Video").SendMessage("OnClick");
+        Run(0.5f);
+        Assert.Equal(end, order.StockEndDateTime);
+        Assert.Single(StoreHouseManager.StoreHouseStockList);
     }
 }
