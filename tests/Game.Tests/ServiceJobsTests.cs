@@ -108,4 +108,36 @@ public class ServiceJobsTests : IDisposable
         Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
         Assert.Equal(0, EngineLoop.ErrorCount);
     }
+
+    [Fact]
+    public void AMailsOwnEarnButtonGivesItsAwardAndRemovesIt()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        lock (server.world) Me.Mails.Add(new GameServer.Mail { Id = "m7", Title = "work|Cy|", Coin = 120, CreateTime = GameServer.World.Now() });
+        int coins = InventoryHelper.Currency.GetCount("coin");
+
+        FriendSystemManager.OpendFriendDialog();
+        GameObject.Find("Dialogs/friendPanel/Container/Tabs/Messages").SendMessage("OnClick");
+        SystemMsgContent mailbox = SystemMsgContent.instance;
+        Assert.True(Pump(() => mailbox.gridDic.Count == 1));
+        mailbox.gridDic["m7"].GetComponent<SystemMsgCell>().listener.gameObject.SendMessage("OnClick");
+
+        Assert.True(Pump(() => mailbox.gridDic.Count == 0));
+        Assert.Equal(coins + 120, InventoryHelper.Currency.GetCount("coin"));
+        lock (server.world) Assert.Empty(Me.Mails);
+    }
+
+    [Fact]
+    public void EveryProductTheLoadedConfigSellsHasAChargeIdOfItsOwnInThePayTable()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => MarketGiftManager.Instance.MarketGiftList.Count > 0 && WelfareGiftManager.Instance.AwardItemsList.Count > 0));
+        List<int> ids = IAPManager_New.Instance.StoreCurrencyList.Select(v => v.payid)
+            .Concat(MarketGiftManager.Instance.MarketGiftList.Select(v => v.payId))
+            .Concat(WelfareGiftManager.Instance.AwardItemsList.Select(v => v.PayId)).ToList();
+
+        Assert.Equal(ids.Count, ids.Distinct().Count());
+        Assert.All(ids, id => Assert.NotNull(U3DPayConfig.GetPayItem(id)));
+    }
 }
