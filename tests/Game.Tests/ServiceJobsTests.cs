@@ -140,4 +140,40 @@ public class ServiceJobsTests : IDisposable
         Assert.Equal(ids.Count, ids.Distinct().Count());
         Assert.All(ids, id => Assert.NotNull(U3DPayConfig.GetPayItem(id)));
     }
+
+    [Fact]
+    public void AStockOrderRunningWhenTheGameIsLeftSetsAReminderForItsEnd()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => SuperMarket.Instance != null && MarketNotifyManager.instance.pushFixedIDs.Count == 2));
+        StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
+        StoreHouseManager.StockProgress order = StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
+        int before = LT.Zdk.LTLocalNotifications.scheduled.Count;
+
+        MarketNotifyManager.instance.PushNotifyMsg();
+
+        LT.Zdk.LTLocalNotifications.Notification set = LT.Zdk.LTLocalNotifications.scheduled.Last();
+        Assert.Equal(before + 1, LT.Zdk.LTLocalNotifications.scheduled.Count);
+        Assert.Equal("Stock arrived", set.title);
+        Assert.Contains(order.GetGoods().NameForCureentLanguage(), set.message);
+        Assert.InRange((set.time - DateTime.Now).TotalSeconds, (int)order.StockEndLeftSec - 2, order.StockEndLeftSec + 1);
+        Assert.Equal(new List<int> { set.id }, MarketNotifyManager.instance.pushConditionIDs);
+    }
+
+    [Fact]
+    public void TheHudCountsTodaysIncomeUpAsSalesComeIn()
+    {
+        SuperMarketMgr.Instance.mTodayIncome = 300;
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        UILabel label = GameObject.Find("UI Root/HUD/MarketHud/TodayIncome/Label").GetComponent<UILabel>();
+        // The first start of the game begins the day at 0.
+        Assert.Equal(0, SuperMarketMgr.Instance.mTodayIncome);
+
+        SuperMarketMgr.AddIncome(40);
+        EngineLoop.Frame(0.5f);
+        Assert.InRange(int.Parse(label.text), 1, 39);
+        EngineLoop.Frame(0.6f);
+        Assert.Equal("40", label.text);
+    }
 }
