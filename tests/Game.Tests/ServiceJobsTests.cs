@@ -176,4 +176,22 @@ public class ServiceJobsTests : IDisposable
         EngineLoop.Frame(0.6f);
         Assert.Equal("40", label.text);
     }
+
+    [Fact]
+    public void TheIntroShoppersWalkTheirPathsOneAfterAnother()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        GameObject intro = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("uiprefabfolder/CGShowDialog"));
+        EngineLoop.Frame(0.02f);
+        CGShowNpc[] npcs = intro.transform.Find("Npcs").GetComponentsInChildren<CGShowNpc>();
+        Assert.Equal(10, npcs.Length);
+        Assert.Equal(new[] { "Door", "T1" }, npcs[6].path.Select(t => t.name));
+        Assert.Equal(40, npcs[6].transform.localPosition.y);
+
+        for (int i = 0; i < 10; i++) EngineLoop.Frame(0.02f);
+        // The first has set off along x; the last waits its turn (3.6 s) at its start.
+        Assert.InRange(npcs[0].transform.localPosition.x, 1, 100);
+        Assert.Equal(0, npcs[9].transform.localPosition.x);
+    }
 }
