@@ -194,4 +194,38 @@ public class ServiceJobsTests : IDisposable
         Assert.InRange(npcs[0].transform.localPosition.x, 1, 100);
         Assert.Equal(0, npcs[9].transform.localPosition.x);
     }
+
+    static ChildrenWidgetsSizeCalculate Item(Transform parent, string name, float height)
+    {
+        GameObject item = new GameObject(name);
+        item.transform.parent = parent;
+        GameObject art = new GameObject("Art");
+        art.transform.parent = item.transform;
+        art.transform.localScale = new Vector3(100, height, 1);
+        art.AddComponent<UIWidget>();
+        return item.AddComponent<ChildrenWidgetsSizeCalculate>();
+    }
+
+    [Fact]
+    public void AVerticalListStacksItsItemsFirstOnTopAndItsBackgroundWrapsThem()
+    {
+        GameObject list = new GameObject("List");
+        NGUIWidgetsVerticalLayout layout = list.AddComponent<NGUIWidgetsVerticalLayout>();
+        layout.VerticalSpace = 10;
+        ChildrenWidgetsSizeCalculate top = Item(list.transform, "Top", 40), bottom = Item(list.transform, "Bottom", 20);
+        ChildrenWidgetsSizeCalculate content = list.AddComponent<ChildrenWidgetsSizeCalculate>();
+        UIWidget bg = new GameObject("Bg").AddComponent<UIWidget>();
+        NGUIWidgetsBackgroundWrap wrap = new GameObject("Wrap").AddComponent<NGUIWidgetsBackgroundWrap>();
+        wrap.ContentItem = content;
+        wrap.widgetToAdjust = bg;
+        wrap.padding = new Vector2(20, 10);
+        wrap.ContinuousUpdate = true;
+        EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
+
+        Assert.Equal(new Vector3(50, 10, 0), bottom.transform.localPosition);
+        Assert.Equal(new Vector3(50, 50, 0), top.transform.localPosition);
+        Assert.Equal(new Vector3(120, 80, 1), bg.transform.localScale);
+        Assert.Equal(new Vector3(50, 35, 0), bg.transform.localPosition);
+    }
 }
