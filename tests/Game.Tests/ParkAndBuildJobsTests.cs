@@ -20,7 +20,12 @@ public class ParkAndBuildJobsTests : IDisposable
         CustomRequest.ip = server.HttpUrl;
         ParkSystemManager.Instance.SelfParks.Clear();
         ParkSystemManager.Instance.SelfCars.Clear();
+        ParkSystemManager.Instance.CarCountLimit = 0;
+        ParkSystemManager.Instance.FriendParks.Clear();
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
         MarketHud.isVisitMode = false;
+        MarketHud.AtHome = true;
     }
 
     public void Dispose()
@@ -35,7 +40,7 @@ public class ParkAndBuildJobsTests : IDisposable
         for (float t = 0; t < seconds && !until(); t += 0.1f)
         {
             EngineLoop.Frame(0.1f);
-            System.Threading.Thread.Sleep(10);
+            System.Threading.Thread.Sleep(40);
         }
     }
 
@@ -51,6 +56,9 @@ public class ParkAndBuildJobsTests : IDisposable
 
     static void StartMarket()
     {
+        MarketParksManager.Instance = null;
+        MarketHud.Instance = null;
+        VisiteHudDialog.instance = null;
         EngineLoop.LoadScene("Main");
         Run(10f, () => MarketParksManager.Instance != null && MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().Length > 0);
     }
@@ -95,6 +103,10 @@ public class ParkAndBuildJobsTests : IDisposable
         MarketHud.Instance.OpenCarDialog();
         EngineLoop.Frame(0.1f);
         MarketCarsPanel panel = MarketCarsPanel.Instance;
+        Tap(panel.gameObject, "Tabs/Storage");
+        Run(10f, () => panel.lblCarNum.text == "0/2");
+        Tap(panel.gameObject, "Tabs/Store");
+        EngineLoop.Frame(0.1f);
 
         Tap(panel.Grid.GetComponentInChildren<MarketCarItem>().gameObject, "Lock/Buy");
         Confirm();
@@ -115,5 +127,44 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.Equal("0/3", panel.lblCarNum.text);
         Assert.Equal(0, InventoryHelper.Currency.GetCount("key"));
         lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
+    }
+
+    /// <summary>A friend plays first on a phone of its own and saves a stocked market to the server; gives its uid.</summary>
+    ulong FriendSavesAMarket()
+    {
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        Directory.CreateDirectory(EngineLoop.PersistentDataPath);
+        StartMarket();
+        Run(1f, () => false);   // the saved game is loaded on the second frame; a save before that is skipped
+        SuperMarketMgr.Instance.shelfDatas.Add(new MarketShelfData(9, 1) { cur_goodId = 1001, state = MarketShelfState.OnSell });
+        SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
+        ulong uid = GameCenter.Instance.joyId;
+        SVGameManager.Instance.SaveUserBlob(true);
+        Run(10f, () => { lock (server.world) return server.world.Find(uid)?.Memory != null; });
+        lock (server.world) Assert.NotNull(server.world.Find(uid)?.Memory);
+        EngineLoop.Reset();
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        EngineLoop.PersistentDataPath = dir;
+        return uid;
+    }
+
+    [Fact]
+    public void J29_AFriendsMarketIsVisitedAndLeft()
+    {
+        ulong friend = FriendSavesAMarket();
+        StartMarket();
+        Assert.NotEqual(friend, GameCenter.Instance.joyId);
+
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Run(10f, () => MarketHud.Instance.friend_Market != null && VisiteHudDialog.instance != null);
+
+        Assert.True(MarketHud.isVisitMode);
+        Assert.NotNull(MarketHud.Instance.friend_Market);
+        Assert.Equal(1001, SuperMarketMgr.Instance.someoneShelfGoodsDatas[0].id);
+        Tap(VisiteHudDialog.instance.gameObject, "Home");
+        Run(1f, () => false);
+        Assert.False(MarketHud.isVisitMode);
+        Assert.Null(MarketHud.Instance.friend_Market);
     }
 }
