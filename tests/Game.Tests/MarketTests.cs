@@ -14,6 +14,7 @@ public class MarketTests : IDisposable
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.mMarketLevel = MarketLevel.Market_LV_1;
         mgr.shelfDatas.Clear();
         mgr.shelfGoodsDatas.Clear();
         mgr.soldUnitDatas.Clear();
@@ -26,6 +27,8 @@ public class MarketTests : IDisposable
         mgr.mPauseTime = 0;
         MarketTools.NpcBuyerNumber_SelfMarket = 0;
         MarketHud.isVisitMode = false;
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
     }
 
     public void Dispose()
@@ -169,16 +172,16 @@ public class MarketTests : IDisposable
     public void DailyWorkPointsUnlockARewardThatIsClaimedOnce()
     {
         EngineLoop.LoadScene("Main");
-        Run(1f, () => EverydayWorkConfigManager.instance != null && EverydayWorkConfigManager.instance.workConfig != null);
+        // The login task counts once the game has loaded (SocialNet).
+        Run(1f, () => EverydayWorkManager.instance != null && EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏) == 1);
         EverydayWorkManager work = EverydayWorkManager.instance;
         int points = work.getPoint();
 
         work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.超市上货);
         work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
-        work.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
 
         Assert.Equal(1, work.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
-        Assert.Equal(points + 30, work.getPoint());
+        Assert.Equal(points + 10, work.getPoint());
         Assert.True(work.isCanRewardGet());
         work.SetWrokRewardGet(1);
         Assert.True(work.isWorkRewardGet(1));
@@ -212,14 +215,22 @@ public class MarketTests : IDisposable
         MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
         int capacity = shelf.shelfConf.restockNum;
         InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
-        Assert.False(shelf.Upgrade());
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        const string confirm = "UI Root/Dialogs/MarketUpgradepanel/Confirm";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Upgrade").SendMessage("OnClick");
+        Run(0.1f);
+        GameObject.Find(confirm).SendMessage("OnClick");
         Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+        Assert.NotNull(GameObject.Find(confirm));
 
         InventoryHelper.Currency.Add("coin", 250, "test");
-        Assert.True(shelf.Upgrade());
+        GameObject.Find(confirm).SendMessage("OnClick");
+        Run(0.1f);
         Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);
+        Assert.Null(GameObject.Find(confirm));
         Assert.False(shelf.CanUpGrade());
     }
 
@@ -276,5 +287,97 @@ public class MarketTests : IDisposable
         Assert.NotNull(shelf);
         Assert.Equal(MarketShelfState.OnSell, shelf.state);
         Assert.True(SuperMarketMgr.GetGoodData2ShelfData(cola.id, shelf.id).remainNum > 0);
+    }
+
+    [Fact]
+    public void AShelfIsRestockedFromStorageAndANewGoodIsLicensedInTheRestockPanel()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+        SuperMarketMgr.Instance.mPrise = 10;
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        Assert.NotNull(MarketRestockPanel.Instance);
+
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola").SendMessage("OnClick");
+        MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1);
+        Assert.Equal(1001, shelf.cur_goodId);
+        Assert.Equal(MarketShelfState.OnSell, shelf.state);
+        Assert.Equal(10, SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum);
+        Assert.False(StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
+        Run(0.2f);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        InventoryHelper.Currency.Add("coin", juice.authorizeCoin - InventoryHelper.Currency.GetCount("coin") + 5, "test");
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)juice/btn_ShouQuan_juice").SendMessage("OnClick");
+
+        Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
+        Assert.True(SuperMarketMgr.Instance.isGoodsAuthorize(1002));
+        Assert.True(StoreHouseManager.IsHaveStorage(juice));
+    }
+
+    [Fact]
+    public void AHotSellRunsForTheShelfLevelsTimeAndCallsTheShoppersToIt()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null && SuperMarket.Instance.buyersPool.Count > 0);
+        Run(0.5f);
+        StockShelf(2, 2, 2001, 10);
+        const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        GameObject.Find(shelfPath).SendMessage("OnClick");
+        GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/HotSell").SendMessage("OnClick");
+        MarketHotSellItem item = (MarketHotSellItem)GameObject.FindObjectOfType(typeof(MarketHotSellItem));
+        Assert.NotNull(item);
+
+        item.SendMessage("OnClick");
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        Assert.Equal(MarketShelfState.HotSell, shelf.ShelfState());
+        Assert.True(shelf.shelfOffer.hotSellEndTime > SVTime.CurrentUnix());
+        Assert.Contains(SuperMarket.Instance.buyersPool, b => b.targetShelf == shelf);
+
+        shelf.shelfOffer.hotSellEndTime = SVTime.CurrentUnix() - 1;
+        Assert.Equal(MarketShelfState.OnSell, shelf.ShelfState());
+    }
+
+    [Fact]
+    public void AnExpansionReplacesTheMarketWithTheNextLevel()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Assert.Equal(MarketLevel.Market_LV_1, SuperMarket.Instance.marketLevel);
+
+        MarketNotifications.RaiseMarketLevelUp(SuperMarket.Instance.marketLevel);
+        Run(2f);
+
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarket.Instance.marketLevel);
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarketMgr.Instance.mMarketLevel);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_1"));
+        Assert.Equal(1001, SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1).shelfOffer.cur_goodId);
+    }
+
+    [Fact]
+    public void SalesMadeWhileInTheBackgroundArePaidOnResume()
+    {
+        StockShelf(1, 1, 1001, 10);
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.Instance.mTodayIncome = 0;
+        int left = SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+
+        EngineLoop.Pause(true);
+        Assert.True(SuperMarketMgr.Instance.mPauseTime > 0);
+        SuperMarketMgr.Instance.mPauseTime -= 3600;
+        EngineLoop.Pause(false);
+
+        Assert.Equal(0, SuperMarketMgr.Instance.mPauseTime);
+        int sold = left - SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+        Assert.True(sold > 0);
+        Assert.True(SuperMarketMgr.Instance.mTodayIncome >= sold * MarketConfManager.instance.GetGoodDataById(1001).sellPrice);
     }
 }
