@@ -158,4 +158,31 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal(end, order.StockEndDateTime);
         Assert.Single(StoreHouseManager.StoreHouseStockList);
     }
+
+    [Fact]
+    public void StoredUnitsAreBrowsedAndSomeDiscarded()
+    {
+        LoadMarket(10);
+        Run(1f, () => StoreHouseManager.StoreHouseStorageList.Count > 0);
+        StoreHouseManager.StoreHouseGoods cola = StoreHouseManager.StoreHouseStorageList.Find(v => v.GoodsId == 1001);
+        int units = cola.GoodsCount;
+        int total = StoreHouseManager.TotalItemCount;
+        StoreHouseManager.ShowStoreHousePanel();
+        Run(0.3f);
+        Assert.Equal(total + "/" + StoreHouseManager.GetStorageCountForLevel(), GameObject.Find("StorageCount").GetComponent<UILabel>().text);
+        GameObject.Find("Storage").SendMessage("OnClick");
+        Run(0.3f);
+        StoreHousePanelCell_Storage cell = Array.Find(GameObject.FindObjectsOfType<StoreHousePanelCell_Storage>(), c => c.m_param == cola);
+        Assert.Equal("(" + units + ")", cell.CountText.text);
+
+        cell.transform.Find("Discard").SendMessage("OnClick");
+        StoreHouseCountSelector selector = StoreHouseStockPanel.instance.CountSelector;
+        Assert.True(selector.gameObject.activeSelf);
+        selector.transform.Find("Desc").SendMessage("OnClick");
+        selector.transform.Find("Confirm").SendMessage("OnClick");
+        Assert.Equal(1, cola.GoodsCount);
+        Assert.Equal(total - units + 1, StoreHouseManager.TotalItemCount);
+        Assert.Equal("(1)", cell.CountText.text);
+        Assert.False(selector.gameObject.activeSelf);
+    }
 }
