@@ -185,4 +185,59 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal("(1)", cell.CountText.text);
         Assert.False(selector.gameObject.activeSelf);
     }
+
+    /// <summary>The storehouse as a new player's: first warehouse level, one stock slot.</summary>
+    static void ResetStorehouse()
+    {
+        GameObject.FindObjectOfType<StoreHouseManager>().RestoreFromBlobData(new System.Collections.Generic.Dictionary<string, object>());
+    }
+
+    static void SetCoins(int coins)
+    {
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", coins, "test");
+    }
+
+    [Fact]
+    public void TheWarehouseAndTheStockSlotsAreExpandedForTheirPrice()
+    {
+        LoadMarket(10);
+        ResetStorehouse();
+        int level = StoreHouseManager.storageLevel;
+        int slots = StoreHouseManager.StockUnlockCount;
+        StoreHouseManager.StorageConfig price = StoreHouseManager.GetStorageConfigForLevel();
+        StoreHouseManager.StockSlotConfig slotPrice = MarketConfManager.instance.marketStockSlotConfig.Find(v => v.index == slots);
+        SetCoins(price.unlockCount + slotPrice.unlockCount);
+        StoreHouseManager.ShowStoreHouseExpandPanel();
+        Run(0.3f);
+        Assert.Equal(price.unlockCount.ToString(), GameObject.Find("Expand/Count").GetComponent<UILabel>().text);
+
+        GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Assert.Equal(level + 1, StoreHouseManager.storageLevel);
+        Assert.True(StoreHouseManager.GetStorageCountForLevel() > price.storage);
+        Assert.Equal(slotPrice.unlockCount, InventoryHelper.Currency.GetCount("coin"));
+
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        Run(0.3f);
+        GameObject.Find("AddSlot").SendMessage("OnClick");
+        Assert.Equal(slots + 1, StoreHouseManager.StockUnlockCount);
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(slots + 1, GameObject.FindObjectOfType<GridItemCreator_StoreHouseStock>().itemList.Count);
+        ResetStorehouse();
+    }
+
+    [Fact]
+    public void WithoutTheCoinsTheWarehouseIsNotExpanded()
+    {
+        LoadMarket(10);
+        ResetStorehouse();
+        int level = StoreHouseManager.storageLevel;
+        SetCoins(StoreHouseManager.GetStorageConfigForLevel().unlockCount - 1);
+        StoreHouseManager.ShowStoreHouseExpandPanel();
+        Run(0.3f);
+
+        GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Assert.Equal(level, StoreHouseManager.storageLevel);
+        Assert.Equal(StoreHouseManager.GetStorageConfigForLevel().unlockCount - 1, InventoryHelper.Currency.GetCount("coin"));
+    }
 }
