@@ -139,6 +139,8 @@ public class MarketHud : MonoBehaviour
         SuperMarket market = go.GetComponent<SuperMarket>();
         if (isVisitMode) friend_Market = market;
         else cur_Market = market;
+        // The market takes the player's gestures (pan, pinch) while it is open.
+        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
     }
 
     /// <summary>Back home from a friend's market.</summary>

@@ -240,4 +240,26 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal(level, StoreHouseManager.storageLevel);
         Assert.Equal(StoreHouseManager.GetStorageConfigForLevel().unlockCount - 1, InventoryHelper.Currency.GetCount("coin"));
     }
+
+    [Fact]
+    public void TheMarketIsZoomedByAPinchAndPannedByADrag()
+    {
+        LoadMarket(10);
+        Camera hud = SVUIManager.Instance.HudCamera;
+        SVTouchManager.Instance.SendGesture(new SVPinchEvent { Phase = GesturePhase.Update, CurrentDistance = 200, DistanceDelta = -40 });
+        Run(0.5f);
+        float size = hud.orthographicSize;
+        Assert.True(size > 1.1f);
+
+        Transform market = SuperMarket.Instance.transform;
+        Vector3 before = market.localPosition;
+        GameObject bg = GameObject.FindObjectOfType<MarketDragBg>().gameObject;
+        SVTouchManager.Instance.SendGesture(new SVDragEvent { Phase = GesturePhase.Start });
+        UICamera.currentTouch.pos = new Vector2(Screen.width / 2, Screen.height / 2);
+        UICamera.lastHit.point = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos).GetPoint(10);
+        bg.SendMessage("OnPress", true);
+        UICamera.currentTouch.pos += new Vector2(Screen.width / 20, 0);
+        bg.SendMessage("OnDrag", new Vector2(Screen.width / 20, 0));
+        Assert.True(market.localPosition.x > before.x);
+    }
 }
