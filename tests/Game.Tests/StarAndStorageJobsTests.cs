@@ -167,10 +167,12 @@ public class StarAndStorageJobsTests : IDisposable
         StoreHouseManager.StoreHouseGoods cola = StoreHouseManager.StoreHouseStorageList.Find(v => v.GoodsId == 1001);
         int units = cola.GoodsCount;
         int total = StoreHouseManager.TotalItemCount;
-        StoreHouseManager.ShowStoreHousePanel();
+        StoreHouseManager.ShowStoreHousePanel(cola.GetGoods());
         Run(0.3f);
-        Assert.Equal(total + "/" + StoreHouseManager.GetStorageCountForLevel(), GameObject.Find("StorageCount").GetComponent<UILabel>().text);
-        GameObject.Find("Storage").SendMessage("OnClick");
+        StoreHousePanelCell_Menu menu = StoreHousePanel.instance.StoreHouseMenuCreator.itemList.Find(c => c.cur_conf == cola.GetGoods());
+        Assert.True(menu.SelectGuidEffect.activeSelf);
+        Assert.Equal(total + "/" + StoreHouseManager.GetStorageCountForLevel(), StoreHousePanel.instance.StorageCountText.text);
+        StoreHousePanel.instance.transform.Find("Container/Storage").SendMessage("OnClick");
         Run(0.3f);
         StoreHousePanelCell_Storage cell = Array.Find(GameObject.FindObjectsOfType<StoreHousePanelCell_Storage>(), c => c.m_param == cola);
         Assert.Equal("(" + units + ")", cell.CountText.text);
