@@ -68,14 +68,14 @@ public class MarketShopControl : MonoBehaviour
     {
         Instance = this;
 
-        // Runs before Start, so a reset made here is already in place when init looks the data up
-        // again.
+        // Runs before init, so a reset made here is already in place when init looks the data up
+        // again. The data is looked up here so that it is there for the employee badges' Start.
         CheckFtueQuest();
+        init();
     }
     // Use this for initialization
     void Start()
     {
-        init();
         updateMsg();
         MarketNotifications.MarketShopUpGrade += MarketShopUpGradeCallback;
 

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class ShopJobsTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer.Server server;
+    const string Panel = "UI Root/Dialogs/MarketJzUpGradePanel";
+    const string ShopRow = Panel + "/Scroll/Grid/MarketShopUpGradeItem(Clone)";
+
+    public ShopJobsTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.mMarketLevel = MarketLevel.Market_LV_1;
+        mgr.shelfDatas.Clear();
+        mgr.shelfGoodsDatas.Clear();
+        mgr.shopDatas.Clear();
+        mgr.houseDatas.Clear();
+        mgr.mPrise = 6350; // prise level 7: shops and houses open
+        MarketHud.isVisitMode = false;
+        server = GameServer.Server.Start();
+        CustomRequest.ip = server.HttpUrl;
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            System.Threading.Thread.Sleep(5);
+            if (until != null && until()) return;
+        }
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.NotNull(go);
+        go.SendMessage("OnClick");
+    }
+
+    static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
+
+    static MarketShopControl OpenMarket()
+    {
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => MarketShopsManager.Instance != null && MarketShopsManager.Instance.MarketShops.Length > 0);
+        Run(0.5f);
+        return MarketShopsManager.Instance.MarketShops[0];
+    }
+
+    [Fact]
+    public void AShopIsUnlockedFromItsPanelAndItsBubbleCollectsItsOutput()
+    {
+        MarketShopControl shop = OpenMarket();
+        Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
+        Run(0.2f);
+        InventoryHelper.Currency.Add("coin", 300, "test");
+        Tap(ShopRow + "/unlock_Breakfast");
+        Run(5f, () => shop.ShopData.state == 1);
+        Assert.Equal(1, shop.ShopData.curLevel);
+        Assert.Equal(1, shop.ShopData.state);
+        Assert.Equal(0, Coins);
+
+        shop.ShopData.outputStartTime = SVTime.ServerTimeUnix() - shop.ShopData.CurShopConf.outputTime;
+        Run(10f, () => shop.GetComponentInChildren<MarketShopBubble>() != null);
+        MarketShopBubble bubble = shop.GetComponentInChildren<MarketShopBubble>();
+        Assert.NotNull(bubble);
+        bubble.SendMessage("OnClick");
+        Run(10f, () => Coins > 0);
+
+        Assert.Equal(shop.ShopData.CurShopConf.currency, Coins);
+        Assert.False(shop.bubbleReward);
+        Assert.Null(shop.GetComponentInChildren<MarketShopBubble>());
+    }
+
+    [Fact]
+    public void AShopUpgradeThenAStarUpEachCostTheirLevelsPrice()
+    {
+        MarketShopControl shop = OpenMarket();
+        shop.ShopData.curLevel = 1;
+        Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
+        Run(0.2f);
+        Tap(ShopRow + "/upGrade_Breakfast");
+        Assert.Equal(1, shop.ShopData.curLevel);
+
+        InventoryHelper.Currency.Add("coin", 800, "test");
+        Tap(ShopRow + "/upGrade_Breakfast");
+        Assert.Equal(2, shop.ShopData.curLevel);
+        Assert.Null(GameObject.Find(ShopRow + "/upGrade_Breakfast"));
+
+        InventoryHelper.Currency.Add("coin", 2000, "test");
+        Tap(ShopRow + "/improve_Breakfast");
+        Run(5f, () => GameObject.Find(ShopRow) != null);
+        Assert.Equal(3, shop.ShopData.curLevel);
+        Assert.Equal(2, shop.ShopData.CurShopConf.star);
+        Assert.Equal(0, Coins);
+        Assert.True(shop.build_lv_2.activeSelf);
+    }
+
+    [Fact]
+    public void AHouseIsBuiltFromTheBuildingPanelForItsPrice()
+    {
+        OpenMarket();
+        MarketHouseControl house = MarketHousesManager.Instance.GetMarketHouses()[0];
+        Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
+        Run(0.2f);
+        const string row = Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade";
+        Tap(row);
+        Assert.Equal(0, house.HouseData.level);
+
+        InventoryHelper.Currency.Add("coin", 500, "test");
+        Tap(row);
+        Assert.Equal(1, house.HouseData.level);
+        Assert.Equal(0, Coins);
+        Assert.Equal(1, house.HouseData.state);
+    }
+}
