@@ -43,6 +43,8 @@ public class MarketHud : MonoBehaviour
     public SVDialog carDialog;
     public SVDialog friendDialog;
     public SVDialog limitGiftDialog;
+    /// <summary>The build button; its red-point keeper reads the tables, so it shows once they are loaded.</summary>
+    public GameObject buildButton;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -76,6 +78,7 @@ public class MarketHud : MonoBehaviour
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
         Init();
         yield return null;
+        if (buildButton != null) buildButton.SetActive(true);
         StoreHouseManager.freeItem();
     }
 

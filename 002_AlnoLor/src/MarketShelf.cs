@@ -76,6 +76,7 @@ public class MarketShelf : MonoBehaviour
     void Start()
     {
         RefreshGoodsNum();
+        if (MarketDecorationSetting.Instance != null) MarketDecorationSetting.Instance.MarketDecorateShelfChange(transform, (int)Kind, shelfOffer.type);
     }
 
     /// <summary>The state, moved on when its timer has run out.</summary>
@@ -262,6 +263,14 @@ public class MarketShelf : MonoBehaviour
     /// <summary>Tapping the shelf opens its popup: restock, hot-sell or upgrade.</summary>
     void OnClick()
     {
+        MarketDecorationSetting setting = MarketDecorationSetting.Instance;
+        // 换主题: in edit mode a chosen skin of this shelf's kind goes onto the shelf.
+        if (!MarketHud.isVisitMode && SuperMarket.Instance != null && SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate
+            && setting != null && setting.m_tShelveDecorateConf != null && setting.m_tShelveDecorateConf.kind == (int)Kind && setting.SwitchShelfSkin(this))
+        {
+            shelfOffer.type = setting.m_tShelveDecorateConf.id;
+            setting.MarketDecorateShelfChange(transform, (int)Kind, shelfOffer.type);
+        }
         if (MarketHud.isVisitMode || SuperMarket.Instance == null || SuperMarket.Instance.curDecorateMode == DecorateMode.Decorate) return;
         MarketNotifications.RaisePlayerControl();
         GameObject prefab = Resources.Load<GameObject>(OperationPrefab);

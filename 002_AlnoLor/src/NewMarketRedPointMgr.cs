@@ -13,8 +13,8 @@ public class MarketBuildRedPointMgr : MonoBehaviour
     public UISprite redPoint;
     #region 红点数据接口
     public static string BuildRedPointRecord = "BuildRedPointRecord";
-    //二级标签页有3个，分别做红点提示
-    static int[][] redPointData = new int[][] { new int[4], new int[7], new int[5] };
+    //每个一级标签(BuildTitle)一行，按二级标签页做红点提示；扩张无二级标签页
+    static int[][] redPointData = new int[][] { new int[1], new int[4], new int[7], new int[5] };
 
     public static MarketBuildRedPointEvent BuildRedPointEvent;
 
@@ -103,11 +103,11 @@ public class MarketBuildRedPointMgr : MonoBehaviour
         }
         if (conf.kind == 3)
         {
-            Active(BuildTitle.Box, 2);
+            Active(BuildTitle.Box, 3);
         }
         if (conf.kind == 2)
         {
-            Active(BuildTitle.Box, 3);
+            Active(BuildTitle.Box, 2);
         }
     }
 

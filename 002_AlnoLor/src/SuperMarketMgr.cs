@@ -179,7 +179,7 @@ public class SuperMarketMgr : Singleton<SuperMarketMgr>
     /// <summary>A placed decoration goes back into the box: its slot is freed and the count rises.</summary>
     public void DecorateBackStorage(MarketDecorateConf conf, int containerId)
     {
-        decorateLoadDatas.RemoveAll(v => v.ContainerId == containerId && v.DecorateId == conf.id);
+        decorateLoadDatas.RemoveAll(v => v.ContainerId == (conf.kind + 1) * 1000 + containerId && v.DecorateId == conf.id);
         AddDecorate(conf.id, 1);
     }
 
