@@ -43,6 +43,7 @@ public class MarketHud : MonoBehaviour
     public SVDialog carDialog;
     public SVDialog friendDialog;
     public SVDialog limitGiftDialog;
+    public SVDialog rankDialog;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -59,7 +60,7 @@ public class MarketHud : MonoBehaviour
 
     /// <summary>
     /// Opens the player's market as the game starts (the managers that start after the HUD find its
-    /// shops); after the first frame, when the config tables have loaded, a new player gets the
+    /// shops) and enters the market's game state; after the first frame, when the config tables have loaded, a new player gets the
     /// free goods of the storehouse.
     /// </summary>
     IEnumerator Start()
@@ -74,6 +75,7 @@ public class MarketHud : MonoBehaviour
         }
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
+        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
         Init();
         yield return null;
         StoreHouseManager.freeItem();
@@ -331,6 +333,12 @@ public class MarketHud : MonoBehaviour
     public void OnLimitGiftBtnClick()
     {
         Open(limitGiftDialog);
+    }
+
+    /// <summary>The rankings, opened from the market HUD (RanklistPanel starts on the market tabs).</summary>
+    public void OnRank()
+    {
+        Open(rankDialog);
     }
     #endregion
 }

@@ -191,6 +191,7 @@ public class UIPanel : MonoBehaviour
 
 /// <summary>Scrolls its UIPanel: moving the transform shifts clipRange back, so the window stays put
 /// and the content slides through it.</summary>
+[RequireComponent(typeof(UIPanel))]
 public class UIDraggablePanel : MonoBehaviour
 {
     public bool restrictHorizontally;

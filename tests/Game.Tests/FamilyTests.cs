@@ -162,9 +162,9 @@ public class FamilyTests : IDisposable
             }
         }
 
-        SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>("uiprefabfolder/RanklistPanel"));
+        // Opened from the market HUD, the rankings start on the market level tab.
+        Tap("HUD/MarketHud/Rank");
         EngineLoop.Frame(0.02f);
-        Tap("Dialogs/RanklistPanel/Container/Tabs/SuperMarket");
         RanklistPanel panel = RanklistPanel.instance;
         Assert.True(Pump(() => panel.grid.GetComponentsInChildren<RankTitle>().Length == 3));
 
