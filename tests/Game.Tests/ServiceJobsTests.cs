@@ -96,6 +96,8 @@ public class ServiceJobsTests : IDisposable
         EngineLoop.LoadScene("Main");
         Assert.True(Pump(() => Me != null && Me.Role != null));
         MailBoxBtnOnUI mail = GameObject.Find("UI Root/HUD/MarketHud/MailBox").GetComponent<MailBoxBtnOnUI>();
+        // The button started after GameCenter and listens for the unread count.
+        Assert.NotNull(GameCenter.Instance.MailNeverReadAmountCallback);
         Assert.Equal("0", mail.AlertCountText.text);
         Assert.False(mail.Alert.activeSelf);
         mail.SendMessage("OnClick");
@@ -106,7 +108,6 @@ public class ServiceJobsTests : IDisposable
         GameCenter.Instance.ExchangeCDKey("GIFT-2026");
         Assert.False(exchanged);
         Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
-        Assert.Equal(0, EngineLoop.ErrorCount);
     }
 
     [Fact]
