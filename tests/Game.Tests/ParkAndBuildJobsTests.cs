@@ -130,7 +130,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     /// <summary>A friend plays first on a phone of its own and saves a stocked market to the server; gives its uid.</summary>
-    ulong FriendSavesAMarket()
+    ulong FriendSavesAMarket(int prise = 0)
     {
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         Directory.CreateDirectory(EngineLoop.PersistentDataPath);
@@ -139,6 +139,10 @@ public class ParkAndBuildJobsTests : IDisposable
         SuperMarketMgr.Instance.shelfDatas.Add(new MarketShelfData(9, 1) { cur_goodId = 1001, state = MarketShelfState.OnSell });
         SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
         ulong uid = GameCenter.Instance.joyId;
+        SuperMarketMgr.Instance.mPrise = prise;
+        bool unlocked = false;
+        CustomRequest.Instance.UnlockParkLot("1", (state, msg, text) => unlocked = true);
+        Run(10f, () => unlocked);
         SVGameManager.Instance.SaveUserBlob(true);
         Run(10f, () => { lock (server.world) return server.world.Find(uid)?.Memory != null; });
         lock (server.world) Assert.NotNull(server.world.Find(uid)?.Memory);
@@ -166,5 +170,41 @@ public class ParkAndBuildJobsTests : IDisposable
         Run(1f, () => false);
         Assert.False(MarketHud.isVisitMode);
         Assert.Null(MarketHud.Instance.friend_Market);
+    }
+
+    [Fact]
+    public void J24_ACarParksInAFriendsLotAndCollectsItsEarnings()
+    {
+        ulong friend = FriendSavesAMarket(20000);
+        StartMarket();
+        bool bought = false;
+        CustomRequest.Instance.BuyCar("1", (state, msg, text) => bought = true);
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Run(10f, () => bought && MarketHud.Instance.friend_Market != null && MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().Length > 0);
+
+        Tap(Lot(1).gameObject, "Idle");
+        Run(10f, () => GameObject.FindObjectOfType(typeof(MarketCarIdleItem)) != null);
+        ((MarketCarIdleItem)GameObject.FindObjectOfType(typeof(MarketCarIdleItem))).SendMessage("OnClick");
+        Run(10f, () => ParkSystemManager.Instance.SelfCars.Exists(v => v.isUse));
+        lock (server.world) Assert.NotNull(server.world.Find(friend).Lots[1].Car);
+
+        lock (server.world) server.world.Find(friend).Lots[1].Car.ParkTime -= 3600;   // an hour goes by
+        Tap(VisiteHudDialog.instance.gameObject, "Home");
+        Run(1f, () => false);
+        int coins = InventoryHelper.Currency.GetCount("coin");
+        MarketHud.Instance.OpenCarDialog();
+        EngineLoop.Frame(0.1f);
+        Tap(MarketCarsPanel.Instance.gameObject, "Tabs/Storage");
+        Run(10f, () => MarketCarsPanel.Instance.lblCarNum.text == "1/2");
+        EngineLoop.Frame(0.1f);
+        MarketCarItem item = MarketCarsPanel.Instance.Grid.GetComponentInChildren<MarketCarItem>();
+        Assert.True(item.CarPark.activeSelf);
+        Run(2f, () => item.btnEndPark.activeSelf);
+        Tap(item.gameObject, "Park/End");
+        Run(10f, () => InventoryHelper.Currency.GetCount("coin") > coins);
+
+        lock (server.world) Assert.Null(server.world.Find(friend).Lots[1].Car);
+        Car car = ParkSystemManager.Instance.SelfCars[0];
+        Assert.Equal(coins + (int)(car.GetCarEarn(car.parkTimeMax) * 1.1f), InventoryHelper.Currency.GetCount("coin"));
     }
 }
