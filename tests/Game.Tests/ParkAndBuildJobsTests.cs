@@ -207,4 +207,30 @@ public class ParkAndBuildJobsTests : IDisposable
         Car car = ParkSystemManager.Instance.SelfCars[0];
         Assert.Equal(coins + (int)(car.GetCarEarn(car.parkTimeMax) * 1.1f), InventoryHelper.Currency.GetCount("coin"));
     }
+
+    [Fact]
+    public void J25_ACarParkedInYourLotShowsWithItsOwnerAndEarnings()
+    {
+        ulong owner = FriendSavesAMarket();
+        StartMarket();
+        LitJson.JsonData cars = null;
+        CustomRequest.Instance.BuyCar("1", (state, msg, text) => cars = LitJson.JsonMapper.ToObject(text)["data"]["cars"]);
+        Run(10f, () => cars != null);
+        bool parked = false;
+        CustomRequest.Instance.ParkCar(owner.ToString(), "1", cars[0]["buyTime"].ToString(), "1", (state, msg, text) => parked = state == 1);
+        Run(10f, () => parked);
+
+        EngineLoop.Reset();
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        StartMarket();
+        Run(10f, () => Lot(1).Work.activeSelf);
+        MarketCarParking car = Lot(1).GetComponentInChildren<MarketCarParking>();
+        Assert.NotNull(car);
+        Assert.Equal(owner, GameCenter.Instance.joyId);
+        Assert.NotEqual((long)owner, car.parkData.carUid);
+        Assert.NotNull(car.GetComponentInChildren<MarketCarOwnerDetails>());
+
+        car.SendMessage("OnClick");
+        Assert.NotNull(GameObject.FindObjectOfType(typeof(MarketCarInParkDetails)));
+    }
 }
