@@ -89,4 +89,109 @@ public class ServiceJobsTests : IDisposable
         Assert.True(panel.GetComponent<MarketIconPanel>().iconCheck.activeSelf);
         Assert.True(Pump(() => Me.Icon == 16));
     }
+
+    [Fact]
+    public void TheHudMailButtonShowsNoUnreadMailAndACdKeyTheSdkCannotCheckGivesNothing()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        MailBoxBtnOnUI mail = GameObject.Find("UI Root/HUD/MarketHud/MailBox").GetComponent<MailBoxBtnOnUI>();
+        Assert.Equal("0", mail.AlertCountText.text);
+        Assert.False(mail.Alert.activeSelf);
+        mail.SendMessage("OnClick");
+
+        int coins = InventoryHelper.Currency.GetCount("coin");
+        bool? exchanged = null;
+        GameCenter.Instance.ExchangeCDkeyCallback = ok => exchanged = ok;
+        GameCenter.Instance.ExchangeCDKey("GIFT-2026");
+        Assert.False(exchanged);
+        Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(0, EngineLoop.ErrorCount);
+    }
+
+    [Fact]
+    public void AMailsOwnEarnButtonGivesItsAwardAndRemovesIt()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        lock (server.world) Me.Mails.Add(new GameServer.Mail { Id = "m7", Title = "work|Cy|", Coin = 120, CreateTime = GameServer.World.Now() });
+        int coins = InventoryHelper.Currency.GetCount("coin");
+
+        FriendSystemManager.OpendFriendDialog();
+        GameObject.Find("Dialogs/friendPanel/Container/Tabs/Messages").SendMessage("OnClick");
+        SystemMsgContent mailbox = SystemMsgContent.instance;
+        Assert.True(Pump(() => mailbox.gridDic.Count == 1));
+        mailbox.gridDic["m7"].GetComponent<SystemMsgCell>().listener.gameObject.SendMessage("OnClick");
+
+        Assert.True(Pump(() => mailbox.gridDic.Count == 0));
+        Assert.Equal(coins + 120, InventoryHelper.Currency.GetCount("coin"));
+        lock (server.world) Assert.Empty(Me.Mails);
+    }
+
+    [Fact]
+    public void EveryProductTheLoadedConfigSellsHasAChargeIdOfItsOwnInThePayTable()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => MarketGiftManager.Instance.MarketGiftList.Count > 0 && WelfareGiftManager.Instance.AwardItemsList.Count > 0));
+        List<int> ids = IAPManager_New.Instance.StoreCurrencyList.Select(v => v.payid)
+            .Concat(MarketGiftManager.Instance.MarketGiftList.Select(v => v.payId))
+            .Concat(WelfareGiftManager.Instance.AwardItemsList.Select(v => v.PayId)).ToList();
+
+        Assert.Equal(ids.Count, ids.Distinct().Count());
+        Assert.All(ids, id => Assert.NotNull(U3DPayConfig.GetPayItem(id)));
+    }
+
+    [Fact]
+    public void AStockOrderRunningWhenTheGameIsLeftSetsAReminderForItsEnd()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => SuperMarket.Instance != null && MarketNotifyManager.instance.pushFixedIDs.Count == 2));
+        StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
+        StoreHouseManager.StockProgress order = StoreHouseManager.StoreHouseStockList.Find(v => v.GoodsId == 1002);
+        int before = LT.Zdk.LTLocalNotifications.scheduled.Count;
+
+        MarketNotifyManager.instance.PushNotifyMsg();
+
+        LT.Zdk.LTLocalNotifications.Notification set = LT.Zdk.LTLocalNotifications.scheduled.Last();
+        Assert.Equal(before + 1, LT.Zdk.LTLocalNotifications.scheduled.Count);
+        Assert.Equal("Stock arrived", set.title);
+        Assert.Contains(order.GetGoods().NameForCureentLanguage(), set.message);
+        Assert.InRange((set.time - DateTime.Now).TotalSeconds, (int)order.StockEndLeftSec - 2, order.StockEndLeftSec + 1);
+        Assert.Equal(new List<int> { set.id }, MarketNotifyManager.instance.pushConditionIDs);
+    }
+
+    [Fact]
+    public void TheHudCountsTodaysIncomeUpAsSalesComeIn()
+    {
+        SuperMarketMgr.Instance.mTodayIncome = 300;
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        UILabel label = GameObject.Find("UI Root/HUD/MarketHud/TodayIncome/Label").GetComponent<UILabel>();
+        // The first start of the game begins the day at 0.
+        Assert.Equal(0, SuperMarketMgr.Instance.mTodayIncome);
+
+        SuperMarketMgr.AddIncome(40);
+        EngineLoop.Frame(0.5f);
+        Assert.InRange(int.Parse(label.text), 1, 39);
+        EngineLoop.Frame(0.6f);
+        Assert.Equal("40", label.text);
+    }
+
+    [Fact]
+    public void TheIntroShoppersWalkTheirPathsOneAfterAnother()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        GameObject intro = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("uiprefabfolder/CGShowDialog"));
+        EngineLoop.Frame(0.02f);
+        CGShowNpc[] npcs = intro.transform.Find("Npcs").GetComponentsInChildren<CGShowNpc>();
+        Assert.Equal(10, npcs.Length);
+        Assert.Equal(new[] { "Door", "T1" }, npcs[6].path.Select(t => t.name));
+        Assert.Equal(40, npcs[6].transform.localPosition.y);
+
+        for (int i = 0; i < 10; i++) EngineLoop.Frame(0.02f);
+        // The first has set off along x; the last waits its turn (3.6 s) at its start.
+        Assert.InRange(npcs[0].transform.localPosition.x, 1, 100);
+        Assert.Equal(0, npcs[9].transform.localPosition.x);
+    }
 }
