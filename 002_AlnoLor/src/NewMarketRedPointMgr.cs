@@ -14,7 +14,7 @@ public class MarketBuildRedPointMgr : MonoBehaviour
     #region 红点数据接口
     public static string BuildRedPointRecord = "BuildRedPointRecord";
     //二级标签页有3个，分别做红点提示
-    static int[][] redPointData = new int[][] { new int[4], new int[7], new int[5] };
+    static int[][] redPointData = new int[][] { new int[4], new int[7], new int[5], new int[5] };
 
     public static MarketBuildRedPointEvent BuildRedPointEvent;
 

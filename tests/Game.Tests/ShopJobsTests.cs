@@ -24,6 +24,7 @@ public class ShopJobsTests : IDisposable
         mgr.houseDatas.Clear();
         mgr.mPrise = 6350; // prise level 7: shops and houses open
         MarketHud.isVisitMode = false;
+        MarketHud.upgrade = false;
         server = GameServer.Server.Start();
         CustomRequest.ip = server.HttpUrl;
         InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
@@ -33,6 +34,9 @@ public class ShopJobsTests : IDisposable
     {
         server.Stop();
         EngineLoop.Reset();
+        SuperMarketMgr.Instance.mMarketLevel = MarketLevel.Market_LV_1;
+        SuperMarketMgr.Instance.mPrise = 0;
+        MarketHud.upgrade = false;
         Directory.Delete(dir, true);
     }
 
@@ -128,5 +132,32 @@ public class ShopJobsTests : IDisposable
         Assert.Equal(1, house.HouseData.level);
         Assert.Equal(0, Coins);
         Assert.Equal(1, house.HouseData.state);
+    }
+
+    [Fact]
+    public void TheMarketIsExpandedFromTheBuildPanelAndTheGiftBuildsItsNewShelf()
+    {
+        SuperMarketMgr.Instance.mPrise = 350;
+        OpenMarket();
+        const string expand = "UI Root/Dialogs/MarketBuildPanel/Parts/Expand/Scroll/Grid/MarketExpandItem(Clone)/Unlocked/Expand";
+        Tap("UI Root/HUD/MarketHud/Build");
+        Run(0.2f);
+        Tap("UI Root/Dialogs/MarketBuildPanel/Tabs/Expand");
+        Run(0.2f);
+        Tap(expand);
+        Assert.Equal(MarketLevel.Market_LV_1, SuperMarket.Instance.marketLevel);
+
+        InventoryHelper.Currency.Add("coin", 5000, "test");
+        Tap(expand);
+        Run(2f, () => SuperMarket.Instance != null && SuperMarket.Instance.marketLevel == MarketLevel.Market_LV_2);
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarketMgr.Instance.mMarketLevel);
+        Assert.Equal(0, Coins);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketBuildPanel"));
+        Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_2/Shelves/Shelf3"));
+
+        Tap("UI Root/Dialogs/Market_LV_2/Liyi/Gift3");
+        Run(1f, () => GameObject.Find("UI Root/Dialogs/Market_LV_2/Shelves/Shelf3") != null);
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/Market_LV_2/Shelves/Shelf3"));
+        Assert.Contains(SuperMarket.Instance.shelfList, v => v.shelfId == 3);
     }
 }
