@@ -139,10 +139,10 @@ public class ShopJobsTests : IDisposable
     {
         SuperMarketMgr.Instance.mPrise = 350;
         OpenMarket();
-        const string expand = "UI Root/Dialogs/MarketBuildPanel/Parts/Expand/Scroll/Grid/MarketExpandItem(Clone)/Unlocked/Expand";
+        const string expand = "UI Root/Dialogs/MarketBuildPanel/Expand/Scroll/Grid/MarketExpandItem(Clone)/Unlocked/Expand";
         Tap("UI Root/HUD/MarketHud/Build");
         Run(0.2f);
-        Tap("UI Root/Dialogs/MarketBuildPanel/Tabs/Expand");
+        Tap("UI Root/Dialogs/MarketBuildPanel/Titles/Expand");
         Run(0.2f);
         Tap(expand);
         Assert.Equal(MarketLevel.Market_LV_1, SuperMarket.Instance.marketLevel);
