@@ -152,4 +152,22 @@ public class DecorationJobsTests : IDisposable
         Assert.Equal(100, InventoryHelper.Currency.GetCount("coin"));
         Assert.Equal(1, SuperMarketMgr.Instance.GetDecorateCount(1001));
     }
+
+    [Fact]
+    public void ACashierThemeIsPaidInKeysAndShownWhenEditingEnds()
+    {
+        InventoryHelper.Currency.Set("key", 20);
+        StartMarket();
+        GameObject title = GameObject.Find(Build + "Theme/Titles/Grid").transform.GetChild(1).gameObject;
+        title.SendMessage("OnClick");
+        Run(0.3f);
+        Tap(Build + "Theme/Scroll/Grid/MarketBuildItem(Clone)/Buy");
+        Tap("UI Root/Dialogs/Market_LV_1/Cashier/change(Clone)");
+
+        Assert.Equal(10, InventoryHelper.Currency.GetCount("key"));
+        Assert.Equal(60001, SuperMarketMgr.Instance.CashierType);
+        Tap("UI Root/EditExit(Clone)/Exit");
+        Run(2f);
+        Assert.Equal("cashier_1", GameObject.Find("UI Root/Dialogs/Market_LV_1/Cashier/Sprite").GetComponent<UISprite>().spriteName);
+    }
 }
