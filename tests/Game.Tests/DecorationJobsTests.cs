@@ -139,6 +139,12 @@ public class DecorationJobsTests : IDisposable
         item.gameObject.SendMessage("OnPress", true);
         Run(1f);
         item.gameObject.SendMessage("OnPress", false);
+        Tap(Deco + "Floor/0/Floor(Clone)/DecoratePlacement(Clone)/Check");
+        Assert.Equal(1001, SuperMarketMgr.Instance.decorateLoadDatas.Single(v => v.ContainerId == 1000).DecorateId);
+
+        item.gameObject.SendMessage("OnPress", true);
+        Run(1f);
+        item.gameObject.SendMessage("OnPress", false);
         Tap(Deco + "Floor/0/Floor(Clone)/DecoratePlacement(Clone)/Back");
 
         Assert.Null(Placed(0));
@@ -169,5 +175,18 @@ public class DecorationJobsTests : IDisposable
         Tap("UI Root/EditExit(Clone)/Exit");
         Run(2f);
         Assert.Equal("cashier_1", GameObject.Find("UI Root/Dialogs/Market_LV_1/Cashier/Sprite").GetComponent<UISprite>().spriteName);
+    }
+
+    [Fact]
+    public void SavedDecorationsAndAShelfThemeComeBackWhenTheMarketOpens()
+    {
+        SuperMarketMgr.Instance.decorateLoadDatas.Add(new MarketDeoLoadData(2003, 2001));
+        MarketShelfData shelf = new MarketShelfData(1, 1);
+        shelf.type = 10001;
+        SuperMarketMgr.Instance.shelfDatas.Add(shelf);
+        StartMarket();
+
+        Assert.Equal(2001, GameObject.Find(Deco + "Wall/3").GetComponentInChildren<DecorateItem>().decorateConf.id);
+        Assert.Equal("boli_2", GameObject.Find("UI Root/Dialogs/Market_LV_1/Shelves/Shelf1/Boli").GetComponent<UISprite>().spriteName);
     }
 }
