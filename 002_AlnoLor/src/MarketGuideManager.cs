@@ -62,11 +62,12 @@ public static class MarketGuideManager
         return IsQuestCompleted("QST_FTUE_SuperMarket_Factory_01");
     }
 
-    /// <summary>Starts a quest: the market's quest loop runs its start actions next.</summary>
+    /// <summary>Starts a quest and runs its start actions; the market's quest loop waits for them.</summary>
     public static void StartQuest(ProtoQuest quest)
     {
         if (IsQuestCompleted(quest)) return;
         quest.runtimeState = ProtoQuestState.Start;
+        quest.onStartActionSequence = SVActionManager.Instance.Execute(quest.onStartActions, quest.id);
         if (SuperMarket.Instance != null) SuperMarket.Instance._quest = quest;
     }
 

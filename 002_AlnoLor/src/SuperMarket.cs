@@ -135,6 +135,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         {
             MarketHud.upgrade = false;
             Instance = this;
+            InSupermarket = true;
             if (SuperMarketMgr.Instance.mMarketLevel != marketLevel)
             {
                 MarketHud.upgrade = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,5 +25,16 @@ public class HudJobsTests : IDisposable
         GameObject.Find("HUD/MarketHud/Friends").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         EngineLoop.Frame(0.02f);
         Assert.NotNull(GameObject.Find("Dialogs/friendPanel/Container/Pages/FriendList"));
+    }
+
+    [Fact]
+    public void TutorialQuestsStartInTurnAndComplete()
+    {
+        MarketGuideManager.ClearAll();
+        Assert.False(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_04"));
+        for (int i = 0; i < 30; i++) EngineLoop.Frame(0.02f);
+        // The robot-end quest is dropped once the robot is bought (another test may have bought it).
+        Assert.All(MarketGuideManager.MarketQuests.Where(id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(SVQuestManager.isQuestCompleted(id), id));
+        Assert.False(FTUEManager.IsOnRails());
     }
 }
