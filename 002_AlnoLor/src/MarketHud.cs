@@ -43,6 +43,8 @@ public class MarketHud : MonoBehaviour
     public SVDialog carDialog;
     public SVDialog friendDialog;
     public SVDialog limitGiftDialog;
+    /// <summary>The build button; its red-point keeper reads the tables, so it shows once they are loaded.</summary>
+    public GameObject buildButton;
     public SVDialog rankDialog;
     public bool openMarketOnStart = true;
 
@@ -78,6 +80,7 @@ public class MarketHud : MonoBehaviour
         SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
         Init();
         yield return null;
+        if (buildButton != null) buildButton.SetActive(true);
         StoreHouseManager.freeItem();
     }
 
@@ -141,6 +144,8 @@ public class MarketHud : MonoBehaviour
         SuperMarket market = go.GetComponent<SuperMarket>();
         if (isVisitMode) friend_Market = market;
         else cur_Market = market;
+        // The market takes the player's gestures (pan, pinch) while it is open.
+        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
     }
 
     /// <summary>Back home from a friend's market.</summary>
