@@ -217,7 +217,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
             // The free-video button only appears from prise level 3, outside the tutorial, in the
             // player's own market, and when a video is available.
             freeVideo.SetActive(GMGSDKAssist.shouldHaveVideo());
-            freeVideo.GetComponentInChildren<BoxCollider>().enabled = true;
+            freeVideo.GetComponentInChildren<BoxCollider>(true).enabled = true;
         }
         else
         {
