@@ -50,10 +50,10 @@ public class StarAndStorageJobsTests : IDisposable
         Run(2f, () => SuperMarket.Instance != null && MarketStarNpcManager.instance != null);
     }
 
-    [Fact]
-    public void AnUnlockedCelebrityVisitsWithFansBuysAndPays()
+    /// <summary>An unlocked celebrity whose countdown has run out walks in (its good on a shelf with cola units).</summary>
+    static MarketStarNpcTaskItem CelebrityComes(int cola)
     {
-        LoadMarket(10);
+        LoadMarket(cola);
         SuperMarketMgr.AddPrise(1000, true);
         SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Complete;
         MarketStarNpcManager.instance.setNpcUnlock(1);
@@ -64,6 +64,13 @@ public class StarAndStorageJobsTests : IDisposable
         Run(1f, () => MarketStarNpcBuyer.instance != null);
         Assert.NotNull(MarketStarNpcBuyer.instance);
         Run(1f);
+        return task;
+    }
+
+    [Fact]
+    public void AnUnlockedCelebrityVisitsWithFansBuysAndPays()
+    {
+        MarketStarNpcTaskItem task = CelebrityComes(10);
         Assert.Equal(task.npcConfig.starFanCount, MarketStarNpcManager.instance.GetStarNpcs().Count);
         int prise = SuperMarketMgr.Instance.mPrise;
 
@@ -74,6 +81,18 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(MarketStarNpcBuyer.instance == null);
         Assert.Empty(MarketStarNpcManager.instance.GetStarNpcs());
         Assert.True(MarketStarNpcManager.isCoolingDown);
+    }
+
+    [Fact]
+    public void ACelebrityWhoseGoodIsSoldOutLeavesAndTheVisitFails()
+    {
+        MarketStarNpcTaskItem task = CelebrityComes(0);
+        int prise = SuperMarketMgr.Instance.mPrise;
+
+        Run(60f, () => MarketStarNpcManager.coolDown2Time != 0);
+        Assert.Equal(StarNpcTaskState.DoneFail, task.TaskState);
+        Assert.Equal(prise, SuperMarketMgr.Instance.mPrise);
+        Assert.True(MarketStarNpcBuyer.instance == null);
     }
 
     static GameObject OpenStarPanel()
