@@ -77,7 +77,6 @@ public class MarketHud : MonoBehaviour
         }
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
-        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
         Init();
         yield return null;
         if (buildButton != null) buildButton.SetActive(true);
