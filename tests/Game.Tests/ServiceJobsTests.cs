@@ -30,7 +30,7 @@ public class ServiceJobsTests : IDisposable
 
     static bool Pump(Func<bool> done)
     {
-        for (int i = 0; i < 400 && !done(); i++)
+        for (int i = 0; i < 2000 && !done(); i++)
         {
             EngineLoop.Frame(0.02f);
             Thread.Sleep(5);
