@@ -140,6 +140,7 @@ public class ParkAndBuildJobsTests : IDisposable
         SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
         ulong uid = GameCenter.Instance.joyId;
         SuperMarketMgr.Instance.mPrise = prise;
+        foreach (MarketShopData shop in SuperMarketMgr.Instance.shopDatas) shop.state = 1;
         bool unlocked = false;
         CustomRequest.Instance.UnlockParkLot("1", (state, msg, text) => unlocked = true);
         Run(10f, () => unlocked);
@@ -232,5 +233,23 @@ public class ParkAndBuildJobsTests : IDisposable
 
         car.SendMessage("OnClick");
         Assert.NotNull(GameObject.FindObjectOfType(typeof(MarketCarInParkDetails)));
+    }
+
+    [Fact]
+    public void J30_AShiftIsStartedAtAFriendsShop()
+    {
+        ulong friend = FriendSavesAMarket();
+        StartMarket();
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Run(10f, () => MarketHud.Instance.friend_Market != null && MarketShopsManager.VisitInstance != null
+            && MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>() != null);
+
+        MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>().SendMessage("OnClick");
+        Employee hud = (Employee)GameObject.FindObjectOfType(typeof(Employee));
+        hud.Btn_Work.SendMessage("OnClick");
+        Run(10f, () => { lock (server.world) return server.world.Shifts.Count > 0; });
+
+        lock (server.world) Assert.Equal(GameCenter.Instance.joyId, server.world.Shifts.Single().Worker);
+        lock (server.world) Assert.Equal(friend, server.world.Shifts.Single().Owner);
     }
 }
