@@ -252,4 +252,20 @@ public class ParkAndBuildJobsTests : IDisposable
         lock (server.world) Assert.Equal(GameCenter.Instance.joyId, server.world.Shifts.Single().Worker);
         lock (server.world) Assert.Equal(friend, server.world.Shifts.Single().Owner);
     }
+
+    [Fact]
+    public void J31_AHelpWantedAdGoesToWorldChat()
+    {
+        ulong me = FriendSavesAMarket();
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        StartMarket();
+        Run(10f, () => MarketShopsManager.Instance.GetComponentInChildren<EmployeeBtn>() != null);
+
+        MarketShopsManager.Instance.GetComponentInChildren<EmployeeBtn>().SendMessage("OnClick");
+        ((Employee)GameObject.FindObjectOfType(typeof(Employee))).Btn_ApplyHelp.SendMessage("OnClick");
+        Run(10f, () => EmployeeManager.Instance.coolingOff.Value > 0);
+
+        Assert.Equal(600, EmployeeManager.Instance.coolingOff.Value, 0);
+        lock (server.world) Assert.Contains("SendWorkApply|" + me + "|", server.world.Chats.Values.SelectMany(v => v).Single()["msg"].ToString());
+    }
 }
