@@ -45,6 +45,7 @@ public class MarketHud : MonoBehaviour
     public SVDialog limitGiftDialog;
     /// <summary>The build button; its red-point keeper reads the tables, so it shows once they are loaded.</summary>
     public GameObject buildButton;
+    public SVDialog rankDialog;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -61,7 +62,7 @@ public class MarketHud : MonoBehaviour
 
     /// <summary>
     /// Opens the player's market as the game starts (the managers that start after the HUD find its
-    /// shops); after the first frame, when the config tables have loaded, a new player gets the
+    /// shops) and enters the market's game state; after the first frame, when the config tables have loaded, a new player gets the
     /// free goods of the storehouse.
     /// </summary>
     IEnumerator Start()
@@ -76,6 +77,7 @@ public class MarketHud : MonoBehaviour
         }
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
+        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
         Init();
         yield return null;
         if (buildButton != null) buildButton.SetActive(true);
@@ -142,6 +144,8 @@ public class MarketHud : MonoBehaviour
         SuperMarket market = go.GetComponent<SuperMarket>();
         if (isVisitMode) friend_Market = market;
         else cur_Market = market;
+        // The market takes the player's gestures (pan, pinch) while it is open.
+        SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
     }
 
     /// <summary>Back home from a friend's market.</summary>
@@ -334,6 +338,12 @@ public class MarketHud : MonoBehaviour
     public void OnLimitGiftBtnClick()
     {
         Open(limitGiftDialog);
+    }
+
+    /// <summary>The rankings, opened from the market HUD (RanklistPanel starts on the market tabs).</summary>
+    public void OnRank()
+    {
+        Open(rankDialog);
     }
     #endregion
 }

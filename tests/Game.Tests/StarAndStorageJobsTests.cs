@@ -158,4 +158,110 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal(end, order.StockEndDateTime);
         Assert.Single(StoreHouseManager.StoreHouseStockList);
     }
+
+    [Fact]
+    public void StoredUnitsAreBrowsedAndSomeDiscarded()
+    {
+        LoadMarket(10);
+        Run(1f, () => StoreHouseManager.StoreHouseStorageList.Count > 0);
+        StoreHouseManager.StoreHouseGoods cola = StoreHouseManager.StoreHouseStorageList.Find(v => v.GoodsId == 1001);
+        int units = cola.GoodsCount;
+        int total = StoreHouseManager.TotalItemCount;
+        StoreHouseManager.ShowStoreHousePanel(cola.GetGoods());
+        Run(0.3f);
+        StoreHousePanelCell_Menu menu = StoreHousePanel.instance.StoreHouseMenuCreator.itemList.Find(c => c.cur_conf == cola.GetGoods());
+        Assert.True(menu.SelectGuidEffect.activeSelf);
+        Assert.Equal(total + "/" + StoreHouseManager.GetStorageCountForLevel(), StoreHousePanel.instance.StorageCountText.text);
+        StoreHousePanel.instance.transform.Find("Container/Storage").SendMessage("OnClick");
+        Run(0.3f);
+        StoreHousePanelCell_Storage cell = Array.Find(GameObject.FindObjectsOfType<StoreHousePanelCell_Storage>(), c => c.m_param == cola);
+        Assert.Equal("(" + units + ")", cell.CountText.text);
+
+        cell.transform.Find("Discard").SendMessage("OnClick");
+        StoreHouseCountSelector selector = StoreHouseStockPanel.instance.CountSelector;
+        Assert.True(selector.gameObject.activeSelf);
+        selector.transform.Find("Desc").SendMessage("OnClick");
+        selector.transform.Find("Confirm").SendMessage("OnClick");
+        Assert.Equal(1, cola.GoodsCount);
+        Assert.Equal(total - units + 1, StoreHouseManager.TotalItemCount);
+        Assert.Equal("(1)", cell.CountText.text);
+        Assert.False(selector.gameObject.activeSelf);
+    }
+
+    /// <summary>The storehouse as a new player's: first warehouse level, one stock slot.</summary>
+    static void ResetStorehouse()
+    {
+        GameObject.FindObjectOfType<StoreHouseManager>().RestoreFromBlobData(new System.Collections.Generic.Dictionary<string, object>());
+    }
+
+    static void SetCoins(int coins)
+    {
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", coins, "test");
+    }
+
+    [Fact]
+    public void TheWarehouseAndTheStockSlotsAreExpandedForTheirPrice()
+    {
+        LoadMarket(10);
+        ResetStorehouse();
+        int level = StoreHouseManager.storageLevel;
+        int slots = StoreHouseManager.StockUnlockCount;
+        StoreHouseManager.StorageConfig price = StoreHouseManager.GetStorageConfigForLevel();
+        StoreHouseManager.StockSlotConfig slotPrice = MarketConfManager.instance.marketStockSlotConfig.Find(v => v.index == slots);
+        SetCoins(price.unlockCount + slotPrice.unlockCount);
+        StoreHouseManager.ShowStoreHouseExpandPanel();
+        Run(0.3f);
+        Assert.Equal(price.unlockCount.ToString(), GameObject.Find("Expand/Count").GetComponent<UILabel>().text);
+
+        GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Assert.Equal(level + 1, StoreHouseManager.storageLevel);
+        Assert.True(StoreHouseManager.GetStorageCountForLevel() > price.storage);
+        Assert.Equal(slotPrice.unlockCount, InventoryHelper.Currency.GetCount("coin"));
+
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        Run(0.3f);
+        GameObject.Find("AddSlot").SendMessage("OnClick");
+        Assert.Equal(slots + 1, StoreHouseManager.StockUnlockCount);
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(slots + 1, GameObject.FindObjectOfType<GridItemCreator_StoreHouseStock>().itemList.Count);
+        ResetStorehouse();
+    }
+
+    [Fact]
+    public void WithoutTheCoinsTheWarehouseIsNotExpanded()
+    {
+        LoadMarket(10);
+        ResetStorehouse();
+        int level = StoreHouseManager.storageLevel;
+        SetCoins(StoreHouseManager.GetStorageConfigForLevel().unlockCount - 1);
+        StoreHouseManager.ShowStoreHouseExpandPanel();
+        Run(0.3f);
+
+        GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Assert.Equal(level, StoreHouseManager.storageLevel);
+        Assert.Equal(StoreHouseManager.GetStorageConfigForLevel().unlockCount - 1, InventoryHelper.Currency.GetCount("coin"));
+    }
+
+    [Fact]
+    public void TheMarketIsZoomedByAPinchAndPannedByADrag()
+    {
+        LoadMarket(10);
+        Camera hud = SVUIManager.Instance.HudCamera;
+        SVTouchManager.Instance.SendGesture(new SVPinchEvent { Phase = GesturePhase.Update, CurrentDistance = 200, DistanceDelta = -40 });
+        Run(0.5f);
+        float size = hud.orthographicSize;
+        Assert.True(size > 1.1f);
+
+        Transform market = SuperMarket.Instance.transform;
+        Vector3 before = market.localPosition;
+        GameObject bg = GameObject.FindObjectOfType<MarketDragBg>().gameObject;
+        SVTouchManager.Instance.SendGesture(new SVDragEvent { Phase = GesturePhase.Start });
+        UICamera.currentTouch.pos = new Vector2(Screen.width / 2, Screen.height / 2);
+        UICamera.lastHit.point = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos).GetPoint(10);
+        bg.SendMessage("OnPress", true);
+        UICamera.currentTouch.pos += new Vector2(Screen.width / 20, 0);
+        bg.SendMessage("OnDrag", new Vector2(Screen.width / 20, 0));
+        Assert.True(market.localPosition.x > before.x);
+    }
 }
