@@ -2,7 +2,8 @@
 // [protocol byte][16-bit message id][16-bit destination][body]; an answer is
 // [protocol byte][16-bit message id][body]. Game logic requests (GAME_NETLOGIC) carry a 32-bit
 // code and its values and are answered by a "lite" message: result byte, the code, and UI
-// module blocks (module 50, a 16-bit UI id, its data).
+// module blocks (module 50, a 16-bit UI id, its data). A lot that a car parks in or leaves is
+// pushed to the lot owner's sockets (the parking-lots message).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,7 +52,7 @@ namespace GameServer
     public partial class Server
     {
         public const byte MESSAGE_PROTOCOL = 1, STATELESS_MESSAGE_PROTOCOL = 2;
-        public const ushort LOGIN_GAME = 0x10, GAME_NETLOGIC = 0x20, CHAT = 0xcc, CHAT_BROADCAST = 0xee, WORLD_CHAT_CACHE = 0xef;
+        public const ushort LOGIN_GAME = 0x10, GAME_NETLOGIC = 0x20, CHAT = 0xcc, CHAT_BROADCAST = 0xee, WORLD_CHAT_CACHE = 0xef, PARK_LOTS = 0x38;
         // UI module ids of the lite answers.
         public const ushort UI_FRIEND_LIST = 600, UI_AWARD_MSG_NUMS = 680, UI_CHAT_GROUP = 0x2c, UI_BLACKLIST = 0x3d4;
 
@@ -149,6 +150,17 @@ namespace GameServer
                 m(w);
             }
             return w.Frame();
+        }
+
+        /// <summary>A lot that changed, pushed to its owner's sockets: the owner, a count of 1, the lot.</summary>
+        private void PushLot(Player p, Lot l)
+        {
+            var w = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(PARK_LOTS).Int64((long)p.Uid).Byte(1)
+                .Int32(l.Id).Int32(l.Level).Byte((byte)(l.Unlock ? 1 : 0)).Int32(l.Car == null ? -1 : l.Car.Id);
+            Player o = world.Find(l.CarOwner);
+            if (l.Car != null) w.Int64((long)o.Uid).String16(o.Name).Int32(o.Icon).Int32(l.Car.Level).Int64(l.Car.ParkTime * 1000).Int64(l.Car.BuyTime);
+            byte[] frame = w.Frame();
+            foreach (Session t in sessions.Where(x => x.Uid == p.Uid)) t.Send(frame);
         }
 
         private void AddCommands()

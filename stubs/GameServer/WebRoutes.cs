@@ -68,17 +68,19 @@ namespace GameServer
             to.Mails.Add(new Mail { Id = world.NewId(), Title = kind + "|" + from + "|", Coin = coin, CreateTime = World.Now() });
         }
 
-        /// <summary>The car of `owner` bought at buyTime, taken out of the lot it is parked in.</summary>
+        /// <summary>The car of `owner` bought at buyTime, taken out of the lot it is parked in (pushed to the lot's owner).</summary>
         private Car Unpark(ulong owner, long buyTime)
         {
             Car car = world.Find(owner)?.Cars.Find(c => c.BuyTime == buyTime);
             if (car == null || car.ParkedAt == 0) return null;
-            Lot lot = world.Find(car.ParkedAt).Lots[car.LotId];
+            Player at = world.Find(car.ParkedAt);
+            Lot lot = at.Lots[car.LotId];
             lot.Car = null;
             lot.CarOwner = 0;
             car.ParkedAt = 0;
             car.LotId = -1;
             car.ParkTime = 0;
+            PushLot(at, lot);
             return car;
         }
 
@@ -291,6 +293,7 @@ namespace GameServer
                     car.ParkedAt = p.Uid;
                     car.LotId = lot.Id;
                     car.ParkTime = World.Now();
+                    PushLot(p, lot);
                     return Answer(OK, Cars(me));
                 },
                 ["dreammarket/endPark"] = (me, f) =>

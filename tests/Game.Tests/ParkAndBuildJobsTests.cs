@@ -236,6 +236,41 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
+    public void J25_ACarParkedByAnotherPlayerShowsInYourLotsWithoutAFetch()
+    {
+        ulong owner = FriendSavesAMarket();
+        StartMarket();
+        ulong other = GameCenter.Instance.joyId;
+        LitJson.JsonData cars = null;
+        CustomRequest.Instance.BuyCar("1", (state, msg, text) => cars = LitJson.JsonMapper.ToObject(text)["data"]["cars"]);
+        Run(10f, () => cars != null);
+
+        EngineLoop.Reset();
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        string addr = SocketManager.ESB_SERVER_ADDR, abroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
+        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        try
+        {
+            StartMarket();
+            Run(10f, () => Lot(1).Idle.activeSelf && SocketManager.IsOnline());
+            Assert.True(SocketManager.IsOnline());
+            // The other player parks from a phone of its own: the web route alone, no fetch by this one.
+            using (var web = new System.Net.Http.HttpClient())
+                web.Send(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, server.HttpUrl + "/dreammarket/parkCar?guid=" + other
+                    + "&target_uid=" + owner + "&buyTime=" + cars[0]["buyTime"] + "&pos=1")).EnsureSuccessStatusCode();
+            Run(10f, () => Lot(1).Work.activeSelf);
+        }
+        finally
+        {
+            SocketManager.ESB_SERVER_ADDR = addr;
+            SocketManager.ESB_SERVER_ADDR_ABROAD = abroad;
+        }
+        MarketCarParking car = Lot(1).GetComponentInChildren<MarketCarParking>();
+        Assert.NotNull(car);
+        Assert.Equal((long)other, car.parkData.carUid);
+    }
+
+    [Fact]
     public void J30_AShiftIsStartedAtAFriendsShop()
     {
         ulong friend = FriendSavesAMarket();
