@@ -4,6 +4,7 @@ using System;
 public class TodayIncomeShow : MonoBehaviour {
 
     public UILabel incomeLabel;
+    bool newDay;
 
 	// Use this for initialization
 	void Start () {
@@ -17,6 +18,7 @@ public class TodayIncomeShow : MonoBehaviour {
             {
                 PlayerPrefs.SetString("incomeDate", DateTime.Now.ToString("yyyy-MM-dd"));
                 SuperMarketMgr.Instance.mTodayIncome = 0;
+                newDay = true;
             }
         }
         // A first run has no stored date, so the day starts here and income resets to zero.
@@ -24,12 +26,25 @@ public class TodayIncomeShow : MonoBehaviour {
         {
             PlayerPrefs.SetString("incomeDate", DateTime.Now.ToString("yyyy-MM-dd"));
             SuperMarketMgr.Instance.mTodayIncome = 0;
+            newDay = true;
         }
         // The first call shows the stored total before subscribing, so later changes tween from
         // it.
         OnTodayIncomeChange(SuperMarketMgr.Instance.mTodayIncome);
         MarketNotifications.MarketTodayIncomeChange += OnTodayIncomeChange;
+        SVEngineNotifications.GameDidLoad += GameDidLoad;
 	}
+    // The user blob loads after the HUD starts; on a new day the income it restores is
+    // yesterday's, so the reset holds through the first load.
+    void GameDidLoad()
+    {
+        SVEngineNotifications.GameDidLoad -= GameDidLoad;
+        if (newDay)
+        {
+            SuperMarketMgr.Instance.mTodayIncome = 0;
+            OnTodayIncomeChange(0);
+        }
+    }
     void OnTodayIncomeChange(int value)
     {
         TweenText.Begin(incomeLabel, 1, value);
@@ -37,5 +52,6 @@ public class TodayIncomeShow : MonoBehaviour {
     void OnDestroy()
     {
         MarketNotifications.MarketTodayIncomeChange -= OnTodayIncomeChange;
+        SVEngineNotifications.GameDidLoad -= GameDidLoad;
     }
 }

@@ -167,8 +167,9 @@ public class ServiceJobsTests : IDisposable
         SuperMarketMgr.Instance.mTodayIncome = 300;
         EngineLoop.LoadScene("Main");
         EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
         UILabel label = GameObject.Find("UI Root/HUD/MarketHud/TodayIncome/Label").GetComponent<UILabel>();
-        // The first start of the game begins the day at 0.
+        // The first start of the game, once loaded, begins the day at 0.
         Assert.Equal(0, SuperMarketMgr.Instance.mTodayIncome);
 
         SuperMarketMgr.AddIncome(40);
@@ -176,6 +177,32 @@ public class ServiceJobsTests : IDisposable
         Assert.InRange(int.Parse(label.text), 1, 39);
         EngineLoop.Frame(0.6f);
         Assert.Equal("40", label.text);
+    }
+
+    [Fact]
+    public void YesterdaysSavedIncomeStartsTodayAtZeroAndTodaysStays()
+    {
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
+        SuperMarketMgr.Instance.mTodayIncome = 500;
+        SVGameManager.Instance.SaveUserBlob();
+
+        // The HUD starts a frame before the saved 500 loads, on a new day.
+        EngineLoop.Reset();
+        PlayerPrefs.SetString("incomeDate", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
+        Assert.Equal(0, SuperMarketMgr.Instance.mTodayIncome);
+
+        SuperMarketMgr.AddIncome(40);
+        SVGameManager.Instance.SaveUserBlob();
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        EngineLoop.Frame(0.02f);
+        Assert.Equal(40, SuperMarketMgr.Instance.mTodayIncome);
     }
 
     [Fact]
