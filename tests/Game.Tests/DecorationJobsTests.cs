@@ -160,6 +160,31 @@ public class DecorationJobsTests : IDisposable
     }
 
     [Fact]
+    public void J21_APlacedFloorDraggedOverAnotherFreeSlotIsSavedThere()
+    {
+        SuperMarketMgr.Instance.AddDecorate(1001, 1);
+        StartMarket();
+        Tap(Build + "Titles/Box");
+        Tap(Build + "Box/Tabs/Floor");
+        Tap(Build + "Box/Scroll/Grid/MarketBuildItem(Clone)/Use");
+        Tap(Deco + "EditorFloor/EditorTools_Floor/One");
+        Tap(Deco + "EditorFloor/EditorTools_Floor/Cancel");
+
+        DecorateItem item = Placed(0);
+        item.gameObject.SendMessage("OnPress", true);
+        Run(1f);
+        Vector3 vp = UICamera.currentCamera.WorldToViewportPoint(GameObject.Find(Deco + "Floor/2").transform.position);
+        UICamera.currentTouch.pos = new Vector2(vp.x * Screen.width, vp.y * Screen.height);
+        item.gameObject.SendMessage("OnDrag", Vector2.zero);
+        item.gameObject.SendMessage("OnPress", false);
+        Tap(Deco + "Floor/2/Floor(Clone)/DecoratePlacement(Clone)/Check");
+
+        Assert.Null(Placed(0));
+        Assert.Same(item, Placed(2));
+        Assert.Equal(1002, SuperMarketMgr.Instance.decorateLoadDatas.Single(v => v.DecorateId == 1001).ContainerId);
+    }
+
+    [Fact]
     public void ACashierThemeIsPaidInKeysAndShownWhenEditingEnds()
     {
         InventoryHelper.Currency.Set("key", 20);
