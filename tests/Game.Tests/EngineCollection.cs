@@ -3,3 +3,17 @@ using Xunit;
 // Tests that run the engine stand-in's frame loop or touch its static state run one at a time.
 [CollectionDefinition("engine", DisableParallelization = true)]
 public class EngineCollection { }
+
+public static class EngineFrames
+{
+    /// <summary>Runs frames until done holds, giving a server stand-in up to about ten seconds to answer.</summary>
+    public static bool Pump(System.Func<bool> done)
+    {
+        for (int i = 0; i < 2000 && !done(); i++)
+        {
+            UnityEngine.EngineLoop.Frame(0.02f);
+            System.Threading.Thread.Sleep(5);
+        }
+        return done();
+    }
+}

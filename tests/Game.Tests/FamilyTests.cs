@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.Linq;
 using System.Threading;
@@ -24,16 +25,6 @@ public class FamilyTests : IDisposable
     {
         server.Stop();
         EngineLoop.Reset();
-    }
-
-    static bool Pump(Func<bool> done)
-    {
-        for (int i = 0; i < 2000 && !done(); i++)
-        {
-            EngineLoop.Frame(0.02f);
-            Thread.Sleep(5);
-        }
-        return done();
     }
 
     Connector Login(Connector c, ulong uid, string name)

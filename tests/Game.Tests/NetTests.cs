@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.Threading;
 using AlnoLor;
@@ -33,16 +34,6 @@ public class NetTests : IDisposable
     {
         server.Stop();
         EngineLoop.Reset();
-    }
-
-    static bool Pump(Func<bool> done)
-    {
-        for (int i = 0; i < 2000 && !done(); i++)
-        {
-            EngineLoop.Frame(0.02f);
-            Thread.Sleep(5);
-        }
-        return done();
     }
 
     bool LoggedIn(ulong uid)

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,16 +27,6 @@ public class ServiceJobsTests : IDisposable
         server.Stop();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
-    }
-
-    static bool Pump(Func<bool> done)
-    {
-        for (int i = 0; i < 2000 && !done(); i++)
-        {
-            EngineLoop.Frame(0.02f);
-            Thread.Sleep(5);
-        }
-        return done();
     }
 
     GameServer.Player Me { get { lock (server.world) return server.world.Find(ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"))); } }
