@@ -6,6 +6,8 @@
 //   frames N    runs N frames at once
 //   pause / resume   the phone sends the app to the background and back (OnApplicationPause)
 //   quit        (or the end of input) ends the run as Unity does: OnApplicationQuit to all, then exit 0
+// Settings (command line): `--data DIR` the player's data folder (Application.persistentDataPath); the
+// server settings and `serve` are in host/GameServerStart.cs.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -22,6 +24,9 @@ static partial class Program
 
     static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "serve") return Serve(args);
+        string data = Setting(args, "--data");
+        if (data != null) EngineLoop.PersistentDataPath = System.IO.Path.GetFullPath(data);
         StartServer();
         EngineLoop.LoadScene("Main");
         var lines = new BlockingCollection<string>();
@@ -60,9 +65,17 @@ static partial class Program
             case "quit": return false;
             case "show": Show(); break;
             case "tap":
-                var go = GameObject.Find(arg);
-                if (go == null) Console.WriteLine("tap: no active object " + arg);
-                else go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                var go = Find(cmd, arg);
+                if (go != null) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                break;
+            case "type":
+                // The longest start of the line that names an object is the path; the rest is the text.
+                int cut = arg.Length;
+                while (cut > 0 && Find(null, arg.Substring(0, cut)) == null) cut = arg.LastIndexOf(' ', cut - 1);
+                go = Find(cmd, cut > 0 ? arg.Substring(0, cut) : arg);
+                if (go == null) break;
+                go.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnInput", arg.Substring(Math.Min(arg.Length, cut + 1)), SendMessageOptions.DontRequireReceiver);
                 break;
             case "pause": EngineLoop.Pause(true); break;
             case "resume": EngineLoop.Pause(false); break;
@@ -73,6 +86,30 @@ static partial class Program
             default: Console.WriteLine("unknown command: " + line + " (tap PATH, show, frames N, pause, resume, quit)"); break;
         }
         return true;
+    }
+
+    /// <summary>The active object at PATH, from a root down; NAME#N is the N-th active object of that name
+    /// under the same parent. A path without #N that isn't found so is looked up as GameObject.Find does.</summary>
+    static GameObject Find(string cmd, string path)
+    {
+        GameObject found = null;
+        var level = new List<Transform>();
+        foreach (var r in EngineLoop.Roots()) level.Add(r.transform);
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#'), n = 1;
+            string name = hash > 0 && int.TryParse(part.Substring(hash + 1), out n) ? part.Substring(0, hash) : part;
+            if (name == part) n = 1;
+            found = null;
+            foreach (var t in level)
+                if (t.name == name && t.gameObject.activeSelf && --n == 0) { found = t.gameObject; break; }
+            if (found == null) break;
+            level.Clear();
+            for (int i = 0; i < found.transform.childCount; i++) level.Add(found.transform.GetChild(i));
+        }
+        if (found == null && path.IndexOf('#') < 0) found = GameObject.Find(path);
+        if (found == null && cmd != null) Console.WriteLine(cmd + ": no active object " + path);
+        return found;
     }
 
     static void Show()

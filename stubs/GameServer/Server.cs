@@ -23,18 +23,19 @@ namespace GameServer
         private HttpListener http;
         private TcpListener tcp;
 
-        public static Server Start()
+        /// <summary>Starts the server on 127.0.0.1: on the given ports, or on free ones (0).</summary>
+        public static Server Start(int httpPort = 0, int socketPort = 0)
         {
             var s = new Server();
             s.AddRoutes();
             s.AddCommands();
-            s.tcp = new TcpListener(IPAddress.Loopback, 0);
+            s.tcp = new TcpListener(IPAddress.Loopback, socketPort);
             s.tcp.Start();
             s.SocketPort = ((IPEndPoint)s.tcp.LocalEndpoint).Port;
             new Thread(s.AcceptLoop) { IsBackground = true }.Start();
             for (int attempt = 0; ; attempt++)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
+                var probe = new TcpListener(IPAddress.Loopback, httpPort);
                 probe.Start();
                 int port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
@@ -46,7 +47,7 @@ namespace GameServer
                     s.HttpPort = port;
                     break;
                 }
-                catch (HttpListenerException) when (attempt < 5) { }
+                catch (HttpListenerException) when (attempt < 5 && httpPort == 0) { }
             }
             new Thread(s.HttpLoop) { IsBackground = true }.Start();
             return s;

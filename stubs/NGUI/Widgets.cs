@@ -103,6 +103,9 @@ public class UIInput : MonoBehaviour
         get { return mText; }
         set { mText = value ?? ""; }
     }
+
+    /// <summary>Typed characters, as UICamera hands them to the selected input: added at the end.</summary>
+    void OnInput(string input) { mText += input; }
 }
 
 public class UICheckbox : MonoBehaviour
