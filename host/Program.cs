@@ -4,7 +4,8 @@
 //   tap PATH    taps the active object at PATH (as GameObject.Find) the way NGUI's UICamera does: SendMessage("OnClick")
 //   show        prints the screen as text: every active object's path, with the text of its labels
 //   frames N    runs N frames at once
-//   pause / resume   the phone sends the app to the background and back (OnApplicationPause)
+//   pause / resume   the phone sends the app to the background and back (OnApplicationPause); no frame
+//               runs while paused, real time goes on (`sleep` in the input)
 //   quit        (or the end of input) ends the run as Unity does: OnApplicationQuit to all, then exit 0
 // Settings (command line): `--data DIR` the player's data folder (Application.persistentDataPath); the
 // server settings and `serve` are in host/GameServerStart.cs.
@@ -19,6 +20,9 @@ using UnityEngine;
 static partial class Program
 {
     const float Step = 1f / 30;
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static double gameTime;
+    static bool paused;
 
     static partial void StartServer();
 
@@ -37,14 +41,15 @@ static partial class Program
             lines.CompleteAdding();
         }) { IsBackground = true };
         reader.Start();
-        var clock = Stopwatch.StartNew();
-        double gameTime = 0;
         while (true)
         {
-            EngineLoop.Frame(Step);
-            gameTime += Step;
+            if (!paused)
+            {
+                EngineLoop.Frame(Step);
+                gameTime += Step;
+            }
             double ahead = gameTime - clock.Elapsed.TotalSeconds;
-            if (lines.TryTake(out var line, ahead > 0 ? (int)(ahead * 1000) : 0))
+            if (lines.TryTake(out var line, paused ? Timeout.Infinite : ahead > 0 ? (int)(ahead * 1000) : 0))
             {
                 if (!Command(line.Trim())) break;
             }
@@ -77,8 +82,16 @@ static partial class Program
                 go.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
                 go.SendMessage("OnInput", arg.Substring(Math.Min(arg.Length, cut + 1)), SendMessageOptions.DontRequireReceiver);
                 break;
-            case "pause": EngineLoop.Pause(true); break;
-            case "resume": EngineLoop.Pause(false); break;
+            case "pause":
+                paused = true;
+                EngineLoop.Pause(true);
+                break;
+            case "resume":
+                paused = false;
+                gameTime = clock.Elapsed.TotalSeconds;
+                EngineLoop.Pause(false);
+                break;
+            case "frames" when paused: Console.WriteLine("frames: paused, no frame runs until resume"); break;
             case "frames":
                 int n = int.TryParse(arg, out var k) ? k : 1;
                 for (int i = 0; i < n; i++) EngineLoop.Frame(Step);
