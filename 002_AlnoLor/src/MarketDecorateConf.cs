@@ -22,7 +22,7 @@ public sealed class MarketDecorateConf
     {
         MarketDecorateConf conf = new MarketDecorateConf();
         conf.id = Convert.ToInt32(node.GetValue("@id"));
-        conf.name = node.GetValue("@name");
+        conf.name = LanguageConfManager.Instance.GetLanguageStrByKey(node.GetValue("@name"));
         conf.kind = Convert.ToInt32(node.GetValue("@kind"));
         conf.icon = node.GetValue("@icon");
         conf.cost = Currency.Item.LoadList(node.GetValue("@cost"))[0];
@@ -54,7 +54,7 @@ public sealed class MarketShelveDecorateConf
     {
         MarketShelveDecorateConf conf = new MarketShelveDecorateConf();
         conf.id = Convert.ToInt32(node.GetValue("@id"));
-        conf.name = node.GetValue("@name");
+        conf.name = LanguageConfManager.Instance.GetLanguageStrByKey(node.GetValue("@name"));
         conf.kind = Convert.ToInt32(node.GetValue("@kind"));
         conf.type = node.GetValue("@type");
         conf.image = node.GetValue("@image");

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// 住宅升级条: a house's row in the building upgrade panel: its level and population now and
-/// next, and the button that pays the next level's cost (level 0 → 1 opens the house).
+/// 住宅升级条: a house's row in the building upgrade panel: its level and population now, and
+/// the button that pays the current level's cost to leave it (level 0 → 1 opens the house),
+/// hidden at the last level.
 /// </summary>
 public class MarketHouseUpGradeItem : MonoBehaviour
 {
@@ -26,19 +27,19 @@ public class MarketHouseUpGradeItem : MonoBehaviour
     void UpdateMsg()
     {
         MarketHouseConf cur = houseData.CurHouseConf;
-        MarketHouseConf next = houseData.NextHouseConf;
+        bool canUpGrade = houseData.level < cur.maxLevel;
         if (lblName != null) lblName.text = LanguageConfManager.Instance.GetLanguageStrByKey(string.Format("ZHouseName_{0}", houseData.id));
         if (lblLevel != null) lblLevel.text = houseData.level.ToString();
-        if (lblPopulation != null) lblPopulation.text = (cur == null ? 0 : cur.population).ToString();
-        if (lblCost != null) lblCost.text = next == null ? string.Empty : next.upGradeCost.amount.ToString();
-        if (btnUpGrade != null) btnUpGrade.SetActive(next != null);
+        if (lblPopulation != null) lblPopulation.text = cur.population.ToString();
+        if (lblCost != null) lblCost.text = canUpGrade ? cur.upGradeCost.amount.ToString() : string.Empty;
+        if (btnUpGrade != null) btnUpGrade.SetActive(canUpGrade);
     }
 
     void OnUpGrade()
     {
-        MarketHouseConf next = houseData.NextHouseConf;
-        if (next == null) return;
-        Currency.Item cost = next.upGradeCost;
+        MarketHouseConf cur = houseData.CurHouseConf;
+        if (houseData.level >= cur.maxLevel) return;
+        Currency.Item cost = cur.upGradeCost;
         if (InventoryHelper.Currency.GetCount(cost.key) < cost.amount)
         {
             SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, cost.amount, null, false, cost.key);
@@ -47,8 +48,11 @@ public class MarketHouseUpGradeItem : MonoBehaviour
         InventoryHelper.Currency.Remove(cost.key, cost.amount);
         if (cost.key == "coin") SuperMarketMgr.Instance.HouseCoins += cost.amount;
         else SuperMarketMgr.Instance.HouseCashs += cost.amount;
-        JzUpgradeType type = houseData.level == 0 ? JzUpgradeType.Init : JzUpgradeType.Upgrade;
+        JzUpgradeType type = houseData.level == 0 ? JzUpgradeType.Init
+            : cur.star != houseData.NextHouseConf.star ? JzUpgradeType.Star : JzUpgradeType.Upgrade;
         houseData.level++;
+        // After building or a star the house reopens the panel once its animation has played.
+        if (type != JzUpgradeType.Upgrade) parent.Close();
         MarketNotifications.RaiseMarketHouseUpGrade(houseData, type);
         SVGameManager.Instance.SaveUserBlob();
         UpdateMsg();

@@ -106,7 +106,7 @@ public class DecorationJobsTests : IDisposable
         InventoryHelper.Currency.Set("coin", 1000);
         StartMarket();
         Tap(Build + "Theme/Titles/Grid/ThemeTitleItem(Clone)");
-        GameObject skin = GameObject.Find(Build + "Theme/Scroll/Grid").transform.GetChild(1).gameObject;
+        GameObject skin = GameObject.Find(Build + "Theme/Scroll/Grid").transform.GetChild(0).gameObject;
         skin.transform.Find("Buy").gameObject.SendMessage("OnClick");
         Run(0.3f);
         Tap("UI Root/Dialogs/Market_LV_1/Shelves/Shelf1");

@@ -127,7 +127,7 @@ public class ShopJobsTests : IDisposable
         Tap(row);
         Assert.Equal(0, house.HouseData.level);
 
-        InventoryHelper.Currency.Add("coin", 500, "test");
+        InventoryHelper.Currency.Add("coin", 200, "test");
         Tap(row);
         Assert.Equal(1, house.HouseData.level);
         Assert.Equal(0, Coins);
