@@ -114,14 +114,15 @@ public class EmployeeManager : MonoBehaviour
         }
     }
 
-    void Start()
+    IEnumerator Start()
     {
         if (!MarketConst.EmployeeOpen)
         {
-            return;
+            yield break;
         }
         StartCoroutine(ReConnet());
-        // Places empty badges for all open shops before any server data arrives.
+        // Places empty badges for all open shops, once the market is open, before any server data arrives.
+        while (MarketShopsManager.Instance == null) yield return null;
         EmployeeInit(new List<ShopWorkInfo>(), (long)SocialNet.UserID);
     }
 

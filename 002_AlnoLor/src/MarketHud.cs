@@ -61,9 +61,9 @@ public class MarketHud : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the player's market as the game starts (the managers that start after the HUD find its
-    /// shops) and enters the market's game state; after the first frame, when the config tables have loaded, a new player gets the
-    /// free goods of the storehouse.
+    /// Opens the player's market, at its saved level, once the user blob is loaded (its shops, houses and
+    /// decorations read the saved data), and enters the market's game state; a frame later a new player
+    /// gets the free goods of the storehouse.
     /// </summary>
     IEnumerator Start()
     {
@@ -75,6 +75,7 @@ public class MarketHud : MonoBehaviour
                 UIEventListener.Get(display.boxCollider).onClick += go => OnBurst();
             }
         }
+        while (!SVEntityChunkManager.AllEntitiesLoaded) yield return null;
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
         Init();
@@ -109,11 +110,6 @@ public class MarketHud : MonoBehaviour
     void OnEnergyChange(int energy)
     {
         if (!isVisitMode) SetResourceAmount("market_energy", energy, 0);
-    }
-
-    void OnDestroy()
-    {
-        if (Instance == this) Instance = null;
     }
 
     void Update()

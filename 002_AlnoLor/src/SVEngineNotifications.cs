@@ -61,7 +61,7 @@ public static class SVGameNotifications
 /// <summary>Tells when the entities of the loaded game are all in place.</summary>
 public static class SVEntityChunkManager
 {
-    public static bool AllEntitiesLoaded { get; private set; }
+    public static bool AllEntitiesLoaded { get; set; }
     public static event Action LoadAddedEntitiesComplete;
 
     public static void RaiseLoadAddedEntitiesComplete()

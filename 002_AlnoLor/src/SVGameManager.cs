@@ -74,6 +74,7 @@ public partial class SVGameManager : MonoBehaviour
             return;
         }
         instance = this;
+        SVEntityChunkManager.AllEntitiesLoaded = false;
         RegisterComponentForUserBlob(SVPlayer.Instance);
         RegisterComponentForUserBlob(SVQuestManager.Instance);
     }
