@@ -2,7 +2,14 @@
 // loads the main view Scenes/Main, runs frames at a fixed step of 1/30 s of game time (kept level with the clock)
 // and reads commands from standard input, one per frame:
 //   tap PATH    taps the active object at PATH (as GameObject.Find) the way NGUI's UICamera does: SendMessage("OnClick")
-//   show        prints the screen as text: every active object's path, with the text of its labels
+//   show        prints the screen as text: every active object's path, with the text of its labels and a camera's size
+//   show PATH   the same for the object at PATH and below, with where each is on the screen
+//   press PATH / release   a finger goes down on the object at PATH and stays (Unity's touch, which NGUI's UICamera
+//               hands to it: OnPress(true), OnPress(false) and OnClick); `frames N` between them holds it
+//   drag PATH DX DY        the finger moves DX, DY pixels (OnDrag; the game's touch manager sees a drag)
+//   pinch D     two fingers move D pixels apart (the game's touch manager sees a pinch: the market zooms)
+//   scroll PATH D          the mouse wheel turns D over the object at PATH (OnScroll)
+//   type PATH TEXT         types TEXT into the input at PATH
 //   frames N    runs N frames at once
 //   pause / resume   the phone sends the app to the background and back (OnApplicationPause); no frame
 //               runs while paused, real time goes on (`sleep` in the input)
@@ -64,13 +71,76 @@ static partial class Program
     {
         int sp = line.IndexOf(' ');
         string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+        GameObject go;
         switch (cmd)
         {
             case "": break;
             case "quit": return false;
+            case "show" when arg.Length > 0:
+                go = Find(cmd, arg);
+                if (go != null) Print(go.transform, go.transform.parent == null ? "" : PathOf(go.transform.parent), true);
+                break;
             case "show": Show(); break;
+            case "press" when paused:
+            case "release" when paused:
+            case "drag" when paused:
+            case "pinch" when paused:
+            case "scroll" when paused: Console.WriteLine(cmd + ": paused, no frame runs until resume"); break;
+            case "press":
+                go = Find(cmd, arg);
+                if (go != null) Press(go);
+                break;
+            case "release":
+                if (Input.touchCount == 0) Console.WriteLine("release: no finger is down");
+                else EngineLoop.SetTouch(0, Input.GetTouch(0).position, TouchPhase.Ended);
+                break;
+            case "drag":
+                // PATH DX DY: the finger moves DX, DY pixels over a third of a second, on the object it
+                // holds (press) or on PATH, which it then lifts from.
+                string[] d = arg.Split(' ');
+                if (d.Length < 3 || !float.TryParse(d[^2], out float dx) || !float.TryParse(d[^1], out float dy)) { Console.WriteLine("drag PATH DX DY"); break; }
+                bool held = Input.touchCount > 0;
+                if (!held)
+                {
+                    go = Find(cmd, string.Join(" ", d, 0, d.Length - 2));
+                    if (go == null) break;
+                    Press(go);
+                    EngineLoop.Frame(Step);
+                }
+                Vector2 at = Input.GetTouch(0).position;
+                for (int i = 1; i <= 10; i++)
+                {
+                    EngineLoop.SetTouch(0, at + new Vector2(dx, dy) * (i / 10f), TouchPhase.Moved);
+                    EngineLoop.Frame(Step);
+                }
+                if (!held) EngineLoop.SetTouch(0, Input.GetTouch(0).position, TouchPhase.Ended);
+                break;
+            case "pinch":
+                // D: two fingers around the screen's middle move D pixels apart (D < 0: together).
+                if (!float.TryParse(arg, out float spread)) { Console.WriteLine("pinch D"); break; }
+                UICamera.hoveredObject = null;
+                var middle = new Vector2(Screen.width / 2, Screen.height / 2);
+                for (int i = 0; i <= 10; i++)
+                {
+                    var half = new Vector2(100 + spread * i / 20f, 0);
+                    EngineLoop.SetTouch(0, middle - half, i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+                    EngineLoop.SetTouch(1, middle + half, i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+                    EngineLoop.Frame(Step);
+                }
+                EngineLoop.SetTouch(0, Input.GetTouch(0).position, TouchPhase.Ended);
+                EngineLoop.SetTouch(1, Input.GetTouch(1).position, TouchPhase.Ended);
+                break;
+            case "scroll":
+                // PATH D: the mouse wheel turns D over the object at PATH.
+                int sp2 = arg.LastIndexOf(' ');
+                if (sp2 < 0 || !float.TryParse(arg.Substring(sp2 + 1), out float wheel)) { Console.WriteLine("scroll PATH D"); break; }
+                go = Find(cmd, arg.Substring(0, sp2));
+                if (go == null) break;
+                UICamera.hoveredObject = go;
+                EngineLoop.Scroll(wheel);
+                break;
             case "tap":
-                var go = Find(cmd, arg);
+                go = Find(cmd, arg);
                 if (go != null) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                 break;
             case "type":
@@ -96,7 +166,7 @@ static partial class Program
                 int n = int.TryParse(arg, out var k) ? k : 1;
                 for (int i = 0; i < n; i++) EngineLoop.Frame(Step);
                 break;
-            default: Console.WriteLine("unknown command: " + line + " (tap PATH, show, frames N, pause, resume, quit)"); break;
+            default: Console.WriteLine("unknown command: " + line + " (tap, press, release, drag, pinch, scroll, type, show, frames N, pause, resume, quit)"); break;
         }
         return true;
     }
@@ -125,6 +195,21 @@ static partial class Program
         return found;
     }
 
+    /// <summary>A finger goes down on go, at its place on the screen as the UI's event camera sees it.</summary>
+    static void Press(GameObject go)
+    {
+        UICamera.hoveredObject = go;
+        EngineLoop.SetTouch(0, ScreenPoint(go.transform), TouchPhase.Began);
+    }
+
+    static Vector2 ScreenPoint(Transform t)
+    {
+        Vector3 v = UICamera.currentCamera.WorldToViewportPoint(t.position);
+        return new Vector2(v.x * Screen.width, v.y * Screen.height);
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
     static void Show()
     {
         Console.WriteLine("-- screen, frame " + Time.frameCount + " --");
@@ -132,7 +217,9 @@ static partial class Program
         Console.WriteLine("--");
     }
 
-    static void Print(Transform t, string parentPath)
+    /// <summary>An active object's path with its labels' texts and a camera's size; with `at`, also where it
+    /// is on the screen (pixels, as the UI's event camera sees it).</summary>
+    static void Print(Transform t, string parentPath, bool at = false)
     {
         if (!t.gameObject.activeSelf) return;
         string path = parentPath.Length == 0 ? t.name : parentPath + "/" + t.name;
@@ -141,9 +228,11 @@ static partial class Program
         {
             var text = TextOf(c);
             if (text != null) texts.Add("\"" + text.Replace("\n", "\\n") + "\"");
+            if (c is Camera cam) texts.Add("camera size " + cam.orthographicSize.ToString("0.###"));
         }
+        if (at) texts.Add("at " + ScreenPoint(t).x.ToString("0") + "," + ScreenPoint(t).y.ToString("0"));
         Console.WriteLine(texts.Count == 0 ? path : path + "  " + string.Join(" ", texts));
-        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), path);
+        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), path, at);
     }
 
     // A component's public string `text` (NGUI's UILabel), found by reflection.

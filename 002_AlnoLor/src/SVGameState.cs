@@ -132,15 +132,48 @@ public class SVPinchEvent : SVGestureEvent
     public float DistanceDelta;
 }
 
-/// <summary>Hands touch gestures to the current game state, unless the GUI swallows them.</summary>
+/// <summary>Turns the screen's touches into gestures (one finger: a tap or a drag; two: a pinch) and hands
+/// them to the current game state, unless the GUI swallows them.</summary>
 public class SVTouchManager : MonoBehaviour
 {
     public static SVTouchManager Instance;
     public bool guiTouchSwallow;
 
+    bool dragging;
+    float pinchDistance;
+
     void Awake()
     {
         Instance = this;
+    }
+
+    void Update()
+    {
+        if (Input.touchCount >= 2)
+        {
+            Touch a = Input.GetTouch(0), b = Input.GetTouch(1);
+            float distance = Vector2.Distance(a.position, b.position);
+            if (a.phase == TouchPhase.Began || b.phase == TouchPhase.Began) pinchDistance = distance;
+            else if (distance != pinchDistance)
+            {
+                SendGesture(new SVPinchEvent { Phase = GesturePhase.Update, CurrentDistance = distance, DistanceDelta = distance - pinchDistance });
+                pinchDistance = distance;
+            }
+            return;
+        }
+        if (Input.touchCount == 0) return;
+        Touch touch = Input.GetTouch(0);
+        if (touch.phase == TouchPhase.Moved)
+        {
+            SendGesture(new SVDragEvent { Phase = dragging ? GesturePhase.Update : GesturePhase.Start, Position = touch.position, Delta = touch.deltaPosition });
+            dragging = true;
+        }
+        else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+        {
+            if (dragging) SendGesture(new SVDragEvent { Phase = GesturePhase.Expire, Position = touch.position });
+            else if (touch.phase == TouchPhase.Ended) SendGesture(new SVTapEvent { Phase = GesturePhase.Start, Position = touch.position });
+            dragging = false;
+        }
     }
 
     public bool SendGesture(SVGestureEvent gesture)

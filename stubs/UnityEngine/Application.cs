@@ -68,10 +68,43 @@ namespace UnityEngine
         public static int height = 720;
     }
 
-    // No touch screen or keyboard: the host taps objects directly.
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position;
+        public Vector2 deltaPosition;
+        public TouchPhase phase;
+    }
+
+    /// <summary>The touch screen (and a mouse wheel): this frame's touches, as the host puts fingers down,
+    /// moves and lifts them (EngineLoop.SetTouch, EngineLoop.Scroll). After a frame a lifted finger is gone
+    /// and the others stay where they are (Stationary).</summary>
     public static class Input
     {
-        public static int touchCount => 0;
+        internal static readonly List<Touch> current = new List<Touch>();
+        internal static float scrollWheel;
+        public static int touchCount => current.Count;
+        public static Touch GetTouch(int index) => current[index];
+        public static Touch[] touches => current.ToArray();
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scrollWheel : 0;
+
+        internal static void Set(int fingerId, Vector2 position, TouchPhase phase)
+        {
+            int i = current.FindIndex(t => t.fingerId == fingerId);
+            Vector2 delta = i < 0 || phase == TouchPhase.Began ? Vector2.zero : position - current[i].position;
+            var touch = new Touch { fingerId = fingerId, position = position, deltaPosition = delta, phase = phase };
+            if (i < 0) current.Add(touch); else current[i] = touch;
+        }
+
+        internal static void EndFrame()
+        {
+            current.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < current.Count; i++)
+                current[i] = new Touch { fingerId = current[i].fingerId, position = current[i].position, phase = TouchPhase.Stationary };
+            scrollWheel = 0;
+        }
     }
 
     public static class SystemInfo

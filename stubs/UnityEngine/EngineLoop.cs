@@ -6,6 +6,8 @@
 //   EngineLoop.Pause(paused)      the phone sends the app to the background (true) or back (false):
 //                                 OnApplicationPause(paused) and OnApplicationFocus(!paused) to all.
 //   EngineLoop.Quit()             OnApplicationQuit to all, then everything is destroyed and PlayerPrefs saved.
+//   EngineLoop.SetTouch(finger, pos, phase) / Scroll(delta)   the player's finger on the screen (pixels) and the
+//                                 mouse wheel, read by Input in the next frame.
 //   EngineLoop.Reset()            destroys the scene and clears time, coroutines, invokes and caches (tests).
 //   EngineLoop.ResourcesRoot / PersistentDataPath / Identifier   settable paths and the app id.
 // Messages (Awake, OnEnable, Start, Update, ...) are found by reflection, private ones too, in Unity's order.
@@ -112,7 +114,11 @@ namespace UnityEngine
                 foreach (var o in list) DestroyNow(o);
             }
             if (pendingScene != null) { var s = pendingScene; pendingScene = null; LoadScene(s); }
+            Input.EndFrame();
         }
+
+        public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase) => Input.Set(fingerId, position, phase);
+        public static void Scroll(float delta) { Input.scrollWheel = delta; }
 
         static bool Live(Behaviour b) => !b.destroyed && b.enableCalled && b.isActiveAndEnabled;
 
@@ -172,6 +178,7 @@ namespace UnityEngine
             destroyQueue.Clear(); delayedDestroy.Clear();
             pendingScene = null; LoadedScene = ""; Quitting = false; ErrorCount = 0;
             Time.ResetClock();
+            Input.current.Clear();
             Resources.ClearCache();
             PlayerPrefs.Reload();
         }
