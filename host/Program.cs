@@ -72,6 +72,11 @@ static partial class Program
         int sp = line.IndexOf(' ');
         string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
         GameObject go;
+        if (paused && cmd != "resume" && cmd != "show" && cmd != "quit" && cmd != "")
+        {
+            Console.WriteLine(cmd + ": the app is paused, nothing runs until resume");
+            return true;
+        }
         switch (cmd)
         {
             case "": break;
@@ -81,11 +86,6 @@ static partial class Program
                 if (go != null) Print(go.transform, go.transform.parent == null ? "" : PathOf(go.transform.parent), true);
                 break;
             case "show": Show(); break;
-            case "press" when paused:
-            case "release" when paused:
-            case "drag" when paused:
-            case "pinch" when paused:
-            case "scroll" when paused: Console.WriteLine(cmd + ": paused, no frame runs until resume"); break;
             case "press":
                 go = Find(cmd, arg);
                 if (go != null) Press(go);
@@ -161,7 +161,6 @@ static partial class Program
                 gameTime = clock.Elapsed.TotalSeconds;
                 EngineLoop.Pause(false);
                 break;
-            case "frames" when paused: Console.WriteLine("frames: paused, no frame runs until resume"); break;
             case "frames":
                 int n = int.TryParse(arg, out var k) ? k : 1;
                 for (int i = 0; i < n; i++) EngineLoop.Frame(Step);
