@@ -1,7 +1,8 @@
 // The start: does Unity's part and no more. Starts the game server stand-in (StartServer, host/GameServerStart.cs),
 // loads the main view Scenes/Main, runs frames at a fixed step of 1/30 s of game time (kept level with the clock)
 // and reads commands from standard input, one per frame:
-//   tap PATH    taps the active object at PATH (as GameObject.Find) the way NGUI's UICamera does: SendMessage("OnClick")
+//   tap PATH    taps the active object at PATH the way NGUI's UICamera does: SendMessage("OnClick"). A PATH goes
+//               from a root down; NAME#N is the N-th active object of that name under one parent
 //   show        prints the screen as text: every active object's path, with the text of its labels and a camera's size
 //   show PATH   the same for the object at PATH and below, with where each is on the screen
 //   press PATH / release   a finger goes down on the object at PATH and stays (Unity's touch, which NGUI's UICamera
@@ -9,7 +10,7 @@
 //   drag PATH DX DY        the finger moves DX, DY pixels (OnDrag; the game's touch manager sees a drag)
 //   pinch D     two fingers move D pixels apart (the game's touch manager sees a pinch: the market zooms)
 //   scroll PATH D          the mouse wheel turns D over the object at PATH (OnScroll)
-//   type PATH TEXT         types TEXT into the input at PATH
+//   type PATH TEXT         types TEXT into the input at PATH (UICamera's OnSelect, then OnInput)
 //   frames N    runs N frames at once
 //   pause / resume   the phone sends the app to the background and back (OnApplicationPause); no frame
 //               runs while paused, real time goes on (`sleep` in the input)
