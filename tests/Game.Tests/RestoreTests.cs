@@ -1,0 +1,198 @@
+using static EngineFrames;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The game as a player finds it again: each test plays, quits (the blob is saved at quit), and starts
+// the main view again on the same data folder, so the market opens from the loaded save.
+[Collection("engine")]
+public class RestoreTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "restore-tests-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer.Server server = GameServer.Server.Start();
+
+    public RestoreTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        CustomRequest.ip = server.HttpUrl;
+        NewProcess();
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        EngineLoop.Reset();
+        NewProcess();
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>What a new process starts with: no market state in memory.</summary>
+    static void NewProcess()
+    {
+        typeof(DalsaVan.Singleton<SuperMarketMgr>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        StoreHouseManager.StoreHouseStorageList.Clear();
+        MarketHud.isVisitMode = false;
+        MarketHud.AtHome = true;
+        MarketHud.Instance = null;
+        VisiteHudDialog.instance = null;
+    }
+
+    static void Start()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => SuperMarket.Instance != null && MarketShopsManager.Instance != null));
+        for (int i = 0; i < 10; i++) EngineLoop.Frame(0.1f);
+    }
+
+    /// <summary>Quits, then starts again on the same data folder, as the save's quit time says, awaySeconds later.</summary>
+    static void Restart(long awaySeconds = 0)
+    {
+        EngineLoop.Quit();
+        Assert.Equal(0, EngineLoop.ErrorCount);
+        EngineLoop.Reset();
+        NewProcess();
+        SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
+        blob.ReadContentsFromLocalStorageImmediate();
+        var root = (Dictionary<string, object>)SVBlobIO.ParseJson(blob.Contents);
+        var members = LTUtil.GetDictionary(LTUtil.GetList(LTUtil.GetDictionary(root, "entities"), "static")[0], "members");
+        var market = LTUtil.GetDictionary(LTUtil.GetDictionary(members, "MarketDataManager"), "Farm_MarketData");
+        market["offLineTime"] = Convert.ToInt64(market["offLineTime"]) - awaySeconds;
+        blob.Contents = SVBlobIO.ToJson(root);
+        blob.WriteContentsToLocalStorageImmediate();
+        Start();
+    }
+
+    /// <summary>Restocks a shelf of the market now open from the storehouse.</summary>
+    static void Restock(string shelf, string good)
+    {
+        string path = "UI Root/Dialogs/Market_LV_1/Shelves/" + shelf;
+        Tap(path);
+        Tap(path + "/Pos/MarketShelfOpreration(Clone)/Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)" + good + "/btn_TiHuo_" + good);
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active " + path);
+        go.SendMessage("OnClick");
+        for (int i = 0; i < 3; i++) EngineLoop.Frame(0.1f);
+    }
+
+    [Fact]
+    public void J17_AnOpenShopAndABuiltHouseComeBackAtTheirLevelsAndKeepWhatIsBoughtAfter()
+    {
+        Start();
+        MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
+        shop.ShopData.state = 1;
+        shop.ShopData.curLevel = 2;
+        MarketHousesManager.Instance.GetMarketHouses()[0].HouseData.level = 1;
+
+        Restart();
+        shop = MarketShopsManager.Instance.MarketShops[0];
+        MarketHouseControl house = MarketHousesManager.Instance.GetMarketHouses()[0];
+        Assert.Equal(2, shop.ShopData.curLevel);
+        Assert.Null(GameObject.Find("Dialogs/Market_LV_1/Shops/Shop1/Lock"));
+        Assert.NotNull(GameObject.Find("Dialogs/Market_LV_1/Houses/House1/Star1"));
+        // The controls hold the saved entries, so what is bought now is what is saved.
+        Assert.Same(SuperMarketMgr.Instance.shopDatas.Single(v => v.id == shop.ShopID), shop.ShopData);
+        Assert.Same(SuperMarketMgr.Instance.houseDatas.Single(v => v.id == house.HouseID), house.HouseData);
+        shop.ShopData.curLevel = 3;
+
+        Restart();
+        Assert.Equal(3, MarketShopsManager.Instance.MarketShops[0].ShopData.curLevel);
+    }
+
+    [Fact]
+    public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
+    {
+        InventoryHelper.Currency.Set("coin", 1000);
+        Start();
+        const string build = "UI Root/Dialogs/MarketBuildPanel/";
+        Tap("UI Root/HUD/MarketHud/Build");
+        Tap(build + "Titles/Decorate");
+        Tap(build + "Decorate/Scroll/Grid/MarketBuildItem(Clone)/Buy");
+        Tap("UI Root/Dialogs/Market_LV_1/Decorations/EditorFloor/EditorTools_Floor/All");
+        Tap("UI Root/Dialogs/DecorationConfirmDialog/Confirm");
+
+        Restart();
+        Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(1001,
+            GameObject.Find("Dialogs/Market_LV_1/Decorations/Floor/" + i).GetComponentInChildren<DecorateItem>().decorateConf.id));
+    }
+
+    [Fact]
+    public void J18_AnExpandedMarketReopensAtItsLevelWithItsNewShelf()
+    {
+        SuperMarketMgr.Instance.mPrise = 350;
+        InventoryHelper.Currency.Set("coin", 5000);
+        Start();
+        Tap("UI Root/HUD/MarketHud/Build");
+        Tap("UI Root/Dialogs/MarketBuildPanel/Titles/Expand");
+        Tap("UI Root/Dialogs/MarketBuildPanel/Expand/Scroll/Grid/MarketExpandItem(Clone)/Unlocked/Expand");
+        Assert.True(Pump(() => GameObject.Find("UI Root/Dialogs/Market_LV_2/Liyi/Gift3") != null));
+        Tap("UI Root/Dialogs/Market_LV_2/Liyi/Gift3");
+
+        Restart();
+        Assert.Equal(MarketLevel.Market_LV_2, SuperMarket.Instance.marketLevel);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/Market_LV_1"));
+        Assert.Equal(new[] { 1, 2, 3 }, SuperMarket.Instance.shelfList.Select(v => v.shelfId).OrderBy(v => v));
+    }
+
+    [Fact]
+    public void J2_StockedShelvesAreSoldDownForAnHourAwayAndTheIncomePaid()
+    {
+        Start();
+        Restock("Shelf1", "cola");
+        Restock("Shelf2", "icecream");
+        int cola = SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+        int iceCream = SuperMarketMgr.GetGoodData2ShelfData(2001, 2).remainNum;
+        int coins = InventoryHelper.Currency.GetCount("coin");
+
+        Restart(3600);
+        Assert.Equal(0, SuperMarketMgr.Instance.mOfflineTime);
+        cola -= SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum;
+        iceCream -= SuperMarketMgr.GetGoodData2ShelfData(2001, 2).remainNum;
+        Assert.True(cola > 0 && iceCream > 0);
+        Func<int, int> price = id => MarketConfManager.instance.GetGoodDataById(id).sellPrice;
+        Assert.True(MarketOfflineManager.Instance.AllCoin >= cola * price(1001) + iceCream * price(2001));
+        Assert.True(InventoryHelper.Currency.GetCount("coin") >= coins + MarketOfflineManager.Instance.AllCoin);
+    }
+
+    [Fact]
+    public void QuittingWithTheCelebrityPanelOpenLogsNoException()
+    {
+        Start();
+        Tap("UI Root/HUD/MarketHud/StarNpc");
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/MarketStarNpcPanel"));
+        EngineLoop.Quit();
+        Assert.Equal(0, EngineLoop.ErrorCount);
+    }
+
+    [Fact]
+    public void J29_QuittingWhileVisitingAFriendLogsNoException()
+    {
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        Start();
+        Func<ulong> uid = () => ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (server.world) return server.world.Find(uid())?.Role != null; }));
+        ulong friend = uid();
+        Restock("Shelf1", "cola");   // a market with no goods on its shelves is not shown to visitors
+        SVGameManager.Instance.SaveUserBlob(true);
+        Assert.True(Pump(() => { lock (server.world) return server.world.Find(friend)?.Memory != null; }));
+        EngineLoop.Reset();
+        NewProcess();
+        EngineLoop.PersistentDataPath = dir;
+
+        Start();
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null && VisiteHudDialog.instance != null));
+        EngineLoop.Quit();
+        Assert.Equal(0, EngineLoop.ErrorCount);
+    }
+}
