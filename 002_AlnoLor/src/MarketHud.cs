@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public class MarketHud : MonoBehaviour
 {
+    /// <summary>Kept when the HUD is destroyed (it then compares equal to null), so the panels destroyed with it at quit still reach it.</summary>
     public static MarketHud Instance;
 
     public static bool isVisitMode;
