@@ -105,7 +105,8 @@ public class DecorationJobsTests : IDisposable
     {
         InventoryHelper.Currency.Set("coin", 1000);
         StartMarket();
-        Tap(Build + "Theme/Titles/Grid/ThemeTitleItem(Clone)");
+        GameObject.Find(Build + "Theme/Titles/Grid").transform.GetChild(1).gameObject.SendMessage("OnClick");
+        Run(0.3f);
         GameObject skin = GameObject.Find(Build + "Theme/Scroll/Grid").transform.GetChild(0).gameObject;
         skin.transform.Find("Buy").gameObject.SendMessage("OnClick");
         Run(0.3f);
@@ -189,7 +190,7 @@ public class DecorationJobsTests : IDisposable
     {
         InventoryHelper.Currency.Set("key", 20);
         StartMarket();
-        GameObject title = GameObject.Find(Build + "Theme/Titles/Grid").transform.GetChild(1).gameObject;
+        GameObject title = GameObject.Find(Build + "Theme/Titles/Grid").transform.GetChild(2).gameObject;
         title.SendMessage("OnClick");
         Run(0.3f);
         Tap(Build + "Theme/Scroll/Grid/MarketBuildItem(Clone)/Buy");
