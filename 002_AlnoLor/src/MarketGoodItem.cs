@@ -488,6 +488,7 @@ public class MarketGoodItem: GridItemCreatorCellBase<MarketGoodConf> {
                     // Task progress and the epic gift record are updated before the forced save,
                     // so both are persisted together with the storage change.
                     EpicGiftManager.instance.RecordTask((int)EpicTaskType.GOODS_INIT);
+                    EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.超市上货);
                     
                     SVGameManager.Instance.SaveUserBlob(true);
                 }
