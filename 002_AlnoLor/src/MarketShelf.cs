@@ -79,6 +79,14 @@ public class MarketShelf : MonoBehaviour
         if (MarketDecorationSetting.Instance != null) MarketDecorationSetting.Instance.MarketDecorateShelfChange(transform, (int)Kind, shelfOffer.type);
     }
 
+    /// <summary>Timers run out while the market shows: the hot sale ends, an upgrade raises the shelf.</summary>
+    void Update()
+    {
+        if (MarketHud.isVisitMode) return;
+        ShelfState();
+        UpgradeComplete();
+    }
+
     /// <summary>The state, moved on when its timer has run out.</summary>
     public MarketShelfState ShelfState()
     {
@@ -251,11 +259,11 @@ public class MarketShelf : MonoBehaviour
         if (cur_HotsellEffect != null) Destroy(cur_HotsellEffect);
     }
 
-    /// <summary>A next level exists in the table and the shelf is not busy restocking.</summary>
+    /// <summary>A next level exists in the table and the shelf is not busy restocking or upgrading.</summary>
     public bool CanUpGrade()
     {
         MarketShelfState state = ShelfState();
-        if (state == MarketShelfState.Restock) return false;
+        if (state == MarketShelfState.Restock || shelfOffer.upgradeEndTime > 0) return false;
         return MarketConfManager.instance.GetShelfLevelDataByIdLevel(shelfId, (int)shelfOffer.level + 1) != null;
     }
     #endregion
@@ -289,6 +297,14 @@ public class MarketShelf : MonoBehaviour
 
     void OpenUpgradePanel()
     {
+        if (!CanUpGrade())
+        {
+            long remain = shelfOffer.upgradeEndTime - SVTime.CurrentUnix();
+            MarketTools.ShowMarketToaster(shelfOffer.upgradeEndTime > 0
+                ? string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("ZShelfUpgrading"), SVTime.SecondsAsFormattedString((int)Math.Max(0, remain)))
+                : LanguageConfManager.Instance.GetLanguageStrByKey("ZShelfLevelMaxTips"), 1.5f);
+            return;
+        }
         GameObject go = SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>(UpgradePanelPrefab));
         MarketUpgradepanel panel = go.GetComponent<MarketUpgradepanel>();
         panel.onOk = () =>
@@ -300,8 +316,9 @@ public class MarketShelf : MonoBehaviour
     }
 
     /// <summary>
-    /// 升级: pays the level's cost ("currency|amount"; free on the tutorial rails) and raises the
-    /// shelf one level, which gives it its next capacity.
+    /// 升级: pays the level's cost ("currency|amount"; free on the tutorial rails) and starts the
+    /// level's upgrade time; when it ends (UpgradeComplete) the shelf rises one level, to its next
+    /// capacity.
     /// </summary>
     public bool Upgrade()
     {
@@ -317,11 +334,19 @@ public class MarketShelf : MonoBehaviour
             }
             InventoryHelper.Currency.Remove(cost[0], amount);
         }
+        shelfOffer.upgradeEndTime = SVTime.CurrentUnix() + shelfConf.upgradeTime;
+        SVGameManager.Instance.SaveUserBlob();
+        return true;
+    }
+
+    void UpgradeComplete()
+    {
+        if (shelfOffer.upgradeEndTime <= 0 || SVTime.CurrentUnix() < shelfOffer.upgradeEndTime) return;
+        shelfOffer.upgradeEndTime = 0;
         shelfOffer.level++;
         MarketNotifications.RaiseMarketShelveLevelUp(Kind, shelfOffer.level);
         RefreshGoodsNum();
         SVGameManager.Instance.SaveUserBlob();
-        return true;
     }
 
     void OpenHotSell()

@@ -11,6 +11,11 @@ public class StoreHouseStockPanel : MonoBehaviour
         instance = this;
     }
 
+    void OnClose()
+    {
+        SVUIManager.Instance.CloseDialog(gameObject);
+    }
+
     void OnDestroy()
     {
         if (instance == this) instance = null;

@@ -229,6 +229,9 @@ public class MarketTests : IDisposable
         InventoryHelper.Currency.Add("coin", 250, "test");
         GameObject.Find(confirm).SendMessage("OnClick");
         Run(0.1f);
+        Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+        shelf.shelfOffer.upgradeEndTime = SVTime.CurrentUnix() - 1;
+        Run(0.1f);
         Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
         Assert.Equal(50, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(shelf.shelfConf.restockNum > capacity);

@@ -1,0 +1,225 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Ordering stock, hot sales, shelf upgrades, daily-work restocks, the factory and discarding
+// stored units, tapped through their views as a player does in the host.
+[Collection("engine")]
+public class ShelfStoreJobsTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "shelfstore-tests-" + Guid.NewGuid().ToString("N"));
+
+    const string Shelves = "UI Root/Dialogs/Market_LV_1/Shelves/";
+    const string Menu = "UI Root/Dialogs/StoreHousePanel/Container/Menu/Grid/StoreHouseMenuCell(Clone)";
+
+    public ShelfStoreJobsTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.mMarketLevel = MarketLevel.Market_LV_1;
+        mgr.shelfDatas.Clear();
+        mgr.shelfGoodsDatas.Clear();
+        mgr.mPrise = 0;
+        MarketHud.isVisitMode = false;
+        StoreHouseManager.StoreHouseStockList.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active " + path);
+        go.SendMessage("OnClick");
+        Run(0.2f);
+    }
+
+    static void StartMarket()
+    {
+        EngineLoop.LoadScene("Main");
+        // The storehouse's totals are static: a new player's start from an empty record.
+        GameObject.FindObjectOfType<StoreHouseManager>().RestoreFromBlobData(new System.Collections.Generic.Dictionary<string, object>());
+        Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
+    }
+
+    static void SetCoins(int coins)
+    {
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
+        InventoryHelper.Currency.Add("coin", coins, "test");
+    }
+
+    static void TapShelf(int shelf, string button)
+    {
+        Tap(Shelves + "Shelf" + shelf);
+        Tap(Shelves + "Shelf" + shelf + "/Pos/MarketShelfOpreration(Clone)/" + button);
+    }
+
+    static string Toast()
+    {
+        GameObject toast = GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label");
+        return toast == null ? null : toast.GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void J12_AnOrderIsConfirmedForItsPriceAndArrivesInTheStorehouseAfterItsTime()
+    {
+        StartMarket();
+        MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
+        int price = Convert.ToInt32(StoreHouseManager.StockCount * cola.restockPrice);
+        TapShelf(1, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        StoreHouseManager.ShowStoreHousePanel(cola);
+        Run(0.3f);
+        SetCoins(price - 1);
+        Tap(Menu + "cola/btn_JinHuo_cola");
+        Assert.Equal(price.ToString(), StockConfirmDialog.instance.CostCount.text);
+        Tap("UI Root/Dialogs/StockConfirmDialog/Container/Confirm");
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
+        Assert.Equal(price - 1, InventoryHelper.Currency.GetCount("coin"));
+
+        SetCoins(price);
+        Tap(Menu + "cola/btn_JinHuo_cola");
+        Tap("UI Root/Dialogs/StockConfirmDialog/Container/Confirm");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/StockConfirmDialog"));
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
+        StoreHouseManager.StockProgress order = Assert.Single(StoreHouseManager.StoreHouseStockList);
+        Assert.InRange(order.StockEndLeftSec, cola.timeConsuming - 2, cola.timeConsuming);
+        int stored = StoreHouseManager.HaveStorageCount(cola);
+
+        order.StockEndLeftSec = 0;
+        Run(0.3f);
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
+        Assert.Equal(stored + StoreHouseManager.StockCount, StoreHouseManager.HaveStorageCount(cola));
+    }
+
+    [Fact]
+    public void J8_TheHotSaleMarkerShowsAndTheSaleEndsByItselfSoAnotherShelfMaySell()
+    {
+        StartMarket();
+        TapShelf(1, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        TapShelf(2, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)icecream/btn_TiHuo_icecream");
+        TapShelf(1, "HotSell");
+        Tap(Shelves + "Shelf1/Pos/MarketHotSellItem(Clone)");
+        Run(1.5f);
+        Assert.NotNull(GameObject.Find(Shelves + "Shelf1/Pos/HotsellQipao(Clone)"));
+        Assert.NotNull(GameObject.Find(Shelves + "Shelf1/HotsellEffect(Clone)"));
+        TapShelf(2, "HotSell");
+        Tap(Shelves + "Shelf2/Pos/MarketHotSellItem(Clone)");
+        Assert.Equal("Only one shelf can be on hot sale at a time", Toast());
+
+        MarketShelfData shelf1 = SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1);
+        shelf1.hotSellEndTime = SVTime.CurrentUnix() - 1;
+        Run(0.2f);
+        Assert.Equal(MarketShelfState.OnSell, shelf1.state);
+        Assert.Null(GameObject.Find(Shelves + "Shelf1/Pos/HotsellQipao(Clone)"));
+        Tap(Shelves + "Shelf2/Pos/MarketHotSellItem(Clone)");
+        Assert.Equal(MarketShelfState.HotSell, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 2).state);
+    }
+
+    [Fact]
+    public void J9_AnUpgradeRunsItsTimeWithAReminderThenAShelfAtItsLastLevelIsRefused()
+    {
+        StartMarket();
+        MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
+        int time = shelf.shelfConf.upgradeTime;
+        SetCoins(1000);
+        TapShelf(1, "Upgrade");
+        Tap("UI Root/Dialogs/MarketUpgradepanel/Confirm");
+        Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
+        Assert.InRange(shelf.shelfOffer.upgradeEndTime - SVTime.CurrentUnix(), time - 2, time);
+        TapShelf(1, "Upgrade");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketUpgradepanel"));
+        Assert.StartsWith("The shelf is upgrading", Toast());
+        Assert.Equal(800, InventoryHelper.Currency.GetCount("coin"));
+
+        LT.Zdk.LTLocalNotifications.scheduled.Clear();
+        MarketNotifyManager.instance.PushNotifyMsg();
+        Assert.Contains(LT.Zdk.LTLocalNotifications.scheduled, n => n.message == "A shelf upgrade is done!" && n.time > DateTime.Now.AddSeconds(time - 5));
+
+        shelf.shelfOffer.upgradeEndTime = SVTime.CurrentUnix() - 1;
+        Run(0.2f);
+        Assert.Equal(MarketShelfLevel.LEVEL2, shelf.shelfOffer.level);
+        Assert.Equal(0, shelf.shelfOffer.upgradeEndTime);
+        Run(2f);
+        TapShelf(1, "Upgrade");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketUpgradepanel"));
+        Assert.Equal("This shelf is at its top level", Toast());
+    }
+
+    [Fact]
+    public void J37_RestockingAShelfFromTheStorehouseCountsForDailyWork()
+    {
+        StartMarket();
+        int done() => EverydayWorkManager.instance.taskData.tasksDone.TryGetValue((int)EverydayWorkManager.EverydayWorkType.超市上货, out int n) ? n : 0;
+        int before = done();
+        TapShelf(1, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        TapShelf(2, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)icecream/btn_TiHuo_icecream");
+        Assert.Equal(before + 2, done());
+    }
+
+    [Fact]
+    public void J10_TheFactoryRefusesBelowPraiseLevelSevenThenUpgradesThePickedGood()
+    {
+        StartMarket();
+        MarketGoodConf icecream = MarketConfManager.instance.GetGoodDataById(2001);
+        Tap("UI Root/Dialogs/Market_LV_1/Factory");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog"));
+        Assert.Equal("Unlocks at level 7", Toast());
+
+        SuperMarketMgr.Instance.mPrise = 6400;
+        SetCoins(icecream.upgradeCost.amount);
+        Run(2f);
+        Tap("UI Root/Dialogs/Market_LV_1/Factory");
+        Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/Goods/icecream");
+        Assert.Equal(icecream.upgradeCost.amount.ToString(), GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog/Container/Cost").GetComponent<UILabel>().text);
+        Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/UpGrade");
+        Assert.Equal(2, icecream.level);
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Null(GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog"));
+        Assert.Equal(24, icecream.sellPrice);
+    }
+
+    [Fact]
+    public void J14_StoredUnitsAreDiscardedFromTheMenuAndTheStockPageCloses()
+    {
+        StartMarket();
+        MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
+        int units = StoreHouseManager.HaveStorageCount(cola);
+        StoreHouseManager.ShowStoreHousePanel(cola);
+        Run(0.3f);
+        Tap(Menu + "cola/DeleteEnable");
+        StoreHouseCountSelector selector = StoreHousePanel.instance.CountSelector;
+        Assert.True(selector.gameObject.activeSelf);
+        Tap("UI Root/Dialogs/StoreHousePanel/Container/CountSelector/Desc");
+        Tap("UI Root/Dialogs/StoreHousePanel/Container/CountSelector/Confirm");
+        Assert.Equal(1, StoreHouseManager.HaveStorageCount(cola));
+        Assert.True(units > 1);
+
+        Tap("UI Root/Dialogs/StoreHousePanel/Container/Storage");
+        Assert.NotNull(StoreHouseStockPanel.instance);
+        Tap("UI Root/Dialogs/StoreHouseStockPanel/Container/Close");
+        Run(0.5f);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/StoreHouseStockPanel"));
+    }
+}
