@@ -189,7 +189,6 @@ public class ShelfStoreJobsTests : IDisposable
 
         SuperMarketMgr.Instance.mPrise = 6400;
         SetCoins(icecream.upgradeCost.amount);
-        Run(2f);
         Tap("UI Root/Dialogs/Market_LV_1/Factory");
         Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/Goods/icecream");
         Assert.Equal(icecream.upgradeCost.amount.ToString(), GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog/Container/Cost").GetComponent<UILabel>().text);
@@ -205,7 +204,7 @@ public class ShelfStoreJobsTests : IDisposable
     {
         StartMarket();
         MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
-        int units = StoreHouseManager.HaveStorageCount(cola);
+        Assert.True(StoreHouseManager.HaveStorageCount(cola) > 1);
         StoreHouseManager.ShowStoreHousePanel(cola);
         Run(0.3f);
         Tap(Menu + "cola/DeleteEnable");
@@ -214,7 +213,6 @@ public class ShelfStoreJobsTests : IDisposable
         Tap("UI Root/Dialogs/StoreHousePanel/Container/CountSelector/Desc");
         Tap("UI Root/Dialogs/StoreHousePanel/Container/CountSelector/Confirm");
         Assert.Equal(1, StoreHouseManager.HaveStorageCount(cola));
-        Assert.True(units > 1);
 
         Tap("UI Root/Dialogs/StoreHousePanel/Container/Storage");
         Assert.NotNull(StoreHouseStockPanel.instance);
