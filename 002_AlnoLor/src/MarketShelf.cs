@@ -83,7 +83,7 @@ public class MarketShelf : MonoBehaviour
     void Update()
     {
         if (MarketHud.isVisitMode) return;
-        ShelfState();
+        if (shelfOffer.state == MarketShelfState.HotSell) ShelfState();
         UpgradeComplete();
     }
 
