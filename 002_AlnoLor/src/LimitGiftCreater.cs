@@ -23,6 +23,20 @@ public class LimitGiftCreater : MonoBehaviour
     {
         GameObject gift = NGUITools.AddChild(root, giftPrefab);
         WelfareGiftManager.Instance.ViewLimit = true;
+        // The gift on show now (or one drawn from those that may show); none hides its item.
+        GiftItem item = gift.GetComponentInChildren<GiftItem>(true);
+        LimitGiftMgr gifts = LimitGiftMgr.Instance;
+        gifts.Refresh();
+        Gift show = gifts.showGiftList.Contains(gifts.nowShowGift) ? gifts.nowShowGift : gifts.showGiftList.Count > 0 ? gifts.ChangeNowShow() : null;
+        if (item == null) return;
+        if (show != null) item.Init(show, item.countdownLabel);
+        else item.gameObject.SetActive(false);
+    }
+
+    /// <summary>Closes the limited-gift dialog that holds this page.</summary>
+    void OnClose()
+    {
+        SVUIManager.Instance.CloseDialog(gameObject);
     }
 
     /// <summary>

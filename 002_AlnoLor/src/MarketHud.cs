@@ -46,6 +46,8 @@ public class MarketHud : MonoBehaviour
     /// <summary>The build button; its red-point keeper reads the tables, so it shows once they are loaded.</summary>
     public GameObject buildButton;
     public SVDialog rankDialog;
+    /// <summary>The store (currency packs, limited gifts, the way to the welfare dialog).</summary>
+    public SVDialog storeDialog;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -87,12 +89,23 @@ public class MarketHud : MonoBehaviour
     {
         MarketNotifications.MarketPopularityChange += OnEnergyChange;
         MarketNotifications.MarketLevelUp += OnMarketLevelUp;
+        SVEngineNotifications.NeedMorePremiumCurrency += OnNeedMore;
     }
 
     void OnDisable()
     {
         MarketNotifications.MarketPopularityChange -= OnEnergyChange;
         MarketNotifications.MarketLevelUp -= OnMarketLevelUp;
+        SVEngineNotifications.NeedMorePremiumCurrency -= OnNeedMore;
+    }
+
+    /// <summary>A refusal for want of an item: the player is told, and the store opens when it sells that item.</summary>
+    void OnNeedMore(string source, string action, int amount, System.Action onPurchased, bool isBenefit, string item)
+    {
+        ProtoInventoryItem proto = ItemManager.Instance.GetItem(item);
+        string name = proto != null ? proto.GetItemName() : item;
+        MarketTools.ShowMarketToaster(string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("ZXNotEnouth"), name), 1.5f);
+        if (IAPManager_New.Instance.StoreCurrencyList.Exists(v => v.items.Exists(i => i.key == item))) OnStore();
     }
 
     /// <summary>扩建: the expansion is paid; the market of the next level replaces this one.</summary>
@@ -337,6 +350,11 @@ public class MarketHud : MonoBehaviour
     public void OnLimitGiftBtnClick()
     {
         Open(limitGiftDialog);
+    }
+
+    public void OnStore()
+    {
+        if (StorePanel.Instance == null) Open(storeDialog);
     }
 
     /// <summary>The rankings, opened from the market HUD (RanklistPanel starts on the market tabs).</summary>

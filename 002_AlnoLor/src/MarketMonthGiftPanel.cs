@@ -138,8 +138,10 @@ public class MarketMonthGiftPanel : MonoBehaviour {
 	}
 
 	private void giftRewards(){
-		List<Currency.Item> rewards = marketGift.buyingItems;
+		List<Currency.Item> rewards = marketGift.buyingItems.FindAll(v => v.key != "robot");
 		MarketRewardsManager.Instance.ShowRewards(rewards, false);
+		foreach (Currency.Item robot in marketGift.buyingItems.FindAll(v => v.key == "robot"))
+			DooberReward(Vector3.zero, robot.key, robot.amount);
 		marketGift.PrevRewardsDate =  SVTime.getServerTime().ToString("yyyyMMdd");
 		updateMsg();
 		SVGameManager.Instance.SaveUserBlob (true);

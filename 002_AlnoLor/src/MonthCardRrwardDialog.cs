@@ -132,6 +132,7 @@ public class MonthCardRrwardDialog : MonoBehaviour
     void createOneItem(DateTime date, UIGrid cellParent)
     {
         GameObject go = GameObject.Instantiate(MonthCardRewardCellPrefab) as GameObject;
+        go.name = date.ToString("yyyy-MM-dd");
         go.transform.parent = cellParent.transform;
         go.transform.localPosition = Vector3.back * 10;
         go.transform.localScale = Vector3.one;

@@ -64,9 +64,15 @@ public static class SVEntityChunkManager
     public static bool AllEntitiesLoaded { get; private set; }
     public static event Action LoadAddedEntitiesComplete;
 
+    /// <summary>Every listener runs, even after one that throws (its error is logged).</summary>
     public static void RaiseLoadAddedEntitiesComplete()
     {
         AllEntitiesLoaded = true;
-        if (LoadAddedEntitiesComplete != null) LoadAddedEntitiesComplete();
+        if (LoadAddedEntitiesComplete == null) return;
+        foreach (Action listener in LoadAddedEntitiesComplete.GetInvocationList())
+        {
+            try { listener(); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
     }
 }

@@ -5,6 +5,9 @@ public class StorePanel : MonoBehaviour
 {
     public static StorePanel Instance;
 
+    /// <summary>The time-limited offer (GiftTimeLimit).</summary>
+    public SVDialog timeLimitDialog;
+
     void Awake()
     {
         Instance = this;
@@ -20,5 +23,15 @@ public class StorePanel : MonoBehaviour
     {
         if (resetHud) MarketHudTween.RaiseReset(HUDTweenType.disperse);
         SVUIManager.Instance.CloseDialog(gameObject);
+    }
+
+    void OnClose()
+    {
+        CloseStorePanel(true);
+    }
+
+    void OnTimeLimitGift()
+    {
+        SVUIManager.Instance.OpenDialog(timeLimitDialog);
     }
 }

@@ -136,6 +136,7 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
             award.giftId = Convert.ToInt32(node.GetValue("@giftId"));
             award.PayId = Convert.ToInt32(node.GetValue("@payId"));
             float.TryParse(node.GetValue("@price"), out award.PayPrice);
+            float.TryParse(node.GetValue("@price_US"), out award.PayEn_USPrise);
             award.nowItmes = WelfareGift.LoadItems(node.GetValue("@now"));
             award.nextItems = WelfareGift.LoadItems(node.GetValue("@next"));
             AwardItemsList.Add(award);
@@ -167,14 +168,43 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
     }
 }
 
-/// <summary>The welfare dialog's pack page: makes the item cells of its packs.</summary>
+/// <summary>
+/// The welfare dialog's pack page: when first shown it lays out its packs and, on the growth-fund
+/// page, the fund's steps; it makes the item cells of its packs.
+/// </summary>
 public class WelfareDialog_GiftPackage : MonoBehaviour
 {
     public static WelfareDialog_GiftPackage Instance;
 
+    public WelfareGiftType[] giftTypes = new WelfareGiftType[0];
+    public GiftLayout layout;
+    public GameObject packagePrefab;
+    public GameObject packageRoot;
+    /// <summary>A growth-fund step; none on a page without the steps.</summary>
+    public GameObject growUpPrefab;
+    public UITable growUpRoot;
+
     void Awake()
     {
         Instance = this;
+    }
+
+    void Start()
+    {
+        WelfareGiftManager welfare = WelfareGiftManager.Instance;
+        foreach (WelfareGiftType type in giftTypes)
+        {
+            WelfareGift gift = welfare.GetGiftByType(type);
+            AwardItem award = gift == null ? null : welfare.AwardItemsList.Find(v => v.giftId == gift.id);
+            if (award == null) continue;
+            CreatCell(packagePrefab, packageRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>().SetUp(gift, type, this, layout, award);
+        }
+        if (growUpPrefab == null) return;
+        foreach (GrowUpReward step in welfare.GrowUpRewards)
+        {
+            CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one).GetComponent<WelfareGrowUpDialog>().SetUp(step, this);
+        }
+        growUpRoot.Reposition();
     }
 
     void OnDestroy()

@@ -11,6 +11,13 @@ public static class GMGSDK
     /// <summary>Raised with the store's unfinished orders (a JSON object of item id to count).</summary>
     public static event Action<string> OnGMGMissOrderEvent;
 
+    /// <summary>The phone's store, as it starts, reports its unfinished orders to GMGSDKCallback.</summary>
+    internal static void RaiseMissOrder(string orders)
+    {
+        if (OnGMGMissOrderEvent != null)
+            OnGMGMissOrderEvent(orders);
+    }
+
     /// <summary>Raised with the SDK server's package list and switches.</summary>
     public static event Action<string> OnGotPackageListDataEvent;
 

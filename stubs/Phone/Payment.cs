@@ -2,6 +2,8 @@
 // charge answers unpaid to the callback object named in the call, unless a test has set
 // PayForTests; then it answers paid and the product is owned (a monthly one counts as valid).
 // Charges keeps each charge it was asked for (its pay data), so a test can see it arrived.
+// Unfinished holds orders paid but not delivered (none unless a test's own call adds one); as the
+// store starts (setProducts) it reports them, once, to the game's "GMGSDK" object (OnMissOrder).
 using System;
 using System.Collections.Generic;
 using com.unity3d.player;
@@ -15,6 +17,9 @@ namespace com.games.gp.sdks.pay
 
         public static readonly List<string> Charges = new List<string>();
 
+        /// <summary>Paid orders not yet delivered: charge id to count. Only tests add to it.</summary>
+        public static readonly Dictionary<string, int> Unfinished = new Dictionary<string, int>();
+
         static readonly List<string> products = new List<string>();
         static readonly HashSet<string> ownedMonthly = new HashSet<string>();
 
@@ -23,6 +28,8 @@ namespace com.games.gp.sdks.pay
             products.Clear();
             products.AddRange(singles);
             products.AddRange(monthlies);
+            UnityPlayer.UnitySendMessage("GMGSDK", "OnMissOrder", MiniJSON.Json.Serialize(Unfinished));
+            Unfinished.Clear();
         }
 
         public static void Buy(string payData, bool isMonthly, string callbackName)

@@ -105,37 +105,6 @@ public class WelfareJobsTests : IDisposable
 
     static int Keys { get { return InventoryHelper.Currency.GetCount("key"); } }
 
-    [Fact]
-    public void AMonthCardGrantsOnlyWhenPaidAndStaysValidByItsStoreAnswer()
-    {
-        MarketGift card = MarketGiftManager.Instance.MarketGiftList.Find(v => v.isMonth);
-        GameObject go = new GameObject("MonthGift");
-        MarketMonthGiftPanel panel = go.AddComponent<MarketMonthGiftPanel>();
-        panel.btnBuy = new GameObject("Buy");
-        panel.btnEarn = new GameObject("Earn");
-        panel.btnAlerayEarn = new GameObject("Earned");
-        panel.details = new GameObject("Details");
-        panel.SetUp(card);
-        int keys = Keys;
-
-        go.SendMessage("OnBuy");
-        Run(0.5f);
-        Assert.Equal(keys, Keys);
-        Assert.False(GameCenter.MonthGiftValidate);
-
-        PhoneBilling.PayForTests = true;
-        go.SendMessage("OnBuy");
-        Run(3f);
-        Assert.True(GameCenter.MonthGiftValidate);
-        Assert.Equal(keys + card.buyingItems.Find(v => v.key == "key").amount, Keys);
-
-        // Later (the local mark has run out) the store's answer for the game's month card decides.
-        GameCenter.PrevBuyMonthGiftTime = "0";
-        GameCenter.UpdateMonthValidateGP();
-        Run(0.3f);
-        Assert.True(GameCenter.MonthGiftValidate);
-    }
-
     /// <summary>The pass's season, as running today (the code's own end date is past).</summary>
     static void SeasonRunning(Action body)
     {
@@ -223,53 +192,6 @@ public class WelfareJobsTests : IDisposable
         Assert.Equal(keys - 50, Keys);
     }
 
-    [Fact]
-    public void TodaysLoginGiftIsClaimedOnceAndDoublingIsBoughtOnlyWhenPaid()
-    {
-        GameObject calendar = new GameObject("Calendar");
-        calendar.SetActive(false);
-        MonthCardRrwardDialog.instance = calendar.AddComponent<MonthCardRrwardDialog>();
-        GameObject go = new GameObject("Today");
-        go.SetActive(false);
-        go.AddComponent<UIForwardEvents>();
-        MonthCardRewardItemCell cell = go.AddComponent<MonthCardRewardItemCell>();
-        cell.ItemIcon = new GameObject("Icon").AddComponent<UISprite>();
-        cell.curDayText = new GameObject("Day").AddComponent<UILabel>();
-        cell.ItemCountText = new GameObject("Count").AddComponent<UILabel>();
-        foreach (string name in new[] { "GetUIObj", "UnGetUIObj", "FingerTip", "otherMonthBlock", "doubleTip" })
-            typeof(MonthCardRewardItemCell).GetField(name).SetValue(cell, new GameObject(name));
-        go.SetActive(true);
-        DateTime today = SVTime.getLocalTime();
-        cell.setUp(today);
-        MonthCardRewardItem reward = MonthCardRewardManager.getRewradItem(today);
-        int before = Coins + Keys;
-
-        cell.OnRewardItemClicked();
-        cell.OnRewardItemClicked();
-        Run(3f);
-        Assert.True(MonthCardRewardManager.isGetRewardItem(today));
-        if (reward.rewardItemKey != "box") Assert.Equal(before + reward.rewardItemCount, Coins + Keys);
-        Assert.True(cell.GetUIObj.activeSelf);
-
-        GameObject welfare = new GameObject("Welfare");
-        welfare.SetActive(false);
-        WelfareDialog dialog = welfare.AddComponent<WelfareDialog>();
-        dialog.arrTabs = new GameObject[0];
-        dialog.Show_Double = new GameObject("Double");
-        dialog.Btn_Double = UIEventListener.Get(new GameObject("Buy"));
-        welfare.SetActive(true);
-        dialog.Btn_Double.onClick(dialog.Btn_Double.gameObject);
-        dialog.Btn_Double.onClick(dialog.Btn_Double.gameObject);
-        Run(0.5f);
-        Assert.Equal(0, PlayerPrefs.GetInt("LoginGiftDouble", 0));
-        // Unpaid taps leave one purchase waiting, so a later payment doubles the days once.
-        Assert.Single(PaymentUnityManager.PaymentCallback.GetInvocationList());
-        PhoneBilling.PayForTests = true;
-        dialog.Btn_Double.onClick(dialog.Btn_Double.gameObject);
-        Run(0.5f);
-        Assert.Equal(1, PlayerPrefs.GetInt("LoginGiftDouble", 0));
-    }
-
     /// <summary>A cell as its view would hold it: each GameObject, label and sprite field gets an object of its own.</summary>
     static T NewCell<T>(string name) where T : Component
     {
@@ -286,78 +208,6 @@ public class WelfareJobsTests : IDisposable
         }
         go.SetActive(true);
         return cell;
-    }
-
-    [Fact]
-    public void TheGrowthFundIsBoughtOnlyWhenPaidAndItsReachedStepIsCollectedOnce()
-    {
-        WelfareGiftManager welfare = WelfareGiftManager.Instance;
-        WelfareGift fund = welfare.GetGiftByType(WelfareGiftType.Chengzhang);
-        WelfareGiftPackageDialog pack = NewCell<WelfareGiftPackageDialog>("Fund");
-        pack.SetUp(fund, fund.type, null, GiftLayout.Top, welfare.AwardItemsList.Find(v => v.giftId == fund.id));
-        int keys = Keys;
-
-        pack.SendMessage("OnConfirmClick");
-        Run(0.5f);
-        Assert.False(fund.IsBuyed);
-        PhoneBilling.PayForTests = true;
-        pack.SendMessage("OnConfirmClick");
-        Run(3f);
-        Assert.True(fund.IsBuyed);
-        Assert.True(Keys > keys);
-
-        SuperMarketMgr.AddPrise(50, true);
-        new GameObject("Welfare").AddComponent<WelfareDialog_GiftPackage>();
-        WelfareGrowUpDialog step = NewCell<WelfareGrowUpDialog>("Step");
-        step.Horizon_cell = NewCell<WelfareHorizoncell>("Cell").gameObject;
-        step.Horizon_cell_root.AddComponent<UITable>();
-        step.priseIcons = new UISprite[0];
-        step.transform.parent = new GameObject("Steps").AddComponent<UITable>().transform;
-        GrowUpReward first = welfare.GrowUpRewards[0];
-        step.SetUp(first, null);
-        Assert.True(step.btn_Get_obj.activeSelf);
-        keys = Keys;
-        step.SendMessage("OnCollect");
-        Run(3f);
-        Assert.True(first.AlreadyGet);
-        Assert.Equal(keys + first.items[0].amount, Keys);
-    }
-
-    [Fact]
-    public void ALimitedGiftIsCountedAndPaidOutOnlyWhenPaid()
-    {
-        Gift gift = LimitGiftMgr.Instance.GetGiftById(1);
-        Assert.NotNull(gift);
-        GiftItem item = NewCell<GiftItem>("Gift");
-        item.Init(gift, item.titleLabel);
-        int coins = Coins;
-
-        item.OnBuyBtnClick();
-        Run(0.5f);
-        Assert.Equal(0, gift.GetBuyNum());
-        Assert.Equal(coins, Coins);
-        PhoneBilling.PayForTests = true;
-        item.OnBuyBtnClick();
-        Run(3f);
-        Assert.Equal(1, gift.GetBuyNum());
-        Assert.Equal(coins + gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount, Coins);
-    }
-
-    [Fact]
-    public void ACurrencyPackGivesItsKeysOnlyWhenPaid()
-    {
-        StoreCurrency pack = IAPManager_New.Instance.StoreCurrencyList.Find(v => v.items.Exists(i => i.key == "key"));
-        WelfareStoreItem item = NewCell<WelfareStoreItem>("Pack");
-        item.SetData(pack);
-        int keys = Keys;
-
-        item.OnBuyBtnClick();
-        Run(3f);
-        Assert.Equal(keys, Keys);
-        PhoneBilling.PayForTests = true;
-        item.OnBuyBtnClick();
-        Run(3f);
-        Assert.Equal(keys + pack.items.Find(i => i.key == "key").amount, Keys);
     }
 
     [Fact]

@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using PhoneBilling = com.games.gp.sdks.pay.Payment;
+
+/// <summary>The store as a player reaches it: the HUD's Store button, its pages and the welfare dialog.</summary>
+[Collection("engine")]
+public class StoreTests : IDisposable
+{
+    const string Store = "UI Root/Dialogs/StorePanel/Container/";
+    const string Welfare = "UI Root/Dialogs/WelfareDialog/Container/";
+    readonly string dir = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
+
+    public StoreTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        SuperMarketMgr mgr = SuperMarketMgr.Instance;
+        mgr.RobotEndTime = 0;
+        mgr.mPrise = 0;
+        mgr.shelfDatas.Clear();
+        mgr.shelfGoodsDatas.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
+        EverydayWorkManager.instance.taskData.tasksDone.Clear();
+    }
+
+    public void Dispose()
+    {
+        PhoneBilling.PayForTests = false;
+        PhoneBilling.Unfinished.Clear();
+        PaymentUnityManager.PaymentCallback = null;
+        GameCenter.MonthGiftValidate = false;
+        SuperMarketMgr.Instance.RobotEndTime = 0;
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>The game starts (as the phone's store starts with it) and loads the player.</summary>
+    static void Start()
+    {
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        PaymentSDK.getInstance.payment.Init();
+        Run(2f, () => SuperMarket.Instance != null);
+        Run(1f);
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object " + path);
+        go.SendMessage("OnClick");
+        Run(2f);
+    }
+
+    static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
+    static int Keys { get { return InventoryHelper.Currency.GetCount("key"); } }
+
+    static bool Charged(int chargeId)
+    {
+        return PhoneBilling.Charges.Exists(v => v.Contains("\"cId\":\"" + chargeId + "\""));
+    }
+
+    /// <summary>Opens the store from the HUD and the welfare dialog from the store, on its tab.</summary>
+    static void OpenWelfare(string tab)
+    {
+        Tap("UI Root/HUD/MarketHud/Store");
+        Tap(Store + "Welfare");
+        Tap(Welfare + "Tabs/" + tab);
+    }
+
+    [Fact]
+    public void ACurrencyPackFromTheHudStoreGivesItsKeysOnlyWhenPaid()
+    {
+        Start();
+        Tap("UI Root/HUD/MarketHud/Store");
+        string pack = Store + "Pages/Cash/Root/WelfareStorePanel(Clone)/Grid/WelfareStoreItem(Clone)/";
+        Assert.Equal("$0.99", GameObject.Find(pack + "Buy/Price").GetComponent<UILabel>().text);
+        int keys = Keys;
+
+        Tap(pack + "Buy");
+        Assert.True(Charged(11));
+        Assert.Equal(keys, Keys);
+
+        PhoneBilling.PayForTests = true;
+        Tap(pack + "Buy");
+        Assert.Equal(keys + 60, Keys);
+    }
+
+    [Fact]
+    public void TheMonthCardIsBoughtOnlyWhenPaidThenClaimedDailyAndItsRobotRestocksAShelf()
+    {
+        Start();
+        OpenWelfare("Month");
+        string card = Welfare + "Pages/Month/Root/MarketMonthGift(Clone)/";
+        Run(10f, () => GameObject.Find(card + "Buy") != null);
+        Assert.Equal("￡ 3.99", GameObject.Find(card + "Price").GetComponent<UILabel>().text);
+        int keys = Keys;
+
+        Tap(card + "Buy");
+        Assert.True(Charged(30));
+        Assert.Equal(keys, Keys);
+        Assert.False(GameCenter.MonthGiftValidate);
+        Assert.False(SuperMarketMgr.Instance.RobotAlreadyBuy);
+
+        PhoneBilling.PayForTests = true;
+        Tap(card + "Buy");
+        Assert.True(GameCenter.MonthGiftValidate);
+        Assert.Equal(keys + 30, Keys);
+        Assert.True(SuperMarketMgr.Instance.RobotAlreadyBuy);
+        Assert.NotNull(GameObject.FindObjectOfType(typeof(MarketNpcRobot)));
+        Assert.NotNull(GameObject.Find(card + "Earned"));
+
+        // The next day the card's daily reward is there to claim, once.
+        MarketGiftManager.Instance.GetMarketGiftConf(8).PrevRewardsDate = SVTime.getServerTime().AddDays(-1).ToString("yyyyMMdd");
+        Tap(Welfare + "Tabs/Robot");
+        Tap(Welfare + "Tabs/Month");
+        Run(10f, () => GameObject.Find(card + "Earn") != null);
+        Tap(card + "Earn");
+        Assert.Equal(keys + 60, Keys);
+        Assert.Null(GameObject.Find(card + "Earn"));
+
+        Run(30f, () => SuperMarketMgr.Instance.shelfDatas.Exists(v => v.state == MarketShelfState.OnSell));
+        Assert.Contains(SuperMarketMgr.Instance.shelfDatas, v => v.state == MarketShelfState.OnSell);
+    }
+
+    [Fact]
+    public void TodaysSignInGiftIsClaimedOnce()
+    {
+        Start();
+        OpenWelfare("Sign");
+        DateTime today = SVTime.getLocalTime().Date;
+        MonthCardRewardItem reward = MonthCardRewardManager.getRewradItem(today);
+        int before = Coins + Keys;
+
+        Tap(today.ToString("yyyy-MM-dd"));
+        Tap(today.ToString("yyyy-MM-dd"));
+        Assert.True(MonthCardRewardManager.isGetRewardItem(today));
+        if (reward.rewardItemKey != "box") Assert.Equal(before + reward.rewardItemCount, Coins + Keys);
+        Assert.NotNull(GameObject.Find(today.ToString("yyyy-MM-dd") + "/Got"));
+        // Google builds don't offer the doubling.
+        Assert.Null(GameObject.Find(Welfare + "Pages/Sign/Double"));
+    }
+
+    [Fact]
+    public void TheGrowthFundIsBoughtOnlyWhenPaidAndAReachedStepIsCollectedOnce()
+    {
+        Start();
+        SuperMarketMgr.AddPrise(50, true);
+        OpenWelfare("GrowUp");
+        string fund = Welfare + "Pages/GrowUp/Packs/WelfareGiftPackage(Clone)/";
+        string step = Welfare + "Pages/GrowUp/Steps/WelfareGrowUp(Clone)/";
+        WelfareGift gift = WelfareGiftManager.Instance.GetGiftByType(WelfareGiftType.Chengzhang);
+        int keys = Keys;
+
+        Tap(step + "Locked");
+        Tap(fund + "Buy");
+        Assert.True(Charged(23));
+        Assert.False(gift.IsBuyed);
+        Assert.Equal(keys, Keys);
+
+        PhoneBilling.PayForTests = true;
+        Tap(fund + "Buy");
+        Assert.True(gift.IsBuyed);
+        Assert.Equal(keys + 50, Keys);
+
+        Tap(step + "Get");
+        Assert.True(WelfareGiftManager.Instance.GrowUpRewards[0].AlreadyGet);
+        Assert.Equal(keys + 70, Keys);
+        Assert.Null(GameObject.Find(step + "Get"));
+    }
+
+    [Fact]
+    public void ALimitedGiftIsCountedAndPaidOutOnlyWhenPaid()
+    {
+        Start();
+        Tap("UI Root/HUD/MarketHud/Store");
+        Tap(Store + "Tabs/Gifts");
+        string item = Store + "Pages/Gifts/Root/LimitGift(Clone)/Gift/";
+        Gift gift = GameObject.Find(item.TrimEnd('/')).GetComponent<GiftItem>().gift;
+        Assert.Equal("$" + gift.giftCfg.price_US, GameObject.Find(item + "Buy/Price").GetComponent<UILabel>().text);
+        int coins = Coins;
+
+        Tap(item + "Buy");
+        Assert.True(Charged(gift.giftCfg.payId));
+        Assert.Equal(0, gift.GetBuyNum());
+        Assert.Equal(coins, Coins);
+
+        PhoneBilling.PayForTests = true;
+        Tap(item + "Buy");
+        Assert.Equal(1, gift.GetBuyNum());
+        Assert.Equal(coins + gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount, Coins);
+    }
+
+    [Fact]
+    public void AShortfallTellsThePlayerAndOpensTheStore()
+    {
+        Start();
+        InventoryHelper.Currency.Remove("key", Keys);
+
+        SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, 10, null, false, "key");
+        Run(0.5f);
+
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/StorePanel"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), v => v.text.StartsWith("Not enough"));
+    }
+
+    [Fact]
+    public void AnOrderLeftUnfinishedIsDeliveredOnceAtTheNextStart()
+    {
+        Start();
+        int coins = Coins;
+        PhoneBilling.Unfinished["1"] = 1;
+
+        Start();
+        Assert.Equal(coins + 5000, Coins);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(RecoverOrderDialog)));
+
+        Start();
+        Assert.Equal(coins + 5000, Coins);
+    }
+
+    [Fact]
+    public void AnOrderThatCannotBeDeliveredLeavesTheOtherLoadStepsRunning()
+    {
+        PhoneBilling.Unfinished["30"] = 1;
+
+        Start();
+
+        Assert.Equal(1, EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
+    }
+}
