@@ -19,7 +19,8 @@ public class SuperMarketMgr : Singleton<SuperMarketMgr>
     public int mGameTimes;
     public int mTodayIncome;
 
-    public long LimitEndTime;
+    /// <summary>The time-limited offer's end; a new market's runs six hours, as a save without one restores.</summary>
+    public long LimitEndTime = SVTime.CurrentUnix() + 6 * 3600;
     public long LimitStartTime;
     public int SkillAddStockCount;
     public long RobotEndTime;

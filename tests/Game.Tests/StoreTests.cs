@@ -199,20 +199,30 @@ public class StoreTests : IDisposable
         PhoneBilling.PayForTests = true;
         Tap(item + "Buy");
         Assert.Equal(1, gift.GetBuyNum());
-        Assert.Equal(coins + gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount, Coins);
+        coins += gift.giftCfg.buyingItems.Find(v => v.key == "coin").amount;
+        Assert.Equal(coins, Coins);
+
+        // The time-limited offer (gift A) runs for a new market, and is paid out when bought.
+        Tap(Store + "TimeLimit");
+        Tap("UI Root/Dialogs/GiftTimeLimit/Container/Buy");
+        Assert.Equal(coins + 3000, Coins);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/GiftTimeLimit"));
     }
 
     [Fact]
-    public void AShortfallTellsThePlayerAndOpensTheStore()
+    public void AShelfUpgradeWithoutTheCoinsTellsThePlayerAndOpensTheStore()
     {
         Start();
-        InventoryHelper.Currency.Remove("key", Keys);
+        InventoryHelper.Currency.Remove("coin", Coins);
+        const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        Tap(shelf);
+        Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Upgrade");
 
-        SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, 10, null, false, "key");
+        GameObject.Find("UI Root/Dialogs/MarketUpgradepanel/Confirm").SendMessage("OnClick");
         Run(0.5f);
 
         Assert.NotNull(GameObject.Find("UI Root/Dialogs/StorePanel"));
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UILabel>(), v => v.text.StartsWith("Not enough"));
+        Assert.Equal("Not enough Coin", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
     }
 
     [Fact]
