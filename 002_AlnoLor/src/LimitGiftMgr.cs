@@ -156,11 +156,12 @@ public class LimitGiftMgr : MonoBehaviour
 		refreshTime = Time.time;
 		// Negative start value.
 		changeNowShowTime = -100f; 
+		MarketNotifications.MarketPriseLevel += CheckOpenPanel;
 	}
 
 	void OnDestroy()
 	{
-
+		MarketNotifications.MarketPriseLevel -= CheckOpenPanel;
 	}
 
 

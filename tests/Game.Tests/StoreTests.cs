@@ -210,6 +210,17 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void AGiftUnlockedByALevelUpOpensTheLimitedGiftDialog()
+    {
+        Start();
+
+        while (SuperMarketMgr.Instance.curPriseLevel < 4) SuperMarketMgr.AddPrise(50, true);
+        Run(0.5f);
+
+        Assert.Equal("Key Value Pack", GameObject.Find("UI Root/Dialogs/LimitGiftPanel/Container/Root/LimitGift(Clone)/Gift/Title").GetComponent<UILabel>().text);
+    }
+
+    [Fact]
     public void AShelfUpgradeWithoutTheCoinsTellsThePlayerAndOpensTheStore()
     {
         Start();
