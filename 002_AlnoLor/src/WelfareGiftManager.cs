@@ -169,8 +169,9 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
 }
 
 /// <summary>
-/// The welfare dialog's pack page: when first shown it lays out its packs and, on the growth-fund
-/// page, the fund's steps; it makes the item cells of its packs.
+/// The welfare dialog's pack page: when first shown it lays out its packs (named by type, their
+/// price tiers "Pay" + pay id) and, on the growth-fund page, the fund's steps ("Lv" + level); it
+/// makes the item cells of its packs.
 /// </summary>
 public class WelfareDialog_GiftPackage : MonoBehaviour
 {
@@ -180,6 +181,8 @@ public class WelfareDialog_GiftPackage : MonoBehaviour
     public GiftLayout layout;
     public GameObject packagePrefab;
     public GameObject packageRoot;
+    /// <summary>Where a pack with several price tiers lists them, to pick one (WelfareJXListControl).</summary>
+    public GameObject tierRoot;
     /// <summary>A growth-fund step; none on a page without the steps.</summary>
     public GameObject growUpPrefab;
     public UITable growUpRoot;
@@ -195,14 +198,27 @@ public class WelfareDialog_GiftPackage : MonoBehaviour
         foreach (WelfareGiftType type in giftTypes)
         {
             WelfareGift gift = welfare.GetGiftByType(type);
-            AwardItem award = gift == null ? null : welfare.AwardItemsList.Find(v => v.giftId == gift.id);
-            if (award == null) continue;
-            CreatCell(packagePrefab, packageRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>().SetUp(gift, type, this, layout, award);
+            List<AwardItem> awards = gift == null ? new List<AwardItem>() : welfare.AwardItemsList.FindAll(v => v.giftId == gift.id);
+            if (awards.Count == 0) continue;
+            WelfareGiftPackageDialog pack = CreatCell(packagePrefab, packageRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>();
+            pack.name = type.ToString();
+            pack.SetUp(gift, type, this, layout, awards[0]);
+            if (awards.Count < 2 || tierRoot == null) continue;
+            List<WelfareGiftPackageDialog> tiers = awards.ConvertAll(award =>
+            {
+                WelfareGiftPackageDialog tier = CreatCell(packagePrefab, tierRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>();
+                tier.name = "Pay" + award.PayId;
+                tier.SetUp(gift, type, this, GiftLayout.Horzion, award);
+                return tier;
+            });
+            GetComponent<WelfareJXListControl>().SetUp(tiers, pack);
         }
         if (growUpPrefab == null) return;
         foreach (GrowUpReward step in welfare.GrowUpRewards)
         {
-            CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one).GetComponent<WelfareGrowUpDialog>().SetUp(step, this);
+            GameObject cell = CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one);
+            cell.name = "Lv" + step.level;
+            cell.GetComponent<WelfareGrowUpDialog>().SetUp(step, this);
         }
         growUpRoot.Reposition();
     }

@@ -153,13 +153,13 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void TheGrowthFundIsBoughtOnlyWhenPaidAndAReachedStepIsCollectedOnce()
+    public void GiftPacksAndTheGrowthFundAreBoughtOnlyWhenPaidAndAReachedStepIsCollectedOnce()
     {
         Start();
         SuperMarketMgr.AddPrise(50, true);
         OpenWelfare("GrowUp");
-        string fund = Welfare + "Pages/GrowUp/Packs/WelfareGiftPackage(Clone)/";
-        string step = Welfare + "Pages/GrowUp/Steps/WelfareGrowUp(Clone)/";
+        string fund = Welfare + "Pages/GrowUp/Packs/Chengzhang/";
+        string step = Welfare + "Pages/GrowUp/Steps/Lv1/";
         WelfareGift gift = WelfareGiftManager.Instance.GetGiftByType(WelfareGiftType.Chengzhang);
         int keys = Keys;
 
@@ -167,7 +167,12 @@ public class StoreTests : IDisposable
         Tap(fund + "Buy");
         Assert.True(Charged(23));
         Assert.False(gift.IsBuyed);
+        Tap(Welfare + "Tabs/FreshMan");
+        Tap(Welfare + "Pages/FreshMan/Tiers/Pay25");
+        Tap(Welfare + "Pages/FreshMan/Packs/Jingxuan/Buy");
+        Assert.True(Charged(25));
         Assert.Equal(keys, Keys);
+        Tap(Welfare + "Tabs/GrowUp");
 
         PhoneBilling.PayForTests = true;
         Tap(fund + "Buy");
