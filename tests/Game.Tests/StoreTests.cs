@@ -112,6 +112,7 @@ public class StoreTests : IDisposable
         Assert.Equal(keys, Keys);
         Assert.False(GameCenter.MonthGiftValidate);
         Assert.False(SuperMarketMgr.Instance.RobotAlreadyBuy);
+        Assert.DoesNotContain(SuperMarketMgr.Instance.shelfDatas, v => v.state == MarketShelfState.OnSell);
 
         PhoneBilling.PayForTests = true;
         Tap(card + "Buy");
