@@ -136,6 +136,7 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
             award.giftId = Convert.ToInt32(node.GetValue("@giftId"));
             award.PayId = Convert.ToInt32(node.GetValue("@payId"));
             float.TryParse(node.GetValue("@price"), out award.PayPrice);
+            float.TryParse(node.GetValue("@price_US"), out award.PayEn_USPrise);
             award.nowItmes = WelfareGift.LoadItems(node.GetValue("@now"));
             award.nextItems = WelfareGift.LoadItems(node.GetValue("@next"));
             AwardItemsList.Add(award);
@@ -167,14 +168,59 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
     }
 }
 
-/// <summary>The welfare dialog's pack page: makes the item cells of its packs.</summary>
+/// <summary>
+/// The welfare dialog's pack page: when first shown it lays out its packs (named by type, their
+/// price tiers "Pay" + pay id) and, on the growth-fund page, the fund's steps ("Lv" + level); it
+/// makes the item cells of its packs.
+/// </summary>
 public class WelfareDialog_GiftPackage : MonoBehaviour
 {
     public static WelfareDialog_GiftPackage Instance;
 
+    public WelfareGiftType[] giftTypes = new WelfareGiftType[0];
+    public GiftLayout layout;
+    public GameObject packagePrefab;
+    public GameObject packageRoot;
+    /// <summary>Where a pack with several price tiers lists them, to pick one (WelfareJXListControl).</summary>
+    public GameObject tierRoot;
+    /// <summary>A growth-fund step; none on a page without the steps.</summary>
+    public GameObject growUpPrefab;
+    public UITable growUpRoot;
+
     void Awake()
     {
         Instance = this;
+    }
+
+    void Start()
+    {
+        WelfareGiftManager welfare = WelfareGiftManager.Instance;
+        foreach (WelfareGiftType type in giftTypes)
+        {
+            WelfareGift gift = welfare.GetGiftByType(type);
+            List<AwardItem> awards = gift == null ? new List<AwardItem>() : welfare.AwardItemsList.FindAll(v => v.giftId == gift.id);
+            if (awards.Count == 0) continue;
+            WelfareGiftPackageDialog pack = CreatCell(packagePrefab, packageRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>();
+            pack.name = type.ToString();
+            pack.SetUp(gift, type, this, layout, awards[0]);
+            if (awards.Count < 2 || tierRoot == null) continue;
+            List<WelfareGiftPackageDialog> tiers = awards.ConvertAll(award =>
+            {
+                WelfareGiftPackageDialog tier = CreatCell(packagePrefab, tierRoot.transform, Vector3.one).GetComponent<WelfareGiftPackageDialog>();
+                tier.name = "Pay" + award.PayId;
+                tier.SetUp(gift, type, this, GiftLayout.Horzion, award);
+                return tier;
+            });
+            GetComponent<WelfareJXListControl>().SetUp(tiers, pack);
+        }
+        if (growUpPrefab == null) return;
+        foreach (GrowUpReward step in welfare.GrowUpRewards)
+        {
+            GameObject cell = CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one);
+            cell.name = "Lv" + step.level;
+            cell.GetComponent<WelfareGrowUpDialog>().SetUp(step, this);
+        }
+        growUpRoot.Reposition();
     }
 
     void OnDestroy()
