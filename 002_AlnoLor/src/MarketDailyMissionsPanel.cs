@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>每日任务面板: one DailyRandomMissin row per mission of the day.</summary>
@@ -15,9 +16,12 @@ public class MarketDailyMissionsPanel : MonoBehaviour
     {
         if (Grid == null || RandomMissionManager.instance == null) return;
         for (int i = Grid.transform.childCount - 1; i >= 0; i--) Destroy(Grid.transform.GetChild(i).gameObject);
-        foreach (RandomMission mission in RandomMissionManager.instance.dailyMissionDatas)
+        List<RandomMission> missions = RandomMissionManager.instance.dailyMissionDatas;
+        for (int i = 0; i < missions.Count; i++)
         {
-            NGUITools.AddChild(Grid, MissionItem).GetComponent<DailyRandomMissin>().SetUp(mission);
+            GameObject row = NGUITools.AddChild(Grid, MissionItem);
+            row.name = "Mission" + i;
+            row.GetComponent<DailyRandomMissin>().SetUp(missions[i]);
         }
         UIGrid grid = Grid.GetComponent<UIGrid>();
         if (grid != null) grid.Reposition();

@@ -46,6 +46,12 @@ public class MarketHud : MonoBehaviour
     /// <summary>The build button; its red-point keeper reads the tables, so it shows once they are loaded.</summary>
     public GameObject buildButton;
     public SVDialog rankDialog;
+    /// <summary>The missions panel (main and daily tabs).</summary>
+    public SVDialog missionDialog;
+    /// <summary>The player's avatar, its red point (icons not yet looked at) and the avatar panel a tap opens.</summary>
+    public UISprite userIcon;
+    public GameObject iconRedPoint;
+    public SVDialog iconDialog;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -80,6 +86,7 @@ public class MarketHud : MonoBehaviour
         Init();
         yield return null;
         if (buildButton != null) buildButton.SetActive(true);
+        ShowUserIcon();
         StoreHouseManager.freeItem();
     }
 
@@ -87,12 +94,28 @@ public class MarketHud : MonoBehaviour
     {
         MarketNotifications.MarketPopularityChange += OnEnergyChange;
         MarketNotifications.MarketLevelUp += OnMarketLevelUp;
+        MarketIconManager.IconUsed += ShowUserIcon;
+        MarketIconManager.IconSigned += OnIconSigned;
     }
 
     void OnDisable()
     {
         MarketNotifications.MarketPopularityChange -= OnEnergyChange;
         MarketNotifications.MarketLevelUp -= OnMarketLevelUp;
+        MarketIconManager.IconUsed -= ShowUserIcon;
+        MarketIconManager.IconSigned -= OnIconSigned;
+    }
+
+    /// <summary>The avatar the player uses, and the red point while an unlocked icon is still unseen.</summary>
+    void ShowUserIcon()
+    {
+        MarketIconManager.SetUserIcon(userIcon);
+        if (iconRedPoint != null) iconRedPoint.SetActive(MarketIconManager.GetIconRedPointTipNums() > 0);
+    }
+
+    void OnIconSigned(UserIcon icon)
+    {
+        ShowUserIcon();
     }
 
     /// <summary>扩建: the expansion is paid; the market of the next level replaces this one.</summary>
@@ -343,6 +366,16 @@ public class MarketHud : MonoBehaviour
     public void OnRank()
     {
         Open(rankDialog);
+    }
+
+    public void OnMission()
+    {
+        Open(missionDialog);
+    }
+
+    public void OnUserIcon()
+    {
+        Open(iconDialog);
     }
     #endregion
 }

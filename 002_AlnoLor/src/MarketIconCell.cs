@@ -55,6 +55,7 @@ public class MarketIconCell : MonoBehaviour
 
         this.parent = parent;
         this.userIcon = iconMsg;
+        gameObject.name = "MarketIconCell" + iconMsg.id;
         updateMsg();
     }
 

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The HUD's entries and the screens they open, from the main view as the host starts it.
+[Collection("engine")]
+public class HudScreensTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "hud-screens-tests-" + Guid.NewGuid().ToString("N"));
+
+    public HudScreensTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Run(0.5f);
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, path);
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        Run(0.2f);
+    }
+
+    const string Hud = "UI Root/HUD/MarketHud/";
+
+    static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
+    static int Keys { get { return InventoryHelper.Currency.GetCount("key"); } }
+
+    [Fact]
+    public void TheMissionPanelOpensFromTheHudAndAFinishedDailyMissionIsCollected()
+    {
+        // The login counted once toward the daily-login achievement.
+        Assert.Equal(1, MarketMissionManager.instance.GetMissionById(18).missonCompleteNum);
+        RandomMission done = RandomMissionManager.instance.dailyMissionDatas[0];
+        done.completeNum = done.targetNum;
+        Tap(Hud + "Missions");
+        const string panel = "UI Root/Dialogs/MarketMissionPanel/Container/";
+        Tap(panel + "Tabs/Daily");
+        Assert.Null(GameObject.Find(panel + "DailyPage/Grid/Mission1/Collect"));
+        int before = Coins + Keys;
+
+        Tap(panel + "DailyPage/Grid/Mission0/Collect");
+        Run(3f);
+
+        Assert.True(Coins + Keys > before);
+        Assert.DoesNotContain(done, RandomMissionManager.instance.dailyMissionDatas);
+        Tap(panel + "Close");
+        Run(0.5f);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketMissionPanel"));
+    }
+
+    [Fact]
+    public void TheHudAvatarOpensItsPanelAndShowsTheChosenIcon()
+    {
+        UISprite avatar = GameObject.Find(Hud + "UserIcon").GetComponent<UISprite>();
+        Assert.Equal("icon_14", avatar.spriteName);
+        Tap(Hud + "UserIcon");
+        const string panel = "UI Root/Dialogs/MarketIconPanel/Container/";
+        Tap(panel + "Scroll/Grid/MarketIconCell16");
+        Assert.Equal("icon_14", avatar.spriteName);
+
+        Tap(panel + "Use");
+
+        Assert.Equal("icon_16", avatar.spriteName);
+        Assert.Equal(16, PlayerPrefs.GetInt("LtIconId", 14));
+    }
+
+    [Fact]
+    public void TheHudMovesAsideForTheUpgradePanelAndComesBack()
+    {
+        Transform hud = GameObject.Find(Hud.TrimEnd('/')).transform;
+        // The daily work button's badge shows once a reward is reached (the login's points).
+        EverydayWorkManager.instance.taskData.tasksDone.Clear();
+        EverydayWorkManager.instance.taskData.tasksRwdGet.Clear();
+        EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
+        Assert.True(GameObject.Find(Hud + "DailyWork/Tip") != null);
+        const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        Tap(shelf);
+        Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Upgrade");
+        Run(1f);
+        Assert.Equal(-1000f, hud.localPosition.y, 1);
+
+        Tap("UI Root/Dialogs/MarketUpgradepanel/Cancel");
+        Run(1f);
+
+        Assert.Equal(0f, hud.localPosition.y, 1);
+    }
+}
