@@ -273,30 +273,34 @@ public class MarketHud : MonoBehaviour
         if (StarNpcIncomming != null) NGUITools.SetLayer(StarNpcIncomming, LayerMask.NameToLayer(layer));
     }
 
+    /// <summary>How long a celebrity's notice stays on the HUD before it hides itself.</summary>
+    public const float StarNpcNoticeSeconds = 3f;
+
     public void ShowStarNpcIncomming(MarketStarNpcTaskItem item)
     {
-        if (StarNpcIncomming == null) return;
-        StarNpcIncomming.SetActive(true);
-        UILabel label = StarNpcIncomming.GetComponentInChildren<UILabel>();
-        if (label != null) label.text = item.npcConfig.name;
+        ShowNotice(StarNpcIncomming, item.npcConfig);
     }
 
     public void ShowStarNpcRelation(MarketStarNpcConf conf)
     {
-        ShowNotice(StarNpcRelation, conf.name);
+        ShowNotice(StarNpcRelation, conf);
     }
 
     public void ShowStarNpcUnlock(MarketStarNpcConf conf)
     {
-        ShowNotice(StarNpcUnlock, conf.name);
+        ShowNotice(StarNpcUnlock, conf);
     }
 
-    void ShowNotice(GameObject notice, string text)
+    /// <summary>The celebrity's notice: its head, name, favourite good, and its name in the description.</summary>
+    void ShowNotice(GameObject notice, MarketStarNpcConf conf)
     {
         if (notice == null) return;
         notice.SetActive(true);
-        UILabel label = notice.GetComponentInChildren<UILabel>();
-        if (label != null) label.text = text;
+        StarNpcIncommingShow show = notice.GetComponent<StarNpcIncommingShow>();
+        show.CancelInvoke("LevelUpShowOver");
+        show.Setup(conf, 0);
+        show.Description.text = conf.name;
+        show.Invoke("LevelUpShowOver", StarNpcNoticeSeconds);
     }
 
     /// <summary>A family red packet reached the player (the world chat has read the packet).</summary>

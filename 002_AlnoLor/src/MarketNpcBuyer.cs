@@ -307,9 +307,20 @@ public class MarketNpcBuyer : MonoBehaviour, ICharacter
         if (Bubble == null || Random.Range(0, 100) >= odds) return;
         bubbleShowTick = bubbleExitsTime;
         Bubble.gameObject.SetActive(true);
-        string content = MarketConfManager.instance.GetBubbleContent(npcType, key);
-        Bubble.ShowTip(content.Replace("XXX", xxxContent), showText);
+        string content = LanguagePart(MarketConfManager.instance.GetBubbleContent(npcType, key));
+        // An empty xxxContent keeps the XXX for the caller to fill (the fans put in their star's name).
+        Bubble.ShowTip(string.IsNullOrEmpty(xxxContent) ? content : content.Replace("XXX", xxxContent), showText);
         Bubble.ShowIcon(spriteName, showIcon);
+    }
+
+    /// <summary>The bubble text's part for the game's language (Chinese|default|Japanese|Korean), as MarketCashier.ShowTip picks it.</summary>
+    public static string LanguagePart(string content)
+    {
+        string[] parts = content.Split('|');
+        if (GameCenter.Instance.GameLanguage == SystemLanguage.Chinese) return parts[0];
+        if (GameCenter.Instance.GameLanguage == SystemLanguage.Japanese && parts.Length >= 3) return parts[2];
+        if (GameCenter.Instance.GameLanguage == SystemLanguage.Korean && parts.Length >= 4) return parts[3];
+        return parts.Length >= 2 ? parts[1] : parts[0];
     }
 
     public virtual void TryShowClickBubble()

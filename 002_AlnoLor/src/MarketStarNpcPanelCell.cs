@@ -128,6 +128,7 @@ public class MarketStarNpcPanelCell : MonoBehaviour
             UnlockBlock.SetActive(false);
             UpgradeBlock.SetActive(false);
             FreeBlock.SetActive(false);
+            WorkBlock.SetActive(false);
             NeedConditionBlock.SetActive(true);
             MarketPriseLevelConf needLevel = MarketConfManager.instance.GetMarketPriseLevelConfByPriseLevel(_config.unlockNeedPriseLevel);
 

@@ -106,4 +106,33 @@ public class HudScreensTests : IDisposable
 
         Assert.Equal(0f, hud.localPosition.y, 1);
     }
+
+    [Fact]
+    public void ACelebritysArrivalIsAnnouncedByNameAndItsFansGreetItInOneLanguage()
+    {
+        EngineLoop.Reset();
+        MarketStarNpcManager.coolDown2Time = 0;
+        MarketStarNpcManager.NpcRecord.Clear();
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        SuperMarketMgr.Instance.shelfDatas.Add(new MarketShelfData(1, 1) { cur_goodId = 1001, state = MarketShelfState.OnSell });
+        SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 1, authorize = true, totalNum = 10, remainNum = 10 });
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.AddPrise(1000, true);
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Complete;
+        MarketStarNpcManager.instance.setNpcUnlock(1);
+        Run(3f, () => MarketStarNpcManager.instance.taskList.taskList.Count > 0);
+
+        MarketStarNpcManager.instance.taskList.taskList[0].leftSeconds = 0;
+        Run(1f, () => MarketStarNpcBuyer.instance != null);
+
+        string name = MarketConfManager.instance.marketStarNpcs[1].name;
+        Assert.Equal(name, GameObject.Find(Hud + "StarNpcIncomming/Description").GetComponent<UILabel>().text);
+        Run(5f, () => MarketStarNpcManager.instance.GetStarNpcs().Exists(f => f.Bubble.gameObject.activeSelf));
+        MarketStarNpcFans fan = MarketStarNpcManager.instance.GetStarNpcs().Find(f => f.Bubble.gameObject.activeSelf);
+        Assert.Equal(name + " is here!", fan.Bubble.desc.text);
+        Run(MarketHud.StarNpcNoticeSeconds + 1f);
+        Assert.Null(GameObject.Find(Hud + "StarNpcIncomming"));
+    }
 }
