@@ -21,6 +21,7 @@ public class HudScreensTests : IDisposable
 
     public void Dispose()
     {
+        com.games.gp.sdks.ad.AdSDKApi.VideoForTests = false;
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
@@ -134,5 +135,25 @@ public class HudScreensTests : IDisposable
         Assert.Equal(name + " is here!", fan.Bubble.desc.text);
         Run(MarketHud.StarNpcNoticeSeconds + 1f);
         Assert.Null(GameObject.Find(Hud + "StarNpcIncomming"));
+    }
+
+    [Fact]
+    public void TheFreeVideoButtonShowsOnlyWithAVideoAndItsDialogGivesTheKeys()
+    {
+        SuperMarketMgr.AddPrise(1000, true);
+        const string button = "UI Root/Dialogs/Market_LV_1/FreeVideo/Button";
+        Run(0.5f);
+        Assert.Null(GameObject.Find(button));
+        com.games.gp.sdks.ad.AdSDKApi.VideoForTests = true;
+        Run(0.5f);
+
+        Tap(button);
+        Run(2.5f);
+        Tap("UI Root/Dialogs/FreeVideoDialog/Container/Cells/Cell2");
+        int keys = Keys;
+        Run(6f);
+
+        Assert.Equal(keys + 2, Keys);
+        Assert.Equal(1, FreeVideoManager.LastCollectCount);
     }
 }
