@@ -377,6 +377,12 @@ public class MarketHud : MonoBehaviour
         Open(missionDialog);
     }
 
+    /// <summary>The epic pass entry: its panel opens while the season runs (EpicGiftManager.ShowDialog).</summary>
+    public void OnEpicGift()
+    {
+        EpicGiftManager.ShowDialog();
+    }
+
     public void OnUserIcon()
     {
         Open(iconDialog);

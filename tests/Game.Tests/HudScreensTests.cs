@@ -22,6 +22,8 @@ public class HudScreensTests : IDisposable
     public void Dispose()
     {
         com.games.gp.sdks.ad.AdSDKApi.VideoForTests = false;
+        EpicGiftManager.EndTime = SeasonEnd;
+        EpicGiftPanel.instance = null;
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
@@ -44,6 +46,7 @@ public class HudScreensTests : IDisposable
     }
 
     const string Hud = "UI Root/HUD/MarketHud/";
+    static readonly DateTime SeasonEnd = EpicGiftManager.EndTime;
 
     static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
     static int Keys { get { return InventoryHelper.Currency.GetCount("key"); } }
@@ -155,5 +158,44 @@ public class HudScreensTests : IDisposable
 
         Assert.Equal(keys + 2, Keys);
         Assert.Equal(1, FreeVideoManager.LastCollectCount);
+    }
+
+    [Fact]
+    public void TheEpicPassEntryStaysHiddenAfterItsSeasonAndOpensThePassWhileOneRuns()
+    {
+        Assert.True(EpicGiftManager.instance.IsEnd);
+        Assert.Null(GameObject.Find(Hud + "EpicGift/Button"));
+
+        // The test moves the season's end for itself: a season running for a month more.
+        EpicGiftManager.EndTime = DateTime.Now.AddDays(30);
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => SuperMarket.Instance != null);
+        SuperMarketMgr.AddPrise(1000, true);
+        Run(0.5f);
+        Tap(Hud + "EpicGift/Button");
+        const string panel = "UI Root/Dialogs/MonthlyTasks/Container/";
+        Assert.NotNull(EpicGiftPanel.instance);
+
+        // Three restocks finish the daily stock task; its points (and the login's) open the daily box.
+        for (int i = 0; i < 3; i++) EpicGiftManager.instance.RecordTask(3, 0);
+        Tap(panel + "Tabs/Daily");
+        EpicTaskItem row;
+        while ((row = Array.Find(EpicGiftPanel.instance.GetComponentsInChildren<EpicTaskItem>(), r => r.getBtn.activeSelf)) != null)
+        {
+            row.getBtn.SendMessage("OnClick");
+        }
+        Assert.True(EpicGiftManager.instance.dailyPoint >= 20);
+        int coins = Coins;
+        Tap(panel + "Task/BoxBar/Box1");
+        Run(3f);
+        Assert.Equal(coins + 200, Coins);
+
+        // The pass is bought through the store, which answers unpaid.
+        Tap(panel + "Tabs/Reward");
+        Tap(panel + "Reward/Buy");
+        Tap("UI Root/Dialogs/EpicGiftBuyWindow/Container/Diamond");
+        Run(1f);
+        Assert.False(EpicGiftManager.instance.isUnLock);
     }
 }
