@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -103,6 +104,20 @@ public abstract class ProtoOverride
             FieldInfo field = target.GetType().GetField(member.Key);
             if (field == null || member.Value == null) continue;
             Type type = field.FieldType;
+            List<object> rows = member.Value as List<object>;
+            if (rows != null && typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
+            {
+                // A list of records (a quest's actions): each row's members go into a new element.
+                IList list = (IList)Activator.CreateInstance(type);
+                foreach (object row in rows)
+                {
+                    object element = Activator.CreateInstance(type.GetGenericArguments()[0]);
+                    SetMembers(element, row as Dictionary<string, object>);
+                    list.Add(element);
+                }
+                field.SetValue(target, list);
+                continue;
+            }
             field.SetValue(target, type.IsEnum ? Enum.Parse(type, member.Value.ToString()) :
                 type == typeof(string[]) ? CreateStringArrayWithString(member.Value.ToString()) :
                 Convert.ChangeType(member.Value, type, CultureInfo.InvariantCulture));

@@ -120,6 +120,8 @@ public class SVUIManager : MonoBehaviour
     public GameObject ShowHud(GameObject hudPrefab)
     {
         GameObject hud;
+        // A HUD the scene already holds under the HUD root is that HUD itself.
+        if (hudPrefab.transform.parent == hudRoot) huds[hudPrefab] = hudPrefab;
         if (!huds.TryGetValue(hudPrefab, out hud) || hud == null)
         {
             hud = (GameObject)Instantiate(hudPrefab, hudRoot);

@@ -2,7 +2,21 @@ using Xunit;
 
 // Tests that run the engine stand-in's frame loop or touch its static state run one at a time.
 [CollectionDefinition("engine", DisableParallelization = true)]
-public class EngineCollection { }
+public class EngineCollection : ICollectionFixture<TutorialDone> { }
+
+/// <summary>The tests play a player past the market's tutorial, unless a test starts it again (MarketGuideManager.ClearAll).</summary>
+public class TutorialDone
+{
+    public TutorialDone()
+    {
+        Apply();
+    }
+
+    public static void Apply()
+    {
+        foreach (string id in MarketGuideManager.MarketQuests) SVQuestManager.Instance.GetQuest(id).runtimeState = ProtoQuestState.Complete;
+    }
+}
 
 public static class EngineFrames
 {

@@ -24,6 +24,7 @@ public class HudScreensTests : IDisposable
         com.games.gp.sdks.ad.AdSDKApi.VideoForTests = false;
         EpicGiftManager.EndTime = SeasonEnd;
         EpicGiftPanel.instance = null;
+        TutorialDone.Apply();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
@@ -197,5 +198,37 @@ public class HudScreensTests : IDisposable
         Tap("UI Root/Dialogs/EpicGiftBuyWindow/Container/Diamond");
         Run(1f);
         Assert.False(EpicGiftManager.instance.isUnLock);
+    }
+
+    [Fact]
+    public void ANewPlayerIsGuidedToTheFirstRestockThenTheHudComesBack()
+    {
+        EngineLoop.Reset();
+        SuperMarketMgr.Instance.shelfDatas.Clear();
+        SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        StoreHouseManager.StoreHouseStorageList.Clear();
+        MarketGuideManager.ClearAll();
+        EngineLoop.LoadScene("Main");
+        Run(2f, () => SuperMarket.Instance != null);
+        Run(0.5f);
+        Assert.True(FTUEManager.IsOnRails());
+        Assert.Null(GameObject.Find(Hud.TrimEnd('/')));
+        Assert.Equal(LanguageConfManager.Instance.GetLanguageStrByKey("ZQuestRestock"), GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+
+        const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
+        Tap(shelf);
+        Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Restock");
+        const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)binggan";
+        // The guided good is licensed for free and its first units put in storage, then on the shelf.
+        Tap(biscuits);
+        Assert.False(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_04"));
+        Tap(biscuits);
+        Run(0.5f);
+
+        Assert.Equal(3001, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1).cur_goodId);
+        // The robot-end quest is dropped once the robot is bought (another test may have bought it).
+        Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(MarketGuideManager.IsQuestCompleted(id), id));
+        Assert.False(FTUEManager.IsOnRails());
+        Assert.NotNull(GameObject.Find(Hud.TrimEnd('/')));
     }
 }
