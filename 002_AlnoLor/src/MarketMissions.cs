@@ -329,6 +329,8 @@ public class RandomMissionManager : MonoBehaviour, IUserBlobCallbacks2
         List<RandomMission> free = pool.FindAll(p => !dailyMissionDatas.Exists(d => d.missionType == p.missionType));
         if (free.Count == 0) return null;
         RandomMission mission = free[UnityEngine.Random.Range(0, free.Count)].Copy();
+        // The pool's desc is a language key; the day's mission keeps the text the player reads.
+        mission.MissionDesc = LanguageConfManager.Instance.GetLanguageStrByKey(mission.MissionDesc);
         dailyMissionDatas.Add(mission);
         return mission;
     }
