@@ -49,6 +49,12 @@ public class MarketHud : MonoBehaviour
     public SVDialog rankDialog;
     /// <summary>The store (currency packs, limited gifts, the way to the welfare dialog).</summary>
     public SVDialog storeDialog;
+    /// <summary>The missions panel (main and daily tabs).</summary>
+    public SVDialog missionDialog;
+    /// <summary>The player's avatar, its red point (icons not yet looked at) and the avatar panel a tap opens.</summary>
+    public UISprite userIcon;
+    public GameObject iconRedPoint;
+    public SVDialog iconDialog;
     public bool openMarketOnStart = true;
 
     [HideInInspector]
@@ -84,6 +90,7 @@ public class MarketHud : MonoBehaviour
         Init();
         yield return null;
         if (buildButton != null) buildButton.SetActive(true);
+        ShowUserIcon();
         StoreHouseManager.freeItem();
     }
 
@@ -92,6 +99,8 @@ public class MarketHud : MonoBehaviour
         MarketNotifications.MarketPopularityChange += OnEnergyChange;
         MarketNotifications.MarketLevelUp += OnMarketLevelUp;
         SVEngineNotifications.NeedMorePremiumCurrency += OnNeedMore;
+        MarketIconManager.IconUsed += ShowUserIcon;
+        MarketIconManager.IconSigned += OnIconSigned;
     }
 
     void OnDisable()
@@ -99,6 +108,20 @@ public class MarketHud : MonoBehaviour
         MarketNotifications.MarketPopularityChange -= OnEnergyChange;
         MarketNotifications.MarketLevelUp -= OnMarketLevelUp;
         SVEngineNotifications.NeedMorePremiumCurrency -= OnNeedMore;
+        MarketIconManager.IconUsed -= ShowUserIcon;
+        MarketIconManager.IconSigned -= OnIconSigned;
+    }
+
+    /// <summary>The avatar the player uses, and the red point while an unlocked icon is still unseen.</summary>
+    void ShowUserIcon()
+    {
+        MarketIconManager.SetUserIcon(userIcon);
+        if (iconRedPoint != null) iconRedPoint.SetActive(MarketIconManager.GetIconRedPointTipNums() > 0);
+    }
+
+    void OnIconSigned(UserIcon icon)
+    {
+        ShowUserIcon();
     }
 
     /// <summary>A refusal for want of an item: the player is told, and the store opens when it sells that item.</summary>
@@ -260,30 +283,34 @@ public class MarketHud : MonoBehaviour
         if (StarNpcIncomming != null) NGUITools.SetLayer(StarNpcIncomming, LayerMask.NameToLayer(layer));
     }
 
+    /// <summary>How long a celebrity's notice stays on the HUD before it hides itself.</summary>
+    public const float StarNpcNoticeSeconds = 3f;
+
     public void ShowStarNpcIncomming(MarketStarNpcTaskItem item)
     {
-        if (StarNpcIncomming == null) return;
-        StarNpcIncomming.SetActive(true);
-        UILabel label = StarNpcIncomming.GetComponentInChildren<UILabel>();
-        if (label != null) label.text = item.npcConfig.name;
+        ShowNotice(StarNpcIncomming, item.npcConfig);
     }
 
     public void ShowStarNpcRelation(MarketStarNpcConf conf)
     {
-        ShowNotice(StarNpcRelation, conf.name);
+        ShowNotice(StarNpcRelation, conf);
     }
 
     public void ShowStarNpcUnlock(MarketStarNpcConf conf)
     {
-        ShowNotice(StarNpcUnlock, conf.name);
+        ShowNotice(StarNpcUnlock, conf);
     }
 
-    void ShowNotice(GameObject notice, string text)
+    /// <summary>The celebrity's notice: its head, name, favourite good, and its name in the description.</summary>
+    void ShowNotice(GameObject notice, MarketStarNpcConf conf)
     {
         if (notice == null) return;
         notice.SetActive(true);
-        UILabel label = notice.GetComponentInChildren<UILabel>();
-        if (label != null) label.text = text;
+        StarNpcIncommingShow show = notice.GetComponent<StarNpcIncommingShow>();
+        show.CancelInvoke("LevelUpShowOver");
+        show.Setup(conf, 0);
+        show.Description.text = conf.name;
+        show.Invoke("LevelUpShowOver", StarNpcNoticeSeconds);
     }
 
     /// <summary>A family red packet reached the player (the world chat has read the packet).</summary>
@@ -358,6 +385,22 @@ public class MarketHud : MonoBehaviour
     public void OnRank()
     {
         Open(rankDialog);
+    }
+
+    public void OnMission()
+    {
+        Open(missionDialog);
+    }
+
+    /// <summary>The epic pass entry: its panel opens while the season runs (EpicGiftManager.ShowDialog).</summary>
+    public void OnEpicGift()
+    {
+        EpicGiftManager.ShowDialog();
+    }
+
+    public void OnUserIcon()
+    {
+        Open(iconDialog);
     }
     #endregion
 }
