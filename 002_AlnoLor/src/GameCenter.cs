@@ -165,6 +165,7 @@ public class GameCenter : MonoBehaviour
             if (IsInitAPITing) return;
 
             status = null;
+            GMGSDK.init(new Impy_GMGSSDK());
             initCallback("1");
             GMGSDK.OnGMGMissOrderEvent += MissionOrders;
             SVEntityChunkManager.LoadAddedEntitiesComplete += MissionOrdersLogic;

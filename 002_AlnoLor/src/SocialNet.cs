@@ -951,6 +951,13 @@ public partial class SocialNet : MonoBehaviour
                 }
             }
         });
+        CustomRequest.Instance.UpdateMarketMoney(SuperMarketMgr.Instance.mTodayIncome.ToString(), (state, msg, resultStr) =>
+        {
+            if (state == 1 && (int)JsonMapper.ToObject(resultStr)["status"] != 1)
+            {
+                LtLog.Info("上传营业额未成功！");
+            }
+        });
         if (MarketHud.isVisitMode) { return; }
         CustomRequest.Instance.GetWorkInfo(UserID.ToString(), DisposeGetWorkInfo);
     }

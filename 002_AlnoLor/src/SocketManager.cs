@@ -278,11 +278,15 @@ public class SocketManager : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
+        if (socketState == SOCKET_ONLINE)
+        {
+            HeartBeat();
+        }
     }
 
     /// <summary>
-    /// Sends every 60 s; after more than 3 unanswered beats, about 4 minutes, it drops and
-    /// reconnects. Update does not call it.
+    /// Sends every 60 s while online; after more than 3 unanswered beats, about 4 minutes, it
+    /// drops and reconnects.
     /// </summary>
     private void HeartBeat()
     {

@@ -779,6 +779,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         if (GlobalConfigSingleton.config.UseNewRank)
         {
             GameCenter.Instance.SetRanksT(RankType.MARKETLEVEL, SuperMarketMgr.Instance.mPrise);
+            GameCenter.Instance.SetRanksT(RankType.MARKETSELL, SuperMarketMgr.Instance.mTodayIncome);
         }
         else
         {
@@ -793,6 +794,13 @@ public class SuperMarket : MonoBehaviour, IGestureListener
                         return;
                     }
                     LtLog.Info("上传好评成功！");
+                }
+            });
+            CustomRequest.Instance.UpdateMarketMoney(SuperMarketMgr.Instance.mTodayIncome.ToString(), (int state, string msg, string resultStr) =>
+            {
+                if (state == 1 && (int)JsonMapper.ToObject(resultStr)["status"] != 1)
+                {
+                    LtLog.Info("上传营业额未成功！");
                 }
             });
         }

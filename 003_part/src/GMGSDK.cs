@@ -16,6 +16,35 @@ public static class GMGSDK
 
     public static readonly User user = new User();
 
+    /// <summary>The game's side of the SDK's calls back (the mail count), joined at init.</summary>
+    internal static SDKCallback callback;
+
+    static AndroidJavaClass mUserJava;
+    static GMGSDKCallback mReceiver;
+
+    /// <summary>The phone's mail and CD-key service; its answers come to the GMGSDKCallback object.</summary>
+    static AndroidJavaClass userJava
+    {
+        get
+        {
+            if (mUserJava == null)
+                mUserJava = new AndroidJavaClass("com.games.gp.sdks.user.UserApi");
+            if (mReceiver == null)
+            {
+                GameObject go = new GameObject(GMGSDKCallback.ObjectName);
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                mReceiver = go.AddComponent<GMGSDKCallback>();
+            }
+            return mUserJava;
+        }
+    }
+
+    /// <summary>Starts the SDK with the game's callbacks.</summary>
+    public static void init(SDKCallback sdkCallback)
+    {
+        callback = sdkCallback;
+    }
+
     /// <summary>All money this device has paid in the store.</summary>
     public static float TotalPay
     {
@@ -76,8 +105,9 @@ public static class GMGSDK
     }
 
     /// <summary>
-    /// The player's account: a local guest, its id made once and kept in PlayerPrefs. The SDK's
-    /// server (CD keys, mail, ad pages) is not reachable from here.
+    /// The player's account: a local guest, its id made once and kept in PlayerPrefs. Mail and CD
+    /// keys go to the phone's service (com.games.gp.sdks.user.UserApi); the ad page server is not
+    /// reachable from here.
     /// </summary>
     public class User
     {
@@ -96,21 +126,21 @@ public static class GMGSDK
             return uid;
         }
 
-        /// <summary>Answers status 5 (the server could not be asked), with no rewards.</summary>
+        /// <summary>Asks the phone's service to redeem the key; callback gets its answer ({"status":n}).</summary>
         public void getCDKey(string cdkey, Action<string, List<GRewardItem>> callback)
         {
-            if (callback != null)
-                callback("{\"status\":5}", null);
+            GMGSDKCallback.cdkeyCallbacks.Enqueue(callback);
+            userJava.CallStatic("getCDKey", cdkey, GMGSDKCallback.ObjectName);
         }
 
         public void showMailDialog()
         {
-            Debug.Log("GMGSDK: no mail server, no mail to show");
+            userJava.CallStatic("showMailDialog", GMGSDKCallback.ObjectName);
         }
 
         public int getNeverReadMailNum()
         {
-            return 0;
+            return userJava.CallStatic<int>("getNeverReadMailNum");
         }
 
         public void getAdPage()

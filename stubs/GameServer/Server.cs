@@ -82,6 +82,7 @@ namespace GameServer
                 {
                     lock (world)
                     {
+                        CloseSeasons();
                         Player me = world.Get(U(form, "guid"));
                         text = me == null ? Answer(FAIL).ToJsonString() : route(me, form).ToJsonString();
                     }

@@ -62,6 +62,7 @@ namespace GameServer
         private readonly List<Session> sessions = new List<Session>();
 
         partial void AddFamilyCommands();
+        partial void AddRecordCommands();
 
         private void AcceptLoop()
         {
@@ -97,6 +98,7 @@ namespace GameServer
 
         private void Handle(Session s, byte protocol, ushort id, WireReader r)
         {
+            CloseSeasons();
             if (protocol == MESSAGE_PROTOCOL && id == LOGIN_GAME)
             {
                 ulong uid = r.UInt64();
@@ -108,6 +110,7 @@ namespace GameServer
                     world.Get(uid);
                 }
                 s.Send(new WireWriter().Byte(MESSAGE_PROTOCOL).UInt16(LOGIN_GAME).Byte((byte)(ok ? 0 : 1)).Frame());
+                if (ok) LoggedIn(world.Get(uid));
                 return;
             }
             if (protocol != STATELESS_MESSAGE_PROTOCOL || s.Uid == 0) return;
@@ -191,7 +194,8 @@ namespace GameServer
             {
                 Player p = world.Get(s.Uid);
                 p.Praise = r.Int32();
-                p.Name = r.String16();
+                string name = r.String16();
+                if (name != "") p.Name = name;
                 s.Send(Lite(0xa072c, 0));
             };
             // The friend list, after login.
@@ -209,6 +213,7 @@ namespace GameServer
             // How many award mails wait.
             commands[0xA0978] = (s, r) => s.Send(Lite(0xA0978, 0, w => w.UInt16(UI_AWARD_MSG_NUMS).Int32(world.Get(s.Uid).Mails.Count)));
             AddFamilyCommands();
+            AddRecordCommands();
         }
     }
 }

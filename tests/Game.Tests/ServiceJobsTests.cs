@@ -82,7 +82,7 @@ public class ServiceJobsTests : IDisposable
     }
 
     [Fact]
-    public void TheHudMailButtonShowsNoUnreadMailAndACdKeyTheSdkCannotCheckGivesNothing()
+    public void TheHudMailButtonShowsNoUnreadMailAndACdKeyThePhoneRefusesGivesNothing()
     {
         EngineLoop.LoadScene("Main");
         Assert.True(Pump(() => Me != null && Me.Role != null));
@@ -97,6 +97,8 @@ public class ServiceJobsTests : IDisposable
         bool? exchanged = null;
         GameCenter.Instance.ExchangeCDkeyCallback = ok => exchanged = ok;
         GameCenter.Instance.ExchangeCDKey("GIFT-2026");
+        // The phone's CD-key service answers on the next frame: no such key.
+        Assert.True(Pump(() => exchanged != null));
         Assert.False(exchanged);
         Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
     }

@@ -23,6 +23,7 @@ namespace AlnoLor
         public const ushort FAMILY_TASK_RESP = 0x37;
         public const ushort PARK_LOTS_RESP = 0x38;
         public const ushort RANKING_RESP = 0x39;
+        public const ushort FM_MESSAGE_RESP = 0x50;
 
         private static Connector connector;
 
@@ -62,6 +63,14 @@ namespace AlnoLor
             connector.Messages.Register<FamilyTaskResponse>(p, FAMILY_TASK_RESP);
             connector.Messages.Register<MarketParkLotsResponse>(p, PARK_LOTS_RESP);
             connector.Messages.Register<RankingResponse>(p, RANKING_RESP);
+            connector.Messages.Register<FmMessageResponse>(p, FM_MESSAGE_RESP, r =>
+            {
+                FmMessageResponse m = (FmMessageResponse)r;
+                if (SocketManager.Instance != null)
+                {
+                    SocketManager.Instance.Receive(m.srcId, m.dstId, m.type, m.content);
+                }
+            });
         }
 
         private void Update()
