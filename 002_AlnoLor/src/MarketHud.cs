@@ -67,6 +67,7 @@ public class MarketHud : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        SVEntityChunkManager.LoadAddedEntitiesComplete += OnGameLoaded;
     }
 
     /// <summary>
@@ -112,6 +113,11 @@ public class MarketHud : MonoBehaviour
         MarketIconManager.IconSigned -= OnIconSigned;
     }
 
+    void OnDestroy()
+    {
+        SVEntityChunkManager.LoadAddedEntitiesComplete -= OnGameLoaded;
+    }
+
     /// <summary>The avatar the player uses, and the red point while an unlocked icon is still unseen.</summary>
     void ShowUserIcon()
     {
@@ -141,6 +147,22 @@ public class MarketHud : MonoBehaviour
         if (cur_Market != null) Destroy(cur_Market.gameObject);
         cur_Market = null;
         OpenSuperMarket(next);
+        Init();
+    }
+
+    /// <summary>
+    /// A later load (the cloud save at login) refills the market's data with new entries: the player's
+    /// market, opened on the old ones, is replaced by the market of the loaded level (away visiting, OnBack opens it),
+    /// and the HUD that a tutorial of the old data hid comes back (the new market's tutorial hides it again if it is still on).
+    /// </summary>
+    void OnGameLoaded()
+    {
+        if (cur_Market == null) return;
+        Destroy(cur_Market.gameObject);
+        cur_Market = null;
+        if (isVisitMode) return;
+        gameObject.SetActive(true);
+        OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
         Init();
     }
 

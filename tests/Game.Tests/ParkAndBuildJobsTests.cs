@@ -51,7 +51,7 @@ public class ParkAndBuildJobsTests : IDisposable
 
     static MarketParkControl Lot(int id)
     {
-        return MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().First(v => v.ParkId == id);
+        return MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().FirstOrDefault(v => v.ParkId == id);
     }
 
     static void StartMarket()
@@ -252,7 +252,8 @@ public class ParkAndBuildJobsTests : IDisposable
         try
         {
             StartMarket();
-            Run(10f, () => Lot(1).Idle.activeSelf && SocketManager.IsOnline());
+            // Online, the login brings the saved market back, and the market opens again on it.
+            Run(10f, () => PlayerPrefs.GetString("LtName", "") != "" && Lot(1)?.Idle.activeSelf == true && SocketManager.IsOnline());
             Assert.True(SocketManager.IsOnline());
             // The other player parks from a phone of its own: the web route alone, no fetch by this one.
             using (var web = new System.Net.Http.HttpClient())

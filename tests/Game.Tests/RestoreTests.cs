@@ -14,6 +14,7 @@ public class RestoreTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "restore-tests-" + Guid.NewGuid().ToString("N"));
     readonly GameServer.Server server = GameServer.Server.Start();
+    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR_ABROAD;
 
     public RestoreTests()
     {
@@ -26,6 +27,7 @@ public class RestoreTests : IDisposable
 
     public void Dispose()
     {
+        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAddr;
         server.Stop();
         EngineLoop.Reset();
         NewProcess();
@@ -107,6 +109,29 @@ public class RestoreTests : IDisposable
 
         Restart();
         Assert.Equal(3, MarketShopsManager.Instance.MarketShops[0].ShopData.curLevel);
+    }
+
+    [Fact]
+    public void J52_ADeletedLocalSaveComesBackFromTheServerIntoTheMarketAlreadyOpen()
+    {
+        Start();
+        MarketShopsManager.Instance.MarketShops[0].ShopData.state = 1;
+        MarketShopsManager.Instance.MarketShops[0].ShopData.curLevel = 1;
+        EngineLoop.Quit();
+        ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (server.world) return server.world.Find(uid)?.Memory?.ToJsonString().Contains("\"curLevel\":1") == true; }));
+
+        // The sign-in stays, the local save goes: the market opens empty, then the login brings the server's save.
+        File.Delete(Path.Combine(dir, "user_MarketRecord.blob"));
+        SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        EngineLoop.Reset();
+        NewProcess();
+        Start();
+        Assert.True(Pump(() => PlayerPrefs.GetString("LtName", "") != ""));
+        for (int i = 0; i < 10; i++) EngineLoop.Frame(0.1f);
+        MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
+        Assert.Same(SuperMarketMgr.Instance.shopDatas.Single(v => v.id == shop.ShopID), shop.ShopData);
+        Assert.Null(GameObject.Find("Dialogs/Market_LV_1/Shops/Shop1/Lock"));
     }
 
     [Fact]
