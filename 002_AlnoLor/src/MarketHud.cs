@@ -160,6 +160,8 @@ public class MarketHud : MonoBehaviour
         if (cur_Market == null) return;
         Destroy(cur_Market.gameObject);
         cur_Market = null;
+        // The employee badges went with the old market's shops; the next work info places them again.
+        if (EmployeeManager.Instance != null) EmployeeManager.Instance.Clear();
         if (isVisitMode) return;
         gameObject.SetActive(true);
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);

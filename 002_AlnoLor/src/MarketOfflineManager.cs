@@ -23,6 +23,8 @@ public class MarketOfflineManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        // A later load (the cloud save at login) brings its own quit time back: it is settled too.
+        SVEntityChunkManager.LoadAddedEntitiesComplete += () => quitSettled = false;
     }
 
     void Update()

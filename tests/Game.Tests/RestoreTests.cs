@@ -115,11 +115,14 @@ public class RestoreTests : IDisposable
     public void J52_ADeletedLocalSaveComesBackFromTheServerIntoTheMarketAlreadyOpen()
     {
         Start();
+        Restock("Shelf1", "cola");
         MarketShopsManager.Instance.MarketShops[0].ShopData.state = 1;
         MarketShopsManager.Instance.MarketShops[0].ShopData.curLevel = 1;
         EngineLoop.Quit();
         ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
-        Assert.True(Pump(() => { lock (server.world) return server.world.Find(uid)?.Memory?.ToJsonString().Contains("\"curLevel\":1") == true; }));
+        Func<System.Text.Json.Nodes.JsonNode> market = () => server.world.Find(uid)?.Memory?["entities"]["static"][0]["members"]["MarketDataManager"];
+        Assert.True(Pump(() => { lock (server.world) return (int?)market()?["Farm_MarketShopData"]["1"]["curLevel"] == 1; }));
+        lock (server.world) market()["Farm_MarketData"]["offLineTime"] = (long)market()["Farm_MarketData"]["offLineTime"] - 3600;
 
         // The sign-in stays, the local save goes: the market opens empty, then the login brings the server's save.
         File.Delete(Path.Combine(dir, "user_MarketRecord.blob"));
@@ -132,6 +135,8 @@ public class RestoreTests : IDisposable
         MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
         Assert.Same(SuperMarketMgr.Instance.shopDatas.Single(v => v.id == shop.ShopID), shop.ShopData);
         Assert.Null(GameObject.Find("Dialogs/Market_LV_1/Shops/Shop1/Lock"));
+        // The hour away that the server's save holds is sold and paid.
+        Assert.True(SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum < 10 && MarketOfflineManager.Instance.AllCoin > 0);
     }
 
     [Fact]
