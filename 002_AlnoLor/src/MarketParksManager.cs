@@ -287,6 +287,8 @@ public class MarketParksManager : MonoBehaviour
     /// </summary>
     public void UpdateParksMsg()
     {
+        // An answer for a market replaced meanwhile (a reload or an expansion) has no lots to draw.
+        if (this == null) return;
         if (parkUid.Equals(ParkSystemManager.Instance.SelfUid))
         {
             if (ParkSystemManager.Instance.SelfParks.Count > 0)

@@ -353,6 +353,8 @@ public partial class SocialNet : MonoBehaviour
 
         HaoYouBangZhuDialog.saveSteal();
 
+        // The sales still open are paid before the upload (the login brings this save back).
+        if (SuperMarket.Instance != null) SuperMarket.Instance.SettleAccounts();
         SVGameManager.Instance.SaveUserBlob(true, false);
         SendUserInfo();
         log(20, loginTime + "|" + DateTime.Now);
