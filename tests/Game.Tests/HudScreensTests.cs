@@ -203,6 +203,8 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void ANewPlayerIsGuidedToTheFirstRestockThenTheHudComesBack()
     {
+        // A new player: an empty data folder (the save of the constructor's start has the tutorial done).
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "new");
         EngineLoop.Reset();
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();

@@ -41,6 +41,7 @@ public class RestoreTests : IDisposable
         MarketHud.AtHome = true;
         MarketHud.Instance = null;
         VisiteHudDialog.instance = null;
+        MarketHudTween.isQuitting = false;
     }
 
     static void Start()
