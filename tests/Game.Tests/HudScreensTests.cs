@@ -115,6 +115,8 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void ACelebritysArrivalIsAnnouncedByNameAndItsFansGreetItInOneLanguage()
     {
+        // An empty data folder, so the shelf set below is not replaced by the constructor's save once it loads.
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "celebrity");
         EngineLoop.Reset();
         MarketStarNpcManager.coolDown2Time = 0;
         MarketStarNpcManager.NpcRecord.Clear();
