@@ -71,8 +71,9 @@ public class MarketHud : MonoBehaviour
 
     /// <summary>
     /// Opens the player's market, at its saved level, once the user blob is loaded (its shops, houses and
-    /// decorations read the saved data), and enters the market's game state; a frame later a new player
-    /// gets the free goods of the storehouse.
+    /// decorations read the saved data; the config tables are loaded before it), and enters the market's
+    /// game state; a new player gets the free goods of the storehouse. All in that frame: the market's
+    /// tutorial, which starts the next frame, hides the HUD, and that would stop this coroutine.
     /// </summary>
     IEnumerator Start()
     {
@@ -88,7 +89,6 @@ public class MarketHud : MonoBehaviour
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
         Init();
-        yield return null;
         if (buildButton != null) buildButton.SetActive(true);
         ShowUserIcon();
         StoreHouseManager.freeItem();

@@ -234,5 +234,7 @@ public class HudScreensTests : IDisposable
         Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(MarketGuideManager.IsQuestCompleted(id), id));
         Assert.False(FTUEManager.IsOnRails());
         Assert.NotNull(GameObject.Find(Hud.TrimEnd('/')));
+        // What the HUD sets up as the market opens is done though the tutorial hid it at once.
+        Assert.NotNull(GameObject.Find(Hud + "Build"));
     }
 }
