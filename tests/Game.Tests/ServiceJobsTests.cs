@@ -49,9 +49,11 @@ public class ServiceJobsTests : IDisposable
     [Fact]
     public void AnUnfinishedCoinOrderIsGivenAtLoadAndShown()
     {
-        // The store told of two paid 5000-coin packs (charge id 1) that the game never gave.
-        PlayerPrefs.SetString("Mission_Orders_Data", "{\"1\":\"2\"}");
+        // The store holds two paid 5000-coin packs (charge id 1) that the game never gave.
+        com.games.gp.sdks.pay.Payment.Unfinished["1"] = 2;
         EngineLoop.LoadScene("Main");
+        // The phone's store starts with the game and reports the orders (in a test process it started before).
+        PaymentSDK.getInstance.payment.Init();
         Assert.True(Pump(() => GameObject.Find("Dialogs/RecoverOrderDialog") != null));
 
         RecoverOrderDialog dialog = GameObject.Find("Dialogs/RecoverOrderDialog").GetComponent<RecoverOrderDialog>();
@@ -174,8 +176,8 @@ public class ServiceJobsTests : IDisposable
     public void YesterdaysSavedIncomeStartsTodayAtZeroAndTodaysStays()
     {
         EngineLoop.LoadScene("Main");
-        EngineLoop.Frame(0.02f);
-        EngineLoop.Frame(0.02f);
+        // The save takes in the open market.
+        Assert.True(Pump(() => GameObject.Find("UI Root/Dialogs/Market_LV_1") != null));
         SuperMarketMgr.Instance.mTodayIncome = 500;
         SVGameManager.Instance.SaveUserBlob();
 
