@@ -115,6 +115,8 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void ACelebritysArrivalIsAnnouncedByNameAndItsFansGreetItInOneLanguage()
     {
+        // An empty data folder, so the shelf set below is not replaced by the constructor's save once it loads.
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "celebrity");
         EngineLoop.Reset();
         MarketStarNpcManager.coolDown2Time = 0;
         MarketStarNpcManager.NpcRecord.Clear();
@@ -203,6 +205,8 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void ANewPlayerIsGuidedToTheFirstRestockThenTheHudComesBack()
     {
+        // A new player: an empty data folder (the save of the constructor's start has the tutorial done).
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "new");
         EngineLoop.Reset();
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
@@ -230,5 +234,7 @@ public class HudScreensTests : IDisposable
         Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(MarketGuideManager.IsQuestCompleted(id), id));
         Assert.False(FTUEManager.IsOnRails());
         Assert.NotNull(GameObject.Find(Hud.TrimEnd('/')));
+        // What the HUD sets up as the market opens is done though the tutorial hid it at once.
+        Assert.NotNull(GameObject.Find(Hud + "Build"));
     }
 }
