@@ -95,6 +95,10 @@ public class FriendListContent : GridItemCreator<FriendSystemCell, MarketFriend>
                 // joyId is run through Convert.ToUInt64 here, while the search paths assign it
                 // directly.
                 mf.uid = Convert.ToUInt64(frendData[i].joyId) ;
+                if (mf.isNpc)
+                {
+                    mf.initNpcInfo();
+                }
 
                 FriendSystemManager.FriendList.Add(mf);
             }

@@ -58,7 +58,7 @@ public class MarketFriend : IComparable<MarketFriend>
         }
     }
 
-    private void initNpcInfo()
+    internal void initNpcInfo()
     {
         name = LanguageConfManager.Instance.GetLanguageStrByKey("NpcName");
 

@@ -152,15 +152,16 @@ namespace GameServer
             return w.Frame();
         }
 
-        /// <summary>A lot that changed, pushed to its owner's sockets: the owner, a count of 1, the lot.</summary>
-        private void PushLot(Player p, Lot l)
+        /// <summary>A lot that changed, pushed to its owner's sockets and to those of the player whose
+        /// car parks in or leaves it (who sees the lot on a visit): the owner, a count of 1, the lot.</summary>
+        private void PushLot(Player p, Lot l, ulong carOwner)
         {
             var w = new WireWriter().Byte(STATELESS_MESSAGE_PROTOCOL).UInt16(PARK_LOTS).Int64((long)p.Uid).Byte(1)
                 .Int32(l.Id).Int32(l.Level).Byte((byte)(l.Unlock ? 1 : 0)).Int32(l.Car == null ? -1 : l.Car.Id);
             Player o = world.Find(l.CarOwner);
             if (l.Car != null) w.Int64((long)o.Uid).String16(o.Name).Int32(o.Icon).Int32(l.Car.Level).Int64(l.Car.ParkTime * 1000).Int64(l.Car.BuyTime);
             byte[] frame = w.Frame();
-            foreach (Session t in sessions.Where(x => x.Uid == p.Uid)) t.Send(frame);
+            foreach (Session t in sessions.Where(x => x.Uid == p.Uid || x.Uid == carOwner)) t.Send(frame);
         }
 
         private void AddCommands()
@@ -194,17 +195,25 @@ namespace GameServer
                 p.Name = r.String16();
                 s.Send(Lite(0xa072c, 0));
             };
-            // The friend list, after login.
-            commands[0xA0904] = (s, r) =>
-            {
-                List<Player> friends = world.Get(s.Uid).Friends.Select(world.Find).ToList();
-                s.Send(Lite(0xA0904, 0, w =>
+            // The friend list (with the NPC friend), after login (0xA0904) and asked for (0xA0901).
+            foreach (uint code in new uint[] { 0xA0904, 0xA0901 })
+                commands[code] = (s, r) =>
                 {
-                    w.UInt16(UI_FRIEND_LIST).Byte((byte)MaxFriends).Byte((byte)friends.Count);
-                    foreach (Player f in friends)
-                        w.Int64((long)f.Uid).Byte((byte)f.Sex).String16(f.Name).Int32(f.Icon).Int32(f.Level).Byte(0)
-                         .Byte((byte)f.Lots.Values.Count(l => l.Unlock && l.Car == null)).String16(f.Birthday);
-                }));
+                    Player me = world.Get(s.Uid);
+                    List<Player> friends = me.Friends.Select(world.Find).Prepend(world.Npc(me)).ToList();
+                    s.Send(Lite(code, 0, w =>
+                    {
+                        w.UInt16(UI_FRIEND_LIST).Byte((byte)MaxFriends).Byte((byte)friends.Count);
+                        foreach (Player f in friends)
+                            w.Int64((long)f.Uid).Byte((byte)f.Sex).String16(f.Name).Int32(f.Icon).Int32(f.Level).Byte((byte)(f.IsNpc ? 1 : 0))
+                             .Byte(ParkState(f)).String16(f.Birthday);
+                    }));
+                };
+            // A friend request (uid, message), as the web's friendAdd: result 0 when sent, else its status.
+            commands[0xA0903] = (s, r) =>
+            {
+                int status = Invite(world.Get(s.Uid), world.Find((ulong)r.Int64()), r.String16());
+                s.Send(Lite(0xA0903, (byte)(status == OK ? 0 : status)));
             };
             // How many award mails wait.
             commands[0xA0978] = (s, r) => s.Send(Lite(0xA0978, 0, w => w.UInt16(UI_AWARD_MSG_NUMS).Int32(world.Get(s.Uid).Mails.Count)));

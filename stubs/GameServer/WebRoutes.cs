@@ -26,9 +26,31 @@ namespace GameServer
         private JsonObject FriendNew(Player p, string content = "") => new JsonObject
         {
             ["joyId"] = p.Uid, ["gender"] = p.Sex, ["name"] = p.Name, ["icon"] = p.Icon, ["level"] = p.Level,
-            ["content"] = content, ["isNpc"] = false, ["birthday"] = p.Birthday,
-            ["freeParkLot"] = p.Lots.Values.Count(l => l.Unlock && l.Car == null)
+            ["content"] = content, ["isNpc"] = p.IsNpc, ["birthday"] = p.Birthday, ["freeParkLot"] = ParkState(p)
         };
+
+        /// <summary>The lots' state a friend row shows: 0 no open lot, 1 a free lot, 2 all open lots taken.</summary>
+        private static byte ParkState(Player p) =>
+            (byte)(!p.Lots.Values.Any(l => l.Unlock) ? 0 : p.Lots.Values.Any(l => l.Unlock && l.Car == null) ? 1 : 2);
+
+        /// <summary>A shift's pay, by its hours and the owner's market level: the percents it adds
+        /// to the shop's output (coinUp, spUp) and the worker's coins and points (coin, sp).</summary>
+        private static (int coinUp, int spUp, int coin, int sp) ShiftPay(Shift s, Player owner)
+        {
+            int level = Math.Max(1, owner.Level);
+            return (10 * s.Hours, 5 * s.Hours, 20 * s.Hours * level, s.Hours * level);
+        }
+
+        /// <summary>A friend request from me to `to`: its status.</summary>
+        private static int Invite(Player me, Player to, string content)
+        {
+            if (to == null || to == me || to.IsNpc || to.Friends.Contains(me.Uid)) return FAIL;
+            if (to.Invites.ContainsKey(me.Uid)) return INVITE_PENDING;
+            if (me.Friends.Count >= MaxFriends) return FRIEND_TO_MAX;
+            if (to.Friends.Count >= MaxFriends) return WE_FRIEND_FULL;
+            to.Invites[me.Uid] = content;
+            return OK;
+        }
 
         private JsonObject Friends(IEnumerable<Player> list, Func<Player, string> content = null) =>
             new JsonObject { ["friend"] = new JsonArray(list.Select(p => (JsonNode)FriendNew(p, content == null ? "" : content(p))).ToArray()) };
@@ -36,9 +58,11 @@ namespace GameServer
         private JsonObject WorkJson(Shift s)
         {
             Player w = world.Find(s.Worker);
+            var pay = ShiftPay(s, world.Find(s.Owner));
             return new JsonObject
             {
-                ["id"] = s.Shop.ToString(), ["time"] = s.Hours.ToString(), ["coinUp"] = "0", ["spUp"] = "0", ["coin"] = "0", ["sp"] = "0",
+                ["id"] = s.Shop.ToString(), ["time"] = s.Hours.ToString(), ["coinUp"] = pay.coinUp.ToString(), ["spUp"] = pay.spUp.ToString(),
+                ["coin"] = pay.coin.ToString(), ["sp"] = pay.sp.ToString(),
                 ["uid"] = s.Worker.ToString(), ["name"] = w.Name, ["face"] = w.Icon, ["level"] = w.Level, ["birthday"] = w.Birthday,
                 ["endTime"] = s.EndTime
             };
@@ -63,9 +87,9 @@ namespace GameServer
             ["cars"] = new JsonArray(me.Cars.Select(c => (JsonNode)CarJson(c)).ToArray()), ["carCount"] = me.CarCount
         };
 
-        private void SendMail(Player to, string kind, string from, long coin)
+        private void SendMail(Player to, string kind, string from, long coin, long? sp = null)
         {
-            to.Mails.Add(new Mail { Id = world.NewId(), Title = kind + "|" + from + "|", Coin = coin, CreateTime = World.Now() });
+            to.Mails.Add(new Mail { Id = world.NewId(), Title = kind + "|" + from + "|", Coin = coin, Sp = sp, CreateTime = World.Now() });
         }
 
         /// <summary>The car of `owner` bought at buyTime, taken out of the lot it is parked in (pushed to the lot's owner).</summary>
@@ -80,7 +104,7 @@ namespace GameServer
             car.ParkedAt = 0;
             car.LotId = -1;
             car.ParkTime = 0;
-            PushLot(at, lot);
+            PushLot(at, lot, owner);
             return car;
         }
 
@@ -109,20 +133,11 @@ namespace GameServer
                     if (p == null || p.Memory == null) return Answer(FAIL);
                     return Answer(OK, new JsonObject { ["role"] = p.Role?.DeepClone(), ["memory"] = p.Memory.DeepClone() });
                 },
-                ["dreammarket/friendList"] = (me, f) => Answer(OK, Friends(me.Friends.Select(world.Find))),
+                ["dreammarket/friendList"] = (me, f) => Answer(OK, Friends(me.Friends.Select(world.Find).Prepend(world.Npc(me)))),
                 ["dreammarket/friendRecommend"] = (me, f) => Answer(OK, Friends(world.Players.Values
-                    .Where(p => p != me && !me.Friends.Contains(p.Uid) && p.Role != null).Take(10))),
+                    .Where(p => p != me && !me.Friends.Contains(p.Uid) && p.Role != null && !p.IsNpc).Take(10))),
                 ["dreammarket/friendInvite"] = (me, f) => Answer(OK, Friends(me.Invites.Keys.Select(world.Find), p => me.Invites[p.Uid])),
-                ["dreammarket/friendAdd"] = (me, f) =>
-                {
-                    Player to = world.Find(U(f, "fJoyId"));
-                    if (to == null || to == me || to.Friends.Contains(me.Uid)) return Answer(FAIL);
-                    if (to.Invites.ContainsKey(me.Uid)) return Answer(INVITE_PENDING);
-                    if (me.Friends.Count >= MaxFriends) return Answer(FRIEND_TO_MAX);
-                    if (to.Friends.Count >= MaxFriends) return Answer(WE_FRIEND_FULL);
-                    to.Invites[me.Uid] = S(f, "content");
-                    return Answer(OK);
-                },
+                ["dreammarket/friendAdd"] = (me, f) => Answer(Invite(me, world.Find(U(f, "fJoyId")), S(f, "content"))),
                 ["dreammarket/friendInviteResult"] = (me, f) =>
                 {
                     ulong from = U(f, "fJoyId");
@@ -141,7 +156,7 @@ namespace GameServer
                 ["dreammarket/friendSearch"] = (me, f) =>
                 {
                     Player p = world.Find(U(f, "fJoyId"));
-                    return p == null || p.Role == null ? Answer(FAIL) : Answer(OK, new JsonObject { ["friend"] = FriendNew(p) });
+                    return p == null || p.Role == null || p.IsNpc ? Answer(FAIL) : Answer(OK, new JsonObject { ["friend"] = FriendNew(p) });
                 },
                 ["dreammarket/friendVisit"] = (me, f) =>
                 {
@@ -198,6 +213,8 @@ namespace GameServer
                     if (shift == null) return Answer(FAIL);
                     world.Shifts.Remove(shift);
                     Player owner = world.Find(shift.Owner);
+                    var pay = ShiftPay(shift, owner);
+                    SendMail(world.Find(shift.Worker), "work", owner.Name, pay.coin, pay.sp);
                     owner.ShopWorkCount[shift.Shop] = owner.ShopWorkCount.GetValueOrDefault(shift.Shop) + 1;
                     JsonNode counts;
                     if (self)
@@ -221,7 +238,7 @@ namespace GameServer
                 },
                 ["dreammarket/getMails"] = (me, f) => Answer(OK, new JsonArray(me.Mails.Select(m => (JsonNode)new JsonObject
                 {
-                    ["id"] = m.Id, ["title"] = m.Title, ["content"] = "", ["value"] = new JsonObject { ["coin"] = m.Coin },
+                    ["id"] = m.Id, ["title"] = m.Title, ["content"] = "", ["value"] = m.Sp == null ? new JsonObject { ["coin"] = m.Coin } : new JsonObject { ["coin"] = m.Coin, ["sp"] = m.Sp },
                     ["type"] = 0, ["createTime"] = m.CreateTime
                 }).ToArray())),
                 ["dreammarket/rmMail"] = (me, f) =>
@@ -266,7 +283,8 @@ namespace GameServer
                 ["dreammarket/addCarCountLimit"] = (me, f) => { me.CarCount++; return Answer(OK, new JsonObject { ["carCount"] = me.CarCount }); },
                 ["dreammarket/parkLots"] = (me, f) =>
                 {
-                    Player p = world.Find(U(f, "target_uid")) ?? me;
+                    Player p = world.Target(me, U(f, "target_uid"));
+                    if (p == null) return Answer(FAIL);
                     var cars = new JsonObject();
                     foreach (Lot l in p.Lots.Values.Where(l => l.Car != null))
                     {
@@ -284,7 +302,7 @@ namespace GameServer
                 },
                 ["dreammarket/parkCar"] = (me, f) =>
                 {
-                    Player p = world.Find(U(f, "target_uid"));
+                    Player p = world.Target(me, U(f, "target_uid"));
                     Car car = me.Cars.Find(c => c.BuyTime == L(f, "buyTime"));
                     if (p == null || car == null || car.ParkedAt != 0 || !p.Lots.TryGetValue(I(f, "pos"), out Lot lot) || !lot.Unlock || lot.Car != null)
                         return Answer(FAIL);
@@ -293,14 +311,14 @@ namespace GameServer
                     car.ParkedAt = p.Uid;
                     car.LotId = lot.Id;
                     car.ParkTime = World.Now();
-                    PushLot(p, lot);
+                    PushLot(p, lot, me.Uid);
                     return Answer(OK, Cars(me));
                 },
                 ["dreammarket/endPark"] = (me, f) =>
                 {
                     ulong at = U(f, "target_uid");
                     if (Unpark(me.Uid, L(f, "buyTime")) == null) return Answer(FAIL);
-                    if (at != me.Uid) SendMail(world.Find(at), "parked", me.Name, L(f, "num"));
+                    if (at != me.Uid && world.Find(at) is Player owner) SendMail(owner, "park", me.Name, L(f, "num"));
                     return Answer(OK, Cars(me));
                 },
                 ["dreammarket/pleaseLeaveCar"] = (me, f) =>
@@ -308,7 +326,7 @@ namespace GameServer
                     ulong owner = U(f, "target_uid");
                     if (!me.Lots.TryGetValue(I(f, "pos"), out Lot lot) || lot.CarOwner != owner || lot.Car == null) return Answer(FAIL);
                     Unpark(owner, lot.Car.BuyTime);
-                    SendMail(world.Find(owner), "park", me.Name, L(f, "num"));
+                    SendMail(world.Find(owner), "parked", me.Name, L(f, "num"));
                     return Answer(OK);
                 },
                 ["dreammarket/unLockParkLot"] = (me, f) =>

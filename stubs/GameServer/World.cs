@@ -27,6 +27,7 @@ namespace GameServer
         public readonly SortedDictionary<int, Lot> Lots = new SortedDictionary<int, Lot>();
         public readonly Dictionary<int, int> ShopWorkCount = new Dictionary<int, int>();  // shop -> finished shifts
         public string Group = World.WorldGroup;
+        public bool IsNpc;                // the single-player friend each player has ("999" + the player's uid)
     }
 
     public class Mail
@@ -34,6 +35,7 @@ namespace GameServer
         public string Id;
         public string Title;
         public long Coin;
+        public long? Sp;                  // research points, on a shift's mail
         public long CreateTime;
     }
 
@@ -93,6 +95,22 @@ namespace GameServer
         }
 
         public Player Find(ulong uid) => Players.TryGetValue(uid, out var p) ? p : null;
+
+        /// <summary>The NPC friend of a player, as the game names it ("999" + uid): a level-20
+        /// market whose lots are all open.</summary>
+        public Player Npc(Player of)
+        {
+            Player npc = Get(ulong.Parse("999" + of.Uid));
+            if (npc.IsNpc) return npc;
+            npc.IsNpc = true;
+            npc.Level = 20;
+            npc.Birthday = "1992-10-1";
+            foreach (Lot l in npc.Lots.Values) l.Unlock = true;
+            return npc;
+        }
+
+        /// <summary>A player that a request names: the caller's NPC, or a known player (null if none).</summary>
+        public Player Target(Player me, ulong uid) => uid.ToString() == "999" + me.Uid ? Npc(me) : Find(uid);
 
         /// <summary>The last 50 messages of a chat.</summary>
         public List<JsonNode> Chat(string id)

@@ -116,19 +116,19 @@ public class FamilyTests : IDisposable
         Assert.True(Pump(() => FriendSystemManager.InviteRequestList.Count == 0));
 
         Tap("Dialogs/friendPanel/Container/Tabs/Friends");
-        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 1));
-        Assert.Equal(3001ul, FriendSystemManager.FriendList[0].uid);
+        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 2));   // Ann after the NPC friend
+        Assert.Equal(3001ul, FriendSystemManager.FriendList[1].uid);
         FriendListContent list = GameObject.Find("Dialogs/friendPanel/Container/Pages/FriendList").GetComponent<FriendListContent>();
-        Assert.Equal("Ann", list.itemList.Single().nameText.text);
-        Assert.Equal("1|" + FriendSystemManager.frienCountLimit, list.friendCountText.text);
+        Assert.Equal("Ann", list.itemList[1].nameText.text);
+        Assert.Equal("2|" + FriendSystemManager.frienCountLimit, list.friendCountText.text);
 
         // From Ann's details Bea deletes her again, after confirming.
-        Tap("Dialogs/friendPanel/Container/Pages/FriendList/Scroll/Grid/FriendSystemCell(Clone)/Details");
+        list.itemList[1].OnFriendDetails();
         Assert.Equal("3001", GameObject.Find("Dialogs/FriendDetails/Container/No").GetComponent<UILabel>().text);
         Tap("Dialogs/FriendDetails/Container/Delete");
         Tap("Dialogs/SVGenericMultifunctionDialog/Container/Button1");
-        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 0));
-        Assert.Empty(list.itemList);
+        Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 1));
+        Assert.Single(list.itemList);
         lock (server.world) Assert.Empty(server.world.Get(3002).Friends);
     }
 

@@ -126,12 +126,13 @@ public class NetTests : IDisposable
         }
 
         As(1001, cb => CustomRequest.Instance.GetFriendList(cb));
-        Assert.Equal(0, answer["data"]["friend"].Count);
+        Assert.Equal(1, answer["data"]["friend"].Count);   // the NPC friend alone
+        Assert.True((bool)answer["data"]["friend"][0]["isNpc"]);
         As(1002, cb => CustomRequest.Instance.SendAddFriendMsg("1001", cb));
         As(1002, cb => CustomRequest.Instance.SendAddFriendMsg("1001", cb));
         Assert.Equal((int)CustomRequest.RequestResult.FriendRequests, (int)answer["status"]);
         As(1001, cb => CustomRequest.Instance.HandleFriendRequest("1002", 1, cb));
         As(1001, cb => CustomRequest.Instance.GetFriendList(cb));
-        Assert.Equal(1002ul, ulong.Parse(answer["data"]["friend"][0]["joyId"].ToString()));
+        Assert.Equal(1002ul, ulong.Parse(answer["data"]["friend"][1]["joyId"].ToString()));
     }
 }
