@@ -95,8 +95,9 @@ public class Employee : MonoBehaviour
             // request.
             if (EmployeeManager.Instance.coolingOff.Value > 0)
             {
+                // Button order matches the callback array: Cancel first, then OK (pay the keys).
                 SVGenericMultifunctionDialog mulDialog = SVGenericMultifunctionDialog.Open("", LanguageConfManager.Instance.GetLanguageStrByKey("TradeAd"),
-                    new string[] { LanguageConfManager.Instance.GetLanguageStrByKey("OK") });
+                    new string[] { LanguageConfManager.Instance.GetLanguageStrByKey("XCancel"), LanguageConfManager.Instance.GetLanguageStrByKey("OK") });
                 Action callBack = new Action(delegate()
                 {
                     SVInventory inventory = InventoryHelper.Currency;

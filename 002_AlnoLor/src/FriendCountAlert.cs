@@ -8,9 +8,12 @@ public class FriendCountAlert : MonoBehaviour
 	public void Awake () 
 	{
 		alert.SetActive(false);		
+		FriendSystemManager.OnInviteDatasUpdate += FriendSystemManager_OnInviteDatasUpdate;
+		FriendSystemManager_OnInviteDatasUpdate();
 	}
 	public void OnDestroy()
 	{
+		FriendSystemManager.OnInviteDatasUpdate -= FriendSystemManager_OnInviteDatasUpdate;
 	}
 	/// <summary>
 	/// Shows the count of incoming requests, or hides the badge when there are none.

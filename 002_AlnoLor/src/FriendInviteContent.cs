@@ -67,31 +67,8 @@ public class FriendInviteContent : GridItemCreator<FriendSystemCell, MarketFrien
     {
         if (state == 1)            
         {
-            int status = (int)JsonMapper.ToObject(resultStr)["status"];
-            if (status != 1)
+            if (!FriendSystemManager.ReadInviteList(resultStr))
                 return;
-            string strFriend = JsonMapper.ToObject(resultStr)["data"]["friend"].ToJson();
-            List<FriendNew> f = JsonMapper.ToObject<List<FriendNew>>(strFriend);
-            // The list is replaced rather than merged, so requests the server no longer returns
-            // disappear.
-            FriendSystemManager.InviteRequestList.Clear();
-            for (int i = 0; i < f.Count; i++)
-            {
-                MarketFriend friend = new MarketFriend();
-                friend.birthday = f[i].birthday;
-                friend.gender = f[i].gender;
-                friend.headIcon = f[i].icon;
-                friend.isNpc = f[i].isNpc;
-                friend.marketLevel = f[i].level;
-                friend.name = f[i].name;
-                friend.parkState = f[i].freeParkLot;
-                // Request entries are given the Friend relation here.
-                friend.relation = MarketFriendRelation.Friend;
-                friend.uid = f[i].joyId;
-                friend.questMsg = f[i].content;
-                FriendSystemManager.InviteRequestList.Add(friend);
-            }
-
             CreateGrid();
         }
     }

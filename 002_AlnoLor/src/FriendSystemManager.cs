@@ -4,6 +4,7 @@ using LTFamily;
 using AlnoLor;
 using LTNet;
 using UnityEngine;
+using LitJson;
 
 /// <summary>
 /// Static store shared by all friend tabs. Each list is cleared and refilled by whichever reply
@@ -45,6 +46,15 @@ public class FriendSystemManager
         if (OnDeleteFriend != null)
         {
             OnDeleteFriend();
+        }
+    }
+
+    // 邀请数据更新回调
+    public static void RaiseInviteDatasUpdate()
+    {
+        if (OnInviteDatasUpdate != null)
+        {
+            OnInviteDatasUpdate();
         }
     }
 
@@ -146,6 +156,47 @@ public class FriendSystemManager
     internal static void UpdateInviteDatas()
     {
         FmRequest.Send(0xA0904u);
+        CustomRequest.Instance.GetFriendsInviteList((state, msg, resultStr) =>
+        {
+            if (state == 1)
+            {
+                ReadInviteList(resultStr);
+            }
+        });
+    }
+
+    /// <summary>
+    /// Replaces InviteRequestList with the invites of a friendInvite answer and tells the badges;
+    /// false when the answer's status is not 1.
+    /// </summary>
+    internal static bool ReadInviteList(string resultStr)
+    {
+        int status = (int)JsonMapper.ToObject(resultStr)["status"];
+        if (status != 1)
+            return false;
+        string strFriend = JsonMapper.ToObject(resultStr)["data"]["friend"].ToJson();
+        List<FriendNew> f = JsonMapper.ToObject<List<FriendNew>>(strFriend);
+        // The list is replaced rather than merged, so requests the server no longer returns
+        // disappear.
+        InviteRequestList.Clear();
+        for (int i = 0; i < f.Count; i++)
+        {
+            MarketFriend friend = new MarketFriend();
+            friend.birthday = f[i].birthday;
+            friend.gender = f[i].gender;
+            friend.headIcon = f[i].icon;
+            friend.isNpc = f[i].isNpc;
+            friend.marketLevel = f[i].level;
+            friend.name = f[i].name;
+            friend.parkState = f[i].freeParkLot;
+            // Request entries are given the Friend relation here.
+            friend.relation = MarketFriendRelation.Friend;
+            friend.uid = f[i].joyId;
+            friend.questMsg = f[i].content;
+            InviteRequestList.Add(friend);
+        }
+        RaiseInviteDatasUpdate();
+        return true;
     }
 
     /// <summary>

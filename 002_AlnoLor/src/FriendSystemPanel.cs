@@ -23,6 +23,8 @@ public class FriendSystemPanel : MonoBehaviour
 
     public void OnEnable()
     {
+        // The invites' badge counts what the server holds when the panel opens.
+        FriendSystemManager.UpdateInviteDatas();
     }
 
     public void OnClose()

@@ -13,6 +13,10 @@ public class FriendTips : MonoBehaviour
 	void Start ()
 	{
 		_alertBadge.SetActive(false);
+		FriendSystemManager.OnInviteDatasUpdate += InviteDatasUpdateCallback;
+		SVEngineNotifications.AlertManagerUpdate += AlertUpdateCallback;
+		AwardNetAssist.ReceiveAwardMessage += ReceiveAwarkMessageCallback;
+		updateMsg();
 	}
 
 	private void InviteDatasUpdateCallback()
@@ -72,5 +76,8 @@ public class FriendTips : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		FriendSystemManager.OnInviteDatasUpdate -= InviteDatasUpdateCallback;
+		SVEngineNotifications.AlertManagerUpdate -= AlertUpdateCallback;
+		AwardNetAssist.ReceiveAwardMessage -= ReceiveAwarkMessageCallback;
 	}
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>停车详情: who parked in a lot, which car, and what it earns an hour.</summary>
+/// <summary>停车详情: who parked in a lot, which car, and what the lot has earned from it.</summary>
 public class MarketCarInParkDetails : MonoBehaviour
 {
     public UILabel lblOwner;
@@ -11,6 +11,8 @@ public class MarketCarInParkDetails : MonoBehaviour
     {
         if (park == null) return;
         if (lblOwner != null) lblOwner.text = park.carUserName;
+        // What the lot has earned its owner so far (the share the car's owner pays at the end).
+        if (park.car != null) park.earnings = park.GetParkEarn((int)(SVTime.ServerTimeUnix() - park.car.parkTimeStart));
         if (lblEarnings != null) lblEarnings.text = park.earnings.ToString();
         if (carIcon != null && park.car != null)
         {
