@@ -55,13 +55,14 @@ namespace GameServer
         private JsonObject Friends(IEnumerable<Player> list, Func<Player, string> content = null) =>
             new JsonObject { ["friend"] = new JsonArray(list.Select(p => (JsonNode)FriendNew(p, content == null ? "" : content(p))).ToArray()) };
 
+        /// <summary>A shift as the game reads it: its time in minutes, its pay, its worker.</summary>
         private JsonObject WorkJson(Shift s)
         {
             Player w = world.Find(s.Worker);
             var pay = ShiftPay(s, world.Find(s.Owner));
             return new JsonObject
             {
-                ["id"] = s.Shop.ToString(), ["time"] = s.Hours.ToString(), ["coinUp"] = pay.coinUp.ToString(), ["spUp"] = pay.spUp.ToString(),
+                ["id"] = s.Shop.ToString(), ["time"] = (s.Hours * 60).ToString(), ["coinUp"] = pay.coinUp.ToString(), ["spUp"] = pay.spUp.ToString(),
                 ["coin"] = pay.coin.ToString(), ["sp"] = pay.sp.ToString(),
                 ["uid"] = s.Worker.ToString(), ["name"] = w.Name, ["face"] = w.Icon, ["level"] = w.Level, ["birthday"] = w.Birthday,
                 ["endTime"] = s.EndTime

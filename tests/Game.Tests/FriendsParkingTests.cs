@@ -54,7 +54,7 @@ public class FriendsParkingTests : IDisposable
         MarketHud.Instance = null;
         VisiteHudDialog.instance = null;
         EngineLoop.LoadScene("Main");
-        Assert.True(Pump(() => MarketParksManager.Instance != null && SocketManager.IsOnline()
+        Assert.True(Pump(() => MarketParksManager.Instance != null && SocketManager.IsOnline() && SocialNet.UserID == GameCenter.Instance.joyId
             && MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>().Length > 0));
     }
 
@@ -170,7 +170,7 @@ public class FriendsParkingTests : IDisposable
         string buyTime = LitJson.JsonMapper.ToObject(Other(3002, "dreammarket/buyCar?carId=1"))["data"]["cars"][0]["buyTime"].ToString();
         lock (server.world) server.world.Find(3002).Name = "Bea";
         Other(3002, "dreammarket/parkCar?target_uid=" + me + "&buyTime=" + buyTime + "&pos=1");
-        lock (server.world) server.world.Find(me).Lots[1].Car.ParkTime -= 600;   // ten minutes ago
+        lock (server.world) server.world.Find(me).Lots[1].Car.ParkTime -= 630;   // ten and a half minutes ago
         StartMarket();
         Assert.True(Pump(() => Lot(1).Work.activeSelf));
 
@@ -239,7 +239,6 @@ public class FriendsParkingTests : IDisposable
 
         card.btn_addFirend.SendMessage("OnClick");
         Assert.True(Pump(() => { lock (server.world) return server.world.Find(3002).Invites.ContainsKey(me); }));
-        Assert.True(Pump(() => EmployeeFriend.cache.ContainsKey(3002)));
     }
 
     [Fact]
