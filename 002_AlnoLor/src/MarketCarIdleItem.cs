@@ -31,10 +31,8 @@ public class MarketCarIdleItem : MonoBehaviour
         {
             if (state != 1) return;
             if ((int)JsonMapper.ToObject(resultStr)["status"] != 1) return;
-            car.isUse = true;
-            car.parkId = park.id;
-            car.parkLevel = park.level;
-            MarketNotifications.RaiseCarDataChange();
+            // The garage as the server now holds it: this car parked, since when and where.
+            ParkSystemManager.DisposeGetCars(state, msg, resultStr);
             MarketNotifications.RaiseParkDataChange(ParkSystemManager.Instance.FriendUid);
             parent.Close(true);
         });

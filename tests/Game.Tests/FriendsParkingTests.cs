@@ -148,6 +148,9 @@ public class FriendsParkingTests : IDisposable
         // Redrawn from the server's push, with this player as the car's owner.
         Assert.True(Pump(() => Lot(1).Work.activeSelf));
         Assert.Equal((long)GameCenter.Instance.joyId, ParkSystemManager.Instance.GetParkById(1, false).carUid);
+        // Just parked: no car waits to be collected yet.
+        for (int i = 0; i < 5; i++) EngineLoop.Frame(0.02f);
+        Assert.False(GameObject.Find("UI Root/HUD/MarketHud/Cars").GetComponent<CarsTips>().objAlert.activeSelf);
 
         Car car = ParkSystemManager.Instance.SelfCars[0];
         bool ended = false;
