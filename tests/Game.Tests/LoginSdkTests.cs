@@ -29,6 +29,8 @@ public class LoginSdkTests : IDisposable
         SocketManager.ESB_SERVER_ADDR_ABROAD = socketAddr;
         NotifyManager.Instance.GetAllRankMessages().Clear();
         CustomRequest.ip = webAddr;
+        // The quits below set it; a new process starts with it clear.
+        MarketHudTween.isQuitting = false;
         server.Stop();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
