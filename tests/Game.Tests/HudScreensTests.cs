@@ -8,10 +8,16 @@ using Xunit;
 public class HudScreensTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "hud-screens-tests-" + Guid.NewGuid().ToString("N"));
+    // The login's socket goes to a server of the test's own, which holds no cloud save: each start uploads
+    // its save, and the shared server's record of it, sent at the next login, would reload the game at
+    // whatever frame it arrives, in the middle of a test, undoing what the test did since the start.
+    readonly GameServer.Server server = GameServer.Server.Start();
+    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
 
     public HudScreensTests()
     {
         Directory.CreateDirectory(dir);
+        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         EngineLoop.LoadScene("Main");
@@ -26,6 +32,9 @@ public class HudScreensTests : IDisposable
         EpicGiftPanel.instance = null;
         TutorialDone.Apply();
         EngineLoop.Reset();
+        SocketManager.ESB_SERVER_ADDR = socketAddr;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
+        server.Stop();
         Directory.Delete(dir, true);
     }
 
