@@ -7,10 +7,16 @@ using Xunit;
 public class StarAndStorageJobsTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "star-tests-" + Guid.NewGuid().ToString("N"));
+    // The login's socket goes to a server of the test's own, which holds no cloud save: the start uploads
+    // its save, and the record the login then gets reloads the game in the middle of the test (the open
+    // storehouse panel's orders are then no longer the manager's).
+    readonly GameServer.Server server = GameServer.Server.Start();
+    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
 
     public StarAndStorageJobsTests()
     {
         Directory.CreateDirectory(dir);
+        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
@@ -27,6 +33,9 @@ public class StarAndStorageJobsTests : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        SocketManager.ESB_SERVER_ADDR = socketAddr;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
+        server.Stop();
         Directory.Delete(dir, true);
     }
 
