@@ -23,6 +23,7 @@ static class TestServer
 public class NetTests : IDisposable
 {
     readonly GameServer.Server server = GameServer.Server.Start();
+    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD, webAddr = CustomRequest.ip;
 
     public NetTests()
     {
@@ -32,6 +33,9 @@ public class NetTests : IDisposable
 
     public void Dispose()
     {
+        SocketManager.ESB_SERVER_ADDR = socketAddr;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
+        CustomRequest.ip = webAddr;
         server.Stop();
         EngineLoop.Reset();
     }
