@@ -34,4 +34,10 @@ public class StorePanel : MonoBehaviour
     {
         SVUIManager.Instance.OpenDialog(timeLimitDialog);
     }
+
+    /// <summary>The month card's offer (MarketGiftPanel), opened once the server answers.</summary>
+    void OnMarketGift()
+    {
+        MarketGiftManager.Instance.OpenMarketGift(MarketGiftType.Limit);
+    }
 }

@@ -221,6 +221,8 @@ namespace GameServer
             };
             // How many award mails wait.
             commands[0xA0978] = (s, r) => s.Send(Lite(0xA0978, 0, w => w.UInt16(UI_AWARD_MSG_NUMS).Int32(world.Get(s.Uid).Mails.Count)));
+            // The gift offer's check (0xA0816): the server's time in the welfare block (UI 0x2ef).
+            commands[0xA0816] = (s, r) => s.Send(Lite(0xA0816, 0, w => w.UInt16(0x2ef).Int64(DateTimeOffset.UtcNow.ToUnixTimeSeconds())));
             AddFamilyCommands();
             AddRecordCommands();
         }

@@ -267,3 +267,64 @@ public class StoreTests : IDisposable
         Assert.Equal(1, EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.登录游戏));
     }
 }
+
+[Collection("engine")]
+public class MarketGiftOfferTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "gift-offer-tests-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer.Server server = GameServer.Server.Start();
+    readonly string addr = SocketManager.ESB_SERVER_ADDR, abroad = SocketManager.ESB_SERVER_ADDR_ABROAD, ip = CustomRequest.ip;
+
+    public MarketGiftOfferTests()
+    {
+        Directory.CreateDirectory(dir);
+        EngineLoop.PersistentDataPath = dir;
+        CustomRequest.ip = server.HttpUrl;
+        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        FriendSystemManager.FriendList.Clear();
+    }
+
+    public void Dispose()
+    {
+        SocketManager.ESB_SERVER_ADDR = addr;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = abroad;
+        CustomRequest.ip = ip;
+        PaymentUnityManager.PaymentCallback = null;
+        server.Stop();
+        EngineLoop.Reset();
+        Directory.Delete(dir, true);
+    }
+
+    static void Tap(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object " + path);
+        go.SendMessage("OnClick");
+    }
+
+    [Fact]
+    public void TheMonthCardOfferOpensFromTheStoreOnceTheServerAnswersAndAnUnpaidBuyGivesNothing()
+    {
+        EngineLoop.Reset();
+        EngineLoop.LoadScene("Main");
+        PaymentSDK.getInstance.payment.Init();
+        Assert.True(EngineFrames.Pump(() => SuperMarket.Instance != null && SocketManager.IsOnline() && SocketManager.Game_Enter_Server_Response
+            && SocialNet.UserID == GameCenter.Instance.joyId && FriendSystemManager.FriendList.Count > 0 && GameObject.Find("UI Root/HUD/MarketHud/Store") != null));
+        // The login's other answers (lots, friends) settle first: any answer closes the waiting tip.
+        for (int i = 0; i < 200; i++) { EngineLoop.Frame(0.02f); System.Threading.Thread.Sleep(5); }
+        Tap("UI Root/HUD/MarketHud/Store");
+        Assert.True(EngineFrames.Pump(() => GameObject.Find("UI Root/Dialogs/StorePanel/Container/MonthCard") != null));
+        Tap("UI Root/Dialogs/StorePanel/Container/MonthCard");
+        const string panel = "UI Root/Dialogs/MarketGiftPanel/Container/";
+        Assert.True(EngineFrames.Pump(() => GameObject.Find(panel + "Buy") != null));
+        Assert.Equal("$ 4.99", GameObject.Find(panel + "Buy/Label").GetComponent<UILabel>().text);
+        int keys = InventoryHelper.Currency.GetCount("key");
+
+        Tap(panel + "Buy");
+        for (int i = 0; i < 20; i++) EngineLoop.Frame(0.1f);
+        Assert.Contains(PhoneBilling.Charges, v => v.Contains("\"cId\":\"30\""));
+        Assert.Equal(keys, InventoryHelper.Currency.GetCount("key"));
+        Assert.False(MarketGiftManager.Instance.GetMarketGiftConf(8).IsBuyed);
+        Assert.NotNull(GameObject.Find(panel + "Buy"));
+    }
+}
