@@ -131,7 +131,8 @@ public class RestoreTests : IDisposable
         EngineLoop.Reset();
         NewProcess();
         Start();
-        Assert.True(Pump(() => PlayerPrefs.GetString("LtName", "") != ""));
+        // The name is kept from the first start, so the wait is for the server's save in the open market.
+        Assert.True(Pump(() => MarketShopsManager.Instance != null && MarketShopsManager.Instance.MarketShops.Length > 0 && MarketShopsManager.Instance.MarketShops[0].ShopData.curLevel == 1));
         for (int i = 0; i < 10; i++) EngineLoop.Frame(0.1f);
         MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
         Assert.Same(SuperMarketMgr.Instance.shopDatas.Single(v => v.id == shop.ShopID), shop.ShopData);
