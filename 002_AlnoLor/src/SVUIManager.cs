@@ -217,6 +217,12 @@ public class SVDialog : MonoBehaviour
     public float closeDuration = 0.25f;
     public bool IgnoreOpen;
     public Action CloseDelegate;
+
+    /// <summary>A view's Close button (UIButtonMessage) for a dialog with no close of its own.</summary>
+    public void CloseDialog()
+    {
+        SVUIManager.Instance.CloseDialog(gameObject);
+    }
 }
 
 /// <summary>A message dialog with buttons; each button runs its callback and, when asked, closes the dialog.</summary>
