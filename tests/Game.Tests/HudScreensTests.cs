@@ -246,4 +246,19 @@ public class HudScreensTests : IDisposable
         // What the HUD sets up as the market opens is done though the tutorial hid it at once.
         Assert.NotNull(GameObject.Find(Hud + "Build"));
     }
+
+    [Fact]
+    public void TheDailyWorkDetailWindowOpensFromARowAndCloses()
+    {
+        Tap(Hud + "DailyWork");
+        Tap("UI Root/Dialogs/EverydayWorkDialog/Container/Grid/Item(Clone)/Detail");
+        const string detail = "UI Root/Dialogs/EverydayWorkDetailDiaog";
+        Assert.NotNull(GameObject.Find(detail + "/Container/Times"));
+
+        Tap(detail + "/Container/Close");
+        Run(0.2f);
+
+        Assert.Null(GameObject.Find(detail));
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/EverydayWorkDialog"));
+    }
 }
