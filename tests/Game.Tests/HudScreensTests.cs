@@ -261,4 +261,23 @@ public class HudScreensTests : IDisposable
         Assert.Null(GameObject.Find(detail));
         Assert.NotNull(GameObject.Find("UI Root/Dialogs/EverydayWorkDialog"));
     }
+
+    [Fact]
+    public void AFinishedAchievementIsCollectedOnTheMissionPanelsMainTab()
+    {
+        MarketMission login = MarketMissionManager.instance.GetMissionById(18);
+        login.missonCompleteNum = login.targets[0];
+        Tap(Hud + "Missions");
+        const string grid = "UI Root/Dialogs/MarketMissionPanel/Container/MainPage/Grid/";
+        Assert.Null(GameObject.Find(grid + "Mission1/Collect"));
+        int before = Coins;
+
+        Tap(grid + "Mission18/Collect");
+        Run(3f);
+
+        Assert.Equal(before + 100, Coins);
+        Assert.True(login.isCollect0);
+        Assert.Null(GameObject.Find(grid + "Mission18/Collect"));
+        Assert.Equal("5/20", GameObject.Find(grid + "Mission18/Process").GetComponent<UILabel>().text);
+    }
 }
