@@ -31,3 +31,28 @@ public static class EngineFrames
         return done();
     }
 }
+
+/// <summary>
+/// A server stand-in of the test's own, with the game's socket (and, for web, CustomRequest) pointed at it;
+/// Dispose puts the addresses back and stops it. A server that holds no cloud save of the player keeps the
+/// login's record from reloading the game in the middle of a test.
+/// </summary>
+public sealed class OwnServer : System.IDisposable
+{
+    public readonly GameServer.Server Server = GameServer.Server.Start();
+    readonly string addr = SocketManager.ESB_SERVER_ADDR, abroad = SocketManager.ESB_SERVER_ADDR_ABROAD, ip = CustomRequest.ip;
+
+    public OwnServer(bool web = false)
+    {
+        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + Server.SocketPort;
+        if (web) CustomRequest.ip = Server.HttpUrl;
+    }
+
+    public void Dispose()
+    {
+        SocketManager.ESB_SERVER_ADDR = addr;
+        SocketManager.ESB_SERVER_ADDR_ABROAD = abroad;
+        CustomRequest.ip = ip;
+        Server.Stop();
+    }
+}

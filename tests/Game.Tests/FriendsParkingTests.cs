@@ -12,16 +12,14 @@ using Xunit;
 public class FriendsParkingTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "friends-tests-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer.Server server = GameServer.Server.Start();
-    readonly string addr = SocketManager.ESB_SERVER_ADDR, abroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
+    readonly OwnServer own = new OwnServer(web: true);
+    GameServer.Server server => own.Server;
 
     public FriendsParkingTests()
     {
         Directory.CreateDirectory(dir);
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
-        CustomRequest.ip = server.HttpUrl;
-        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         ParkSystemManager.Instance.SelfParks.Clear();
         ParkSystemManager.Instance.SelfCars.Clear();
         ParkSystemManager.Instance.FriendParks.Clear();
@@ -34,9 +32,7 @@ public class FriendsParkingTests : IDisposable
 
     public void Dispose()
     {
-        SocketManager.ESB_SERVER_ADDR = addr;
-        SocketManager.ESB_SERVER_ADDR_ABROAD = abroad;
-        server.Stop();
+        own.Dispose();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }

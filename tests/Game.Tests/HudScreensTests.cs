@@ -11,13 +11,12 @@ public class HudScreensTests : IDisposable
     // The login's socket goes to a server of the test's own, which holds no cloud save: each start uploads
     // its save, and the shared server's record of it, sent at the next login, would reload the game at
     // whatever frame it arrives, in the middle of a test, undoing what the test did since the start.
-    readonly GameServer.Server server = GameServer.Server.Start();
-    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
+    OwnServer own;
 
     public HudScreensTests()
     {
         Directory.CreateDirectory(dir);
-        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        own = new OwnServer();
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         EngineLoop.LoadScene("Main");
@@ -32,9 +31,7 @@ public class HudScreensTests : IDisposable
         EpicGiftPanel.instance = null;
         TutorialDone.Apply();
         EngineLoop.Reset();
-        SocketManager.ESB_SERVER_ADDR = socketAddr;
-        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
-        server.Stop();
+        own.Dispose();
         Directory.Delete(dir, true);
     }
 

@@ -11,8 +11,7 @@ public class ShelfStoreJobsTests : IDisposable
     readonly string dir = Path.Combine(Path.GetTempPath(), "shelfstore-tests-" + Guid.NewGuid().ToString("N"));
     // The login's socket goes to a server of the test's own, which holds no cloud save: the start's upload,
     // sent back as the login's record, would reload the game in the middle of a test.
-    readonly GameServer.Server server = GameServer.Server.Start();
-    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
+    OwnServer own;
 
     const string Shelves = "UI Root/Dialogs/Market_LV_1/Shelves/";
     const string Menu = "UI Root/Dialogs/StoreHousePanel/Container/Menu/Grid/StoreHouseMenuCell(Clone)";
@@ -20,7 +19,7 @@ public class ShelfStoreJobsTests : IDisposable
     public ShelfStoreJobsTests()
     {
         Directory.CreateDirectory(dir);
-        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        own = new OwnServer();
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
@@ -36,9 +35,7 @@ public class ShelfStoreJobsTests : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
-        SocketManager.ESB_SERVER_ADDR = socketAddr;
-        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
-        server.Stop();
+        own.Dispose();
         Directory.Delete(dir, true);
     }
 

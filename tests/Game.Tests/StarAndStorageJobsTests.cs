@@ -10,13 +10,12 @@ public class StarAndStorageJobsTests : IDisposable
     // The login's socket goes to a server of the test's own, which holds no cloud save: the start uploads
     // its save, and the record the login then gets reloads the game in the middle of the test (the open
     // storehouse panel's orders are then no longer the manager's).
-    readonly GameServer.Server server = GameServer.Server.Start();
-    readonly string socketAddr = SocketManager.ESB_SERVER_ADDR, socketAbroad = SocketManager.ESB_SERVER_ADDR_ABROAD;
+    OwnServer own;
 
     public StarAndStorageJobsTests()
     {
         Directory.CreateDirectory(dir);
-        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        own = new OwnServer();
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         SuperMarketMgr mgr = SuperMarketMgr.Instance;
@@ -33,9 +32,7 @@ public class StarAndStorageJobsTests : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
-        SocketManager.ESB_SERVER_ADDR = socketAddr;
-        SocketManager.ESB_SERVER_ADDR_ABROAD = socketAbroad;
-        server.Stop();
+        own.Dispose();
         Directory.Delete(dir, true);
     }
 

@@ -272,25 +272,19 @@ public class StoreTests : IDisposable
 public class MarketGiftOfferTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "gift-offer-tests-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer.Server server = GameServer.Server.Start();
-    readonly string addr = SocketManager.ESB_SERVER_ADDR, abroad = SocketManager.ESB_SERVER_ADDR_ABROAD, ip = CustomRequest.ip;
+    readonly OwnServer own = new OwnServer(web: true);
 
     public MarketGiftOfferTests()
     {
         Directory.CreateDirectory(dir);
         EngineLoop.PersistentDataPath = dir;
-        CustomRequest.ip = server.HttpUrl;
-        SocketManager.ESB_SERVER_ADDR = SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         FriendSystemManager.FriendList.Clear();
     }
 
     public void Dispose()
     {
-        SocketManager.ESB_SERVER_ADDR = addr;
-        SocketManager.ESB_SERVER_ADDR_ABROAD = abroad;
-        CustomRequest.ip = ip;
+        own.Dispose();
         PaymentUnityManager.PaymentCallback = null;
-        server.Stop();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
