@@ -144,9 +144,15 @@ public class MarketHud : MonoBehaviour
     {
         MarketLevel next = level + 1;
         if (isVisitMode || Resources.Load<SVDialog>(MarketPrefabPath + next.ToString()) == null) return;
+        ReopenMarket(next);
+    }
+
+    /// <summary>The player's market, if open, makes way for the market of that level.</summary>
+    void ReopenMarket(MarketLevel level)
+    {
         if (cur_Market != null) Destroy(cur_Market.gameObject);
         cur_Market = null;
-        OpenSuperMarket(next);
+        OpenSuperMarket(level);
         Init();
     }
 
@@ -164,8 +170,7 @@ public class MarketHud : MonoBehaviour
         if (EmployeeManager.Instance != null) EmployeeManager.Instance.Clear();
         if (isVisitMode) return;
         gameObject.SetActive(true);
-        OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
-        Init();
+        ReopenMarket(SuperMarketMgr.Instance.mMarketLevel);
     }
 
     void OnEnergyChange(int energy)
