@@ -614,7 +614,6 @@ public partial class SocialNet : MonoBehaviour
         }
 
         EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
-        MarketMissionManager.instance.OnMissionLogInGame();
 
         GameCenter.Instance.UpdateUserInfo(GameRegister.getPlayerName(), string.Empty);
         StartCoroutine(WaitEnterServer());

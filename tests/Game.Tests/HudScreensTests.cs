@@ -61,8 +61,6 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void TheMissionPanelOpensFromTheHudAndAFinishedDailyMissionIsCollected()
     {
-        // The login counted once toward the daily-login achievement.
-        Assert.Equal(1, MarketMissionManager.instance.GetMissionById(18).missonCompleteNum);
         RandomMission done = RandomMissionManager.instance.dailyMissionDatas[0];
         done.completeNum = done.targetNum;
         Tap(Hud + "Missions");

@@ -142,6 +142,27 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
+    public void J36_ADaysLoginCountsOnTheSaveThatTheLoginBringsFromTheServer()
+    {
+        SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        Start();
+        MarketMission login = MarketMissionManager.instance.GetMissionById(18);
+        Assert.True(Pump(() => login.missonCompleteNum == 1));
+        EngineLoop.Quit();
+        ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (server.world) return (int?)server.world.Find(uid)?.Memory?["entities"]["static"][0]["members"]["MarketMissionManager"]["Farm_marketAchievementMissionData"]["18"]["num"] == 1; }));
+
+        // The next day: the local save loads first, then the login's record replaces it.
+        EngineLoop.Reset();
+        NewProcess();
+        PlayerPrefs.SetString("Prev_Log_In_Game_Date", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
+        Start();
+        SuperMarket opened = SuperMarket.Instance;
+        Assert.True(Pump(() => SuperMarket.Instance != null && SuperMarket.Instance != opened));
+        Assert.Equal(2, MarketMissionManager.instance.GetMissionById(18).missonCompleteNum);
+    }
+
+    [Fact]
     public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);

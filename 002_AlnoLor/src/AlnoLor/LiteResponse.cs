@@ -474,6 +474,7 @@ namespace AlnoLor
                     int len = reader.ReadInt32();
                     if (len < 0)
                     {
+                        MarketMissionManager.instance.OnMissionLogInGame();
                         break;
                     }
                     System.Collections.Generic.List<byte> marketRecord = new System.Collections.Generic.List<byte>();
@@ -503,6 +504,8 @@ namespace AlnoLor
                     fileIO.CompressedContents = marketRecordByte;
                     fileIO.WriteContentsToLocalStorageImmediate();
                     SVBootstrap.StartLoadGlobal();
+                    // The day's login counts on the player's record, once it is loaded.
+                    MarketMissionManager.instance.OnMissionLogInGame();
                     break;
                 }
             }
