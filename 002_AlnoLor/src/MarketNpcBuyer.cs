@@ -250,6 +250,7 @@ public class MarketNpcBuyer : MonoBehaviour, ICharacter
         InventoryHelper.AddItem("currency", "coin", coin, "SaleGoods");
         SuperMarketMgr.AddIncome(coin);
         SuperMarketMgr.AddPrise(targetBuy.rewardPrise, true);
+        MarketMissionManager.instance.OnMissionSellGoods(targetBuy.kind, 1);
         if (SuperMarket.CanAddEnergy())
         {
             SuperMarketMgr.AddEnergy(1, true);

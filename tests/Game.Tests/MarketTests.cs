@@ -85,6 +85,8 @@ public class MarketTests : IDisposable
         Assert.True(SuperMarketMgr.Instance.mTodayIncome >= 2 * conf.sellPrice);
         Assert.Equal(coins + SuperMarketMgr.Instance.mTodayIncome, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(SuperMarketMgr.Instance.mPrise > 0);
+        // Each unit paid counts toward the achievement of its goods' kind (kind 1: mission 3).
+        Assert.Equal(SuperMarketMgr.Instance.mTodayIncome / conf.sellPrice, MarketMissionManager.instance.GetMissionById(3).missonCompleteNum);
     }
 
     [Fact]
