@@ -48,16 +48,17 @@ public class TouchJobsTests : IDisposable
         Assert.True(market.localPosition.x > before.x);
         Assert.False(SuperMarket.Instance.isDragging);
 
+        // Fingers apart zoom in from the market's starting size (the view's, inside the zoom range).
         Camera hud = SVUIManager.Instance.HudCamera;
-        hud.orthographicSize = 2f;
+        float start = hud.orthographicSize;
         UICamera.hoveredObject = null;
         for (int i = 0; i <= 5; i++)
         {
-            EngineLoop.SetTouch(0, new Vector2(540 + 20 * i, 360), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
-            EngineLoop.SetTouch(1, new Vector2(740 - 20 * i, 360), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+            EngineLoop.SetTouch(0, new Vector2(620 - 20 * i, 360), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+            EngineLoop.SetTouch(1, new Vector2(660 + 20 * i, 360), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
             Frames(1);
         }
         Frames(10);
-        Assert.True(hud.orthographicSize > 2f);
+        Assert.True(hud.orthographicSize < start);
     }
 }
