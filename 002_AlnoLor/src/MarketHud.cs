@@ -74,7 +74,9 @@ public class MarketHud : MonoBehaviour
     /// Opens the player's market, at its saved level, once the user blob is loaded (its shops, houses and
     /// decorations read the saved data; the config tables are loaded before it), and enters the market's
     /// game state; a new player gets the free goods of the storehouse. All in that frame: the market's
-    /// tutorial, which starts the next frame, hides the HUD, and that would stop this coroutine.
+    /// tutorial, which starts the next frame, hides the HUD, and that would stop this coroutine. The wait
+    /// ends at the end of the load's frame, before the next frame's Update can save the game (a stock
+    /// order that ended while away arrives then) while MarketDataManager has no market to save.
     /// </summary>
     IEnumerator Start()
     {
@@ -86,7 +88,7 @@ public class MarketHud : MonoBehaviour
                 UIEventListener.Get(display.boxCollider).onClick += go => OnBurst();
             }
         }
-        while (!SVEntityChunkManager.AllEntitiesLoaded) yield return null;
+        while (!SVEntityChunkManager.AllEntitiesLoaded) yield return new WaitForEndOfFrame();
         if (!openMarketOnStart || isVisitMode || cur_Market != null) yield break;
         OpenSuperMarket(SuperMarketMgr.Instance.mMarketLevel);
         Init();

@@ -185,6 +185,26 @@ public class StarAndStorageJobsTests : IDisposable
     }
 
     [Fact]
+    public void AnOrderThatEndedWhileTheGameWasClosedArrivesAtTheStart()
+    {
+        // A new start (no market has opened yet); the order, its time over, is in the storehouse as the
+        // save has just brought it.
+        SuperMarket.Instance = null;
+        EngineLoop.LoadScene("Main");
+        Run(1f, () => SVEntityChunkManager.AllEntitiesLoaded);
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        StoreHouseManager.RaiseStockGoods(juice);
+        StoreHouseManager.StoreHouseStockList[0].StockEndLeftSec = -60;
+        TextWriter err = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try { Run(1f, () => StoreHouseManager.HaveStorageCount(juice) > 0); }
+        finally { Console.SetError(err); }
+        Assert.Equal(StoreHouseManager.StockCount, StoreHouseManager.HaveStorageCount(juice));
+        Assert.DoesNotContain("exception", log.ToString());
+    }
+
+    [Fact]
     public void StoredUnitsAreBrowsedAndSomeDiscarded()
     {
         LoadMarket(10);
