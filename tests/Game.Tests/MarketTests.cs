@@ -301,7 +301,7 @@ public class MarketTests : IDisposable
     {
         EngineLoop.LoadScene("Main");
         Run(3f, () => SuperMarket.Instance != null && StoreHouseManager.IsHaveStorage(MarketConfManager.instance.GetGoodDataById(1001)));
-        SuperMarketMgr.Instance.mPrise = 10;
+        SuperMarketMgr.Instance.mPrise = 50;
         const string shelfPath = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
         GameObject.Find(shelfPath).SendMessage("OnClick");
         GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Restock").SendMessage("OnClick");
