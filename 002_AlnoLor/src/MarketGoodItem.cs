@@ -365,12 +365,15 @@ public class MarketGoodItem: GridItemCreatorCellBase<MarketGoodConf> {
 
     /// <summary>
     /// Static, so one license purchase notifies every live cell. Each handler filters by conf id,
-    /// so only cells showing the same good react, including the one that was clicked.
+    /// so only cells showing the same good react, including the one that was clicked. The purchase
+    /// grants its FistAuthGoodsCount units once, here, however many cells show the good (the
+    /// storehouse menu is open over the restock panel).
     /// </summary>
     private static event Action<MarketGoodConf> OnAuthorizeEvt;
 
     protected void RaiseAuthorize()
     {
+        StoreHouseManager.addToStorage(cur_conf, GlobalConfigSingleton.config.FistAuthGoodsCount);
         if (OnAuthorizeEvt != null)
         {
             OnAuthorizeEvt(cur_conf);
@@ -574,14 +577,12 @@ public class MarketGoodItem: GridItemCreatorCellBase<MarketGoodConf> {
     }
 
     /// <summary>
-    /// Applies a newly bought license. It grants FistAuthGoodsCount units to storage, switches the
-    /// cell to the JinHuo state and shows the license popup. Every cell of the good runs this once
-    /// per event.
+    /// Applies a newly bought license (its units are already in storage). It switches the cell to
+    /// the JinHuo state and shows the license popup. Every cell of the good runs this once per event.
     /// </summary>
     private void OnAuthorize()
     {
         isAuthorize = true;
-        StoreHouseManager.addToStorage(cur_conf, GlobalConfigSingleton.config.FistAuthGoodsCount);
         if (StoreHousePanel.instance != null)
         {
             StoreHousePanel.instance.RefreshStorageCount();

@@ -115,6 +115,21 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
+    public void J7_ALicenceBoughtInTheStorehouseOverTheRestockPanelGivesItsUnitsOnce()
+    {
+        StartMarket();
+        MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
+        SuperMarketMgr.Instance.mPrise = juice.unlockPrise;
+        SetCoins(juice.authorizeCoin);
+        TapShelf(1, "Restock");
+        StoreHouseManager.ShowStoreHousePanel(juice);
+        Run(0.3f);
+        Tap(Menu + "juice/btn_ShouQuan_juice");
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(GlobalConfigSingleton.config.FistAuthGoodsCount, StoreHouseManager.HaveStorageCount(juice));
+    }
+
+    [Fact]
     public void J8_TheHotSaleMarkerShowsAndTheSaleEndsByItselfSoAnotherShelfMaySell()
     {
         StartMarket();
