@@ -283,6 +283,8 @@ public class MarketShelf : MonoBehaviour
         MarketNotifications.RaisePlayerControl();
         GameObject prefab = Resources.Load<GameObject>(OperationPrefab);
         if (prefab == null) return;
+        // One popup at a time (its Instance is the latest): the one open on a shelf makes way.
+        if (MarketShelfOpreration.Instance != null) Destroy(MarketShelfOpreration.Instance.gameObject);
         MarketShelfOpreration op = NGUITools.AddChild(shanXingPos != null ? shanXingPos.gameObject : gameObject, prefab).GetComponent<MarketShelfOpreration>();
         op.restock = OpenRestockPanel;
         op.upgrade = OpenUpgradePanel;

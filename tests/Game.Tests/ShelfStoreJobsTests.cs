@@ -143,6 +143,7 @@ public class ShelfStoreJobsTests : IDisposable
         Assert.NotNull(GameObject.Find(Shelves + "Shelf1/Pos/HotsellQipao(Clone)"));
         Assert.NotNull(GameObject.Find(Shelves + "Shelf1/HotsellEffect(Clone)"));
         TapShelf(2, "HotSell");
+        Assert.Null(GameObject.Find(Shelves + "Shelf1/Pos/MarketShelfOpreration(Clone)"));   // one popup at a time
         Tap(Shelves + "Shelf2/Pos/MarketHotSellItem(Clone)");
         Assert.Equal("Only one shelf can be on hot sale at a time", Toast());
 
