@@ -148,6 +148,7 @@ public class ShelfStoreJobsTests : IDisposable
         int time = shelf.shelfConf.upgradeTime;
         SetCoins(1000);
         TapShelf(1, "Upgrade");
+        Assert.Equal("Drinks shelf", GameObject.Find("UI Root/Dialogs/MarketUpgradepanel/Right/MarketUpgradeItem(Clone)/ShelfName").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/MarketUpgradepanel/Confirm");
         Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
         Assert.InRange(shelf.shelfOffer.upgradeEndTime - SVTime.CurrentUnix(), time - 2, time);
