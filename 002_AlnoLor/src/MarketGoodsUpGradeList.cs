@@ -32,6 +32,15 @@ public class MarketGoodsUpGradeList : MonoBehaviour
         Pick(first);
     }
 
+    /// <summary>The factory opened with the HUD dispersed (MarketFactoryControl.OnFactory); its close brings the HUD back, as the market's other panels do.</summary>
+    void OnDestroy()
+    {
+        if (SVUIManager.Instance != null && !SVUIManager.Instance.AnyOpenDialogs())
+        {
+            MarketHudTween.RaiseReset(HUDTweenType.disperse);
+        }
+    }
+
     void Pick(MarketGoodConf conf)
     {
         details.SetUp(conf, () =>

@@ -114,6 +114,15 @@ public class HudScreensTests : IDisposable
         Run(1f);
 
         Assert.Equal(0f, hud.localPosition.y, 1);
+
+        // The factory's dialog moves it aside too, and its Close brings it back.
+        SuperMarketMgr.Instance.mPrise = 6400;
+        Tap("UI Root/Dialogs/Market_LV_1/Factory");
+        Run(1f);
+        Assert.Equal(-1000f, hud.localPosition.y, 1);
+        Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/Close");
+        Run(1f);
+        Assert.Equal(0f, hud.localPosition.y, 1);
     }
 
     [Fact]
