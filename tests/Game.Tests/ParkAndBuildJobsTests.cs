@@ -69,23 +69,29 @@ public class ParkAndBuildJobsTests : IDisposable
         StartMarket();
         MarketParkControl lot = Lot(1);
         Assert.True(lot.Lock.activeSelf);
-        InventoryHelper.Currency.Set("coin", 1200);
+        InventoryHelper.Currency.Set("coin", 2700);
 
         Tap(lot.gameObject, "Lock");
         Tap(lot.GetComponentInChildren<MarketParkUnlockPanel>().gameObject, "Unlock");
         Run(10f, () => ParkSystemManager.Instance.GetParkById(1).isUnlock);
 
         Assert.True(lot.Idle.activeSelf);
-        Assert.Equal(700, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(2200, InventoryHelper.Currency.GetCount("coin"));
 
         Tap(lot.gameObject, "Idle");
         MarketParkUpGradePanel upgrade = MarketParkUpGradePanel.Instance;
         Tap(upgrade.gameObject, "BtnUpGrade");
         Run(10f, () => ParkSystemManager.Instance.GetParkById(1).level == 2);
+        Assert.Equal(1700, InventoryHelper.Currency.GetCount("coin"));
+        // Again, past the first rows of the lot's table: the panel shows the next level up to 10.
+        Tap(upgrade.gameObject, "BtnUpGrade");
+        Run(10f, () => ParkSystemManager.Instance.GetParkById(1).level == 3);
 
-        Assert.Equal(2, ParkSystemManager.Instance.GetParkById(1).level);
+        Assert.Equal(3, ParkSystemManager.Instance.GetParkById(1).level);
+        Assert.Equal("Lv.4", upgrade.NextMsg.lblLevel.text);
+        Assert.Equal("30%", lot.lblAdd.text);
         Assert.Equal(200, InventoryHelper.Currency.GetCount("coin"));
-        lock (server.world) Assert.Equal(2, server.world.Players.Values.Single().Lots[1].Level);
+        lock (server.world) Assert.Equal(3, server.world.Players.Values.Single().Lots[1].Level);
     }
 
     static void Confirm()
