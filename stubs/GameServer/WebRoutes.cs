@@ -9,7 +9,7 @@ namespace GameServer
 {
     public partial class Server
     {
-        private const int FAIL = 0, OK = 1, FRIEND_TO_MAX = 24, WE_FRIEND_FULL = 25, INVITE_PENDING = 94;
+        private const int FAIL = 0, OK = 1, FRIEND_TO_MAX = 24, WE_FRIEND_FULL = 25, GARAGE_FULL = 86, INVITE_PENDING = 94;
         private const int MaxFriends = 50;
 
         private delegate JsonObject Route(Player me, Dictionary<string, string> f);
@@ -268,7 +268,7 @@ namespace GameServer
                 ["dreammarket/cars"] = (me, f) => Answer(OK, Cars(me)),
                 ["dreammarket/buyCar"] = (me, f) =>
                 {
-                    if (me.Cars.Count >= me.CarCount) return Answer(FAIL);
+                    if (me.Cars.Count >= me.CarCount) return Answer(GARAGE_FULL);
                     long buyTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                     while (me.Cars.Exists(c => c.BuyTime == buyTime)) buyTime++;
                     me.Cars.Add(new Car { Id = I(f, "carId"), BuyTime = buyTime });

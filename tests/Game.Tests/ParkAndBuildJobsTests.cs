@@ -105,7 +105,7 @@ public class ParkAndBuildJobsTests : IDisposable
     {
         StartMarket();
         InventoryHelper.Currency.Set("coin", 1500);
-        InventoryHelper.Currency.Set("key", 10);
+        InventoryHelper.Currency.Set("key", 60);
         MarketHud.Instance.OpenCarDialog();
         EngineLoop.Frame(0.1f);
         MarketCarsPanel panel = MarketCarsPanel.Instance;
@@ -127,10 +127,14 @@ public class ParkAndBuildJobsTests : IDisposable
         Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 0);
         Assert.Equal(600, InventoryHelper.Currency.GetCount("coin"));
 
-        Tap(panel.gameObject, "Capacity/Expand");
-        Tap(GameObject.FindObjectOfType(typeof(MarketCarportExpandPanel)) is MarketCarportExpandPanel expand ? expand.gameObject : null, "Expand");
-        Run(10f, () => ParkSystemManager.Instance.CarCountLimit == 3);
-        Assert.Equal("0/3", panel.lblCarNum.text);
+        // Expanded three times, each for the price of the garage's size then (up to 10).
+        for (int size = 3; size <= 5; size++)
+        {
+            Tap(panel.gameObject, "Capacity/Expand");
+            Tap(GameObject.FindObjectOfType(typeof(MarketCarportExpandPanel)) is MarketCarportExpandPanel expand ? expand.gameObject : null, "Expand");
+            Run(10f, () => ParkSystemManager.Instance.CarCountLimit == size);
+        }
+        Assert.Equal("0/5", panel.lblCarNum.text);
         Assert.Equal(0, InventoryHelper.Currency.GetCount("key"));
         lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
     }
