@@ -114,14 +114,15 @@ public static class GameRegister
     }
 }
 
-/// <summary>A value that tells when it changes.</summary>
+/// <summary>A value that tells when it changes, and declares each value it is given.</summary>
 public class BindableProperty<T>
 {
     T value;
 
     /// <summary>Old and new value, on each change.</summary>
     public event Action<T, T> OnChanged;
-    /// <summary>The new value, on each change.</summary>
+    /// <summary>The new value, on each set, the same value again too: a view drawn from it
+    /// (the worker popup's status, set by HudInit) is drawn anew.</summary>
     public event Action<T> OnDeclare;
 
     public T Value
@@ -129,10 +130,9 @@ public class BindableProperty<T>
         get { return value; }
         set
         {
-            if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
             T old = this.value;
             this.value = value;
-            if (OnChanged != null) OnChanged(old, value);
+            if (OnChanged != null && !EqualityComparer<T>.Default.Equals(old, value)) OnChanged(old, value);
             if (OnDeclare != null) OnDeclare(value);
         }
     }

@@ -231,6 +231,10 @@ public class FriendsParkingTests : IDisposable
         StartMarket();
         Assert.True(Pump(() => MarketShopsManager.Instance.GetComponentsInChildren<EmployeeBtn>().Any(b => b.info != null)));
         MarketShopsManager.Instance.GetComponentsInChildren<EmployeeBtn>().First(b => b.info != null).SendMessage("OnClick");
+        // The owner's popup shows the shop at work, with its worker.
+        Assert.True(Find<Employee>().HomeWork.activeSelf);
+        Assert.False(Find<Employee>().HomeUnWork.activeSelf);
+        Assert.Equal("Bea", Find<Employee>().Name.text);
         Find<Employee>().Head.SendMessage("OnClick");
         EmployeeFriend card = Find<EmployeeFriend>();
         Assert.Equal("Bea", card.lblName.text);
@@ -282,5 +286,8 @@ public class FriendsParkingTests : IDisposable
 
         Assert.Equal(2, InventoryHelper.Currency.GetCount("key"));
         Assert.Equal(0, EmployeeManager.Instance.coolingOff.Value, 0);
+        // The popup's countdown runs out and gives way to the ad's button text again.
+        for (int i = 0; i < 10; i++) EngineLoop.Frame(0.02f);
+        Assert.Equal(LanguageConfManager.Instance.GetLanguageStrByKey("ApplyForWork"), Find<Employee>().ApplyHelp.text);
     }
 }
