@@ -209,7 +209,7 @@ public class MarketHud : MonoBehaviour
         SVGameStateManager.Instance.PushGameState(MarketHudState.Instance);
     }
 
-    /// <summary>Back home from a friend's market.</summary>
+    /// <summary>Back home from a friend's market, with the HUD.</summary>
     public void OnBack()
     {
         if (friend_Market != null)
@@ -220,6 +220,8 @@ public class MarketHud : MonoBehaviour
         isVisitMode = false;
         AtHome = true;
         showAllDoober = true;
+        // The HUD, moved aside for the visit, comes back.
+        MarketHudTween.RaiseReset(HUDTweenType.disperse);
         if (cur_Market != null)
         {
             SVDialog dialog = cur_Market.GetComponent<SVDialog>();

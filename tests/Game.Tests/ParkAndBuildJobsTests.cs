@@ -177,10 +177,14 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.True(MarketHud.isVisitMode);
         Assert.NotNull(MarketHud.Instance.friend_Market);
         Assert.Equal(1001, SuperMarketMgr.Instance.someoneShelfGoodsDatas[0].id);
+        Transform hud = MarketHud.Instance.transform;
+        Run(2f, () => false);
+        Assert.Equal(-1000f, hud.localPosition.y, 1);   // moved aside for the visit's own HUD
         Tap(VisiteHudDialog.instance.gameObject, "Home");
         Run(1f, () => false);
         Assert.False(MarketHud.isVisitMode);
         Assert.Null(MarketHud.Instance.friend_Market);
+        Assert.Equal(0f, hud.localPosition.y, 1);
     }
 
     [Fact]
