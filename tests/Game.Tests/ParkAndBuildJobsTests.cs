@@ -69,23 +69,29 @@ public class ParkAndBuildJobsTests : IDisposable
         StartMarket();
         MarketParkControl lot = Lot(1);
         Assert.True(lot.Lock.activeSelf);
-        InventoryHelper.Currency.Set("coin", 1200);
+        InventoryHelper.Currency.Set("coin", 2700);
 
         Tap(lot.gameObject, "Lock");
         Tap(lot.GetComponentInChildren<MarketParkUnlockPanel>().gameObject, "Unlock");
         Run(10f, () => ParkSystemManager.Instance.GetParkById(1).isUnlock);
 
         Assert.True(lot.Idle.activeSelf);
-        Assert.Equal(700, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal(2200, InventoryHelper.Currency.GetCount("coin"));
 
         Tap(lot.gameObject, "Idle");
         MarketParkUpGradePanel upgrade = MarketParkUpGradePanel.Instance;
         Tap(upgrade.gameObject, "BtnUpGrade");
         Run(10f, () => ParkSystemManager.Instance.GetParkById(1).level == 2);
+        Assert.Equal(1700, InventoryHelper.Currency.GetCount("coin"));
+        // Again, past the first rows of the lot's table: the panel shows the next level up to 10.
+        Tap(upgrade.gameObject, "BtnUpGrade");
+        Run(10f, () => ParkSystemManager.Instance.GetParkById(1).level == 3);
 
-        Assert.Equal(2, ParkSystemManager.Instance.GetParkById(1).level);
+        Assert.Equal(3, ParkSystemManager.Instance.GetParkById(1).level);
+        Assert.Equal("Lv.4", upgrade.NextMsg.lblLevel.text);
+        Assert.Equal("30%", lot.lblAdd.text);
         Assert.Equal(200, InventoryHelper.Currency.GetCount("coin"));
-        lock (server.world) Assert.Equal(2, server.world.Players.Values.Single().Lots[1].Level);
+        lock (server.world) Assert.Equal(3, server.world.Players.Values.Single().Lots[1].Level);
     }
 
     static void Confirm()
@@ -99,7 +105,7 @@ public class ParkAndBuildJobsTests : IDisposable
     {
         StartMarket();
         InventoryHelper.Currency.Set("coin", 1500);
-        InventoryHelper.Currency.Set("key", 10);
+        InventoryHelper.Currency.Set("key", 60);
         MarketHud.Instance.OpenCarDialog();
         EngineLoop.Frame(0.1f);
         MarketCarsPanel panel = MarketCarsPanel.Instance;
@@ -121,10 +127,14 @@ public class ParkAndBuildJobsTests : IDisposable
         Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 0);
         Assert.Equal(600, InventoryHelper.Currency.GetCount("coin"));
 
-        Tap(panel.gameObject, "Capacity/Expand");
-        Tap(GameObject.FindObjectOfType(typeof(MarketCarportExpandPanel)) is MarketCarportExpandPanel expand ? expand.gameObject : null, "Expand");
-        Run(10f, () => ParkSystemManager.Instance.CarCountLimit == 3);
-        Assert.Equal("0/3", panel.lblCarNum.text);
+        // Expanded three times, each for the price of the garage's size then (up to 10).
+        for (int size = 3; size <= 5; size++)
+        {
+            Tap(panel.gameObject, "Capacity/Expand");
+            Tap(GameObject.FindObjectOfType(typeof(MarketCarportExpandPanel)) is MarketCarportExpandPanel expand ? expand.gameObject : null, "Expand");
+            Run(10f, () => ParkSystemManager.Instance.CarCountLimit == size);
+        }
+        Assert.Equal("0/5", panel.lblCarNum.text);
         Assert.Equal(0, InventoryHelper.Currency.GetCount("key"));
         lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
     }
@@ -167,10 +177,14 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.True(MarketHud.isVisitMode);
         Assert.NotNull(MarketHud.Instance.friend_Market);
         Assert.Equal(1001, SuperMarketMgr.Instance.someoneShelfGoodsDatas[0].id);
+        Transform hud = MarketHud.Instance.transform;
+        Run(2f, () => false);
+        Assert.Equal(-1000f, hud.localPosition.y, 1);   // moved aside for the visit's own HUD
         Tap(VisiteHudDialog.instance.gameObject, "Home");
         Run(1f, () => false);
         Assert.False(MarketHud.isVisitMode);
         Assert.Null(MarketHud.Instance.friend_Market);
+        Assert.Equal(0f, hud.localPosition.y, 1);
     }
 
     [Fact]
