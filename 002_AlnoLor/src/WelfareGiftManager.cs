@@ -214,6 +214,9 @@ public class WelfareDialog_GiftPackage : MonoBehaviour
             GetComponent<WelfareJXListControl>().SetUp(tiers, pack);
         }
         if (growUpPrefab == null) return;
+        // The growth fund's page has been seen: its tip (WelfareTips) no longer shows until bought.
+        welfare.ViewGrowUp = true;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
         foreach (GrowUpReward step in welfare.GrowUpRewards)
         {
             GameObject cell = CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one);

@@ -158,7 +158,10 @@ public class StoreTests : IDisposable
     {
         Start();
         SuperMarketMgr.AddPrise(50, true);
+        WelfareGiftManager.Instance.ViewGrowUp = false;
         OpenWelfare("GrowUp");
+        // Seen, the growth fund's tab no longer calls for a look.
+        Assert.Null(GameObject.Find(Welfare + "Tabs/GrowUp/Alert"));
         string fund = Welfare + "Pages/GrowUp/Packs/Chengzhang/";
         string step = Welfare + "Pages/GrowUp/Steps/Lv1/";
         WelfareGift gift = WelfareGiftManager.Instance.GetGiftByType(WelfareGiftType.Chengzhang);
