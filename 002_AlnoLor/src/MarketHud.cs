@@ -387,6 +387,9 @@ public class MarketHud : MonoBehaviour
 
     public void OnStarNpcClick()
     {
+        // The celebrities have been seen: the button's tip (StarNpcUnlockEnabledTip) goes.
+        MarketTools.ViewStarNpc = true;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
         Open(starNpcDialog);
     }
 
