@@ -105,8 +105,13 @@ public class StarAndStorageJobsTests : IDisposable
     {
         LoadMarket(10);
         SuperMarketMgr.AddPrise(1000, true);
+        // From praise level 3 the HUD's button calls for a look until the panel has been opened.
+        MarketTools.ViewStarNpc = false;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
+        Assert.True(GameObject.Find("StarNpc/Alert") != null);
         GameObject.Find("StarNpc").SendMessage("OnClick");
         Run(0.3f);
+        Assert.Null(GameObject.Find("StarNpc/Alert"));
         return GameObject.Find("MarketStarNpcPanel");
     }
 
