@@ -181,5 +181,7 @@ public class EverydayWorkManager : IUserBlobCallbacks2
         Dictionary<string, object> got = LTUtil.GetDictionary(members, "rewards");
         if (got != null) foreach (string key in got.Keys) data.tasksRwdGet[int.Parse(key)] = Convert.ToInt32(got[key]);
         _taskData = data;
+        // The HUD's tips started before the save was loaded: each task it holds is announced, so they show its rewards.
+        if (OnWorkItemDoneEvent != null) foreach (int id in data.tasksDone.Keys) OnWorkItemDoneEvent((EverydayWorkType)id);
     }
 }
