@@ -21,13 +21,17 @@ public class StarNpcUnlockEnabledTip : MonoBehaviour
     void OnDestroy()
     {
         SVEngineNotifications.AlertManagerUpdate -= AutoUpdate;
+        MarketStarNpcManager.OnNpcUnlockedEvent -= MarketStarNpcManager_OnNpcUnlockedEvent;
+        MarketNotifications.MarketPraise -= PriseChange;
     }
 
 	void Start ()
 	{
 		AutoUpdate();
-		// The handler is removed in OnDestroy.
+		// The handlers are removed in OnDestroy. The praise comes with the save, after this Start.
 		SVEngineNotifications.AlertManagerUpdate += AutoUpdate;
+		MarketStarNpcManager.OnNpcUnlockedEvent += MarketStarNpcManager_OnNpcUnlockedEvent;
+		MarketNotifications.MarketPraise += PriseChange;
 	}
 
 	void MarketStarNpcManager_OnNpcUnlockedEvent()

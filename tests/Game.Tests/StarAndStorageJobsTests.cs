@@ -104,10 +104,10 @@ public class StarAndStorageJobsTests : IDisposable
     static GameObject OpenStarPanel()
     {
         LoadMarket(10);
-        SuperMarketMgr.AddPrise(1000, true);
         // From praise level 3 the HUD's button calls for a look until the panel has been opened.
         MarketTools.ViewStarNpc = false;
-        SVEngineNotifications.RaiseAlertManagerUpdate();
+        Assert.Null(GameObject.Find("StarNpc/Alert"));
+        SuperMarketMgr.AddPrise(1000, true);
         Assert.True(GameObject.Find("StarNpc/Alert") != null);
         GameObject.Find("StarNpc").SendMessage("OnClick");
         Run(0.3f);
