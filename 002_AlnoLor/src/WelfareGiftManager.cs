@@ -118,7 +118,9 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
     public List<AwardItem> AwardItemsList = new List<AwardItem>();
     public List<GrowUpReward> GrowUpRewards = new List<GrowUpReward>();
 
-    public bool ViewXinshou, ViewGrowUp, ViewLimit, ViewMonthCard, ViewRobot, ViewTeHui, ViewPersistentGift;
+    public bool ViewXinshou, ViewGrowUp, ViewLimit, ViewMonthCard, ViewRobot, ViewTeHui;
+    /// <summary>The month card's page sets ViewMonthCard; the tips of the month and week cards read this.</summary>
+    public bool ViewPersistentGift { get { return ViewMonthCard; } }
 
     public WelfareGiftManager()
     {

@@ -101,7 +101,12 @@ public class StoreTests : IDisposable
     public void TheMonthCardIsBoughtOnlyWhenPaidThenClaimedDailyAndItsRobotRestocksAShelf()
     {
         Start();
+        WelfareGiftManager.Instance.ViewMonthCard = false;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
+        string count = GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>().text;
         OpenWelfare("Month");
+        // Seen, the card no longer adds to the store's count.
+        Assert.Equal((int.Parse(count) - 1).ToString(), GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>().text);
         string card = Welfare + "Pages/Month/Root/MarketMonthGift(Clone)/";
         Run(10f, () => GameObject.Find(card + "Buy") != null);
         Assert.Equal("￡ 3.99", GameObject.Find(card + "Price").GetComponent<UILabel>().text);
