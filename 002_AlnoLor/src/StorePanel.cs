@@ -38,6 +38,9 @@ public class StorePanel : MonoBehaviour
     /// <summary>The month card's offer (MarketGiftPanel), opened once the server answers.</summary>
     void OnMarketGift()
     {
+        // The special offer (特惠礼包, this panel) has been seen: its tip (WelfareTips) goes.
+        WelfareGiftManager.Instance.ViewTeHui = true;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
         MarketGiftManager.Instance.OpenMarketGift(MarketGiftType.Limit);
     }
 }

@@ -316,7 +316,13 @@ public class MarketGiftOfferTests : IDisposable
         for (int i = 0; i < 200; i++) { EngineLoop.Frame(0.02f); System.Threading.Thread.Sleep(5); }
         Tap("UI Root/HUD/MarketHud/Store");
         Assert.True(EngineFrames.Pump(() => GameObject.Find("UI Root/Dialogs/StorePanel/Container/MonthCard") != null));
+        WelfareGiftManager.Instance.ViewTeHui = false;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
+        UILabel count = GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>();
+        int before = int.Parse(count.text);
         Tap("UI Root/Dialogs/StorePanel/Container/MonthCard");
+        // Seen, the offer no longer adds to the store's count.
+        Assert.Equal((before - 1).ToString(), count.text);
         const string panel = "UI Root/Dialogs/MarketGiftPanel/Container/";
         Assert.True(EngineFrames.Pump(() => GameObject.Find(panel + "Buy") != null));
         Assert.Equal("$ 4.99", GameObject.Find(panel + "Buy/Label").GetComponent<UILabel>().text);
