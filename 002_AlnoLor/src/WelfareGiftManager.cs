@@ -118,7 +118,9 @@ public class WelfareGiftManager : DalsaVan.Singleton<WelfareGiftManager>
     public List<AwardItem> AwardItemsList = new List<AwardItem>();
     public List<GrowUpReward> GrowUpRewards = new List<GrowUpReward>();
 
-    public bool ViewXinshou, ViewGrowUp, ViewLimit, ViewMonthCard, ViewRobot, ViewTeHui, ViewPersistentGift;
+    public bool ViewXinshou, ViewGrowUp, ViewLimit, ViewMonthCard, ViewRobot, ViewTeHui;
+    /// <summary>The month card's page sets ViewMonthCard; the tips of the month and week cards read this.</summary>
+    public bool ViewPersistentGift { get { return ViewMonthCard; } }
 
     public WelfareGiftManager()
     {
@@ -214,6 +216,9 @@ public class WelfareDialog_GiftPackage : MonoBehaviour
             GetComponent<WelfareJXListControl>().SetUp(tiers, pack);
         }
         if (growUpPrefab == null) return;
+        // The growth fund's page has been seen: its tip (WelfareTips) no longer shows until bought.
+        welfare.ViewGrowUp = true;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
         foreach (GrowUpReward step in welfare.GrowUpRewards)
         {
             GameObject cell = CreatCell(growUpPrefab, growUpRoot.transform, Vector3.one);

@@ -104,9 +104,14 @@ public class StarAndStorageJobsTests : IDisposable
     static GameObject OpenStarPanel()
     {
         LoadMarket(10);
+        // From praise level 3 the HUD's button calls for a look until the panel has been opened.
+        MarketTools.ViewStarNpc = false;
+        Assert.Null(GameObject.Find("StarNpc/Alert"));
         SuperMarketMgr.AddPrise(1000, true);
+        Assert.True(GameObject.Find("StarNpc/Alert") != null);
         GameObject.Find("StarNpc").SendMessage("OnClick");
         Run(0.3f);
+        Assert.Null(GameObject.Find("StarNpc/Alert"));
         return GameObject.Find("MarketStarNpcPanel");
     }
 

@@ -101,7 +101,12 @@ public class StoreTests : IDisposable
     public void TheMonthCardIsBoughtOnlyWhenPaidThenClaimedDailyAndItsRobotRestocksAShelf()
     {
         Start();
+        WelfareGiftManager.Instance.ViewMonthCard = false;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
+        string count = GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>().text;
         OpenWelfare("Month");
+        // Seen, the card no longer adds to the store's count.
+        Assert.Equal((int.Parse(count) - 1).ToString(), GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>().text);
         string card = Welfare + "Pages/Month/Root/MarketMonthGift(Clone)/";
         Run(10f, () => GameObject.Find(card + "Buy") != null);
         Assert.Equal("￡ 3.99", GameObject.Find(card + "Price").GetComponent<UILabel>().text);
@@ -158,7 +163,10 @@ public class StoreTests : IDisposable
     {
         Start();
         SuperMarketMgr.AddPrise(50, true);
+        WelfareGiftManager.Instance.ViewGrowUp = false;
         OpenWelfare("GrowUp");
+        // Seen, the growth fund's tab no longer calls for a look.
+        Assert.Null(GameObject.Find(Welfare + "Tabs/GrowUp/Alert"));
         string fund = Welfare + "Pages/GrowUp/Packs/Chengzhang/";
         string step = Welfare + "Pages/GrowUp/Steps/Lv1/";
         WelfareGift gift = WelfareGiftManager.Instance.GetGiftByType(WelfareGiftType.Chengzhang);
@@ -308,7 +316,13 @@ public class MarketGiftOfferTests : IDisposable
         for (int i = 0; i < 200; i++) { EngineLoop.Frame(0.02f); System.Threading.Thread.Sleep(5); }
         Tap("UI Root/HUD/MarketHud/Store");
         Assert.True(EngineFrames.Pump(() => GameObject.Find("UI Root/Dialogs/StorePanel/Container/MonthCard") != null));
+        WelfareGiftManager.Instance.ViewTeHui = false;
+        SVEngineNotifications.RaiseAlertManagerUpdate();
+        UILabel count = GameObject.Find("UI Root/HUD/MarketHud/Store/Alert/Count").GetComponent<UILabel>();
+        int before = int.Parse(count.text);
         Tap("UI Root/Dialogs/StorePanel/Container/MonthCard");
+        // Seen, the offer no longer adds to the store's count.
+        Assert.Equal((before - 1).ToString(), count.text);
         const string panel = "UI Root/Dialogs/MarketGiftPanel/Container/";
         Assert.True(EngineFrames.Pump(() => GameObject.Find(panel + "Buy") != null));
         Assert.Equal("$ 4.99", GameObject.Find(panel + "Buy/Label").GetComponent<UILabel>().text);
