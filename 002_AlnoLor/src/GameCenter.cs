@@ -306,6 +306,8 @@ public class GameCenter : MonoBehaviour
                 joyId = realUid;
             }
             int isNeedGenerateID = PlayerPrefs.GetInt("IsNeedGenerateID", 1);
+            // The id is generated once: later calls keep it and its token (a reconnect needs it).
+            PlayerPrefs.SetInt("IsNeedGenerateID", isNeedGenerateID);
         }
         else
         {

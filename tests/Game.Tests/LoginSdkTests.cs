@@ -64,6 +64,27 @@ public class LoginSdkTests : IDisposable
         Assert.True(Pump(() => (int)unanswered.GetValue(null) == 0));
     }
 
+    // The server stops and starts again on its ports: four unanswered beats drop the link, and the
+    // game logs in anew with the id it was given (a guest's id is generated once).
+    [Fact]
+    public void AfterTheServerStopsAndStartsAgainTheHeartbeatsLogInAnew()
+    {
+        StartOnline();
+        server.Stop();
+        GameServer.Server again = GameServer.Server.Start(server.HttpPort, server.SocketPort);
+        try
+        {
+            for (int i = 0; i < 240; i++) EngineLoop.Frame(1f);
+            ulong me = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+            Assert.True(Pump(() => { lock (again.world) return again.world.Find(me) != null; }));
+            Assert.True(Pump(() => SocketManager.socketState == SocketManager.SOCKET_ONLINE));
+        }
+        finally
+        {
+            again.Stop();
+        }
+    }
+
     [Fact]
     public void ADeletedLocalSaveComesBackFromTheServerWithTheName()
     {
