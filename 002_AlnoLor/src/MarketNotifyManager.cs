@@ -216,8 +216,13 @@ public class MarketNotifyManager : MonoBehaviour,IUserBlobCallbacks2
 
     void IUserBlobCallbacks2.RestoreFromBlobData(Dictionary<string, object> membersAndValues)
     {
-        lastTime = LTUtil.GetOrDefault<string>(membersAndValues, "lastTime", string.Empty);
-        lastConditionCount = LTUtil.GetOrDefault<int>(membersAndValues, "lastConditionCount", 0);
+        // Today's reminders, once made, stay made (and counted): the login's record that loads
+        // after them may still carry an earlier day.
+        if (!isSameDay)
+        {
+            lastTime = LTUtil.GetOrDefault<string>(membersAndValues, "lastTime", string.Empty);
+            lastConditionCount = LTUtil.GetOrDefault<int>(membersAndValues, "lastConditionCount", 0);
+        }
         Dictionary<string, object> fixedNotDic = LTUtil.GetDictionary(membersAndValues, "FixedNots");
         if (fixedNotDic != null)
         {

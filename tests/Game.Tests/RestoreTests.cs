@@ -163,6 +163,33 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
+    public void J55_TheDaysTwoRemindersAreSetOnceThoughTheLoginsRecordLoadsAfterThem()
+    {
+        SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        Start();
+        EngineLoop.Quit();
+        ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (server.world) return server.world.Find(uid)?.Memory != null; }));
+        System.Threading.Thread.Sleep(500);
+
+        // The next day: the local save and the server's were made yesterday.
+        string yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+        lock (server.world) server.world.Find(uid).Memory["entities"]["static"][0]["members"]["MarketNotifyManager"]["lastTime"] = yesterday;
+        SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
+        blob.ReadContentsFromLocalStorageImmediate();
+        blob.Contents = blob.Contents.Replace("\"lastTime\":\"" + DateTime.Today.ToString("yyyy-MM-dd"), "\"lastTime\":\"" + yesterday);
+        blob.WriteContentsToLocalStorageImmediate();
+        EngineLoop.Reset();
+        NewProcess();
+        int before = PlayerPrefs.GetInt("LTLocalNotifications_LastId");
+        Start();
+        SuperMarket opened = SuperMarket.Instance;
+        Assert.True(Pump(() => SuperMarket.Instance != null && SuperMarket.Instance != opened));
+        // The phone was asked for two reminders (each gets the next id).
+        Assert.Equal(before + 2, PlayerPrefs.GetInt("LTLocalNotifications_LastId"));
+    }
+
+    [Fact]
     public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);
