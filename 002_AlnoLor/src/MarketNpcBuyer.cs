@@ -248,6 +248,8 @@ public class MarketNpcBuyer : MonoBehaviour, ICharacter
 
         int coin = targetBuy.sellPrice;
         InventoryHelper.AddItem("currency", "coin", coin, "SaleGoods");
+        // The market's sales coins go to analytics in batches (page 1000; a pause sends what is held).
+        LogAnalyticsManager.instance.GainLog(2, coin, 1000, InventoryHelper.Currency.GetCount("coin"));
         SuperMarketMgr.AddIncome(coin);
         SuperMarketMgr.AddPrise(targetBuy.rewardPrise, true);
         MarketMissionManager.instance.OnMissionSellGoods(targetBuy.kind, 1);

@@ -87,6 +87,12 @@ public class MarketTests : IDisposable
         Assert.True(SuperMarketMgr.Instance.mPrise > 0);
         // Each unit paid counts toward the achievement of its goods' kind (kind 1: mission 3).
         Assert.Equal(SuperMarketMgr.Instance.mTodayIncome / conf.sellPrice, MarketMissionManager.instance.GetMissionById(3).missonCompleteNum);
+        // The sales' coins are held for analytics; a pause sends them.
+        int events = com.games.gp.sdks.applog.AppLog.Events.Count, paid = SuperMarketMgr.Instance.mTodayIncome;
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Assert.Contains(com.games.gp.sdks.applog.AppLog.Events.GetRange(events, com.games.gp.sdks.applog.AppLog.Events.Count - events),
+            e => e.Key == "gain" && e.Value.Contains("\"coin\":\"" + paid + "\""));
     }
 
     [Fact]
