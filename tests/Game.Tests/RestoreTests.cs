@@ -174,17 +174,18 @@ public class RestoreTests : IDisposable
 
         // The next day: the local save and the server's were made yesterday.
         string yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+        EngineLoop.Reset();
+        NewProcess();
         lock (server.world) server.world.Find(uid).Memory["entities"]["static"][0]["members"]["MarketNotifyManager"]["lastTime"] = yesterday;
         SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
         blob.ReadContentsFromLocalStorageImmediate();
         blob.Contents = blob.Contents.Replace("\"lastTime\":\"" + DateTime.Today.ToString("yyyy-MM-dd"), "\"lastTime\":\"" + yesterday);
         blob.WriteContentsToLocalStorageImmediate();
-        EngineLoop.Reset();
-        NewProcess();
+        PlayerPrefs.SetString("Prev_Log_In_Game_Date", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
         int before = PlayerPrefs.GetInt("LTLocalNotifications_LastId");
         Start();
-        SuperMarket opened = SuperMarket.Instance;
-        Assert.True(Pump(() => SuperMarket.Instance != null && SuperMarket.Instance != opened));
+        // The login's record has been loaded once the day's login is counted on it.
+        Assert.True(Pump(() => MarketMissionManager.instance.PrevLoginGameDate == DateTime.Now.ToString("yyyyMMdd")));
         // The phone was asked for two reminders (each gets the next id).
         Assert.Equal(before + 2, PlayerPrefs.GetInt("LTLocalNotifications_LastId"));
     }
