@@ -504,8 +504,10 @@ namespace AlnoLor
                     fileIO.CompressedContents = marketRecordByte;
                     fileIO.WriteContentsToLocalStorageImmediate();
                     SVBootstrap.StartLoadGlobal();
-                    // The day's login counts on the player's record, once it is loaded.
+                    // The day's login counts on the player's record, once it is loaded (the daily
+                    // work's login too: the record may be of the day before, which it resets).
                     MarketMissionManager.instance.OnMissionLogInGame();
+                    EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.登录游戏);
                     break;
                 }
             }
