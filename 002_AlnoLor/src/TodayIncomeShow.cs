@@ -35,10 +35,15 @@ public class TodayIncomeShow : MonoBehaviour {
         SVEngineNotifications.GameDidLoad += GameDidLoad;
 	}
     // The user blob loads after the HUD starts; on a new day the income it restores is
-    // yesterday's, so the reset holds through the first load.
+    // yesterday's, so the reset holds through the first load, and through the login's record, which
+    // loads the game once more and may still hold it (until the day's login is counted on it).
     void GameDidLoad()
     {
-        SVEngineNotifications.GameDidLoad -= GameDidLoad;
+        if (MarketMissionManager.instance.PrevLoginGameDate == DateTime.Now.ToString("yyyyMMdd"))
+        {
+            SVEngineNotifications.GameDidLoad -= GameDidLoad;
+            return;
+        }
         if (newDay)
         {
             SuperMarketMgr.Instance.mTodayIncome = 0;

@@ -163,7 +163,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J55_TheDaysTwoRemindersAreSetOnceThoughTheLoginsRecordLoadsAfterThem()
+    public void J55_J59_TheDaysRemindersAreSetOnceAndItsIncomeStartsAtZeroThoughTheLoginsRecordLoadsAfterThem()
     {
         SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         Start();
@@ -176,18 +176,27 @@ public class RestoreTests : IDisposable
         string yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
         EngineLoop.Reset();
         NewProcess();
-        lock (server.world) server.world.Find(uid).Memory["entities"]["static"][0]["members"]["MarketNotifyManager"]["lastTime"] = yesterday;
+        lock (server.world)
+        {
+            var members = server.world.Find(uid).Memory["entities"]["static"][0]["members"];
+            members["MarketNotifyManager"]["lastTime"] = yesterday;
+            members["MarketDataManager"]["Farm_MarketData"]["todayIncom"] = 500;
+        }
         SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
         blob.ReadContentsFromLocalStorageImmediate();
-        blob.Contents = blob.Contents.Replace("\"lastTime\":\"" + DateTime.Today.ToString("yyyy-MM-dd"), "\"lastTime\":\"" + yesterday);
+        blob.Contents = blob.Contents.Replace("\"lastTime\":\"" + DateTime.Today.ToString("yyyy-MM-dd"), "\"lastTime\":\"" + yesterday)
+            .Replace("\"todayIncom\":0", "\"todayIncom\":500");
         blob.WriteContentsToLocalStorageImmediate();
         PlayerPrefs.SetString("Prev_Log_In_Game_Date", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
+        PlayerPrefs.SetString("incomeDate", yesterday);
         int before = PlayerPrefs.GetInt("LTLocalNotifications_LastId");
         Start();
         // The login's record has been loaded once the day's login is counted on it.
         Assert.True(Pump(() => MarketMissionManager.instance.PrevLoginGameDate == DateTime.Now.ToString("yyyyMMdd")));
         // The phone was asked for two reminders (each gets the next id).
         Assert.Equal(before + 2, PlayerPrefs.GetInt("LTLocalNotifications_LastId"));
+        // Yesterday's income stays behind.
+        Assert.Equal(0, SuperMarketMgr.Instance.mTodayIncome);
     }
 
     [Fact]
