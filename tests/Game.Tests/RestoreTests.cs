@@ -145,9 +145,9 @@ public class RestoreTests : IDisposable
     public void J36_ADaysLoginCountsOnTheSaveThatTheLoginBringsFromTheServer()
     {
         SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        Func<int> logins = () => MarketMissionManager.instance.GetMissionById(18).missonCompleteNum;
         Start();
-        MarketMission login = MarketMissionManager.instance.GetMissionById(18);
-        Assert.True(Pump(() => login.missonCompleteNum == 1));
+        Assert.True(Pump(() => logins() == 1));
         EngineLoop.Quit();
         ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
         Assert.True(Pump(() => { lock (server.world) return (int?)server.world.Find(uid)?.Memory?["entities"]["static"][0]["members"]["MarketMissionManager"]["Farm_marketAchievementMissionData"]["18"]["num"] == 1; }));
@@ -156,10 +156,19 @@ public class RestoreTests : IDisposable
         EngineLoop.Reset();
         NewProcess();
         PlayerPrefs.SetString("Prev_Log_In_Game_Date", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
-        Start();
-        SuperMarket opened = SuperMarket.Instance;
-        Assert.True(Pump(() => SuperMarket.Instance != null && SuperMarket.Instance != opened));
-        Assert.Equal(2, MarketMissionManager.instance.GetMissionById(18).missonCompleteNum);
+        int loads = 0;
+        Action counted = () => loads++;
+        SVEntityChunkManager.LoadAddedEntitiesComplete += counted;
+        try
+        {
+            Start();
+            Assert.True(Pump(() => loads >= 2));
+        }
+        finally
+        {
+            SVEntityChunkManager.LoadAddedEntitiesComplete -= counted;
+        }
+        Assert.Equal(2, logins());
     }
 
     [Fact]
