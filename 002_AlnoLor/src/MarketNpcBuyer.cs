@@ -49,20 +49,36 @@ public class MarketNpcBuyer : MonoBehaviour, ICharacter
             currentPoint = BornPoint;
             if (BornPoint != null) transform.position = BornPoint.transform.position;
         }
-        CountIn();
+        // A shopper restored from the save was counted by SuperMarket's restore.
+        if (startState == BuyState.Null) CountIn();
+        else counted = true;
         StartProcedure(RoleBuyerPrefab);
     }
 
+    /// <summary>Counted once a visit (a pooled shopper's first Start follows its PopOutPool), and no longer once gone.</summary>
+    bool counted;
+
     void CountIn()
     {
+        if (counted) return;
+        counted = true;
         if (InMarket_Self) MarketTools.NpcBuyerNumber_SelfMarket++;
         else MarketTools.NpcBuyerNumber_OthersMarket++;
     }
 
     void CountOut()
     {
+        if (!counted) return;
+        counted = false;
         if (InMarket_Self) MarketTools.NpcBuyerNumber_SelfMarket--;
         else MarketTools.NpcBuyerNumber_OthersMarket--;
+    }
+
+    /// <summary>A shopper destroyed with its market (a later load reopens the market) leaves the count;
+    /// at quit SuperMarket has set it to 0.</summary>
+    void OnDestroy()
+    {
+        if (!MarketHudTween.isQuitting) CountOut();
     }
 
     /// <summary>Loads the avatar (prefab given or one picked by gender), then starts the visit.</summary>

@@ -209,6 +209,21 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
+    public void J1_ShoppersInTheMarketAreCountedOnceWhenALaterLoadReopensIt()
+    {
+        Start();
+        Restock("Shelf1", "cola");
+        for (int i = 0; i < 100; i++) EngineLoop.Frame(0.1f);
+        Assert.Contains(SuperMarket.Instance.buyersPool, b => b.gameObject.activeSelf);
+
+        // The login's record loads the game again: the market reopens with the shoppers saved in it.
+        SVBootstrap.StartLoadGlobal();
+        for (int i = 0; i < 20; i++) EngineLoop.Frame(0.1f);
+
+        Assert.Equal(SuperMarket.Instance.buyersPool.Count(b => b.gameObject.activeSelf), MarketTools.NpcBuyerNumber_SelfMarket);
+    }
+
+    [Fact]
     public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);
