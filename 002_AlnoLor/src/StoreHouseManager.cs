@@ -99,14 +99,16 @@ public class StoreHouseManager : MonoBehaviour, IUserBlobCallbacks2
 
         /// <summary>
         /// Restore path: the end time comes from the save, so the timer keeps running while the
-        /// game is closed. The config lookup yields null if the goods id no longer exists, and
-        /// GetGoods callers would then fail.
+        /// game is closed; so does the order's whole time, which the cell's progress bar divides by.
+        /// The config lookup yields null if the goods id no longer exists, and GetGoods callers
+        /// would then fail.
         /// </summary>
         public StockProgress(Dictionary<string, object> item)
         {
             GoodsId = item.GetOrDefault("GoodsId", 0);
             slotIndex = item.GetOrDefault("slotIndex", -1);
             StockEndDateTime = item.GetOrDefault("StockEndDateTime", (long)0);
+            StockCostTimeSec = item.GetOrDefault("StockCostTimeSec", 0f);
             _GoodConfig = MarketConfManager.instance.markeGoods.Find((MarketGoodConf v) => { return v.id == GoodsId; });
         }
 
@@ -126,6 +128,7 @@ public class StoreHouseManager : MonoBehaviour, IUserBlobCallbacks2
             blobDict.Add("GoodsId", GoodsId);
             blobDict.Add("slotIndex", slotIndex);
             blobDict.Add("StockEndDateTime", StockEndDateTime);
+            blobDict.Add("StockCostTimeSec", StockCostTimeSec);
 
             return blobDict;
         }

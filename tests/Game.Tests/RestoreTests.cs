@@ -224,6 +224,22 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
+    public void J12_AnOrderHalfDoneBeforeARestartShowsHalfItsBarAfter()
+    {
+        Start();
+        StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
+        StoreHouseManager.StockProgress order = Assert.Single(StoreHouseManager.StoreHouseStockList);
+        order.StockEndLeftSec = order.StockCostTimeSec / 2;
+        long end = order.StockEndDateTime;
+
+        Restart();
+        Assert.Equal(end, Assert.Single(StoreHouseManager.StoreHouseStockList).StockEndDateTime);
+        StoreHouseManager.ShowStoreHouseStockPanel();
+        for (int i = 0; i < 3; i++) EngineLoop.Frame(0.1f);
+        Assert.InRange(GameObject.FindObjectOfType<StoreHousePanelCell_Stock>().Progress.fillAmount, 0.4f, 0.6f);
+    }
+
+    [Fact]
     public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);
