@@ -125,6 +125,9 @@ public class FamilyTests : IDisposable
         // From Ann's details Bea deletes her again, after confirming.
         list.itemList[1].OnFriendDetails();
         Assert.Equal("3001", GameObject.Find("Dialogs/FriendDetails/Container/No").GetComponent<UILabel>().text);
+        // As many stars as Ann's praise level row gives; below the first level (no row) none.
+        MarketPriseLevelConf stars = MarketConfManager.instance.GetMarketPriseLevelConfByPriseLevel(FriendSystemManager.FriendList[1].marketLevel);
+        Assert.Equal(stars == null ? 0 : Math.Min(stars.smallLevel, 5), GameObject.Find("Dialogs/FriendDetails").GetComponent<FriendDetails>().market_level.Count(s => s.activeSelf));
         Tap("Dialogs/FriendDetails/Container/Delete");
         Tap("Dialogs/SVGenericMultifunctionDialog/Container/Button1");
         Assert.True(Pump(() => FriendSystemManager.FriendList.Count == 1));
