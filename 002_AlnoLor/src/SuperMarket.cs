@@ -1520,13 +1520,13 @@ public class SuperMarket : MonoBehaviour, IGestureListener
     //计算顾客当前付款排队的位置
     public Vector3 ComputePositionInQueue(MarketNpcBuyer buyer)
     {
-        if (Instance.buyersPayQueue.Count == 1)
+        if (buyersPayQueue.Count == 1)
         {
             return buyer.transform.localPosition;
         }
         Vector3 pos = Vector3.zero;
         int Index = buyersPayQueue.IndexOf(buyer);
-        pos = Instance.buyersPayQueue[0].transform.localPosition + MarketConst.cashierQueueDirection * 40f * Index;
+        pos = buyersPayQueue[0].transform.localPosition + MarketConst.cashierQueueDirection * 40f * Index;
         return pos;
     }
 
@@ -1566,7 +1566,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
             {
                 continue;
             }
-            ((BuyerPayQueue)npc.cur_State).queueTargetPosition = Instance.buyersPayQueue[0].transform.localPosition + MarketConst.cashierQueueDirection * 40f * (index - 1);
+            ((BuyerPayQueue)npc.cur_State).queueTargetPosition = buyersPayQueue[0].transform.localPosition + MarketConst.cashierQueueDirection * 40f * (index - 1);
         }
     }
 

@@ -135,6 +135,25 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
+    public void J29_ShoppersInAVisitedMarketQueueAndPayAtItsCashier()
+    {
+        StartMarket();
+        MarketVisitOthersManager.Instance.Visit(MarketVisitOthersManager.Instance.GetNpcUid(), VisitFocusArea.Parks);
+        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null));
+        SuperMarket market = MarketHud.Instance.friend_Market;
+        int errors = EngineLoop.ErrorCount;
+        bool queued = false;
+        // The player's own market has no one at its cashier; the visited market's queue is its own.
+        for (int i = 0; i < 4000 && !(queued && market.buyersPayQueue.Count == 0); i++)
+        {
+            EngineLoop.Frame(0.05f);
+            queued |= market.buyersPayQueue.Count > 0;
+        }
+        Assert.True(queued && market.buyersPayQueue.Count == 0);
+        Assert.Equal(errors, EngineLoop.ErrorCount);
+    }
+
+    [Fact]
     public void J24_AVisitedLotRedrawsWithTheParkedCarAndItsEndMailsTheLotsOwner()
     {
         ulong friend = FriendSavesAMarket();
