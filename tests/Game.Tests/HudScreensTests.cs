@@ -84,6 +84,7 @@ public class HudScreensTests : IDisposable
     {
         UISprite avatar = GameObject.Find(Hud + "UserIcon").GetComponent<UISprite>();
         Assert.Equal("icon_14", avatar.spriteName);
+        PlayerPrefs.SetInt("LtSex", 1);
         Tap(Hud + "UserIcon");
         const string panel = "UI Root/Dialogs/MarketIconPanel/Container/";
         Tap(panel + "Scroll/Grid/MarketIconCell16");
@@ -93,6 +94,10 @@ public class HudScreensTests : IDisposable
 
         Assert.Equal("icon_16", avatar.spriteName);
         Assert.Equal(16, PlayerPrefs.GetInt("LtIconId", 14));
+        // The default avatar is listed for either sex, so the player can go back to it.
+        Tap(panel + "Scroll/Grid/MarketIconCell14");
+        Tap(panel + "Use");
+        Assert.Equal("icon_14", avatar.spriteName);
     }
 
     [Fact]
