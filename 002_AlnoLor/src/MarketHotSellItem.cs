@@ -117,6 +117,8 @@ public class MarketHotSellItem : MonoBehaviour {
         {
             MarketMissionManager.instance.OnMissionProcessChanged(SuperMarketMissionType.HotLineGoods);
             EpicGiftManager.instance.RecordTask(RequstType.andHotLineNumberItem);
+            // Daily work counts the sale once as it starts, not each time a panel shows it on sale.
+            EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.设置热卖);
             var mission = RandomMissionManager.instance.dailyMissionDatas.Find(v => v.missionType == RandomMission.RandomMissionType.HotLine);
             if(mission != null && mission.missionName == cur_shelf.shelfOffer.cur_goodId.ToString())
             {
@@ -227,9 +229,6 @@ public class MarketHotSellItem : MonoBehaviour {
         pos = shezhiLabel.transform.localPosition;
         pos.x = 0f;
         shezhiLabel.transform.localPosition = pos;
-        // Counts toward the daily work task each time the hot-sale display is applied, including
-        // when SetUp finds the shelf already on sale.
-        EverydayWorkManager.instance.RaiseWorkTaskDone(EverydayWorkManager.EverydayWorkType.设置热卖);
     }
 
     private void Update()

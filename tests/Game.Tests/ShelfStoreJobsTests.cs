@@ -137,11 +137,14 @@ public class ShelfStoreJobsTests : IDisposable
         Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
         TapShelf(2, "Restock");
         Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)icecream/btn_TiHuo_icecream");
+        int work = EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.设置热卖);
         TapShelf(1, "HotSell");
         Tap(Shelves + "Shelf1/Pos/MarketHotSellItem(Clone)");
         Run(1.5f);
         Assert.NotNull(GameObject.Find(Shelves + "Shelf1/Pos/HotsellQipao(Clone)"));
         Assert.NotNull(GameObject.Find(Shelves + "Shelf1/HotsellEffect(Clone)"));
+        TapShelf(1, "HotSell");   // its panel again, on sale: the daily work counted the sale once
+        Assert.Equal(work + 1, EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.设置热卖));
         TapShelf(2, "HotSell");
         Assert.Null(GameObject.Find(Shelves + "Shelf1/Pos/MarketShelfOpreration(Clone)"));   // one popup at a time
         Tap(Shelves + "Shelf2/Pos/MarketHotSellItem(Clone)");
