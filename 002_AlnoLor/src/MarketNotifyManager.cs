@@ -217,11 +217,18 @@ public class MarketNotifyManager : MonoBehaviour,IUserBlobCallbacks2
     void IUserBlobCallbacks2.RestoreFromBlobData(Dictionary<string, object> membersAndValues)
     {
         // Today's reminders, once made, stay made (and counted): the login's record that loads
-        // after them may still carry an earlier day.
+        // after them may still carry an earlier day; one of today keeps the reminders it counted
+        // (a start with no local save made today's pair before it came, counting none).
+        string savedTime = LTUtil.GetOrDefault<string>(membersAndValues, "lastTime", string.Empty);
+        int savedCount = LTUtil.GetOrDefault<int>(membersAndValues, "lastConditionCount", 0);
         if (!isSameDay)
         {
-            lastTime = LTUtil.GetOrDefault<string>(membersAndValues, "lastTime", string.Empty);
-            lastConditionCount = LTUtil.GetOrDefault<int>(membersAndValues, "lastConditionCount", 0);
+            lastTime = savedTime;
+            lastConditionCount = savedCount;
+        }
+        else if (savedTime == lastTime)
+        {
+            lastConditionCount = Math.Max(lastConditionCount, savedCount);
         }
         Dictionary<string, object> fixedNotDic = LTUtil.GetDictionary(membersAndValues, "FixedNots");
         if (fixedNotDic != null)

@@ -123,7 +123,11 @@ public class RestoreTests : IDisposable
         ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
         Func<System.Text.Json.Nodes.JsonNode> market = () => server.world.Find(uid)?.Memory?["entities"]["static"][0]["members"]["MarketDataManager"];
         Assert.True(Pump(() => { lock (server.world) return (int?)market()?["Farm_MarketShopData"]["1"]["curLevel"] == 1; }));
-        lock (server.world) market()["Farm_MarketData"]["offLineTime"] = (long)market()["Farm_MarketData"]["offLineTime"] - 3600;
+        lock (server.world)
+        {
+            market()["Farm_MarketData"]["offLineTime"] = (long)market()["Farm_MarketData"]["offLineTime"] - 3600;
+            server.world.Find(uid).Memory["entities"]["static"][0]["members"]["MarketNotifyManager"]["lastConditionCount"] = 2;
+        }
 
         // The sign-in stays, the local save goes: the market opens empty, then the login brings the server's save.
         File.Delete(Path.Combine(dir, "user_MarketRecord.blob"));
@@ -137,6 +141,8 @@ public class RestoreTests : IDisposable
         MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
         Assert.Same(SuperMarketMgr.Instance.shopDatas.Single(v => v.id == shop.ShopID), shop.ShopData);
         Assert.Null(GameObject.Find("Dialogs/Market_LV_1/Shops/Shop1/Lock"));
+        // Today's two reminders that the server's save counted stay counted.
+        Assert.Equal(2, typeof(MarketNotifyManager).GetField("lastConditionCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MarketNotifyManager.instance));
         // The hour away that the server's save holds is sold and paid.
         Assert.True(SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum < 10 && MarketOfflineManager.Instance.AllCoin > 0);
     }
