@@ -272,6 +272,9 @@ public class StarBuyerEnter : BuyerEnter
         MarketStarNpcManager.CreateStarNpcFans();
         MarketStarNpcManager.ResetFansTarget(Vector3.zero);
         base.Enter(character);
+        // The star says its line as it comes in, or its failure line when its good is sold out.
+        MarketStarNpcBuyer star = (MarketStarNpcBuyer)character;
+        star.ShowBubble(buyer.targetShelf == null ? star.getNpcConfig().OutDoorTextFail : star.getNpcConfig().InDoorText);
     }
 
     protected override IBuyerState NextState() { return new StarBuyerGotoBuy(); }
@@ -295,6 +298,7 @@ public class StarBuyerPay : BuyerPay
         SuperMarketMgr.AddPrise(conf.addHeartValue, true);
         if (SuperMarket.CanAddEnergy()) SuperMarketMgr.AddEnergy(conf.addEnergyValue, true);
         star.SetTaskState(StarNpcTaskState.DoneSuccess);
+        star.ShowBubble(conf.OutDoorTextSuccess);
     }
 }
 

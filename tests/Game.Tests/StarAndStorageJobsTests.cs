@@ -73,16 +73,24 @@ public class StarAndStorageJobsTests : IDisposable
         return task;
     }
 
+    /// <summary>The line in the celebrity's speech bubble.</summary>
+    static string StarSays()
+    {
+        return MarketStarNpcBuyer.instance.transform.Find("Bubble/Desc").GetComponent<UILabel>().text;
+    }
+
     [Fact]
     public void AnUnlockedCelebrityVisitsWithFansBuysAndPays()
     {
         MarketStarNpcTaskItem task = CelebrityComes(10);
         Assert.Equal(task.npcConfig.starFanCount, MarketStarNpcManager.instance.GetStarNpcs().Count);
+        Assert.Equal("Great products today!", StarSays());
         int prise = SuperMarketMgr.Instance.mPrise;
 
         Run(60f, () => task.TaskState == StarNpcTaskState.DoneSuccess);
         Assert.Equal(StarNpcTaskState.DoneSuccess, task.TaskState);
         Assert.True(SuperMarketMgr.Instance.mPrise >= prise + task.npcConfig.addHeartValue);
+        Assert.Equal("Lovely shop, I'll be back!", StarSays());
         Run(60f, () => MarketStarNpcManager.coolDown2Time != 0);
         Assert.True(MarketStarNpcBuyer.instance == null);
         Assert.Empty(MarketStarNpcManager.instance.GetStarNpcs());
@@ -94,6 +102,7 @@ public class StarAndStorageJobsTests : IDisposable
     {
         MarketStarNpcTaskItem task = CelebrityComes(0);
         int prise = SuperMarketMgr.Instance.mPrise;
+        Assert.Equal("Nothing I wanted...", StarSays());
 
         Run(60f, () => MarketStarNpcManager.coolDown2Time != 0);
         Assert.Equal(StarNpcTaskState.DoneFail, task.TaskState);
