@@ -20,6 +20,16 @@ public class TutorialDone
 
 public static class EngineFrames
 {
+    /// <summary>Runs frames of 0.1 s for the given game time, or until until holds.</summary>
+    public static void Run(float seconds, System.Func<bool> until = null)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            UnityEngine.EngineLoop.Frame(0.1f);
+            if (until != null && until()) return;
+        }
+    }
+
     /// <summary>Runs frames until done holds, giving a server stand-in up to about ten seconds to answer.</summary>
     public static bool Pump(System.Func<bool> done)
     {

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.IO;
 using UnityEngine;
@@ -48,14 +49,6 @@ public class MarketTests : IDisposable
         SuperMarketMgr.Instance.shelfGoodsDatas.Add(goods);
     }
 
-    static void Run(float seconds, Func<bool> until = null)
-    {
-        for (float t = 0; t < seconds; t += 0.1f)
-        {
-            EngineLoop.Frame(0.1f);
-            if (until != null && until()) return;
-        }
-    }
 
     /// <summary>Frames that also give the server stand-in's answers time to arrive.</summary>
     static void RunReal(float seconds, Func<bool> until)

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.IO;
 using UnityEngine;
@@ -39,14 +40,6 @@ public class ShelfStoreJobsTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    static void Run(float seconds, Func<bool> until = null)
-    {
-        for (float t = 0; t < seconds; t += 0.1f)
-        {
-            EngineLoop.Frame(0.1f);
-            if (until != null && until()) return;
-        }
-    }
 
     static void Tap(string path)
     {

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.IO;
 using System.Linq;
@@ -41,10 +42,6 @@ public class ShopDecorJobsTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    static void Run(float seconds)
-    {
-        for (float t = 0; t < seconds; t += 0.1f) EngineLoop.Frame(0.1f);
-    }
 
     static void Tap(string path)
     {

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.IO;
 using UnityEngine;
@@ -46,14 +47,6 @@ public class StoreTests : IDisposable
         Run(1f);
     }
 
-    static void Run(float seconds, Func<bool> until = null)
-    {
-        for (float t = 0; t < seconds; t += 0.1f)
-        {
-            EngineLoop.Frame(0.1f);
-            if (until != null && until()) return;
-        }
-    }
 
     static void Tap(string path)
     {

@@ -1,3 +1,4 @@
+using static EngineFrames;
 using System;
 using System.IO;
 using UnityEngine;
@@ -29,14 +30,6 @@ public class WelfareJobsTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    static void Run(float seconds, Func<bool> until = null)
-    {
-        for (float t = 0; t < seconds; t += 0.1f)
-        {
-            EngineLoop.Frame(0.1f);
-            if (until != null && until()) return;
-        }
-    }
 
     static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
 
