@@ -87,6 +87,28 @@ public class FriendsParkingTests : IDisposable
         return uid;
     }
 
+    [Fact]
+    public void J4_AFingerDraggedFromAShopAHouseOrAParkingLotPansTheMarket()
+    {
+        StartMarket();
+        Transform market = SuperMarket.Instance.transform;
+        int dy = 10;
+        foreach (GameObject from in new[] { market.Find("Shops/Shop1").gameObject, market.Find("Houses/House1").gameObject, Lot(1).Lock })
+        {
+            float before = market.localPosition.y;
+            UICamera.hoveredObject = from;
+            for (int i = 0; i <= 5; i++)
+            {
+                EngineLoop.SetTouch(0, new Vector2(640, 360 + dy * i), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+                Run(0.1f);
+            }
+            EngineLoop.SetTouch(0, new Vector2(640, 360 + dy * 5), TouchPhase.Ended);
+            Run(0.1f);
+            Assert.True(Math.Abs(market.localPosition.y - before) > 20, from.name);
+            dy = -dy;
+        }
+    }
+
     void BuyCarAndVisit(ulong friend)
     {
         bool bought = false;
