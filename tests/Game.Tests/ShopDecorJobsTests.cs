@@ -163,9 +163,13 @@ public class ShopDecorJobsTests : IDisposable
         Tap(Build + "Titles/Decorate");
         Tap(Build + "Decorate/Scroll/Grid/MarketBuildItem(Clone)/Buy");
 
+        // A finger lifted where it went down on the background, by slot 3.
         Vector3 vp = UICamera.currentCamera.WorldToViewportPoint(GameObject.Find(deco + "Floor/3").transform.position);
-        UICamera.currentTouch.pos = new Vector2(vp.x * Screen.width, vp.y * Screen.height);
-        Tap("UI Root/Dialogs/Market_LV_1");
+        UICamera.hoveredObject = GameObject.Find("UI Root/Dialogs/Market_LV_1/Container/Bg");
+        EngineLoop.SetTouch(0, new Vector2(vp.x * Screen.width, vp.y * Screen.height), TouchPhase.Began);
+        Run(0.1f);
+        EngineLoop.SetTouch(0, new Vector2(vp.x * Screen.width, vp.y * Screen.height), TouchPhase.Ended);
+        Run(0.3f);
         Tap(deco + "EditorFloor/EditorTools_Floor/One");
 
         Assert.Equal(1001, SuperMarketMgr.Instance.decorateLoadDatas.Single().DecorateId);
