@@ -1,7 +1,8 @@
 // The start: does Unity's part and no more. Starts the game server stand-in (StartServer, host/GameServerStart.cs),
 // loads the main view Scenes/Main, runs frames at a fixed step of 1/30 s of game time (kept level with the clock)
 // and reads commands from standard input, one per frame:
-//   tap PATH    taps the active object at PATH the way NGUI's UICamera does: SendMessage("OnClick"). A PATH goes
+//   tap PATH    taps the active object at PATH the way NGUI's UICamera does: SendMessage("OnClick"); refused, as
+//               by NGUI, when its collider is disabled (also `press`). A PATH goes
 //               from a root down; NAME#N is the N-th active object of that name under one parent
 //   show        prints the screen as text: every active object's path, with the text of its labels and a camera's size
 //   show PATH   the same for the object at PATH and below, with where each is on the screen
@@ -89,7 +90,7 @@ static partial class Program
             case "show": Show(); break;
             case "press":
                 go = Find(cmd, arg);
-                if (go != null) Press(go);
+                if (go != null && Touchable(cmd, go)) Press(go);
                 break;
             case "release":
                 if (Input.touchCount == 0) Console.WriteLine("release: no finger is down");
@@ -142,7 +143,7 @@ static partial class Program
                 break;
             case "tap":
                 go = Find(cmd, arg);
-                if (go != null) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                if (go != null && Touchable(cmd, go)) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                 break;
             case "type":
                 // The longest start of the line that names an object is the path; the rest is the text.
@@ -193,6 +194,15 @@ static partial class Program
         if (found == null && path.IndexOf('#') < 0) found = GameObject.Find(path);
         if (found == null && cmd != null) Console.WriteLine(cmd + ": no active object " + path);
         return found;
+    }
+
+    /// <summary>NGUI's raycast hits no disabled collider, so an object whose collider is disabled takes no touch.</summary>
+    static bool Touchable(string cmd, GameObject go)
+    {
+        Collider c = go.GetComponent<Collider>();
+        if (c == null || c.enabled) return true;
+        Console.WriteLine(cmd + ": the collider of " + PathOf(go.transform) + " is disabled");
+        return false;
     }
 
     /// <summary>A finger goes down on go, at its place on the screen as the UI's event camera sees it.</summary>

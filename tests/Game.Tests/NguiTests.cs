@@ -45,6 +45,23 @@ public class NguiTests : IDisposable
         Assert.Equal(1, ok);
     }
 
+    [Fact]
+    public void TheHostTapsAndPressesNoButtonWhoseColliderIsDisabled()
+    {
+        Scene("Comment", "{ \"children\": [ { \"name\": \"Comment\", \"components\": [ { \"type\": \"iOSCommentDialog\" } ], \"children\": [ { \"name\": \"OK\", \"components\": [" +
+            " { \"type\": \"BoxCollider\", \"fields\": { \"enabled\": false } }, { \"type\": \"UIButtonMessage\", \"fields\": { \"target\": \"#Comment\", \"functionName\": \"OnOK\" } } ] } ] } ] }");
+        int ok = 0;
+        GameObject.Find("Comment").GetComponent<iOSCommentDialog>().onOK = () => ok++;
+        var host = Type.GetType("Program, Host").GetMethod("Command", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        host.Invoke(null, new object[] { "tap Comment/OK" });
+        host.Invoke(null, new object[] { "press Comment/OK" });
+        Assert.Equal(0, ok);
+        Assert.Equal(0, Input.touchCount);
+        GameObject.Find("Comment/OK").GetComponent<BoxCollider>().enabled = true;
+        host.Invoke(null, new object[] { "tap Comment/OK" });
+        Assert.Equal(1, ok);
+    }
+
     static string Tab(string name, int id) =>
         "{ \"name\": \"" + name + "\", \"components\": [ { \"type\": \"UITab\", \"fields\": { \"id\": " + id + ", \"select\": \"#Tabs/" + name + "/On\"," +
         " \"deSelect\": \"#Tabs/" + name + "/Off\", \"clickListener\": \"#Tabs/" + name + "/Button\" } } ], \"children\": [ { \"name\": \"On\" }, { \"name\": \"Off\" }," +
