@@ -4,7 +4,7 @@ using DalsaVan;
 
 /// <summary>
 /// 超市引导: the market's tutorial quests, in the order they run. A quest is running when it is
-/// Ready or Started; SuperMarket.ProcessQuest takes the first such one.
+/// Started, or Ready and free to start (CanStart); SuperMarket.ProcessQuest takes the first such one.
 /// </summary>
 public static class MarketGuideManager
 {
@@ -38,12 +38,20 @@ public static class MarketGuideManager
         foreach (string id in MarketQuests)
         {
             ProtoQuest quest = Get(id);
-            if (quest != null && (quest.runtimeState == ProtoQuestState.Ready || quest.runtimeState == ProtoQuestState.Start))
+            if (quest != null && (quest.runtimeState == ProtoQuestState.Ready && CanStart(quest) || quest.runtimeState == ProtoQuestState.Start))
             {
                 return quest;
             }
         }
         return null;
+    }
+
+    /// <summary>A ready quest the quest loop may start: none the game starts at its trigger (startedBy), and only from its
+    /// praise level, once the quests it follows are done; till then it waits off rails.</summary>
+    static bool CanStart(ProtoQuest quest)
+    {
+        return string.IsNullOrEmpty(quest.startedBy) && SuperMarketMgr.Instance.curPriseLevel >= quest.priseLevel
+            && (quest.after == null || System.Array.TrueForAll(quest.after, IsQuestCompleted));
     }
 
     public static bool IsQuestCompleted(string id)
@@ -62,10 +70,11 @@ public static class MarketGuideManager
         return IsQuestCompleted("QST_FTUE_SuperMarket_Factory_01");
     }
 
-    /// <summary>Starts a quest and runs its start actions; the market's quest loop waits for them.</summary>
+    /// <summary>Starts a quest and runs its start actions, on rails; the market's quest loop waits for them.</summary>
     public static void StartQuest(ProtoQuest quest)
     {
         if (IsQuestCompleted(quest)) return;
+        FTUEManager.SetOnRails(true);
         quest.runtimeState = ProtoQuestState.Start;
         quest.onStartActionSequence = SVActionManager.Instance.Execute(quest.onStartActions, quest.id);
         if (SuperMarket.Instance != null) SuperMarket.Instance._quest = quest;

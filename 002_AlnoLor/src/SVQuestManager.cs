@@ -10,10 +10,15 @@ public enum ProtoQuestState
     PQS_COMPLETED = Complete
 }
 
-/// <summary>A quest: its actions to run when it starts, and where it stands. A started quest is complete once its start actions are.</summary>
+/// <summary>A quest: its actions to run when it starts, and where it stands. A started quest is complete once its start actions are.
+/// The market's quest loop starts a ready one only from its praise level and after the quests it follows; one the game starts
+/// at its trigger names where (startedBy).</summary>
 public class ProtoQuest
 {
     public string id;
+    public int priseLevel;
+    public string[] after;
+    public string startedBy;
     public List<SVProtoAction> onStartActions = new List<SVProtoAction>();
     public SVActionSequence onStartActionSequence;
     ProtoQuestState state = ProtoQuestState.Ready;
@@ -106,7 +111,7 @@ public class SVProtoActionController
         this.data = data;
     }
 
-    public bool IsComplete
+    public virtual bool IsComplete
     {
         get { return _isComplete; }
     }

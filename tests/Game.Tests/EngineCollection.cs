@@ -15,6 +15,7 @@ public class TutorialDone
     public static void Apply()
     {
         foreach (string id in MarketGuideManager.MarketQuests) SVQuestManager.Instance.GetQuest(id).runtimeState = ProtoQuestState.Complete;
+        FTUEManager.SetOnRails(false);
     }
 }
 

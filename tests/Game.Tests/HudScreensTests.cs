@@ -241,8 +241,8 @@ public class HudScreensTests : IDisposable
         Run(0.5f);
 
         Assert.Equal(3001, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1).cur_goodId);
-        // The robot-end quest is dropped once the robot is bought (another test may have bought it).
-        Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(MarketGuideManager.IsQuestCompleted(id), id));
+        // The other quests wait off rails for their triggers.
+        Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_04"), id => Assert.False(MarketGuideManager.IsQuestCompleted(id), id));
         Assert.False(FTUEManager.IsOnRails());
         Assert.NotNull(GameObject.Find(Hud.TrimEnd('/')));
         // What the HUD sets up as the market opens is done though the tutorial hid it at once.

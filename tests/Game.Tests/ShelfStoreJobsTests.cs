@@ -35,6 +35,7 @@ public class ShelfStoreJobsTests : IDisposable
 
     public void Dispose()
     {
+        TutorialDone.Apply();
         EngineLoop.Reset();
         own.Dispose();
         Directory.Delete(dir, true);
@@ -105,6 +106,34 @@ public class ShelfStoreJobsTests : IDisposable
         Run(0.3f);
         Assert.Empty(StoreHouseManager.StoreHouseStockList);
         Assert.Equal(stored + StoreHouseManager.StockCount, StoreHouseManager.HaveStorageCount(cola));
+    }
+
+    [Fact]
+    public void TheStorehouseGuideRunsFromStorageFirstOpenedEmptyToTheFirstOrdersArrival()
+    {
+        MarketGuideManager.ClearAll();
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_04").runtimeState = ProtoQuestState.Complete;
+        StartMarket();
+        MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
+        StoreHouseManager.removeFromStorage(cola, StoreHouseManager.HaveStorageCount(cola));
+        Assert.False(FTUEManager.IsOnRails());
+        TapShelf(1, "Restock");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola");
+        Assert.True(FTUEManager.IsOnRails());
+        Assert.Equal("Storage is empty: order stock in the storehouse", Toast());
+
+        SetCoins(Convert.ToInt32(StoreHouseManager.StockCount * cola.restockPrice));
+        Tap(Menu + "cola/btn_JinHuo_Guide");
+        Tap("UI Root/Dialogs/StockConfirmDialog/Container/Confirm");
+        Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_StorageHouse_1"));
+        Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_StorageHouse_2").runtimeState);
+        // On rails the order's speed-up is free.
+        Tap("UI Root/Dialogs/StoreHousePanel/Container/Storage");
+        Tap("UI Root/Dialogs/StoreHouseStockPanel/Container/Slots/Grid/Cell(Clone)/haveItem/anniu");
+        Run(0.3f);
+        Assert.Equal(StoreHouseManager.StockCount, StoreHouseManager.HaveStorageCount(cola));
+        Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_StorageHouse_2"));
+        Assert.False(FTUEManager.IsOnRails());
     }
 
     [Fact]
