@@ -214,6 +214,20 @@ public class HudScreensTests : IDisposable
     }
 
     [Fact]
+    public void TheRobotEndQuestRunsAfterTheOthersUntilTheRobotPageIsSeen()
+    {
+        SuperMarketMgr.Instance.RobotEndTime = 0;
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_RobotEnd").runtimeState = ProtoQuestState.Ready;
+        Run(0.3f);
+        Assert.True(FTUEManager.IsOnRails());
+        Tap(Hud + "Store");
+        Tap("UI Root/Dialogs/StorePanel/Container/Welfare");
+        Tap("UI Root/Dialogs/WelfareDialog/Container/Tabs/Robot");
+        Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_RobotEnd"));
+        Assert.False(FTUEManager.IsOnRails());
+    }
+
+    [Fact]
     public void ANewPlayerIsGuidedToTheFirstRestockThenTheHudComesBack()
     {
         // A new player: an empty data folder (the save of the constructor's start has the tutorial done).

@@ -32,6 +32,7 @@ public class ShopJobsTests : IDisposable
 
     public void Dispose()
     {
+        TutorialDone.Apply();
         server.Stop();
         EngineLoop.Reset();
         SuperMarketMgr.Instance.mMarketLevel = MarketLevel.Market_LV_1;
@@ -93,6 +94,46 @@ public class ShopJobsTests : IDisposable
     }
 
     [Fact]
+    public void TheShopsQuestWaitsOffRailsForPraiseLevelSevenThenItsShopUnlocksFree()
+    {
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_Shops").runtimeState = ProtoQuestState.Ready;
+        SuperMarketMgr.Instance.mPrise = 0;
+        MarketShopControl shop = OpenMarket();
+        Assert.False(FTUEManager.IsOnRails());
+        SuperMarketMgr.Instance.mPrise = 6350;
+        Run(0.3f);
+        Assert.True(FTUEManager.IsOnRails());
+        Assert.Equal("Tap a shop to collect its coins", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
+        Run(0.2f);
+        Tap(ShopRow + "/unlock_Breakfast");
+        Run(5f, () => shop.ShopData.state == 1);
+        Assert.Equal(1, shop.ShopData.curLevel);
+        Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_Shops"));
+        Assert.False(FTUEManager.IsOnRails());
+    }
+
+    [Fact]
+    public void ResearchCollectedAtPraiseLevelSevenRunsTheFactoryQuestUntilTheFactoryOpens()
+    {
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_Factory_01").runtimeState = ProtoQuestState.Ready;
+        MarketShopControl shop = OpenMarket();
+        shop.ShopData.curLevel = 1;
+        shop.ShopData.state = 1;
+        // Two hours' output: research points all but surely among it.
+        shop.ShopData.outputStartTime = 0;
+        Run(10f, () => shop.GetComponentInChildren<MarketShopBubble>() != null);
+        Assert.False(FTUEManager.IsOnRails());
+        shop.GetComponentInChildren<MarketShopBubble>().SendMessage("OnClick");
+        Run(0.2f);
+        Assert.True(FTUEManager.IsOnRails());
+        Tap("UI Root/Dialogs/Market_LV_1/Factory");
+        Run(0.2f);
+        Assert.True(MarketGuideManager.IsFactoryComplete());
+        Assert.False(FTUEManager.IsOnRails());
+    }
+
+    [Fact]
     public void AShopUpgradeThenAStarUpEachCostTheirLevelsPrice()
     {
         MarketShopControl shop = OpenMarket();
@@ -132,6 +173,34 @@ public class ShopJobsTests : IDisposable
         Assert.Equal(1, house.HouseData.level);
         Assert.Equal(0, Coins);
         Assert.Equal(1, house.HouseData.state);
+    }
+
+    [Fact]
+    public void TheFirstHouseTapRunsTheHouseQuestAcrossARestartUntilTheHouseIsBuilt()
+    {
+        const string quest = "QST_FTUE_SuperMarket_House";
+        SVQuestManager.Instance.GetQuest(quest).runtimeState = ProtoQuestState.Ready;
+        OpenMarket();
+        Assert.False(FTUEManager.IsOnRails());
+        Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
+        Run(0.2f);
+        Assert.True(FTUEManager.IsOnRails());
+
+        // A new start knows the running quest from the save only.
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        SVQuestManager.Instance.GetQuest(quest).runtimeState = ProtoQuestState.Ready;
+        OpenMarket();
+        Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest(quest).runtimeState);
+        Assert.True(FTUEManager.IsOnRails());
+        Assert.Equal("Build the house: houses earn coins too", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
+        Run(0.2f);
+        InventoryHelper.Currency.Add("coin", 200, "test");
+        Tap(Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade");
+        Run(0.2f);
+        Assert.True(MarketGuideManager.IsQuestCompleted(quest));
+        Assert.False(FTUEManager.IsOnRails());
     }
 
     [Fact]

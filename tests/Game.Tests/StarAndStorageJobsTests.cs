@@ -32,6 +32,7 @@ public class StarAndStorageJobsTests : IDisposable
 
     public void Dispose()
     {
+        TutorialDone.Apply();
         EngineLoop.Reset();
         own.Dispose();
         Directory.Delete(dir, true);
@@ -134,6 +135,29 @@ public class StarAndStorageJobsTests : IDisposable
         GameObject.Find("Cell(Clone)/Upgrade").SendMessage("OnClick");
         Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
         Assert.Equal(conf.upgradeGiveXpConfig[0], MarketStarNpcManager.instance.getNpcXp(1));
+    }
+
+    [Fact]
+    public void FromPraiseLevelThreeTheCelebrityQuestsOpenThePanelThenUnlockACelebrity()
+    {
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc_1").runtimeState = ProtoQuestState.Ready;
+        LoadMarket(10);
+        Run(0.5f);
+        Assert.False(FTUEManager.IsOnRails());
+        SuperMarketMgr.AddPrise(1000, true);
+        Run(0.3f);
+        Assert.True(FTUEManager.IsOnRails());
+        GameObject.Find("StarNpc").SendMessage("OnClick");
+        Run(0.3f);
+        Assert.True(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_StarNpc"));
+        Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc_1").runtimeState);
+
+        InventoryHelper.Currency.Add("coin", 500 - InventoryHelper.Currency.GetCount("coin"), "test");
+        GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
+        Run(0.3f);
+        Assert.True(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_StarNpc_1"));
+        Assert.False(FTUEManager.IsOnRails());
     }
 
     [Fact]
