@@ -65,6 +65,15 @@ public static class MarketGuideManager
         return quest == null || quest.runtimeState == ProtoQuestState.Complete || !Defined(quest.id);
     }
 
+    /// <summary>A started quest. Its own paid step is free (the storehouse order, the house build, the celebrity unlock), as
+    /// the shops quest's unlock is on rails (MarketShopUpGradeItem.ShopUpGradePay): on rails no shoppers come after a
+    /// restart to earn its price.</summary>
+    public static bool IsQuestRunning(string id)
+    {
+        ProtoQuest quest = Get(id);
+        return quest != null && quest.runtimeState == ProtoQuestState.Start;
+    }
+
     public static bool IsFactoryComplete()
     {
         return IsQuestCompleted("QST_FTUE_SuperMarket_Factory_01");

@@ -31,15 +31,21 @@ public class MarketHouseUpGradeItem : MonoBehaviour
         if (lblName != null) lblName.text = LanguageConfManager.Instance.GetLanguageStrByKey(string.Format("ZHouseName_{0}", houseData.id));
         if (lblLevel != null) lblLevel.text = houseData.level.ToString();
         if (lblPopulation != null) lblPopulation.text = cur.population.ToString();
-        if (lblCost != null) lblCost.text = canUpGrade ? cur.upGradeCost.amount.ToString() : string.Empty;
+        if (lblCost != null) lblCost.text = canUpGrade ? Cost.amount.ToString() : string.Empty;
         if (btnUpGrade != null) btnUpGrade.SetActive(canUpGrade);
+    }
+
+    /// <summary>The house quest's build is free.</summary>
+    Currency.Item Cost
+    {
+        get { return MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_House") ? new Currency.Item("coin,0") : houseData.CurHouseConf.upGradeCost; }
     }
 
     void OnUpGrade()
     {
         MarketHouseConf cur = houseData.CurHouseConf;
         if (houseData.level >= cur.maxLevel) return;
-        Currency.Item cost = cur.upGradeCost;
+        Currency.Item cost = Cost;
         if (InventoryHelper.Currency.GetCount(cost.key) < cost.amount)
         {
             SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, cost.amount, null, false, cost.key);

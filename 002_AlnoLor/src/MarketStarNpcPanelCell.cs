@@ -189,7 +189,7 @@ public class MarketStarNpcPanelCell : MonoBehaviour
         }
         else
         {
-            MarketStarNpcConf.ItemCount item = _config.unlockNeedItemValue;
+            MarketStarNpcConf.ItemCount item = UnlockCost;
             item.SetSprite(UnlockItemSp);
             item.SetCount(UnlockCountText);
         }
@@ -291,6 +291,18 @@ public class MarketStarNpcPanelCell : MonoBehaviour
         }
     }
 
+    /// <summary>The celebrity quests' unlock is free (MarketGuideManager.IsQuestRunning), shown so from the panel opened
+    /// for the first quest, before the guide starts the second.</summary>
+    MarketStarNpcConf.ItemCount UnlockCost
+    {
+        get
+        {
+            ProtoQuest quest = LocalMonitor.cur_quest;
+            return quest != null && quest.id.StartsWith("QST_FTUE_SuperMarket_StarNpc") && !MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_StarNpc_1")
+                ? new MarketStarNpcConf.ItemCount("coin,0") : _config.unlockNeedItemValue;
+        }
+    }
+
     public void OnClickUnlock()
     {
         if (MarketStarNpcManager.instance.isNpcUnlocked(_config.id))
@@ -306,7 +318,7 @@ public class MarketStarNpcPanelCell : MonoBehaviour
 
         // The success callback unlocks, saves and syncs; the failure callback asks for more
         // currency and closes the dialog.
-        _config.unlockNeedItemValue.DeductItem(
+        UnlockCost.DeductItem(
             (d)=>
             {
                 DalsaVan.Singleton<SuperMarketMgr>.Instance.SaveConsumeLog(ConsumeType.Unlock,d.count,1,d.itemID);

@@ -34,8 +34,8 @@ public class StockConfirmDialog : MonoBehaviour
         _good = good;
         this.conformCallback = conformCallback;
         // Rounded to the nearest whole coin, e.g. 3 × 12.5 = 37.5 gives 38 (Convert rounds half to
-        // even).
-        coin = Convert.ToInt32(number * good.restockPrice);
+        // even). The storehouse guide's order is free.
+        coin = MarketGuideManager.IsQuestRunning("QST_FTUE_StorageHouse_1") ? 0 : Convert.ToInt32(number * good.restockPrice);
 
         string g = string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("StockConfirmDesc"));
         DescTexttitle.text = g;

@@ -122,7 +122,8 @@ public class ShelfStoreJobsTests : IDisposable
         Assert.True(FTUEManager.IsOnRails());
         Assert.Equal("Storage is empty: order stock in the storehouse", Toast());
 
-        SetCoins(Convert.ToInt32(StoreHouseManager.StockCount * cola.restockPrice));
+        // On rails no shoppers come after a restart to earn the order: the guide's order is free.
+        SetCoins(0);
         Tap(Menu + "cola/btn_JinHuo_Guide");
         Tap("UI Root/Dialogs/StockConfirmDialog/Container/Confirm");
         Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_StorageHouse_1"));

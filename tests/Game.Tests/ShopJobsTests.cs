@@ -196,7 +196,7 @@ public class ShopJobsTests : IDisposable
         Assert.Equal("Build the house: houses earn coins too", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
         Run(0.2f);
-        InventoryHelper.Currency.Add("coin", 200, "test");
+        // With no coins (and no shoppers on rails), the quest's build is free.
         Tap(Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade");
         Run(0.2f);
         Assert.True(MarketGuideManager.IsQuestCompleted(quest));

@@ -153,7 +153,8 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_StarNpc"));
         Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc_1").runtimeState);
 
-        InventoryHelper.Currency.Add("coin", 500 - InventoryHelper.Currency.GetCount("coin"), "test");
+        // With no coins (and no shoppers on rails), the quest's unlock is free.
+        InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
         GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
         Run(0.3f);
         Assert.True(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_StarNpc_1"));
