@@ -214,6 +214,20 @@ public class HudScreensTests : IDisposable
     }
 
     [Fact]
+    public void TheRobotEndQuestRunsAfterTheOthersUntilTheRobotPageIsSeen()
+    {
+        SuperMarketMgr.Instance.RobotEndTime = 0;
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_RobotEnd").runtimeState = ProtoQuestState.Ready;
+        Run(0.3f);
+        Assert.True(FTUEManager.IsOnRails());
+        Tap(Hud + "Store");
+        Tap("UI Root/Dialogs/StorePanel/Container/Welfare");
+        Tap("UI Root/Dialogs/WelfareDialog/Container/Tabs/Robot");
+        Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_RobotEnd"));
+        Assert.False(FTUEManager.IsOnRails());
+    }
+
+    [Fact]
     public void ANewPlayerIsGuidedToTheFirstRestockThenTheHudComesBack()
     {
         // A new player: an empty data folder (the save of the constructor's start has the tutorial done).
@@ -241,8 +255,8 @@ public class HudScreensTests : IDisposable
         Run(0.5f);
 
         Assert.Equal(3001, SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1).cur_goodId);
-        // The robot-end quest is dropped once the robot is bought (another test may have bought it).
-        Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_RobotEnd"), id => Assert.True(MarketGuideManager.IsQuestCompleted(id), id));
+        // The other quests wait off rails for their triggers.
+        Assert.All(Array.FindAll(MarketGuideManager.MarketQuests, id => id != "QST_FTUE_SuperMarket_04"), id => Assert.False(MarketGuideManager.IsQuestCompleted(id), id));
         Assert.False(FTUEManager.IsOnRails());
         Assert.NotNull(GameObject.Find(Hud.TrimEnd('/')));
         // What the HUD sets up as the market opens is done though the tutorial hid it at once.
