@@ -168,7 +168,7 @@ public class GameCenter : MonoBehaviour
             GMGSDK.init(new Impy_GMGSSDK());
             initCallback("1");
             GMGSDK.OnGMGMissOrderEvent += MissionOrders;
-            SVEntityChunkManager.LoadAddedEntitiesComplete += MissionOrdersLogic;
+            StartCoroutine(MissionOrdersOnMarketOpen());
             UpdateMonthValidateGP();
             
            
@@ -1507,7 +1507,22 @@ public class GameCenter : MonoBehaviour
     {
         if(GoogleSymble.isGoogle)GMGSDK.OnGMGMissOrderEvent -= MissionOrders;
         LtLog.Error("MissionOrders" + data);
+        PlayerPrefs.SetInt("Mission_Orders_Stamp", (int)SVTime.CurrentUnix());
         MissionOrdersData = data;
+    }
+
+    /// <summary>
+    /// The orders are recovered each time a loaded market opens (their save, MarketDataManager's, reads it): the local
+    /// save's, then the login's record's, which replaces the game and gives them again unless it holds them.
+    /// </summary>
+    IEnumerator MissionOrdersOnMarketOpen()
+    {
+        SuperMarket market = null;
+        while (true)
+        {
+            if (SuperMarket.Instance != market && (market = SuperMarket.Instance) != null) MissionOrdersLogic();
+            yield return null;
+        }
     }
 
     /// <summary>
@@ -1523,6 +1538,10 @@ public class GameCenter : MonoBehaviour
         Dictionary<string, object> MissionDics = MiniJSON.Json.Deserialize(Missioinstr) as Dictionary<string, object>;
 
         if (MissionDics == null || MissionDics.Count == 0) return;
+        // Given once into a save: the save keeps the report's stamp with them.
+        int stamp = PlayerPrefs.GetInt("Mission_Orders_Stamp");
+        if (InventoryHelper.GetFlag("MissionOrdersGiven") == stamp) return;
+        InventoryHelper.SetFlag("MissionOrdersGiven", stamp);
 
         IEnumerator<string> keys = MissionDics.Keys.GetEnumerator();
 

@@ -1,5 +1,6 @@
 using static EngineFrames;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -41,6 +42,8 @@ public class StoreTests : IDisposable
     static void Start()
     {
         EngineLoop.Reset();
+        // A new process has no market open yet.
+        SuperMarket.Instance = null;
         EngineLoop.LoadScene("Main");
         PaymentSDK.getInstance.payment.Init();
         Run(2f, () => SuperMarket.Instance != null);
@@ -244,15 +247,38 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void AnOrderLeftUnfinishedIsDeliveredOnceAtTheNextStart()
+    public void AnOrderLeftUnfinishedIsDeliveredOnceAtTheNextStartAndSavedThoughTheLoginsRecordLoadsAfter()
     {
+        using OwnServer own = new OwnServer(web: true);
         Start();
-        int coins = Coins;
+        int coins = Coins, keys = Keys;
+        EngineLoop.Quit();
+        ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (own.Server.world) return own.Server.world.Find(uid)?.Memory != null; }));
         PhoneBilling.Unfinished["1"] = 1;
+        PhoneBilling.Unfinished["11"] = 1;
 
-        Start();
-        Assert.Equal(coins + 5000, Coins);
+        // The local save loads, the market opens, then the login's record (the server's save) replaces the game.
+        int loads = 0;
+        Action counted = () => loads++;
+        SVEntityChunkManager.LoadAddedEntitiesComplete += counted;
+        try
+        {
+            Start();
+            Assert.True(Pump(() => loads >= 2));
+        }
+        finally
+        {
+            SVEntityChunkManager.LoadAddedEntitiesComplete -= counted;
+        }
+        Run(1f);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(RecoverOrderDialog)));
+        SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
+        blob.ReadContentsFromLocalStorageImmediate();
+        var members = LTUtil.GetDictionary(LTUtil.GetList(LTUtil.GetDictionary((Dictionary<string, object>)SVBlobIO.ParseJson(blob.Contents), "entities"), "static")[0], "members");
+        var saved = LTUtil.GetDictionary(LTUtil.GetDictionary(members, "SVPlayer"), "currency");
+        Assert.Equal(coins + 5000, Convert.ToInt32(saved["coin"]));
+        Assert.Equal(keys + 60, Convert.ToInt32(saved["key"]));
 
         Start();
         Assert.Equal(coins + 5000, Coins);
