@@ -25,6 +25,26 @@ public class MarketFactoryControl : MonoBehaviour {
                     }
 	}
 
+    /// <summary>
+    /// A goods upgrade whose time has passed (MarketGoodsUpGradeList starts it) raises its good to the level it reaches,
+    /// once: a later load of a save that still runs it (the login's record) finds the good at that level.
+    /// </summary>
+    void Update()
+    {
+        foreach (MarketGoodsUpGradeData data in DalsaVan.Singleton<SuperMarketMgr>.Instance.goodsUpGradeDatas)
+        {
+            if (data.upGradeState == 0 || data.upGradeEndTime > SVTime.CurrentUnix()) continue;
+            MarketGoodConf conf = MarketConfManager.instance.GetGoodDataById(data.id);
+            if (conf.level < data.upGradeState)
+            {
+                conf.level = data.upGradeState;
+                MarketNotifications.RaiseGoodsUpGrade(conf);
+            }
+            data.Resert();
+            SVGameManager.Instance.SaveUserBlob();
+        }
+    }
+
     void OnFactory()
     {
         if (MarketDecorationSetting.Instance.isEditor.Value)

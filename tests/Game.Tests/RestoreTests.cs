@@ -246,6 +246,36 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
+    public void J10_AGoodsUpgradeRunsAcrossARestartAndRaisesThePriceWhenItsTimeHasPassed()
+    {
+        InventoryHelper.Currency.Set("coin", 1000);
+        Start();
+        SuperMarketMgr.Instance.mPrise = 6400;
+        const string factory = "UI Root/Dialogs/Market_LV_1/Factory", dialog = "UI Root/Dialogs/GoodsUpGradeDialog/Container/";
+        Tap(factory);
+        Tap(dialog + "Goods/icecream");
+        Tap(dialog + "UpGrade");
+        Assert.Equal(1, MarketConfManager.instance.GetGoodDataById(2001).level);
+        long end = SuperMarketMgr.Instance.goodsUpGradeDatas.Single(v => v.id == 2001).upGradeEndTime;
+
+        Restart();
+        Tap(factory);
+        Tap(dialog + "Goods/icecream");
+        // Running: no upgrade button, and its end time came back with the save.
+        Assert.Null(GameObject.Find(dialog + "UpGrade"));
+        MarketGoodsUpGradeData running = SuperMarketMgr.Instance.goodsUpGradeDatas.Single(v => v.id == 2001);
+        Assert.Equal(end, running.upGradeEndTime);
+        MarketGoodConf icecream = MarketConfManager.instance.GetGoodDataById(2001);
+        Assert.Equal(1, icecream.level);
+
+        // Its time passes.
+        running.upGradeEndTime -= icecream.upgradeTime;
+        Tap(dialog + "Close");
+        Assert.Equal(2, icecream.level);
+        Assert.Equal(24, icecream.sellPrice);
+    }
+
+    [Fact]
     public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);

@@ -197,7 +197,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J10_TheFactoryRefusesBelowPraiseLevelSevenThenUpgradesThePickedGood()
+    public void J10_TheFactoryRefusesBelowPraiseLevelSevenThenStartsThePickedGoodsUpgrade()
     {
         StartMarket();
         MarketGoodConf icecream = MarketConfManager.instance.GetGoodDataById(2001);
@@ -210,11 +210,12 @@ public class ShelfStoreJobsTests : IDisposable
         Tap("UI Root/Dialogs/Market_LV_1/Factory");
         Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/Goods/icecream");
         Assert.Equal(icecream.upgradeCost.amount.ToString(), GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog/Container/Cost").GetComponent<UILabel>().text);
+        Assert.Equal("10m", GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog/Container/Time").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/GoodsUpGradeDialog/Container/UpGrade");
-        Assert.Equal(2, icecream.level);
+        Assert.Equal(1, icecream.level);
         Assert.Equal(0, InventoryHelper.Currency.GetCount("coin"));
         Assert.Null(GameObject.Find("UI Root/Dialogs/GoodsUpGradeDialog"));
-        Assert.Equal(24, icecream.sellPrice);
+        Assert.Contains(SuperMarketMgr.Instance.goodsUpGradeDatas, v => v.id == 2001 && v.upGradeState == 2);
     }
 
     [Fact]
