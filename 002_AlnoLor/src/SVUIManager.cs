@@ -86,13 +86,13 @@ public class SVUIManager : MonoBehaviour
         return openDialogs.Exists(d => d.GetComponent<SVDialog>() == null || !d.GetComponent<SVDialog>().IgnoreOpen);
     }
 
-    /// <summary>Takes the dialog out of the tree; when no other is open, a queued one opens.</summary>
+    /// <summary>Takes the dialog out of the tree; when no other is open, a queued one opens. Its CloseDelegate runs once it has gone.</summary>
     public void CloseDialog(GameObject dialog, bool animate = true, bool instant = false)
     {
         if (dialog == null) return;
         openDialogs.Remove(dialog);
         SVDialog svDialog = dialog.GetComponent<SVDialog>();
-        if (svDialog != null && svDialog.CloseDelegate != null) svDialog.CloseDelegate();
+        if (svDialog != null) StartCoroutine(RunCloseDelegate(svDialog));
         dialog.SetActive(false);
         Destroy(dialog);
         if (!AnyOpenDialogs() && DialogManager.Instance != null && DialogManager.Instance.AnyQueuedDialogs())
@@ -100,6 +100,12 @@ public class SVUIManager : MonoBehaviour
             KeyValuePair<SVDialog, Action<GameObject>> next = DialogManager.Instance.PopDialog();
             QueueOrOpenDialog(next.Key, false, next.Value);
         }
+    }
+
+    System.Collections.IEnumerator RunCloseDelegate(SVDialog dialog)
+    {
+        yield return null;
+        if (dialog.CloseDelegate != null) dialog.CloseDelegate();
     }
 
     public void CloseDialog(SVDialog dialog, bool animate = true, bool instant = false)

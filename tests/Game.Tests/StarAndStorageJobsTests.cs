@@ -267,6 +267,8 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal(price.unlockCount.ToString(), GameObject.Find("Expand/Count").GetComponent<UILabel>().text);
 
         GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Run(0.3f);
+        Assert.Equal(LanguageConfManager.Instance.GetLanguageStrByKey("StockExpandSuccess"), GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Assert.Equal(level + 1, StoreHouseManager.storageLevel);
         Assert.True(StoreHouseManager.GetStorageCountForLevel() > price.storage);
         Assert.Equal(slotPrice.unlockCount, InventoryHelper.Currency.GetCount("coin"));
