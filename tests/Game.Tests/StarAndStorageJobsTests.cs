@@ -173,6 +173,8 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(order.StockEndLeftSec <= 0);
         Run(0.5f);
         Assert.Empty(StoreHouseManager.StoreHouseStockList);
+        // The open panel's storage list shows the good that has just arrived.
+        Assert.Contains(GameObject.FindObjectOfType<GridItemCreator_StoreHouseStorage>().itemList, c => c.m_param.GoodsId == 1002);
     }
 
     [Fact]
