@@ -103,6 +103,17 @@ public class MarketMissionGuideManager : Singleton<MarketMissionGuideManager>
     public void GuideDailyMission(RandomMission mission)
     {
         if (mission == null || SuperMarket.Instance == null) return;
+        switch (mission.missionType)
+        {
+            case RandomMission.RandomMissionType.PriseMission:
+            case RandomMission.RandomMissionType.HouseUp:
+                MarketHud.Instance.OnJz(MarketJzCategory.House);
+                return;
+            case RandomMission.RandomMissionType.ShopCoin:
+            case RandomMission.RandomMissionType.ShopUp:
+                MarketHud.Instance.OnJz(MarketJzCategory.Shop);
+                return;
+        }
         int goodId;
         if (int.TryParse(mission.missionName, out goodId))
         {

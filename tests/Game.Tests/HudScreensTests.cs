@@ -73,6 +73,19 @@ public class HudScreensTests : IDisposable
     }
 
     [Fact]
+    public void AHouseMissionsGoLeadsToTheHousesNotTheStorehouse()
+    {
+        RandomMissionManager.instance.dailyMissionDatas[0] = new RandomMission { missionType = RandomMission.RandomMissionType.HouseUp, missionName = "house", MissionDesc = "ZDaily_HouseUp", targetNum = 1 };
+        Tap(Hud + "Missions");
+        const string panel = "UI Root/Dialogs/MarketMissionPanel/Container/";
+        Tap(panel + "Tabs/Daily");
+
+        Tap(panel + "DailyPage/Grid/Mission0/Go");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/StoreHousePanel"));
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/MarketJzUpGradePanel/Scroll/Grid/MarketHouseUpGradeItem(Clone)"));
+    }
+
+    [Fact]
     public void TheHudAvatarOpensItsPanelAndShowsTheChosenIcon()
     {
         UISprite avatar = GameObject.Find(Hud + "UserIcon").GetComponent<UISprite>();
