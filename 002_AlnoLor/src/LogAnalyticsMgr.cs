@@ -195,7 +195,7 @@ public class LogAnalyticsManager : MonoBehaviour
         if (researchPoint != 0)
         {
             args.Add("research", researchPoint.ToString());
-            args.Add("researchTotal", InventoryHelper.Currency.GetCount("JY_A").ToString());
+            args.Add("researchTotal", InventoryHelper.Currency.GetCount("YJ_A").ToString());
         }
         LAnalytics.LogUploader.sendGameLog("gain",UCommonModule.Json.Serialize(args));
         Debug.LogErrorFormat("gain:page:{0},cash:{1},coin:{2},research:{3}", page, key, coin, researchPoint);

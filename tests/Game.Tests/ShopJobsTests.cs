@@ -93,6 +93,25 @@ public class ShopJobsTests : IDisposable
     }
 
     [Fact]
+    public void ResearchPointsCollectedFromAShopAreLoggedWithThePlayersResearchTotal()
+    {
+        MarketShopControl shop = OpenMarket();
+        shop.ShopData.curLevel = 1;
+        shop.ShopData.state = 1;
+        // Two hours of output: research points all but surely among it.
+        shop.ShopData.outputStartTime = SVTime.ServerTimeUnix() - 7200;
+        InventoryHelper.Currency.Remove("YJ_A", InventoryHelper.Currency.GetCount("YJ_A"));
+        InventoryHelper.Currency.Add("YJ_A", 7, "test");
+        Run(10f, () => shop.GetComponentInChildren<MarketShopBubble>() != null);
+        int events = com.games.gp.sdks.applog.AppLog.Events.Count;
+
+        shop.GetComponentInChildren<MarketShopBubble>().SendMessage("OnClick");
+        Run(10f, () => shop.GetComponentInChildren<MarketShopBubble>() == null);
+        Assert.Contains(com.games.gp.sdks.applog.AppLog.Events.GetRange(events, com.games.gp.sdks.applog.AppLog.Events.Count - events),
+            e => e.Key == "gain" && e.Value.Contains("\"researchTotal\":\"7\""));
+    }
+
+    [Fact]
     public void AShopUpgradeThenAStarUpEachCostTheirLevelsPrice()
     {
         MarketShopControl shop = OpenMarket();
