@@ -16,7 +16,8 @@ public class NotifyManager
         }
     }
 
-    readonly List<FmMessage> rankMessages = new List<FmMessage>();
+    /// <summary>Rank messages are kept in the player's prefs until claimed, one FmMessage line each.</summary>
+    const string RankMessagesKey = "RankMessages";
     readonly List<FmMessage> messages = new List<FmMessage>();
 
     /// <summary>The message and whether it is the last one of this batch.</summary>
@@ -24,20 +25,42 @@ public class NotifyManager
 
     public void Add(FmMessage msg)
     {
-        if (msg.type == FmMessage.MSG_TYPE_RANK) rankMessages.Add(msg);
+        if (msg.type == FmMessage.MSG_TYPE_RANK)
+        {
+            List<FmMessage> rankMessages = GetAllRankMessages();
+            rankMessages.Add(msg);
+            SaveRankMessages(rankMessages);
+        }
         else messages.Add(msg);
         if (addMsgCall != null) addMsgCall(msg, true);
     }
 
     public void Remove(FmMessage msg)
     {
-        rankMessages.Remove(msg);
+        List<FmMessage> rankMessages = GetAllRankMessages();
+        int index = rankMessages.FindIndex(m => m.ToString() == msg.ToString());
+        if (index >= 0)
+        {
+            rankMessages.RemoveAt(index);
+            SaveRankMessages(rankMessages);
+        }
         messages.Remove(msg);
     }
 
     public List<FmMessage> GetAllRankMessages()
     {
+        List<FmMessage> rankMessages = new List<FmMessage>();
+        foreach (string line in PlayerPrefs.GetString(RankMessagesKey).Split('\n'))
+        {
+            FmMessage msg = FmMessage.Parse(line);
+            if (msg != null) rankMessages.Add(msg);
+        }
         return rankMessages;
+    }
+
+    void SaveRankMessages(List<FmMessage> rankMessages)
+    {
+        PlayerPrefs.SetString(RankMessagesKey, string.Join("\n", rankMessages.ConvertAll(m => m.ToString()).ToArray()));
     }
 
     /// <summary>The rank type a rank message is for: the first field of "type|rank".</summary>
@@ -49,7 +72,7 @@ public class NotifyManager
 
     public FmMessage GetRankMessageByType(RankType type)
     {
-        foreach (FmMessage msg in rankMessages)
+        foreach (FmMessage msg in GetAllRankMessages())
         {
             int rtype;
             if (GetRankType(msg, out rtype) && rtype == (int)type) return msg;

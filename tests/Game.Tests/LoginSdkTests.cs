@@ -121,7 +121,7 @@ public class LoginSdkTests : IDisposable
     }
 
     [Fact]
-    public void WhenTheDayEndsTheServerSendsTheTurnoverRewardAndTheTabShowsIt()
+    public void WhenTheDayEndsTheServerSendsTheTurnoverRewardAndTheTabOffersItUntilCollectedAlsoAfterARestart()
     {
         StartOnline();
         SuperMarketMgr.AddIncome(80);
@@ -132,11 +132,18 @@ public class LoginSdkTests : IDisposable
         SocialNet.SendUserInfo();
         Assert.True(Pump(() => NotifyManager.Instance.GetRankMessageByType(RankType.MARKETSELL) != null));
         Assert.Equal("5|1", NotifyManager.Instance.GetRankMessageByType(RankType.MARKETSELL).content);
+        // Not collected before quitting: the next start (a new process; the server pushes it only once) offers it.
+        EngineLoop.Quit();
+        typeof(NotifyManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        EngineLoop.Reset();
+        StartOnline();
 
         OpenTurnoverTab();
         RankAwardPanle award = null;
         Assert.True(Pump(() => (award = UnityEngine.Object.FindObjectsOfType<RankAwardPanle>().FirstOrDefault(a => a.conf.type == 5)) != null));
         Assert.Equal(string.Format(LanguageConfManager.Instance.GetLanguageStrByKey("RankPlace"), 1), award.numlabel.text);
+        award.transform.Find("Container/Collect").SendMessage("OnClick");
+        Assert.Null(NotifyManager.Instance.GetRankMessageByType(RankType.MARKETSELL));
     }
 
     [Fact]
