@@ -198,6 +198,8 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(order.StockEndLeftSec <= 0);
         Run(0.5f);
         Assert.Empty(StoreHouseManager.StoreHouseStockList);
+        // The open panel's storage list shows the good that has just arrived.
+        Assert.Contains(GameObject.FindObjectOfType<GridItemCreator_StoreHouseStorage>().itemList, c => c.m_param.GoodsId == 1002);
     }
 
     [Fact]
@@ -292,6 +294,8 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.Equal(price.unlockCount.ToString(), GameObject.Find("Expand/Count").GetComponent<UILabel>().text);
 
         GameObject.Find("Expand/Button").SendMessage("OnClick");
+        Run(0.3f);
+        Assert.Equal(LanguageConfManager.Instance.GetLanguageStrByKey("StockExpandSuccess"), GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Assert.Equal(level + 1, StoreHouseManager.storageLevel);
         Assert.True(StoreHouseManager.GetStorageCountForLevel() > price.storage);
         Assert.Equal(slotPrice.unlockCount, InventoryHelper.Currency.GetCount("coin"));
