@@ -233,7 +233,7 @@ public class HudScreensTests : IDisposable
         const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
         Tap(shelf);
         Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Restock");
-        const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)binggan";
+        const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)binggan";
         // The guided good is licensed for free and its first units put in storage, then on the shelf.
         Tap(biscuits);
         Assert.False(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_04"));

@@ -307,7 +307,7 @@ public class MarketTests : IDisposable
         Run(0.2f);
         Assert.NotNull(MarketRestockPanel.Instance);
 
-        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola").SendMessage("OnClick");
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)cola/btn_TiHuo_cola").SendMessage("OnClick");
         MarketShelfData shelf = SuperMarketMgr.Instance.shelfDatas.Find(v => v.id == 1);
         Assert.Equal(1001, shelf.cur_goodId);
         Assert.Equal(MarketShelfState.OnSell, shelf.state);
@@ -319,7 +319,7 @@ public class MarketTests : IDisposable
         Run(0.2f);
         MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
         InventoryHelper.Currency.Add("coin", juice.authorizeCoin - InventoryHelper.Currency.GetCount("coin") + 5, "test");
-        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)juice/btn_ShouQuan_juice").SendMessage("OnClick");
+        GameObject.Find("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)juice/btn_ShouQuan_juice").SendMessage("OnClick");
 
         Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(SuperMarketMgr.Instance.isGoodsAuthorize(1002));

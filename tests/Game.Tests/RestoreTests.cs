@@ -77,7 +77,7 @@ public class RestoreTests : IDisposable
         string path = "UI Root/Dialogs/Market_LV_1/Shelves/" + shelf;
         Tap(path);
         Tap(path + "/Pos/MarketShelfOpreration(Clone)/Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)" + good + "/btn_TiHuo_" + good);
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)" + good + "/btn_TiHuo_" + good);
     }
 
     static void Tap(string path)

@@ -82,7 +82,7 @@ public class ShelfStoreJobsTests : IDisposable
         MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
         int price = Convert.ToInt32(StoreHouseManager.StockCount * cola.restockPrice);
         TapShelf(1, "Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)cola/btn_TiHuo_cola");
         StoreHouseManager.ShowStoreHousePanel(cola);
         Run(0.3f);
         SetCoins(price - 1);
@@ -127,9 +127,9 @@ public class ShelfStoreJobsTests : IDisposable
     {
         StartMarket();
         TapShelf(1, "Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)cola/btn_TiHuo_cola");
         TapShelf(2, "Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)icecream/btn_TiHuo_icecream");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)icecream/btn_TiHuo_icecream");
         int work = EverydayWorkManager.instance.getTaskDoneTimes((int)EverydayWorkManager.EverydayWorkType.设置热卖);
         TapShelf(1, "HotSell");
         Tap(Shelves + "Shelf1/Pos/MarketHotSellItem(Clone)");
@@ -190,9 +190,9 @@ public class ShelfStoreJobsTests : IDisposable
         int done() => EverydayWorkManager.instance.taskData.tasksDone.TryGetValue((int)EverydayWorkManager.EverydayWorkType.超市上货, out int n) ? n : 0;
         int before = done();
         TapShelf(1, "Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)cola/btn_TiHuo_cola");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)cola/btn_TiHuo_cola");
         TapShelf(2, "Restock");
-        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)icecream/btn_TiHuo_icecream");
+        Tap("UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)icecream/btn_TiHuo_icecream");
         Assert.Equal(before + 2, done());
     }
 
