@@ -257,6 +257,7 @@ public class FriendsParkingTests : IDisposable
         Find<Employee>().Head.SendMessage("OnClick");
         EmployeeFriend card = Find<EmployeeFriend>();
         Assert.Equal("Bea", card.lblName.text);
+        Assert.DoesNotContain(card.market_level, s => s.activeSelf);   // a level-0 worker: no stars
         Assert.True(card.btn_addFirend.gameObject.activeSelf);
 
         card.btn_addFirend.SendMessage("OnClick");
