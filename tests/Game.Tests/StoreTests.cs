@@ -141,6 +141,10 @@ public class StoreTests : IDisposable
         DateTime today = SVTime.getLocalTime().Date;
         MonthCardRewardItem reward = MonthCardRewardManager.getRewradItem(today);
         int before = Coins + Keys;
+        // The calendar's rows stack: a week on from its first day sits right under it.
+        DateTime first = MonthCardRewardManager.getShowStartDate(today);
+        Vector3 a = GameObject.Find(first.ToString("yyyy-MM-dd")).transform.position, b = GameObject.Find(first.AddDays(7).ToString("yyyy-MM-dd")).transform.position;
+        Assert.True(a.x == b.x && b.y < a.y, a + " " + b);
 
         Tap(today.ToString("yyyy-MM-dd"));
         Tap(today.ToString("yyyy-MM-dd"));
