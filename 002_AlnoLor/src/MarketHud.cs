@@ -190,6 +190,12 @@ public class MarketHud : MonoBehaviour
     {
         int energy = isVisitMode ? cur_Energy : SuperMarketMgr.Instance.mEnergy;
         SetResourceAmount("market_energy", energy, 0);
+        // The player's coins and keys, as the loaded save holds them.
+        foreach (string currency in new[] { "coin", "key" })
+        {
+            SVHudResourceDisplay display = GetComponent<SVHud>().GetHudDisplayForResourceName(currency);
+            if (display != null) display.SetDisplayAmount(currency, InventoryHelper.Currency.GetCount(currency), 0);
+        }
         if (burstCounDown != null) burstCounDown.gameObject.SetActive(false);
         if (energyCdTips != null) energyCdTips.SetActive(false);
     }

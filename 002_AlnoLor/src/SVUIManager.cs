@@ -360,12 +360,27 @@ public class SVHud : MonoBehaviour
     }
 }
 
-/// <summary>Shows the amount of one resource on the HUD.</summary>
+/// <summary>Shows the amount of one resource on the HUD; a currency's count as it changes.</summary>
 public class SVHudResourceDisplay : MonoBehaviour
 {
     public string ResourceName;
     public UILabel label;
     public int tweenedAmount;
+
+    void Awake()
+    {
+        SVEngineNotifications.InventoryCurrencyChangedEvent += OnCurrencyChanged;
+    }
+
+    void OnDestroy()
+    {
+        SVEngineNotifications.InventoryCurrencyChangedEvent -= OnCurrencyChanged;
+    }
+
+    void OnCurrencyChanged(string reason, string item, int delta)
+    {
+        if (item == ResourceName) SetDisplayAmount(item, InventoryHelper.Currency.GetCount(item), tweenedAmount);
+    }
 
     public void SetDisplayAmount(string resourceName, int amount, int tweenFrom)
     {

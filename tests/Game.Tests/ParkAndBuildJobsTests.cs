@@ -118,6 +118,9 @@ public class ParkAndBuildJobsTests : IDisposable
         Confirm();
         Run(10f, () => InventoryHelper.Currency.GetCount("coin") < 1500);
         Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
+        // The panel's counters show the coins as they change and the keys it opened with.
+        Assert.Equal("500", panel.transform.Find("Coin").GetComponent<UILabel>().text);
+        Assert.Equal("60", panel.transform.Find("Key").GetComponent<UILabel>().text);
 
         Tap(panel.gameObject, "Tabs/Storage");
         Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 1 && panel.Grid.transform.childCount == 1);
@@ -126,6 +129,7 @@ public class ParkAndBuildJobsTests : IDisposable
         Confirm();
         Run(10f, () => ParkSystemManager.Instance.SelfCars.Count == 0);
         Assert.Equal(600, InventoryHelper.Currency.GetCount("coin"));
+        Assert.Equal("600", GameObject.Find("UI Root/HUD/MarketHud/Coin").GetComponent<UILabel>().text);
 
         // Expanded three times, each for the price of the garage's size then (up to 10).
         for (int size = 3; size <= 5; size++)

@@ -74,6 +74,7 @@ public class ShopJobsTests : IDisposable
         Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
         Run(0.2f);
         InventoryHelper.Currency.Add("coin", 300, "test");
+        Assert.Equal("300", GameObject.Find(Panel + "/Coin").GetComponent<UILabel>().text);
         Tap(ShopRow + "/unlock_Breakfast");
         Run(5f, () => shop.ShopData.state == 1);
         Assert.Equal(1, shop.ShopData.curLevel);
