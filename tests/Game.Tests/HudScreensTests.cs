@@ -96,7 +96,7 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void TheHudMovesAsideForTheUpgradePanelAndComesBack()
     {
-        Transform hud = GameObject.Find(Hud.TrimEnd('/')).transform;
+        Transform hud = GameObject.Find(Hud + "Store").transform;
         // The daily work button's badge shows once a reward is reached (the login's points).
         EverydayWorkManager.instance.taskData.tasksDone.Clear();
         EverydayWorkManager.instance.taskData.tasksRwdGet.Clear();

@@ -181,7 +181,7 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.True(MarketHud.isVisitMode);
         Assert.NotNull(MarketHud.Instance.friend_Market);
         Assert.Equal(1001, SuperMarketMgr.Instance.someoneShelfGoodsDatas[0].id);
-        Transform hud = MarketHud.Instance.transform;
+        Transform hud = MarketHud.Instance.transform.Find("Store");
         Run(2f, () => false);
         Assert.Equal(-1000f, hud.localPosition.y, 1);   // moved aside for the visit's own HUD
         Tap(VisiteHudDialog.instance.gameObject, "Home");

@@ -106,6 +106,7 @@ public class StarAndStorageJobsTests : IDisposable
     static GameObject OpenStarPanel()
     {
         LoadMarket(10);
+        Run(1f);   // the market's start has moved the HUD aside and back
         // From praise level 3 the HUD's button calls for a look until the panel has been opened.
         MarketTools.ViewStarNpc = false;
         Assert.Null(GameObject.Find("StarNpc/Alert"));
@@ -130,6 +131,10 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(MarketStarNpcManager.instance.isNpcUnlocked(1));
         Assert.Equal(1000, InventoryHelper.Currency.GetCount("coin"));
         Assert.True(GameObject.Find("Cell(Clone)/Upgrade").activeSelf);
+        // The unlock notice is on screen over the panel, while the HUD's buttons are aside.
+        Run(1f);
+        Assert.Equal(GameObject.Find("UI Root/HudHome").transform.position, GameObject.Find("UI Root/HUD/MarketHud/StarNpcUnlock").transform.position);
+        Assert.Equal(GameObject.Find("UI Root/HudAside").transform.position, GameObject.Find("UI Root/HUD/MarketHud/StarNpc").transform.position);
 
         GameObject.Find("Cell(Clone)/Upgrade").SendMessage("OnClick");
         Assert.Equal(500, InventoryHelper.Currency.GetCount("coin"));
