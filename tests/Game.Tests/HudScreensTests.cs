@@ -109,7 +109,7 @@ public class HudScreensTests : IDisposable
     [Fact]
     public void TheHudMovesAsideForTheUpgradePanelAndComesBack()
     {
-        Transform hud = GameObject.Find(Hud.TrimEnd('/')).transform;
+        Transform hud = GameObject.Find(Hud + "Store").transform;
         // The daily work button's badge shows once a reward is reached (the login's points).
         EverydayWorkManager.instance.taskData.tasksDone.Clear();
         EverydayWorkManager.instance.taskData.tasksRwdGet.Clear();
@@ -260,7 +260,7 @@ public class HudScreensTests : IDisposable
         const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
         Tap(shelf);
         Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Restock");
-        const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/MarketGoodItem(Clone)binggan";
+        const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)binggan";
         // The guided good is licensed for free and its first units put in storage, then on the shelf.
         Tap(biscuits);
         Assert.False(MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_04"));
