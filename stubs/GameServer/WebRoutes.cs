@@ -9,7 +9,7 @@ namespace GameServer
 {
     public partial class Server
     {
-        private const int FAIL = 0, OK = 1, FRIEND_TO_MAX = 24, WE_FRIEND_FULL = 25, GARAGE_FULL = 86, INVITE_PENDING = 94;
+        private const int FAIL = 0, OK = 1, FRIEND_TO_MAX = 24, WE_FRIEND_FULL = 25, GARAGE_FULL = 86, SHOP_TAKEN = 90, INVITE_PENDING = 94;
         private const int MaxFriends = 50;
 
         private delegate JsonObject Route(Player me, Dictionary<string, string> f);
@@ -199,8 +199,9 @@ namespace GameServer
                 {
                     ulong owner = U(f, "friendId");
                     int shop = I(f, "shopId");
-                    if (world.Find(owner) == null || world.Shifts.Exists(s => s.Worker == me.Uid || (s.Owner == owner && s.Shop == shop)))
+                    if (world.Find(owner) == null || world.Shifts.Exists(s => s.Worker == me.Uid))
                         return Answer(FAIL);
+                    if (world.Shifts.Exists(s => s.Owner == owner && s.Shop == shop)) return Answer(SHOP_TAKEN);
                     var shift = new Shift { Worker = me.Uid, Owner = owner, Shop = shop, Hours = I(f, "workTime") };
                     shift.EndTime = World.Now() + shift.Hours * 3600L;
                     world.Shifts.Add(shift);
