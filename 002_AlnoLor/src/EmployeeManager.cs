@@ -242,6 +242,12 @@ public class EmployeeManager : MonoBehaviour
     /// </summary>
     public void EmployeeInit(List<ShopWorkInfo> list, long uid)
     {
+        // An answer that comes before the player's market is open (at the start) waits for it, as Start does.
+        if (!MarketHud.isVisitMode && MarketShopsManager.Instance == null)
+        {
+            StartCoroutine(EmployeeInitOnceOpen(list, uid));
+            return;
+        }
         var shopControl = MarketHud.isVisitMode ? MarketShopsManager.VisitInstance.MarketShops
             : MarketShopsManager.Instance.MarketShops;
         var parent = MarketHud.isVisitMode ? MarketShopsManager.VisitInstance.transform
@@ -296,6 +302,12 @@ public class EmployeeManager : MonoBehaviour
             }
             emp.gameObject.SetActive(true);
         }
+    }
+
+    IEnumerator EmployeeInitOnceOpen(List<ShopWorkInfo> list, long uid)
+    {
+        while (MarketShopsManager.Instance == null) yield return null;
+        EmployeeInit(list, uid);
     }
 
     /// <summary>

@@ -168,11 +168,12 @@ public class MarketHud : MonoBehaviour
         if (cur_Market == null) return;
         Destroy(cur_Market.gameObject);
         cur_Market = null;
-        // The employee badges went with the old market's shops; the next work info places them again.
+        // The employee badges went with the old market's shops; the work info asked for below places them again.
         if (EmployeeManager.Instance != null) EmployeeManager.Instance.Clear();
         if (isVisitMode) return;
         gameObject.SetActive(true);
         ReopenMarket(SuperMarketMgr.Instance.mMarketLevel);
+        CustomRequest.Instance.GetWorkInfo(SocialNet.UserID.ToString(), cur_Market.DisposeGetWorkInfo);
     }
 
     void OnEnergyChange(int energy)

@@ -26,6 +26,7 @@ public class FriendsParkingTests : IDisposable
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
         FriendSystemManager.InviteRequestList.Clear();
+        SuperMarketMgr.Instance.mPrise = 12750;   // praise level 8: the parking system is open
         MarketHud.isVisitMode = false;
         MarketHud.AtHome = true;
     }
@@ -34,6 +35,7 @@ public class FriendsParkingTests : IDisposable
     {
         own.Dispose();
         EngineLoop.Reset();
+        SuperMarketMgr.Instance.mPrise = 0;
         Directory.Delete(dir, true);
     }
 
@@ -288,6 +290,64 @@ public class FriendsParkingTests : IDisposable
             Assert.Equal(coin, mail.Coin);
             Assert.Equal(sp, mail.Sp);
         }
+    }
+
+    [Fact]
+    public void J30_AfterARestartTheOwnersWorkerBadgeIsBackOnTheMarketTheLoginReopens()
+    {
+        ulong me = FriendSavesAMarket();
+        int shop = SuperMarketMgr.Instance.shopDatas.First(v => v.state == 1).id;
+        Other(3002, "dreammarket/startWorkFriend?friendId=" + me + "&shopId=" + shop + "&workTime=3");
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        int loads = 0;
+        Action loaded = () => loads++;
+        SVEntityChunkManager.LoadAddedEntitiesComplete += loaded;
+        try
+        {
+            StartMarket();
+            // The login's record loads the cloud save again and the market opens again on it, well within the minute
+            // of the periodic upload; the answer to its work info places the badge again.
+            Assert.True(Pump(() => loads == 2 && MarketShopsManager.Instance.GetComponentsInChildren<EmployeeBtn>().Any(b => b.info != null && b.info.WorkerUid == 3002)));
+        }
+        finally { SVEntityChunkManager.LoadAddedEntitiesComplete -= loaded; }
+    }
+
+    [Fact]
+    public void J30_AWorkInfoAnsweredBeforeTheMarketOpensPlacesTheBadgeOnceItIs()
+    {
+        ulong me = FriendSavesAMarket();
+        int shop = SuperMarketMgr.Instance.shopDatas.First(v => v.state == 1).id;
+        Other(3002, "dreammarket/startWorkFriend?friendId=" + me + "&shopId=" + shop + "&workTime=3");
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
+        MarketHud.Instance = null;
+        EngineLoop.LoadScene("Main");
+        EngineLoop.Frame(0.02f);
+        // The upload (as the login's verification sends it) is answered in the frame that loads the save, before the market opens.
+        SocialNet.SendUserInfo();
+        System.Threading.Thread.Sleep(1000);
+
+        Assert.True(Pump(() => MarketShopsManager.Instance != null
+            && MarketShopsManager.Instance.GetComponentsInChildren<EmployeeBtn>().Any(b => b.info != null && b.info.WorkerUid == 3002)));
+        Assert.Equal(0, EngineLoop.ErrorCount);
+    }
+
+    [Fact]
+    public void J30_AShiftAtAShopAnotherWorkerTookFirstIsRefused()
+    {
+        ulong friend = FriendSavesAMarket();
+        StartMarket();
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null && MarketShopsManager.VisitInstance != null
+            && MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>() != null));
+        EmployeeBtn badge = MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>();
+        badge.SendMessage("OnClick");
+        Other(3002, "dreammarket/startWorkFriend?friendId=" + friend + "&shopId=" + badge.id + "&workTime=3");
+
+        Find<Employee>().Btn_Work.SendMessage("OnClick");
+
+        Assert.True(Pump(() => GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label") != null));
+        Assert.Equal("Someone already works here", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Assert.Equal(0, EmployeeManager.Instance.remainTime);
     }
 
     [Fact]
