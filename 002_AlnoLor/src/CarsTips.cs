@@ -14,6 +14,8 @@ public class CarsTips : MonoBehaviour {
 		// This subscription is removed in OnDestroy; without that removal the static event would
 		// keep calling a destroyed label.
 		MarketNotifications.CarDataChange += updateMsg;
+		// Checked again once the save's praise level has loaded (the parking system opens at level 8).
+		SVEntityChunkManager.LoadAddedEntitiesComplete += updateMsg;
 
 		updateMsg ();
 	}
@@ -53,5 +55,6 @@ public class CarsTips : MonoBehaviour {
 
 	void OnDestroy(){
 		MarketNotifications.CarDataChange -= updateMsg;
+		SVEntityChunkManager.LoadAddedEntitiesComplete -= updateMsg;
 	}
 }

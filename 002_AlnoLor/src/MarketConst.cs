@@ -29,7 +29,7 @@ public static class MarketConst
     public static bool ParkOpen = true;
     public static bool EmployeeOpen = true;
     public static bool MissionOpen = true;
-    public static bool ParkSysUnlock = true;        // 停车场系统开放
+    public static bool ParkSysUnlock { get { return SuperMarketMgr.Instance.curPriseLevel >= 8; } }        // 停车场系统开放 at praise level 8
     public static bool MarketShopDebug = false;
     public static bool MarketHouseDebug = false;
 

@@ -24,6 +24,7 @@ public class ParkAndBuildJobsTests : IDisposable
         ParkSystemManager.Instance.FriendParks.Clear();
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        SuperMarketMgr.Instance.mPrise = 12750;   // praise level 8: the parking system is open
         MarketHud.isVisitMode = false;
         MarketHud.AtHome = true;
     }
@@ -32,6 +33,7 @@ public class ParkAndBuildJobsTests : IDisposable
     {
         server.Stop();
         EngineLoop.Reset();
+        SuperMarketMgr.Instance.mPrise = 0;
         Directory.Delete(dir, true);
     }
 
@@ -94,6 +96,24 @@ public class ParkAndBuildJobsTests : IDisposable
         lock (server.world) Assert.Equal(3, server.world.Players.Values.Single().Lots[1].Level);
     }
 
+    [Fact]
+    public void J22_BelowPraiseLevel8TheLotsShowTheTipAndOpenAtLevel8()
+    {
+        SuperMarketMgr.Instance.mPrise = 6350;   // praise level 7
+        MarketParksManager.Instance = null;
+        EngineLoop.LoadScene("Main");
+        Run(10f, () => MarketParksManager.Instance != null && MarketParksManager.Instance.ParkTips != null);
+        Assert.Empty(MarketParksManager.Instance.GetComponentsInChildren<MarketParkControl>());
+        MarketParksManager.Instance.ParkTips.SendMessage("OnClick");
+        Assert.Equal("Unlocks at level 8", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+
+        SuperMarketMgr.AddPrise(6400, true);
+        Run(10f, () => Lot(1) != null);
+
+        Assert.True(Lot(1).Lock.activeSelf);
+        Assert.True(MarketParksManager.Instance.ParkTips == null);
+    }
+
     static void Confirm()
     {
         SVGenericMultifunctionDialog dialog = GameObject.FindObjectOfType(typeof(SVGenericMultifunctionDialog)) as SVGenericMultifunctionDialog;
@@ -140,7 +160,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     /// <summary>A friend plays first on a phone of its own and saves a stocked market to the server; gives its uid.</summary>
-    ulong FriendSavesAMarket(int prise = 0)
+    ulong FriendSavesAMarket(int prise = 12750)
     {
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         Directory.CreateDirectory(EngineLoop.PersistentDataPath);
