@@ -13,6 +13,8 @@ public class EpicGiftShow : MonoBehaviour
 	private void OnEnable()
 	{
 		MarketNotifications.MarketPriseLevel += new MarketNotifications.MarketPriseLevelHandler(this.MarketPriseLevelCallback);
+		// The save's level is checked again once it has loaded (the entry is enabled before that).
+		SVEntityChunkManager.LoadAddedEntitiesComplete += this.OnGameLoaded;
 		// Called once on enable so the state is right without waiting for a level change.
 		this.MarketPriseLevelCallback(0);
 		if (EpicGiftManager.OpenLevel > DalsaVan.Singleton<SuperMarketMgr>.Instance.curPriseLevel)
@@ -23,10 +25,15 @@ public class EpicGiftShow : MonoBehaviour
 	private void OnDisable()
 	{
 		MarketNotifications.MarketPriseLevel -= new MarketNotifications.MarketPriseLevelHandler(this.MarketPriseLevelCallback);
+		SVEntityChunkManager.LoadAddedEntitiesComplete -= this.OnGameLoaded;
 		if (this.coroutine != null)
 		{
 			base.StopCoroutine(this.coroutine);
 		}
+	}
+	private void OnGameLoaded()
+	{
+		this.MarketPriseLevelCallback(0);
 	}
 	private void MarketPriseLevelCallback(int level)
 	{

@@ -282,4 +282,19 @@ public class HudScreensTests : IDisposable
         Assert.Null(GameObject.Find(grid + "Mission18/Collect"));
         Assert.Equal("5/20", GameObject.Find(grid + "Mission18/Process").GetComponent<UILabel>().text);
     }
+
+    [Fact]
+    public void J38_WhileASeasonRunsASavedPraiseLevelShowsTheEpicPassEntryAtTheStart()
+    {
+        SuperMarketMgr.Instance.mPrise = 1000;
+        SVGameManager.Instance.SaveUserBlob();
+        // The test moves the season's end for itself; the next start has no level until the save loads.
+        EpicGiftManager.EndTime = DateTime.Now.AddDays(30);
+        EngineLoop.Reset();
+        SuperMarketMgr.Instance.mPrise = 0;
+        EngineLoop.LoadScene("Main");
+        Run(3f, () => GameObject.Find(Hud + "EpicGift/Button") != null);
+
+        Assert.NotNull(GameObject.Find(Hud + "EpicGift/Button"));
+    }
 }
