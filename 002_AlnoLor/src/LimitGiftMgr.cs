@@ -188,8 +188,9 @@ public class LimitGiftMgr : MonoBehaviour
 		Refresh(); 
 		int curLevel = DalsaVan.Singleton<SuperMarketMgr>.Instance.curPriseLevel; 
 		Gift findGift = showGiftList.Find(item => (item.giftCfg.unlockLevel == level));
-		// Only gifts with id above 62 open automatically on a level-up.
-		if (findGift != null && findGift.giftCfg.id> 62)
+		// Only gifts with id above 62 open automatically on a level-up, once: the gift already on show is not
+		// opened again (the login's reload settles the time away again and crosses the same level once more).
+		if (findGift != null && findGift.giftCfg.id> 62 && findGift != nowShowGift)
 		{
 			nowShowGift = findGift;
 			MarketHud.Instance.OnLimitGiftBtnClick();

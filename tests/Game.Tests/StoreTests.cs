@@ -228,6 +228,21 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void TheLevelCrossedAgainAfterTheLoginsReloadOpensNoSecondLimitedGiftDialog()
+    {
+        Start();
+        SuperMarketMgr.Instance.mPrise = 745;
+        SVGameManager.Instance.SaveUserBlob();
+        SuperMarketMgr.AddPrise(20, true);
+        // The login's record loads the save (below level 4) again, and the time away settled again crosses the level.
+        SVGameManager.Instance.LoadUserBlob();
+        SuperMarketMgr.AddPrise(20, true);
+        Run(0.5f);
+
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(LimitGiftCreater)));
+    }
+
+    [Fact]
     public void AShelfUpgradeWithoutTheCoinsTellsThePlayerAndOpensTheStore()
     {
         Start();
