@@ -38,6 +38,8 @@ public class ShopJobsTests : IDisposable
         SuperMarketMgr.Instance.mMarketLevel = MarketLevel.Market_LV_1;
         SuperMarketMgr.Instance.mPrise = 0;
         MarketHud.upgrade = false;
+        // A test below quits; a new process starts with it clear.
+        MarketHudTween.isQuitting = false;
         Directory.Delete(dir, true);
     }
 

@@ -111,7 +111,7 @@ public class StarAndStorageJobsTests : IDisposable
         // From praise level 3 the HUD's button calls for a look until the panel has been opened.
         MarketTools.ViewStarNpc = false;
         Assert.Null(GameObject.Find("StarNpc/Alert"));
-        SuperMarketMgr.AddPrise(1000, true);
+        SuperMarketMgr.AddPrise(500, true);   // level 3, below the limited gift's level 4 (750), whose pop-up would bring the HUD back
         Assert.True(GameObject.Find("StarNpc/Alert") != null);
         GameObject.Find("StarNpc").SendMessage("OnClick");
         Run(0.3f);

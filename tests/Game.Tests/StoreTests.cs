@@ -34,6 +34,8 @@ public class StoreTests : IDisposable
         PaymentUnityManager.PaymentCallback = null;
         GameCenter.MonthGiftValidate = false;
         SuperMarketMgr.Instance.RobotEndTime = 0;
+        // A test below quits; a new process starts with it clear.
+        MarketHudTween.isQuitting = false;
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
@@ -272,6 +274,7 @@ public class StoreTests : IDisposable
         Start();
         int coins = Coins, keys = Keys;
         EngineLoop.Quit();
+        MarketHudTween.isQuitting = false;   // a new process starts with it clear
         ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
         Assert.True(Pump(() => { lock (own.Server.world) return own.Server.world.Find(uid)?.Memory != null; }));
         PhoneBilling.Unfinished["1"] = 1;
