@@ -14,11 +14,7 @@ public class GuideFirstRestock : SVProtoActionController
 
     public override void Start()
     {
-        string key;
-        if (MarketConfManager.instance.marketQuestBubbleTexts.TryGetValue(data.param1, out key))
-        {
-            MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey(key), 3f);
-        }
+        GuideWait.ShowText(data);
         MarketNotifications.MarketShelfRestockEnd += OnRestocked;
     }
 

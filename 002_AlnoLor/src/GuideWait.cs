@@ -21,11 +21,7 @@ public class GuideWait : SVProtoActionController
 
     public override void Start()
     {
-        string key;
-        if (MarketConfManager.instance.marketQuestBubbleTexts.TryGetValue(data.param1, out key))
-        {
-            MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey(key), 3f);
-        }
+        ShowText(data);
         if (data.param2.Contains("/")) return;
         int dot = data.param2.LastIndexOf('.');
         step = Type.GetType(data.param2.Substring(0, dot)).GetEvent(data.param2.Substring(dot + 1));
@@ -33,6 +29,16 @@ public class GuideWait : SVProtoActionController
         ParameterExpression[] args = Array.ConvertAll(step.EventHandlerType.GetMethod("Invoke").GetParameters(), p => Expression.Parameter(p.ParameterType));
         handler = Expression.Lambda(step.EventHandlerType, Expression.Call(Expression.Constant(this), "Done", null), args).Compile();
         step.AddEventHandler(null, handler);
+    }
+
+    /// <summary>Shows the bubble text of the quest named in param1.</summary>
+    public static void ShowText(SVProtoAction data)
+    {
+        string key;
+        if (MarketConfManager.instance.marketQuestBubbleTexts.TryGetValue(data.param1, out key))
+        {
+            MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey(key), 3f);
+        }
     }
 
     public void Done()

@@ -41,6 +41,23 @@ public static class EngineFrames
         }
         return done();
     }
+
+    /// <summary>Starts the game and runs frames until its save has loaded twice: the local save, then the login's record.</summary>
+    public static bool StartThroughLoginRecord(System.Action start)
+    {
+        int loads = 0;
+        System.Action counted = () => loads++;
+        SVEntityChunkManager.LoadAddedEntitiesComplete += counted;
+        try
+        {
+            start();
+            return Pump(() => loads >= 2);
+        }
+        finally
+        {
+            SVEntityChunkManager.LoadAddedEntitiesComplete -= counted;
+        }
+    }
 }
 
 /// <summary>

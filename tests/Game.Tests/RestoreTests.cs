@@ -162,18 +162,7 @@ public class RestoreTests : IDisposable
         EngineLoop.Reset();
         NewProcess();
         PlayerPrefs.SetString("Prev_Log_In_Game_Date", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
-        int loads = 0;
-        Action counted = () => loads++;
-        SVEntityChunkManager.LoadAddedEntitiesComplete += counted;
-        try
-        {
-            Start();
-            Assert.True(Pump(() => loads >= 2));
-        }
-        finally
-        {
-            SVEntityChunkManager.LoadAddedEntitiesComplete -= counted;
-        }
+        Assert.True(StartThroughLoginRecord(Start));
         Assert.Equal(2, logins());
     }
 

@@ -281,18 +281,7 @@ public class StoreTests : IDisposable
         PhoneBilling.Unfinished["11"] = 1;
 
         // The local save loads, the market opens, then the login's record (the server's save) replaces the game.
-        int loads = 0;
-        Action counted = () => loads++;
-        SVEntityChunkManager.LoadAddedEntitiesComplete += counted;
-        try
-        {
-            Start();
-            Assert.True(Pump(() => loads >= 2));
-        }
-        finally
-        {
-            SVEntityChunkManager.LoadAddedEntitiesComplete -= counted;
-        }
+        Assert.True(StartThroughLoginRecord(Start));
         Run(1f);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(RecoverOrderDialog)));
         SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
