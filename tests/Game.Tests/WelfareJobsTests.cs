@@ -16,7 +16,9 @@ public class WelfareJobsTests : IDisposable
         EngineLoop.PersistentDataPath = dir;
         EngineLoop.Reset();
         EngineLoop.LoadScene("Main");
-        Run(2f, () => SuperMarket.Instance != null);
+        // Until the login's answer has counted the day's login, after any record of the server's it brings has loaded
+        // (such a load replaces the currencies that a test has just been paid).
+        Assert.True(Pump(() => SuperMarket.Instance != null && PlayerPrefs.GetString("Prev_Log_In_Game_Date", "") != ""));
         Run(0.5f);
     }
 
