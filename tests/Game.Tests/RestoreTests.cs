@@ -123,6 +123,8 @@ public class RestoreTests : IDisposable
         ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
         Func<System.Text.Json.Nodes.JsonNode> market = () => server.world.Find(uid)?.Memory?["entities"]["static"][0]["members"]["MarketDataManager"];
         Assert.True(Pump(() => { lock (server.world) return (int?)market()?["Farm_MarketShopData"]["1"]["curLevel"] == 1; }));
+        // The quit uploads the save twice at once (SaveUserBlob(true), then SendUserInfo): the edits go on the last.
+        System.Threading.Thread.Sleep(1000);
         lock (server.world)
         {
             market()["Farm_MarketData"]["offLineTime"] = (long)market()["Farm_MarketData"]["offLineTime"] - 3600;

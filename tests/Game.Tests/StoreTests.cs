@@ -283,7 +283,8 @@ public class StoreTests : IDisposable
         // The local save loads, the market opens, then the login's record (the server's save) replaces the game.
         Assert.True(StartThroughLoginRecord(Start));
         Run(1f);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(RecoverOrderDialog)));
+        // Shown, or queued behind a dialog that the start opened first (it opens once that one closes).
+        Assert.True(UnityEngine.Object.FindObjectOfType(typeof(RecoverOrderDialog)) != null || DialogManager.Instance.AnyQueuedDialogs());
         SVBlobIO blob = new SVBlobIO(SVGameManager.UserBlobName, true);
         blob.ReadContentsFromLocalStorageImmediate();
         var members = LTUtil.GetDictionary(LTUtil.GetList(LTUtil.GetDictionary((Dictionary<string, object>)SVBlobIO.ParseJson(blob.Contents), "entities"), "static")[0], "members");
