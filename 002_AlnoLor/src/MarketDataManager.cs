@@ -643,6 +643,8 @@ public class MarketDataManager : MonoBehaviour, IUserBlobCallbacks2
         {
             MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey("MarketDataError"));
             UIRoot.yunDispear(true, 2.5f);
+            // The visit set the mode as it began (MarketVisitOthersManager.Visit); the player stays at home.
+            MarketHud.isVisitMode = false;
             return;
         }
     }

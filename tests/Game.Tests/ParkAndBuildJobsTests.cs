@@ -163,15 +163,15 @@ public class ParkAndBuildJobsTests : IDisposable
         lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
     }
 
-    /// <summary>A friend plays first on a phone of its own and saves a stocked market to the server; gives its uid.</summary>
-    ulong FriendSavesAMarket(int prise = 12750)
+    /// <summary>A friend plays first on a phone of its own and saves a market to the server, stocked unless told; gives its uid.</summary>
+    ulong FriendSavesAMarket(int prise = 12750, bool stocked = true)
     {
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         Directory.CreateDirectory(EngineLoop.PersistentDataPath);
         StartMarket();
         Run(1f, () => false);   // the saved game is loaded on the second frame; a save before that is skipped
         SuperMarketMgr.Instance.shelfDatas.Add(new MarketShelfData(9, 1) { cur_goodId = 1001, state = MarketShelfState.OnSell });
-        SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
+        if (stocked) SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
         ulong uid = GameCenter.Instance.joyId;
         SuperMarketMgr.Instance.mPrise = prise;
         foreach (MarketShopData shop in SuperMarketMgr.Instance.shopDatas) shop.state = 1;
@@ -209,6 +209,24 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.False(MarketHud.isVisitMode);
         Assert.Null(MarketHud.Instance.friend_Market);
         Assert.Equal(0f, hud.localPosition.y, 1);
+    }
+
+    [Fact]
+    public void J29_AVisitToAMarketWithNoGoodsIsRefusedAndThePlayerStaysAtHome()
+    {
+        ulong friend = FriendSavesAMarket(stocked: false);
+        StartMarket();
+        // A new start has visited no one yet (a visited market's goods stay until the next one's replace them).
+        SuperMarketMgr.Instance.someoneShelfDatas.Clear();
+        SuperMarketMgr.Instance.someoneShelfGoodsDatas.Clear();
+
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Run(10f, () => GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label") != null);
+        Assert.Equal("Market data error", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Run(2f, () => false);   // the work info asked for as the visit began has come
+        Assert.False(MarketHud.isVisitMode);
+        Assert.Null(MarketHud.Instance.friend_Market);
+        Assert.Equal(0, EngineLoop.ErrorCount);
     }
 
     [Fact]
