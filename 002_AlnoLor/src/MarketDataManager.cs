@@ -451,10 +451,11 @@ public class MarketDataManager : MonoBehaviour, IUserBlobCallbacks2
         System.GC.Collect();
         Instance.LoadFriendBlob("FriendBlob");
 
-        // Work info is requested one second after the friend blob loads.
+        // Work info is requested one second after the friend blob loads, for a visit that opened (a refused one has
+        // left visit mode, and the friend's workers would land on the player's own shops).
         CoroutineHelper.StartYieldWaitSecondsCallback(1f, () =>
         {
-            CustomRequest.Instance.GetWorkInfo(ParkSystemManager.Instance.FriendUid.ToString(), DisposeGetWorkInfo);
+            if (MarketHud.isVisitMode) CustomRequest.Instance.GetWorkInfo(ParkSystemManager.Instance.FriendUid.ToString(), DisposeGetWorkInfo);
         });
     }
 
