@@ -288,15 +288,21 @@ public class FriendsParkingTests : IDisposable
         Assert.True(Pump(() => { lock (server.world) return server.world.Find(3002).Invites.ContainsKey(me); }));
     }
 
+    /// <summary>Visits the friend's market and gives the worker badge of its first open shop.</summary>
+    static EmployeeBtn VisitShopBadge(ulong friend)
+    {
+        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null && MarketShopsManager.VisitInstance != null
+            && MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>() != null));
+        return MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>();
+    }
+
     [Fact]
     public void J30_AShiftAtAFriendsShopPaysTheWorkerWhatTheShiftShowed()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
-        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
-        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null && MarketShopsManager.VisitInstance != null
-            && MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>() != null));
-        MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>().SendMessage("OnClick");
+        VisitShopBadge(friend).SendMessage("OnClick");
         Find<Employee>().Btn_Work.SendMessage("OnClick");
         Assert.True(Pump(() => EmployeeManager.Instance.remainTime > 0));
         EmployeeBtn badge = MarketShopsManager.VisitInstance.GetComponentsInChildren<EmployeeBtn>().First(b => b.info != null);
@@ -359,10 +365,7 @@ public class FriendsParkingTests : IDisposable
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
-        MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
-        Assert.True(Pump(() => MarketHud.Instance.friend_Market != null && MarketShopsManager.VisitInstance != null
-            && MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>() != null));
-        EmployeeBtn badge = MarketShopsManager.VisitInstance.GetComponentInChildren<EmployeeBtn>();
+        EmployeeBtn badge = VisitShopBadge(friend);
         badge.SendMessage("OnClick");
         Other(3002, "dreammarket/startWorkFriend?friendId=" + friend + "&shopId=" + badge.id + "&workTime=3");
 
