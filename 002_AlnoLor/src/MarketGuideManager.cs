@@ -65,9 +65,8 @@ public static class MarketGuideManager
         return quest == null || quest.runtimeState == ProtoQuestState.Complete || !Defined(quest.id);
     }
 
-    /// <summary>A started quest. Its own paid step is free (the storehouse order, the house build, the celebrity unlock), as
-    /// the shops quest's unlock is on rails (MarketShopUpGradeItem.ShopUpGradePay): on rails no shoppers come after a
-    /// restart to earn its price.</summary>
+    /// <summary>A started quest. Its own paid step is free (the storehouse order and speed-up, the shops quest's unlock,
+    /// the house build, the celebrity unlock); other prices stand.</summary>
     public static bool IsQuestRunning(string id)
     {
         ProtoQuest quest = Get(id);
@@ -79,10 +78,11 @@ public static class MarketGuideManager
         return IsQuestCompleted("QST_FTUE_SuperMarket_Factory_01");
     }
 
-    /// <summary>Starts a quest and runs its start actions, on rails; the market's quest loop waits for them.</summary>
+    /// <summary>Starts a quest that has not started and runs its start actions, on rails; the market's quest loop
+    /// waits for them.</summary>
     public static void StartQuest(ProtoQuest quest)
     {
-        if (IsQuestCompleted(quest)) return;
+        if (IsQuestCompleted(quest) || quest.runtimeState == ProtoQuestState.Start) return;
         FTUEManager.SetOnRails(true);
         quest.runtimeState = ProtoQuestState.Start;
         quest.onStartActionSequence = SVActionManager.Instance.Execute(quest.onStartActions, quest.id);
@@ -118,6 +118,18 @@ public class MarketMissionGuideManager : Singleton<MarketMissionGuideManager>
         StoreHouseManager.ShowStoreHousePanel(good);
     }
 
+    /// <summary>The building panel at a tab; below praise level 7, where houses and shops unlock, the unlock-level
+    /// toaster that a tap on them shows (MarketHouseControl, MarketShopControl).</summary>
+    static void OpenJz(MarketJzCategory category)
+    {
+        if (SuperMarketMgr.Instance.curPriseLevel < 7)
+        {
+            ToasterHelper.ShowUnockInfoToaster(7, 1.5f);
+            return;
+        }
+        MarketHud.Instance.OnJz(category);
+    }
+
     public void GuideDailyMission(RandomMission mission)
     {
         if (mission == null || SuperMarket.Instance == null) return;
@@ -125,11 +137,11 @@ public class MarketMissionGuideManager : Singleton<MarketMissionGuideManager>
         {
             case RandomMission.RandomMissionType.PriseMission:
             case RandomMission.RandomMissionType.HouseUp:
-                MarketHud.Instance.OnJz(MarketJzCategory.House);
+                OpenJz(MarketJzCategory.House);
                 return;
             case RandomMission.RandomMissionType.ShopCoin:
             case RandomMission.RandomMissionType.ShopUp:
-                MarketHud.Instance.OnJz(MarketJzCategory.Shop);
+                OpenJz(MarketJzCategory.Shop);
                 return;
         }
         int goodId;

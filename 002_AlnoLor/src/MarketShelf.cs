@@ -287,7 +287,8 @@ public class MarketShelf : MonoBehaviour
         if (MarketShelfOpreration.Instance != null) Destroy(MarketShelfOpreration.Instance.gameObject);
         MarketShelfOpreration op = NGUITools.AddChild(shanXingPos != null ? shanXingPos.gameObject : gameObject, prefab).GetComponent<MarketShelfOpreration>();
         op.restock = OpenRestockPanel;
-        op.upgrade = OpenUpgradePanel;
+        // The first restock quest guides no upgrade: there the popup's Upgrade does nothing (MarketUpgradepanel).
+        if (!MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_04")) op.upgrade = OpenUpgradePanel;
         op.hotSell = OpenHotSell;
     }
 
@@ -318,7 +319,7 @@ public class MarketShelf : MonoBehaviour
     }
 
     /// <summary>
-    /// 升级: pays the level's cost ("currency|amount"; free on the tutorial rails) and starts the
+    /// 升级: pays the level's cost ("currency|amount"; free in the first restock quest, as MarketUpgradepanel shows) and starts the
     /// level's upgrade time; when it ends (UpgradeComplete) the shelf rises one level, to its next
     /// capacity.
     /// </summary>
@@ -327,7 +328,7 @@ public class MarketShelf : MonoBehaviour
         if (!CanUpGrade()) return false;
         string[] cost = shelfConf.upgradeCostItem.Split('|');
         int amount = Convert.ToInt32(cost[1]);
-        if (!FTUEManager.IsOnRails())
+        if (!MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_04"))
         {
             if (InventoryHelper.Currency.GetCount(cost[0]) < amount)
             {

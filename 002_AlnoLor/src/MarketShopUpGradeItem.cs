@@ -138,10 +138,9 @@ public class MarketShopUpGradeItem : MonoBehaviour
 
     private void setUpGradeCost()
     {
-        // During the tutorial, category 5 shows a free unlock at level 0 and a free upgrade at
-        // level 1, with no cost icon. This matches ShopUpGradePay, which charges nothing during
-        // the tutorial.
-        if (FTUEManager.IsOnRails() && shopData.curLevel <= 1 && shopData.category == 5)
+        // While the shops quest runs, its step shows a free unlock at level 0 and a free upgrade at
+        // level 1, with no cost icon. This matches ShopUpGradePay, which charges nothing for it.
+        if (IsQuestStep)
         {
             if (shopData.curLevel.Equals(0))
             {
@@ -451,10 +450,16 @@ public class MarketShopUpGradeItem : MonoBehaviour
     #endregion
 
     #region private
+    /// <summary>The shops quest's own step (MarketGuideManager.IsQuestRunning): a shop's unlock or first upgrade.</summary>
+    bool IsQuestStep
+    {
+        get { return MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_Shops") && shopData.curLevel <= 1; }
+    }
+
     private void ShopUpGradePay(MarketShopConf conf, Action payCallback = null)
     {
-        // During the tutorial every upgrade is free, and the callback runs at once.
-        if (FTUEManager.IsOnRails())
+        // The shops quest's step is free, and the callback runs at once.
+        if (IsQuestStep)
         {
             if (payCallback != null)
             {

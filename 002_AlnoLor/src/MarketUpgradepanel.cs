@@ -30,10 +30,10 @@ public class MarketUpgradepanel : MonoBehaviour
        
 
 
-        // During the tutorial, every collider including the scrim is disabled so that only the
-        // guided flow can move on. The cost label then shows a free notice in the four supported
-        // languages.
-        if (FTUEManager.IsOnRails())
+        // During the first restock quest, every collider including the scrim is disabled so that
+        // only the guided flow can move on. The cost label then shows a free notice in the four
+        // supported languages. Later quests leave the panel as it is outside them.
+        if (MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_04"))
         {
             base.GetComponent<SVDialog>().dialogScrim.GetComponent<BoxCollider>().enabled = false;
             var colliders = GetComponentsInChildren<Collider>();

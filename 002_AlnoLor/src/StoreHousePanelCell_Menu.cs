@@ -57,9 +57,9 @@ public class StoreHousePanelCell_Menu : MarketGoodItem {
 				MarketTools.ShowMarketToaster (LanguageConfManager.Instance.GetLanguageStrByKey ("活动结束"), 1.5f);
 				return;
 			}
-			// Outside the tutorial, a restock is refused when stored items plus one more batch
-			// would exceed capacity; the expand dialog is then offered.
-			if (!FTUEManager.IsOnRails() && StoreHouseManager.TotalItemCount + StoreHouseManager.StockCount > StoreHouseManager.GetStorageCountForLevel(-1)) {
+			// Outside the storehouse quest's order, a restock is refused when stored items plus one
+			// more batch would exceed capacity; the expand dialog is then offered.
+			if (!MarketGuideManager.IsQuestRunning("QST_FTUE_StorageHouse_1") && StoreHouseManager.TotalItemCount + StoreHouseManager.StockCount > StoreHouseManager.GetStorageCountForLevel(-1)) {
 				MarketTools.ShowMarketToaster(LanguageConfManager.Instance.GetLanguageStrByKey("StockStorehouseFull"), 1.5f);
 				StoreHouseManager.ShowStoreHouseExpandPanel();
 				return;

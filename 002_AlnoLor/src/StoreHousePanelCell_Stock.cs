@@ -210,8 +210,8 @@ public class StoreHousePanelCell_Stock : GridItemCreatorCellBase<int>, IComparab
         if (stock.StockEndLeftSec == 0)
             return;
 
-		// In the tutorial the speed-up is free and completes at once.
-		if (FTUEManager.IsOnRails ()) {
+		// In the storehouse quest's speed-up step it is free and completes at once.
+		if (MarketGuideManager.IsQuestRunning ("QST_FTUE_StorageHouse_2")) {
 			//加速完成
 			stock.finishBySpeedUp = (stock.StockCostTimeSec - stock.StockEndLeftSec) / stock.StockCostTimeSec;
 			stock.StockEndLeftSec = 0;

@@ -514,8 +514,8 @@ public class SuperMarket : MonoBehaviour, IGestureListener
     }
 
     /// <summary>
-    /// Waits while visiting or on rails, then runs all setup once and ends. outFromFtue records
-    /// that the tutorial held it back.
+    /// Waits while visiting or on the first restock quest's rails, then runs all setup once and
+    /// ends. outFromFtue records that the tutorial held it back.
     /// </summary>
     public IEnumerator StartAllLogic()
     {
@@ -523,9 +523,9 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         {
             #region 往商店内生成NPC，生成货架，重生垃圾
 
-            if (MarketHud.isVisitMode || FTUEManager.IsOnRails())
+            if (MarketHud.isVisitMode || FirstRestockOnRails())
             {
-                if (FTUEManager.IsOnRails())
+                if (FirstRestockOnRails())
                 {
                     outFromFtue = true;
                 }
@@ -621,6 +621,12 @@ public class SuperMarket : MonoBehaviour, IGestureListener
             #endregion
         }
 
+    }
+
+    /// <summary>The first restock quest holds the shoppers back; a later quest waits with them coming.</summary>
+    static bool FirstRestockOnRails()
+    {
+        return FTUEManager.IsOnRails() && !MarketGuideManager.IsQuestCompleted("QST_FTUE_SuperMarket_04");
     }
 
     public IEnumerator StartAllLogic_Others()

@@ -73,13 +73,21 @@ public class HudScreensTests : IDisposable
     }
 
     [Fact]
-    public void AHouseMissionsGoLeadsToTheHousesNotTheStorehouse()
+    public void AHouseMissionsGoLeadsToTheHousesNotTheStorehouseFromTheirLevel()
     {
         RandomMissionManager.instance.dailyMissionDatas[0] = new RandomMission { missionType = RandomMission.RandomMissionType.HouseUp, missionName = "house", MissionDesc = "ZDaily_HouseUp", targetNum = 1 };
+        SuperMarketMgr.Instance.mPrise = 0;
         Tap(Hud + "Missions");
         const string panel = "UI Root/Dialogs/MarketMissionPanel/Container/";
         Tap(panel + "Tabs/Daily");
 
+        // Below praise level 7 the houses answer as a tap on them does, and the house quest does not start.
+        Tap(panel + "DailyPage/Grid/Mission0/Go");
+        Assert.Equal("Unlocks at level 7", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketJzUpGradePanel"));
+        Assert.False(MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_House"));
+
+        SuperMarketMgr.Instance.mPrise = 6350;
         Tap(panel + "DailyPage/Grid/Mission0/Go");
         Assert.Null(GameObject.Find("UI Root/Dialogs/StoreHousePanel"));
         Assert.NotNull(GameObject.Find("UI Root/Dialogs/MarketJzUpGradePanel/Scroll/Grid/MarketHouseUpGradeItem(Clone)"));

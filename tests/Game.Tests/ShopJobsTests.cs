@@ -106,7 +106,7 @@ public class ShopJobsTests : IDisposable
         SuperMarketMgr.Instance.mPrise = 6350;
         Run(0.3f);
         Assert.True(FTUEManager.IsOnRails());
-        Assert.Equal("Tap a shop to collect its coins", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Assert.Equal("Unlock a shop: shops earn coins", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
         Run(0.2f);
         Tap(ShopRow + "/unlock_Breakfast");
