@@ -77,8 +77,11 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J12_AnOrderIsConfirmedForItsPriceAndArrivesInTheStorehouseAfterItsTime()
+    public void J12_AnOrderIsConfirmedForItsPriceAndArrivesInTheStorehouseAfterItsTimeAndOnePastItsRoomIsRefused()
     {
+        // The celebrity quest waits through the test.
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
+        SuperMarketMgr.Instance.mPrise = 350;
         StartMarket();
         MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);
         int price = Convert.ToInt32(StoreHouseManager.StockCount * cola.restockPrice);
@@ -106,6 +109,13 @@ public class ShelfStoreJobsTests : IDisposable
         Run(0.3f);
         Assert.Empty(StoreHouseManager.StoreHouseStockList);
         Assert.Equal(stored + StoreHouseManager.StockCount, StoreHouseManager.HaveStorageCount(cola));
+
+        Assert.True(MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_StarNpc"));
+        Run(3f, () => Toast() == null);   // the quest's text goes
+        Tap(Menu + "cola/btn_JinHuo_cola");
+        Assert.Equal("The storehouse is full", Toast());
+        Assert.NotNull(GameObject.Find("UI Root/Dialogs/StoreHouseExpand"));
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
     }
 
     [Fact]
@@ -122,13 +132,13 @@ public class ShelfStoreJobsTests : IDisposable
         Assert.True(FTUEManager.IsOnRails());
         Assert.Equal("Storage is empty: order stock in the storehouse", Toast());
 
-        // On rails no shoppers come after a restart to earn the order: the guide's order is free.
+        // The guide's order is free.
         SetCoins(0);
         Tap(Menu + "cola/btn_JinHuo_Guide");
         Tap("UI Root/Dialogs/StockConfirmDialog/Container/Confirm");
         Assert.True(MarketGuideManager.IsQuestCompleted("QST_FTUE_StorageHouse_1"));
         Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_StorageHouse_2").runtimeState);
-        // On rails the order's speed-up is free.
+        // Its speed-up is free.
         Tap("UI Root/Dialogs/StoreHousePanel/Container/Storage");
         Tap("UI Root/Dialogs/StoreHouseStockPanel/Container/Slots/Grid/Cell(Clone)/haveItem/anniu");
         Run(0.3f);

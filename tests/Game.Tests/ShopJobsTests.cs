@@ -109,6 +109,7 @@ public class ShopJobsTests : IDisposable
         Assert.Equal("Unlock a shop: shops earn coins", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
         Run(0.2f);
+        Assert.Equal("Free unlock", GameObject.Find(ShopRow + "/Cost").GetComponent<UILabel>().text);
         Tap(ShopRow + "/unlock_Breakfast");
         Run(5f, () => shop.ShopData.state == 1);
         Assert.Equal(1, shop.ShopData.curLevel);
@@ -156,9 +157,11 @@ public class ShopJobsTests : IDisposable
     }
 
     [Fact]
-    public void AShopUpgradeThenAStarUpEachCostTheirLevelsPrice()
+    public void AShopUpgradeThenAStarUpEachCostTheirLevelsPriceAlsoWhileALaterQuestWaits()
     {
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
         MarketShopControl shop = OpenMarket();
+        Assert.True(MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_StarNpc"));
         shop.ShopData.curLevel = 1;
         Tap("UI Root/Dialogs/Market_LV_1/Shops/Shop1");
         Run(0.2f);
@@ -216,9 +219,12 @@ public class ShopJobsTests : IDisposable
         Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest(quest).runtimeState);
         Assert.True(FTUEManager.IsOnRails());
         Assert.Equal("Build the house: houses earn coins too", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        // Shoppers come while it waits.
+        Run(5f, () => SuperMarket.Instance.buyersPool.Count > 0);
+        Assert.NotEmpty(SuperMarket.Instance.buyersPool);
         Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
         Run(0.2f);
-        // With no coins (and no shoppers on rails), the quest's build is free.
+        // With no coins, the quest's build is free.
         Tap(Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade");
         Run(0.2f);
         Assert.True(MarketGuideManager.IsQuestCompleted(quest));

@@ -158,7 +158,7 @@ public class StarAndStorageJobsTests : IDisposable
         Assert.True(SVQuestManager.isQuestCompleted("QST_FTUE_SuperMarket_StarNpc"));
         Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc_1").runtimeState);
 
-        // With no coins (and no shoppers on rails), the quest's unlock is free.
+        // With no coins, the quest's unlock is free.
         InventoryHelper.Currency.Remove("coin", InventoryHelper.Currency.GetCount("coin"));
         GameObject.Find("Cell(Clone)/Unlock").SendMessage("OnClick");
         Run(0.3f);
@@ -208,9 +208,12 @@ public class StarAndStorageJobsTests : IDisposable
     }
 
     [Fact]
-    public void WithoutKeysOrAnAdShownAStockOrderKeepsItsTime()
+    public void WithoutKeysOrAnAdShownAStockOrderKeepsItsTimeAlsoWhileALaterQuestWaits()
     {
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
+        SuperMarketMgr.Instance.mPrise = 350;
         StoreHouseManager.StockProgress order = OpenStockOrder();
+        Assert.True(MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_StarNpc"));
         InventoryHelper.Currency.Remove("key", InventoryHelper.Currency.GetCount("key"));
         long end = order.StockEndDateTime;
         StoreHousePanelCell_Stock cell = GameObject.FindObjectOfType<StoreHousePanelCell_Stock>();
