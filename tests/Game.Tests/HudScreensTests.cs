@@ -267,6 +267,9 @@ public class HudScreensTests : IDisposable
 
         const string shelf = "UI Root/Dialogs/Market_LV_1/Shelves/Shelf1";
         Tap(shelf);
+        // The quest guides no upgrade: the popup's Upgrade opens nothing.
+        Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Upgrade");
+        Assert.Null(GameObject.Find("UI Root/Dialogs/MarketUpgradepanel"));
         Tap(shelf + "/Pos/MarketShelfOpreration(Clone)/Restock");
         const string biscuits = "UI Root/Dialogs/MarketRestockPanel/Grid/shangping(Clone)binggan";
         // The guided good is licensed for free and its first units put in storage, then on the shelf.

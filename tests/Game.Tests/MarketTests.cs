@@ -34,6 +34,7 @@ public class MarketTests : IDisposable
 
     public void Dispose()
     {
+        TutorialDone.Apply();
         EngineLoop.Reset();
         Directory.Delete(dir, true);
     }
@@ -213,6 +214,8 @@ public class MarketTests : IDisposable
     [Fact]
     public void AShelfUpgradeCostsItsLevelPriceAndRaisesItsCapacity()
     {
+        // While a later quest runs (the celebrity quest) the panel is as outside quests.
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Start;
         EngineLoop.LoadScene("Main");
         Run(2f, () => SuperMarket.Instance != null);
         MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
@@ -223,6 +226,7 @@ public class MarketTests : IDisposable
         GameObject.Find(shelfPath).SendMessage("OnClick");
         GameObject.Find(shelfPath + "/Pos/MarketShelfOpreration(Clone)/Upgrade").SendMessage("OnClick");
         Run(0.1f);
+        Assert.True(GameObject.Find("UI Root/Dialogs/MarketUpgradepanel/Cancel").GetComponent<Collider>().enabled);
         GameObject.Find(confirm).SendMessage("OnClick");
         Assert.Equal(MarketShelfLevel.LEVEL1, shelf.shelfOffer.level);
         Assert.NotNull(GameObject.Find(confirm));

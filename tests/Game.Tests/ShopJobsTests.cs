@@ -218,6 +218,8 @@ public class ShopJobsTests : IDisposable
         Assert.Equal("Build the house: houses earn coins too", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
         Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
         Run(0.2f);
+        // The running quest is not started again (by the tap, then by the panel's House tab): its text shows once.
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(InfoToaster)));
         // With no coins (and no shoppers on rails), the quest's build is free.
         Tap(Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade");
         Run(0.2f);
