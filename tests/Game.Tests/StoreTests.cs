@@ -25,6 +25,8 @@ public class StoreTests : IDisposable
         mgr.shelfGoodsDatas.Clear();
         StoreHouseManager.StoreHouseStorageList.Clear();
         EverydayWorkManager.instance.taskData.tasksDone.Clear();
+        // Given orders are marked with their report's second (GameCenter.MissionOrdersLogic): the last test's mark held back orders reported in the same second.
+        InventoryHelper.SetFlag("MissionOrdersGiven", 0);
     }
 
     public void Dispose()
