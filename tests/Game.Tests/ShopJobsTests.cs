@@ -219,14 +219,18 @@ public class ShopJobsTests : IDisposable
         Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest(quest).runtimeState);
         Assert.True(FTUEManager.IsOnRails());
         Assert.Equal("Build the house: houses earn coins too", GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label").GetComponent<UILabel>().text);
+        Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
+        Run(0.2f);
+        // The running quest is not started again (by the tap, then by the panel's House tab): its text shows once.
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(InfoToaster)));
         // Shoppers come while it waits.
         Run(5f, () => SuperMarket.Instance.buyersPool.Count > 0);
         Assert.NotEmpty(SuperMarket.Instance.buyersPool);
-        Tap("UI Root/Dialogs/Market_LV_1/Houses/House1");
-        Run(0.2f);
-        // With no coins, the quest's build is free.
+        // The quest's build is free.
+        int coins = Coins;
         Tap(Panel + "/Scroll/Grid/MarketHouseUpGradeItem(Clone)/UpGrade");
         Run(0.2f);
+        Assert.True(Coins >= coins);
         Assert.True(MarketGuideManager.IsQuestCompleted(quest));
         Assert.False(FTUEManager.IsOnRails());
     }
