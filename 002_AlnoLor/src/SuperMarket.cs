@@ -194,8 +194,9 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         // 添加解锁的市场内的货架至市场的列表内
         shelfList.AddRange(GetComponentsInChildren<MarketShelf>());
 
-        // Registered here and removed in OnDestroy.
-        MarketHudState.Instance.AddListener(this);  //添加人机交互事件侦听
+        // Registered here and removed in OnDestroy; a visited market leaves the gestures to the player's own
+        // (SuperMarket.Instance), whose drag flag every market's MarketDragBg reads.
+        if (!MarketHud.isVisitMode) MarketHudState.Instance.AddListener(this);  //添加人机交互事件侦听
 
     }
 

@@ -114,6 +114,36 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.True(MarketParksManager.Instance.ParkTips == null);
     }
 
+    [Fact]
+    public void J4_ADragFromTheParkingTipPansTheMarketBelowLevel8AndAtAFriendsWithNoLots()
+    {
+        ulong friend = FriendSavesAMarket(6350);
+        SuperMarketMgr.Instance.mPrise = 6350;   // praise level 7: the player's and the friend's lots show the tip
+        MarketParksManager.Instance = null;
+        EngineLoop.LoadScene("Main");
+        Run(10f, () => MarketParksManager.Instance != null && MarketParksManager.Instance.ParkTips != null);
+        foreach (bool visit in new[] { false, true })
+        {
+            if (visit)
+            {
+                MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
+                Run(10f, () => MarketHud.Instance.friend_Market != null && MarketParksManager.Instance.ParkTips != null);
+                Run(2f, () => false);   // the visit's view has come to the lots
+            }
+            Transform market = visit ? MarketHud.Instance.friend_Market.transform : SuperMarket.Instance.transform;
+            float before = market.localPosition.y;
+            UICamera.hoveredObject = MarketParksManager.Instance.ParkTips;
+            for (int i = 0; i <= 5; i++)
+            {
+                EngineLoop.SetTouch(0, new Vector2(640, 360 + 10 * i), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+                EngineLoop.Frame(0.1f);
+            }
+            EngineLoop.SetTouch(0, new Vector2(640, 410), TouchPhase.Ended);
+            EngineLoop.Frame(0.1f);
+            Assert.True(Math.Abs(market.localPosition.y - before) > 20, visit ? "friend's" : "own");
+        }
+    }
+
     static void Confirm()
     {
         SVGenericMultifunctionDialog dialog = GameObject.FindObjectOfType(typeof(SVGenericMultifunctionDialog)) as SVGenericMultifunctionDialog;
