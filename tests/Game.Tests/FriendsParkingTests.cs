@@ -178,7 +178,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J24_AVisitedLotRedrawsWithTheParkedCarAndItsEndMailsTheLotsOwner()
+    public void J24_AVisitedLotRedrawsWithTheParkedCarTheGaragesViewNamesItsOwnerAndItsEndMailsTheOwner()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -190,6 +190,21 @@ public class FriendsParkingTests : IDisposable
         // Just parked: no car waits to be collected yet.
         for (int i = 0; i < 5; i++) EngineLoop.Frame(0.02f);
         Assert.False(GameObject.Find("UI Root/HUD/MarketHud/Cars").GetComponent<CarsTips>().objAlert.activeSelf);
+
+        // Friends, after a restart: the garage's View names the lot's owner, from the friend list.
+        ulong me = GameCenter.Instance.joyId;
+        lock (server.world) { server.world.Find(me).Friends.Add(friend); server.world.Find(friend).Friends.Add(me); }
+        EngineLoop.Reset();
+        MarketHud.isVisitMode = false;
+        MarketHud.AtHome = true;
+        Assert.True(StartThroughLoginRecord(StartMarket));
+        MarketHud.Instance.OpenCarDialog();
+        EngineLoop.Frame(0.02f);
+        Tap(MarketCarsPanel.Instance.gameObject, "Tabs/Storage");
+        Assert.True(Pump(() => MarketCarsPanel.Instance.Grid.GetComponentInChildren<MarketCarItem>()?.CarPark.activeSelf == true));
+        Tap(MarketCarsPanel.Instance.Grid.GetComponentInChildren<MarketCarItem>().gameObject, "Park/View");
+        Assert.True(Pump(() => VisiteHudDialog.instance != null));
+        Assert.Equal("Ann", VisiteHudDialog.instance.lblName.text);
 
         Car car = ParkSystemManager.Instance.SelfCars[0];
         bool ended = false;
