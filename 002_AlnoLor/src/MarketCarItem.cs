@@ -249,7 +249,7 @@ public class MarketCarItem : MarketParkTimer {
         }
     }
     void OnViewPark() {
-        // The friend's name and face for the visit's HUD, from the friend list (MarketCarsPanel asks for it).
+        // The friend's name and face for the visit's HUD, from the friend list the login brings.
         MarketFriend friend = FriendSystemManager.FriendList.Find(f => f.uid == (ulong)carData.uid);
         MarketVisitOthersManager.Instance.Visit((ulong)carData.uid, VisitFocusArea.Parks, () => {
             if (friend != null) MarketVisitOthersManager.Instance.UpdateOthersInofDic(friend.uid, new OthersInfo(friend.name, friend.headIcon));

@@ -45,11 +45,6 @@ public class MarketCarsPanel : MonoBehaviour
             }
         }
         LogAnalyticsManager.instance.SendShowPageLog(1070, false);
-        // An empty friend list is asked for, so a parked car's View names the friend (MarketCarItem.OnViewPark).
-        if (FriendSystemManager.FriendList.Count == 0)
-        {
-            AlnoLor.FmRequest.Send(657665u);
-        }
     }
 
     private void Start()

@@ -77,6 +77,7 @@ public class HudScreensTests : IDisposable
     {
         RandomMissionManager.instance.dailyMissionDatas[0] = new RandomMission { missionType = RandomMission.RandomMissionType.HouseUp, missionName = "house", MissionDesc = "ZDaily_HouseUp", targetNum = 1 };
         SuperMarketMgr.Instance.mPrise = 0;
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_House").runtimeState = ProtoQuestState.Ready;
         Tap(Hud + "Missions");
         const string panel = "UI Root/Dialogs/MarketMissionPanel/Container/";
         Tap(panel + "Tabs/Daily");
