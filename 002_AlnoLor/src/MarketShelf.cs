@@ -319,9 +319,9 @@ public class MarketShelf : MonoBehaviour
     }
 
     /// <summary>
-    /// 升级: pays the level's cost ("currency|amount"; free in the first restock quest, as MarketUpgradepanel shows) and starts the
-    /// level's upgrade time; when it ends (UpgradeComplete) the shelf rises one level, to its next
-    /// capacity.
+    /// 升级: pays the level's cost ("currency|amount"; free in the first restock quest, as
+    /// MarketUpgradepanel shows) and starts the level's upgrade time; when it ends (UpgradeComplete)
+    /// the shelf rises one level, to its next capacity.
     /// </summary>
     public bool Upgrade()
     {
