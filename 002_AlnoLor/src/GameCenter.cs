@@ -1538,7 +1538,7 @@ public class GameCenter : MonoBehaviour
         Dictionary<string, object> MissionDics = MiniJSON.Json.Deserialize(Missioinstr) as Dictionary<string, object>;
 
         if (MissionDics == null || MissionDics.Count == 0) return;
-        // Given once into a save: the save keeps the report's stamp with them.
+        // Given once into a save: the save keeps the report's stamp with them, and goes to the server once all are given.
         int stamp = PlayerPrefs.GetInt("Mission_Orders_Stamp");
         if (InventoryHelper.GetFlag("MissionOrdersGiven") == stamp) return;
         InventoryHelper.SetFlag("MissionOrdersGiven", stamp);
@@ -1624,6 +1624,7 @@ public class GameCenter : MonoBehaviour
                     break;
             }
         }
+        SVGameManager.Instance.SaveUserBlob(true, false);
 
 
     }
@@ -1677,7 +1678,7 @@ public class GameCenter : MonoBehaviour
             SVUIManager.Instance.QueueDialog(GetRecoverDialog(), onClicked);
 
             //保存数据
-            SVGameManager.Instance.SaveUserBlob(true, false);
+            SVGameManager.Instance.SaveUserBlob();
 
         }
     }
@@ -1713,7 +1714,7 @@ public class GameCenter : MonoBehaviour
             };
             SVUIManager.Instance.QueueDialog(GetRecoverDialog(), onClicked);
             //保存数据
-            SVGameManager.Instance.SaveUserBlob(true, false);
+            SVGameManager.Instance.SaveUserBlob();
         }
     }
 
@@ -1752,7 +1753,7 @@ public class GameCenter : MonoBehaviour
             SVUIManager.Instance.QueueDialog(GetRecoverDialog(), onClicked);
 
             //保存数据
-            SVGameManager.Instance.SaveUserBlob(true, false);
+            SVGameManager.Instance.SaveUserBlob();
         }
     }
 
@@ -1807,7 +1808,7 @@ public class GameCenter : MonoBehaviour
             SVUIManager.Instance.QueueDialog(GetRecoverDialog(), onClicked);
 
             //保存数据
-            SVGameManager.Instance.SaveUserBlob(true, false);
+            SVGameManager.Instance.SaveUserBlob();
         }
     }
 
