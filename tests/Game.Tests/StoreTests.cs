@@ -23,6 +23,7 @@ public class StoreTests : IDisposable
         mgr.mPrise = 0;
         mgr.shelfDatas.Clear();
         mgr.shelfGoodsDatas.Clear();
+        mgr.soldUnitDatas.Clear();
         StoreHouseManager.StoreHouseStorageList.Clear();
         EverydayWorkManager.instance.taskData.tasksDone.Clear();
         // Given orders are marked with their report's second (GameCenter.MissionOrdersLogic): the last test's mark held back orders reported in the same second.
