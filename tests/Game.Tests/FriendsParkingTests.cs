@@ -26,6 +26,7 @@ public class FriendsParkingTests : IDisposable
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
         FriendSystemManager.InviteRequestList.Clear();
+        FriendSystemManager.FriendList.Clear();
         SuperMarketMgr.Instance.mPrise = 12750;   // praise level 8: the parking system is open
         MarketHud.isVisitMode = false;
         MarketHud.AtHome = true;
