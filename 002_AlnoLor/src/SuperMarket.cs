@@ -425,7 +425,8 @@ public class SuperMarket : MonoBehaviour, IGestureListener
 
         if (_quest.runtimeState == ProtoQuestState.Start)
         {
-            _quest.onStartActionSequence = SVActionManager.Instance.Execute(_quest.onStartActions, _quest.id);
+            // A market reopened in the same run (the login's record) keeps the quest's running actions.
+            if (_quest.onStartActionSequence == null) _quest.onStartActionSequence = SVActionManager.Instance.Execute(_quest.onStartActions, _quest.id);
             FTUEManager.SetOnRails(true);
         }
         else if (_quest.runtimeState == ProtoQuestState.Ready)

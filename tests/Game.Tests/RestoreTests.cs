@@ -29,6 +29,7 @@ public class RestoreTests : IDisposable
     {
         SocketManager.ESB_SERVER_ADDR_ABROAD = socketAddr;
         server.Stop();
+        TutorialDone.Apply();
         EngineLoop.Reset();
         NewProcess();
         Directory.Delete(dir, true);
@@ -147,6 +148,26 @@ public class RestoreTests : IDisposable
         Assert.Equal(2, typeof(MarketNotifyManager).GetField("lastConditionCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MarketNotifyManager.instance));
         // The hour away that the server's save holds is sold and paid.
         Assert.True(SuperMarketMgr.GetGoodData2ShelfData(1001, 1).remainNum < 10 && MarketOfflineManager.Instance.AllCoin > 0);
+    }
+
+    [Fact]
+    public void ARunningQuestsTextShowsOnceThoughTheLoginsRecordReopensTheMarket()
+    {
+        SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_04").runtimeState = ProtoQuestState.Ready;
+        Start();
+        EngineLoop.Quit();
+        ulong uid = ulong.Parse(PlayerPrefs.GetString("LtAddressKey", "0"));
+        Assert.True(Pump(() => { lock (server.world) return server.world.Find(uid)?.Memory != null; }));
+
+        // A new process knows the running quest from the save only; the login's record then reopens the market.
+        EngineLoop.Reset();
+        NewProcess();
+        SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_04").runtimeState = ProtoQuestState.Ready;
+        Assert.True(StartThroughLoginRecord(Start));
+        Run(0.5f);
+        Assert.Equal(ProtoQuestState.Start, SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_04").runtimeState);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(InfoToaster)));
     }
 
     [Fact]
