@@ -319,24 +319,20 @@ public class MarketShelf : MonoBehaviour
     }
 
     /// <summary>
-    /// 升级: pays the level's cost ("currency|amount"; free in the first restock quest, as
-    /// MarketUpgradepanel shows) and starts the level's upgrade time; when it ends (UpgradeComplete)
-    /// the shelf rises one level, to its next capacity.
+    /// 升级: pays the level's cost ("currency|amount") and starts the level's upgrade time; when it
+    /// ends (UpgradeComplete) the shelf rises one level, to its next capacity.
     /// </summary>
     public bool Upgrade()
     {
         if (!CanUpGrade()) return false;
         string[] cost = shelfConf.upgradeCostItem.Split('|');
         int amount = Convert.ToInt32(cost[1]);
-        if (!MarketGuideManager.IsQuestRunning("QST_FTUE_SuperMarket_04"))
+        if (InventoryHelper.Currency.GetCount(cost[0]) < amount)
         {
-            if (InventoryHelper.Currency.GetCount(cost[0]) < amount)
-            {
-                SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, amount, null, false, cost[0]);
-                return false;
-            }
-            InventoryHelper.Currency.Remove(cost[0], amount);
+            SVEngineNotifications.RaiseNeedMorePremiumCurrency(string.Empty, string.Empty, amount, null, false, cost[0]);
+            return false;
         }
+        InventoryHelper.Currency.Remove(cost[0], amount);
         shelfOffer.upgradeEndTime = SVTime.CurrentUnix() + shelfConf.upgradeTime;
         SVGameManager.Instance.SaveUserBlob();
         return true;
