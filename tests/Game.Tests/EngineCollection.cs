@@ -31,6 +31,19 @@ public static class EngineFrames
         }
     }
 
+    /// <summary>A finger that goes down on from, moves dy pixels a frame of 0.1 s for five frames, then lifts.</summary>
+    public static void Drag(UnityEngine.GameObject from, int dy)
+    {
+        UICamera.hoveredObject = from;
+        for (int i = 0; i <= 5; i++)
+        {
+            UnityEngine.EngineLoop.SetTouch(0, new UnityEngine.Vector2(640, 360 + dy * i), i == 0 ? UnityEngine.TouchPhase.Began : UnityEngine.TouchPhase.Moved);
+            Run(0.1f);
+        }
+        UnityEngine.EngineLoop.SetTouch(0, new UnityEngine.Vector2(640, 360 + dy * 5), UnityEngine.TouchPhase.Ended);
+        Run(0.1f);
+    }
+
     /// <summary>Runs frames until done holds, giving a server stand-in up to about ten seconds to answer.</summary>
     public static bool Pump(System.Func<bool> done)
     {

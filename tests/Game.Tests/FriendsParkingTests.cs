@@ -99,14 +99,7 @@ public class FriendsParkingTests : IDisposable
         foreach (GameObject from in new[] { market.Find("Shops/Shop1").gameObject, market.Find("Houses/House1").gameObject, Lot(1).Lock })
         {
             float before = market.localPosition.y;
-            UICamera.hoveredObject = from;
-            for (int i = 0; i <= 5; i++)
-            {
-                EngineLoop.SetTouch(0, new Vector2(640, 360 + dy * i), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
-                Run(0.1f);
-            }
-            EngineLoop.SetTouch(0, new Vector2(640, 360 + dy * 5), TouchPhase.Ended);
-            Run(0.1f);
+            Drag(from, dy);
             Assert.True(Math.Abs(market.localPosition.y - before) > 20, from.name);
             dy = -dy;
         }

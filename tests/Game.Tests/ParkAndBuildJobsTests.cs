@@ -132,14 +132,7 @@ public class ParkAndBuildJobsTests : IDisposable
             }
             Transform market = visit ? MarketHud.Instance.friend_Market.transform : SuperMarket.Instance.transform;
             float before = market.localPosition.y;
-            UICamera.hoveredObject = MarketParksManager.Instance.ParkTips;
-            for (int i = 0; i <= 5; i++)
-            {
-                EngineLoop.SetTouch(0, new Vector2(640, 360 + 10 * i), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
-                EngineLoop.Frame(0.1f);
-            }
-            EngineLoop.SetTouch(0, new Vector2(640, 410), TouchPhase.Ended);
-            EngineLoop.Frame(0.1f);
+            EngineFrames.Drag(MarketParksManager.Instance.ParkTips, 10);
             Assert.True(Math.Abs(market.localPosition.y - before) > 20, visit ? "friend's" : "own");
         }
     }
