@@ -18,10 +18,13 @@ namespace AlnoLor
             mFamilyInfo.id = reader.ReadInt32();
             mFamilyInfo.leaderId = reader.ReadUInt64();
             byte num = reader.ReadByte();
+            if (mFamilyInfo.secondLeaders != null)
+            {
+                mFamilyInfo.secondLeaders.Clear();
+            }
             for (int i = 0; i < num; i++)
             {
-                // The list is created on first use, and each id is appended to whatever it already
-                // holds.
+                // The list is created on first use and emptied before the ids are appended.
                 if (mFamilyInfo.secondLeaders == null)
                 {
                     mFamilyInfo.secondLeaders = new List<ulong>();
@@ -35,7 +38,7 @@ namespace AlnoLor
             mFamilyInfo.leaderName = reader.ReadString8();
             mFamilyInfo.prosperity = reader.ReadInt32();
             num = reader.ReadByte();
-            // News is replaced by a fresh list every time, unlike the second-leader list.
+            // News is replaced by a fresh list every time; the second-leader list is emptied in place.
             mFamilyInfo.familyNews = new List<string>();
             for (int j = 0; j < num; j++)
             {
