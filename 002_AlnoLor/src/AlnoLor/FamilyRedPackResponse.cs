@@ -40,7 +40,7 @@ namespace AlnoLor
                 item.gold = reader.ReadByte();
                 mRedPacketInfo.redRoles.Add(item);
             }
-            if (FamilyNetTip.instance.finishCallback != null)
+            if (FamilyNetTip.instance != null && FamilyNetTip.instance.finishCallback != null)
             {
                 FamilyNetTip.instance.finishCallback(0x326);
             }
