@@ -323,7 +323,10 @@ namespace AlnoLor
                         if (YiYuanQiangBao.qiangBaoInfo[i].uuid.Equals(qiangBaoInfo.uuid))
                         {
                             YiYuanQiangBao.qiangBaoInfo[i] = qiangBaoInfo;
-                            YiYuanQiangBao.Instance.UpdateContent();
+                            if (YiYuanQiangBao.Instance != null)
+                            {
+                                YiYuanQiangBao.Instance.UpdateContent();
+                            }
                             // Returning here leaves the whole method, which has the same effect as
                             // break since nothing follows the switch.
                             return;
@@ -409,13 +412,14 @@ namespace AlnoLor
                     break;
                 }
                 // The server time follows the proto body, so it is read after TryDeserialize, and
-                // only when the welfare view exists; otherwise it stays unread.
+                // stored only when the welfare view exists.
                 case 0x2ef:
                 {
                     ProtoManager.Instance.TryDeserialize(NetProtocols.MESSAGE_PROTOCOL, 0x2ef, reader);
+                    long servertime = reader.ReadInt64();
                     if (FamilyWelfarerContent.instance != null)
                     {
-                        FamilyWelfarerContent.instance.mServertime = reader.ReadInt64();
+                        FamilyWelfarerContent.instance.mServertime = servertime;
                     }
                     if ((FamilyNetTip.instance != null) && (FamilyNetTip.instance.finishCallback != null))
                     {
