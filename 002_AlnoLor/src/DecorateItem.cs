@@ -287,6 +287,7 @@ public class DecorateItem : MonoBehaviour
 
         // Cancel snaps back to the saved slot and throws away the hovered position.
         m_PrevContainerID = m_StartContainerID;
+        curContainerID = m_StartContainerID;
         PlacementMode = false;
 
         uiForwardEvents.target = MarketDecorationSetting.Instance.gameObject;

@@ -180,6 +180,21 @@ public class DecorationJobsTests : IDisposable
         Assert.Null(Placed(0));
         Assert.Same(item, Placed(2));
         Assert.Equal(1002, SuperMarketMgr.Instance.decorateLoadDatas.Single(v => v.DecorateId == 1001).ContainerId);
+
+        // Dragged over slot 3 and cancelled, then held and confirmed where it sits: it stays saved at slot 2.
+        item.gameObject.SendMessage("OnPress", true);
+        Run(1f);
+        vp = UICamera.currentCamera.WorldToViewportPoint(GameObject.Find(Deco + "Floor/3").transform.position);
+        UICamera.currentTouch.pos = new Vector2(vp.x * Screen.width, vp.y * Screen.height);
+        item.gameObject.SendMessage("OnDrag", Vector2.zero);
+        item.gameObject.SendMessage("OnPress", false);
+        Tap(Deco + "Floor/3/Floor(Clone)/DecoratePlacement(Clone)/Cancel");
+        item.gameObject.SendMessage("OnPress", true);
+        Run(1f);
+        item.gameObject.SendMessage("OnPress", false);
+        Tap(Deco + "Floor/2/Floor(Clone)/DecoratePlacement(Clone)/Check");
+        Assert.Same(item, Placed(2));
+        Assert.Equal(1002, SuperMarketMgr.Instance.decorateLoadDatas.Single(v => v.DecorateId == 1001).ContainerId);
     }
 
     [Fact]
