@@ -69,12 +69,12 @@ public class EmployeeFriend : MonoBehaviour
                 return;
             AlnoLor.FmRequest.SendWithReconnect(657667u, 657667, (int p) =>
             {
-                // Set only in the success callback, so repeated taps before the reply can still
-                // send more requests.
+                // Set only in the success callback, so a refused request can be sent again; a
+                // second success for the same uid only marks it again.
                 isSend = true;
                 btn_addFirend.transform.Find("Sprite").GetComponent<UISprite>().color = Color.black;
                 SVUIManager.Instance.CloseDialog(gameObject, false, false);
-                cache.Add(info.uid, 1);
+                cache[info.uid] = 1;
             }, null, "lw", info.uid, "AddQuestMsg");
         };
 

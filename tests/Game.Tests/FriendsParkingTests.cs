@@ -293,6 +293,12 @@ public class FriendsParkingTests : IDisposable
         Assert.DoesNotContain(card.market_level, s => s.activeSelf);   // a level-0 worker: no stars
         Assert.True(card.btn_addFirend.gameObject.activeSelf);
 
+        // A request refused (one already waits) may be sent again.
+        lock (server.world) server.world.Find(3002).Invites[me] = "";
+        card.btn_addFirend.SendMessage("OnClick");
+        System.Threading.Thread.Sleep(500);
+        Run(1f);
+        lock (server.world) server.world.Find(3002).Invites.Clear();
         card.btn_addFirend.SendMessage("OnClick");
         Assert.True(Pump(() => { lock (server.world) return server.world.Find(3002).Invites.ContainsKey(me); }));
     }
