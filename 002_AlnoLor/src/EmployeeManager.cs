@@ -106,6 +106,15 @@ public class EmployeeManager : MonoBehaviour
         EmployeeNetAssist.UpdateAward += AwardUpdate;
     }
 
+    void OnDestroy()
+    {
+        EmployeeNetAssist.UpdateWorkInfoList -= EmployeeInit;
+        EmployeeNetAssist.UpdateWorkInfo -= EmployeeUpdate;
+        EmployeeNetAssist.UpdateWorkCount -= ShopWorkTimeInit;
+        EmployeeNetAssist.UpdateSelfWorkInfo -= UpdateAward;
+        EmployeeNetAssist.UpdateAward -= AwardUpdate;
+    }
+
     IEnumerator ReConnet()
     {
         while (!EmployeeNetAssist.isConnect)
