@@ -41,9 +41,9 @@ public class EpicBuyLvWindow : MonoBehaviour
         // At most 10 levels can be bought at once, and never past MaxLevel; at level MaxLevel-3
         // this gives 3, and at or above MaxLevel it gives 0.
         totalNum = Mathf.Clamp(EpicGiftManager.MaxLevel - EpicGiftManager.instance.EpicLevel, 0, 10);
-        // Writes the field directly, so the Count setter is bypassed; the default of 1 is not
+        // Writes the field directly, so the Count setter is bypassed; the default of 1 is
         // clamped to totalNum.
-        count = 1;
+        count = Mathf.Min(1, totalNum);
         Refresh();
         LogAnalyticsManager.instance.SendShowPageLog(1201, false);
     }
@@ -64,8 +64,8 @@ public class EpicBuyLvWindow : MonoBehaviour
         spendText.text = (count * 50).ToString();
         if (need)
         {
-            // When totalNum is 0 this divides by zero and gives NaN or infinity.
-            slider.sliderValue = count * 1.0f / (totalNum);
+            // When totalNum is 0 (count is then 0 too) the slider goes to its start.
+            slider.sliderValue = totalNum > 0 ? count * 1.0f / (totalNum) : 0;
         }
 
         UpdateList();

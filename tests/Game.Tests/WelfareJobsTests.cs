@@ -185,6 +185,15 @@ public class WelfareJobsTests : IDisposable
         buyLevel.transform.Find("Container/Buy").gameObject.SendMessage("OnClick");
         Assert.Equal(level + 1, epic.EpicLevel);
         Assert.Equal(keys - 50, Keys);
+
+        // At the top level no level is left to buy: the window offers none and takes no keys.
+        epic.BuyLevel(EpicGiftManager.MaxLevel);
+        SVUIManager.Instance.OpenDialog(Resources.Load<SVDialog>("epicGiftPrefab/BuyLevelWindow"), false);
+        buyLevel = Open<EpicBuyLvWindow>();
+        Assert.Equal("0", buyLevel.spendText.text);
+        Assert.Equal(0, buyLevel.slider.sliderValue);
+        buyLevel.transform.Find("Container/Buy").gameObject.SendMessage("OnClick");
+        Assert.Equal(keys - 50, Keys);
     }
 
     /// <summary>A cell as its view would hold it: each GameObject, label and sprite field gets an object of its own.</summary>
