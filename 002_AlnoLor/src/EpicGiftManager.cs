@@ -547,6 +547,13 @@ public class EpicGiftManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCall
 		}
 		else
 		{
+			// The daily and weekly earned-coin totals advance once per call, before the tasks are
+			// checked.
+			if (recordType == 13)
+			{
+				this.dailyEarnCoin += delta;
+				this.weeklyEarnCoin += delta;
+			}
 			foreach (KeyValuePair<int, EpicTask> keyValuePair2 in this.epicTaskConfigDic)
 			{
 				if (keyValuePair2.Value.recordType == recordType)
@@ -556,11 +563,6 @@ public class EpicGiftManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCall
 					// 200000 for weekly tasks.
 					if (keyValuePair2.Value.recordType == 13)
 					{
-						// Both the daily and the weekly totals advance for every matching task, so
-						// with several type-13 tasks configured the same delta is counted once per
-						// task.
-						this.dailyEarnCoin += delta;
-						this.weeklyEarnCoin += delta;
 						if (keyValuePair2.Value.kind == 1 && this.dailyEarnCoin > 30000)
 						{
 							this.epicTaskDataDic[keyValuePair2.Key].finishTimes = 1;
@@ -1055,9 +1057,8 @@ public class EpicGiftManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCall
 				}
 			}
 		}
-		// A missing or empty string yields null, which is replaced by an empty map. That map is
-		// not reseeded from config, so lookups that index it directly, such as CheckCanEarn, can
-		// throw on missing keys.
+		// A missing or empty string yields null, which is replaced by an empty map. The basic and
+		// gold reward maps then get any configured reward ids the save lacks, as unclaimed.
 		this.SetStringToDictionary<int, bool>(membersAndValues.GetOrDefault("basicAwardGot", string.Empty), out this.basicGiftGot);
 		if (this.basicGiftGot == null)
 		{
@@ -1067,6 +1068,17 @@ public class EpicGiftManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCall
 		if (this.goldGiftGot == null)
 		{
 			this.goldGiftGot = new Dictionary<int, bool>();
+		}
+		foreach (KeyValuePair<int, EpicReward> keyValuePairReward in this.epicRewardDic)
+		{
+			if (!this.basicGiftGot.ContainsKey(keyValuePairReward.Key))
+			{
+				this.basicGiftGot.Add(keyValuePairReward.Key, false);
+			}
+			if (!this.goldGiftGot.ContainsKey(keyValuePairReward.Key))
+			{
+				this.goldGiftGot.Add(keyValuePairReward.Key, false);
+			}
 		}
 		this.SetStringToDictionary<int, bool>(membersAndValues.GetOrDefault("dailyBoxGot", string.Empty), out this.dailyBoxGot);
 		if (this.dailyBoxGot == null)
