@@ -125,6 +125,12 @@ public class EpicTaskPartPanel : MonoBehaviour
         // value is not clamped here.
         pointSlider.fillAmount = cur * 1f / EpicGiftManager.perLevelEpicPoint;
 
+        // 顶部奖励
+        if (refreshReward)
+        {
+            UpdateReward();
+        }
+
         // 宝箱
         UpdateBoxs();
 
