@@ -52,8 +52,8 @@ public class FmMessage
 
     public static FmMessage Parse(string str)
     {
-        // A "#" inside content splits it into extra items, so content is cut at the first "#" and
-        // the state is read from the wrong item.
+        // A "#" inside content splits it into extra items; those items are joined back into content
+        // and the state is read from the last item.
         string[] items = str.Split(SPLIT_CH.ToCharArray());
         if (items.Length < 4)
         {
@@ -77,7 +77,8 @@ public class FmMessage
             return null;
         }
 
-        msg.content = items[i++];
+        msg.content = items.Length >= 5 ? string.Join(SPLIT_CH, items, i, items.Length - i - 1) : items[i];
+        i = items.Length - 1;
         // Four items is the older layout without state, which then defaults to 0, meaning unread.
         if (items.Length >= 5)
         {
