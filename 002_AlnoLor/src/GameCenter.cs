@@ -876,7 +876,8 @@ public class GameCenter : MonoBehaviour
                         }
                     }
                 }
-                itemDic.Add(item.id, count);
+                if (itemDic.ContainsKey(item.id)) itemDic[item.id] += count;
+                else itemDic.Add(item.id, count);
             }
         }
         Vector3 loc = new Vector3(0, 0, -2);
