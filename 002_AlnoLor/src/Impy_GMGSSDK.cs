@@ -77,7 +77,9 @@ public class Impy_GMGSSDK : SDKCallback
                             }
                         }
                     }
-                    dic.Add(itemRes.id, itemCount);
+                    int prevCount;
+                    dic.TryGetValue(itemRes.id, out prevCount);
+                    dic[itemRes.id] = prevCount + itemCount;
                 }
             }
             Vector3 oriPos = new Vector3(0, 0, -1);
