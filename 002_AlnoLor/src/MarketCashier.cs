@@ -83,7 +83,7 @@ public class MarketCashier : MonoBehaviour
             {
                 string key = selectCashier.cost.key;
                 int amount = selectCashier.cost.amount;
-                if (InventoryHelper.Currency.GetCount(key) > amount)
+                if (InventoryHelper.Currency.GetCount(key) >= amount)
                 {
                     InventoryHelper.Currency.Remove(key, amount);
                     DalsaVan.Singleton<SuperMarketMgr>.Instance.CountForDecorate(key,amount);

@@ -200,7 +200,7 @@ public class DecorationJobsTests : IDisposable
     [Fact]
     public void ACashierThemeIsPaidInKeysAndShownWhenEditingEnds()
     {
-        InventoryHelper.Currency.Set("key", 20);
+        InventoryHelper.Currency.Set("key", 10);   // exactly the theme's price
         StartMarket();
         GameObject title = GameObject.Find(Build + "Theme/Titles/Grid").transform.GetChild(2).gameObject;
         title.SendMessage("OnClick");
@@ -208,7 +208,7 @@ public class DecorationJobsTests : IDisposable
         Tap(Build + "Theme/Scroll/Grid/MarketBuildItem(Clone)/Buy");
         Tap("UI Root/Dialogs/Market_LV_1/Cashier/change(Clone)");
 
-        Assert.Equal(10, InventoryHelper.Currency.GetCount("key"));
+        Assert.Equal(0, InventoryHelper.Currency.GetCount("key"));
         Assert.Equal(60001, SuperMarketMgr.Instance.CashierType);
         Tap("UI Root/EditExit(Clone)/Exit");
         Run(2f);
