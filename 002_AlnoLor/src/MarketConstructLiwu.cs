@@ -40,9 +40,8 @@ public class MarketConstructLiwu : MonoBehaviour {
             ChangeLocalscale.x = transform.localScale.x - PerframeChangeScale;
             ChangeLocalscale.y = transform.localScale.y + PerframeChangeScale;
             transform.localScale = ChangeLocalscale;
-            // The limit is truncated to an int, so with small scales it can round to zero and the
-            // swing runs far past the rate.
-            if (transform.localScale.x <= (int)(InitialLocalscale.x * MinScaleRate))
+            // The limit is the resting scale times the configured rate.
+            if (transform.localScale.x <= InitialLocalscale.x * MinScaleRate)
             {
                 IsExtrusion = false;
             }
@@ -51,7 +50,7 @@ public class MarketConstructLiwu : MonoBehaviour {
             ChangeLocalscale.x = transform.localScale.x + PerframeChangeScale;
             ChangeLocalscale.y = transform.localScale.y - PerframeChangeScale;
             transform.localScale = ChangeLocalscale;
-            if (transform.localScale.x >= (int)(InitialLocalscale.x * MaxScaleRate))
+            if (transform.localScale.x >= InitialLocalscale.x * MaxScaleRate)
             {
                 IsExtrusion = true;
             }
