@@ -569,20 +569,20 @@ public class MarketDataManager : MonoBehaviour, IUserBlobCallbacks2
         }
         TestDictionary = LTUtil.GetDictionary(MarketBlob, "Farm_MarketShelfData");
         
-        // Empty shelf sections are skipped, so the previous contents stay in place. The check
+        // The shelf lists are cleared first, so an empty section leaves them empty. The check
         // below then decides whether the visit can open.
+        SuperMarketMgr.Instance.someoneShelfDatas.Clear();
         if (TestDictionary != null && TestDictionary.Count>0)
         {
-            SuperMarketMgr.Instance.someoneShelfDatas.Clear();
             foreach (string key in TestDictionary.Keys)
             {
                 SuperMarketMgr.Instance.someoneShelfDatas.Add(MarketShelfData.Load(TestDictionary[key] as Dictionary<string, object>));
             }
         }
         TestDictionary = LTUtil.GetDictionary(MarketBlob, "Farm_MarketShelfGoodData");
+        SuperMarketMgr.Instance.someoneShelfGoodsDatas.Clear();
         if (TestDictionary != null && TestDictionary.Count>0)
         {
-            SuperMarketMgr.Instance.someoneShelfGoodsDatas.Clear();
             foreach (string key in TestDictionary.Keys)
             {
                 SuperMarketMgr.Instance.someoneShelfGoodsDatas.Add(MarketShelfGoodData.Load(TestDictionary[key] as Dictionary<string, object>));
@@ -765,7 +765,7 @@ public class MarketDataManager : MonoBehaviour, IUserBlobCallbacks2
                     }
                 }
             }
-            Statistics += string.Format("{0}_{1}-{2}", 1, startBenefitCoin, startBenefitKey);
+            Statistics = string.Format("{0}_{1}-{2}", 1, startBenefitCoin, startBenefitKey);
             startBenefitCoin = 0;
             startBenefitKey = 0;
             //技能研究

@@ -239,9 +239,9 @@ public class ParkAndBuildJobsTests : IDisposable
     {
         ulong friend = FriendSavesAMarket(stocked: false);
         StartMarket();
-        // A new start has visited no one yet (a visited market's goods stay until the next one's replace them).
-        SuperMarketMgr.Instance.someoneShelfDatas.Clear();
-        SuperMarketMgr.Instance.someoneShelfGoodsDatas.Clear();
+        // A market visited before left its shelves and goods; this one's empty sections replace them.
+        SuperMarketMgr.Instance.someoneShelfDatas.Add(new MarketShelfData(1, 1));
+        SuperMarketMgr.Instance.someoneShelfGoodsDatas.Add(new MarketShelfGoodData());
 
         MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
         Run(10f, () => GameObject.Find("UI Root/Dialogs/InfoToaster(Clone)/Label") != null);
