@@ -205,6 +205,7 @@ public class MarketDecorationSetting : MonoBehaviour {
         }
 
         MarketNotifications.RaiseEditorMove(curDecorateContainerID);
+        m_prevDecorateContainerID = curDecorateContainerID;
 
         MarketDecorateEditorTools deoEditor = m_EditorObj.GetComponent<MarketDecorateEditorTools>();
         if(deoEditor != null)
@@ -435,6 +436,7 @@ public class MarketDecorationSetting : MonoBehaviour {
         if (nextID >= 0)
         {
             curDecorateContainerID = nextID;
+            m_prevDecorateContainerID = curDecorateContainerID;
             m_EditorObj.transform.localPosition = arrContainer[curDecorateContainerID].transform.localPosition - new Vector3(0, 0, 400);
             m_EditorObj.GetComponent<MarketDecorateEditorTools>().UpdateMsg();
             MarketNotifications.RaiseEditorMove(curDecorateContainerID);
@@ -501,6 +503,12 @@ public class MarketDecorationSetting : MonoBehaviour {
             //不足
             if (onlyDecorateInBox)
             {
+                if (curSum <= 0)
+                {
+                    MarketNotifications.RaiseDecorateEditorMode(false, false);
+                    MarketDecorateEditorTools.instance.Close();
+                    return;
+                }
                 m_DecorateConf.DecorateAccount += curSum;
                 //clear_current
                 if (arrContainers[curDecorateContainerID].transform.childCount != 0)

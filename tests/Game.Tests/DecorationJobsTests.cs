@@ -166,7 +166,9 @@ public class DecorationJobsTests : IDisposable
         Tap(Build + "Box/Tabs/Floor");
         Tap(Build + "Box/Scroll/Grid/MarketBuildItem(Clone)/Use");
         Tap(Deco + "EditorFloor/EditorTools_Floor/One");
-        Tap(Deco + "EditorFloor/EditorTools_Floor/Cancel");
+        Tap(Deco + "EditorFloor/EditorTools_Floor/All");   // none left in the box: nothing more is placed
+        Assert.Null(Placed(1));
+        Assert.Equal(0, SuperMarketMgr.Instance.GetDecorateCount(1001));
 
         DecorateItem item = Placed(0);
         item.gameObject.SendMessage("OnPress", true);
