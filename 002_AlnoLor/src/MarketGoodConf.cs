@@ -205,7 +205,7 @@ public sealed class MarketGoodConf
 		conf.offlineSellDuration = Convert.ToInt32(node.GetValue("@offlineSellDuration"));
 		conf.offlineSellOdds = Convert.ToInt32(node.GetValue("@offlineSellOdds"));
 		//decorateend
-		conf.iconScale = float.Parse(node.GetValue("@iconScale"));
+		conf.iconScale = float.Parse(node.GetValue("@iconScale"), System.Globalization.CultureInfo.InvariantCulture);
 		conf.categoryRate = Convert.ToInt32(node.GetValue("@categoryRate"));
 		conf.authorizeByCoin = conf.authorizeCoin == 0 ? false : true;
 
