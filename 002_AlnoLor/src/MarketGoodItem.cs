@@ -748,7 +748,8 @@ public class MarketGoodsUpGradeDetails : MonoBehaviour
                 {
                     iconStr = iconstrData[goodsConf.level];
                 }
-                iconStr = iconstrData[0];
+                else
+                    iconStr = iconstrData[0];
                 UISpriteExtensions.SetSprite(NextInfo.icon, iconStr);
             }
         }
@@ -762,7 +763,8 @@ public class MarketGoodsUpGradeDetails : MonoBehaviour
                 {
                     iconStr = iconstrData[goodsConf.level];
                 }
-                iconStr = iconstrData[0];
+                else
+                    iconStr = iconstrData[0];
                 UISpriteExtensions.SetSprite(NextInfo.icon, iconStr);
             }
         }
