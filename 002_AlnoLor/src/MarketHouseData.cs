@@ -51,8 +51,8 @@ public sealed class MarketHouseData
         MarketHouseData data = new MarketHouseData();
         data.id = dictionary.GetOrDefault("id", 0);
         data.level = dictionary.GetOrDefault("level", 0);
-        data.produceEndTime = dictionary.GetOrDefault("produceEndTime", 0);
-        data.produceStartTime = dictionary.GetOrDefault("produceStartTime", 0);
+        data.produceEndTime = dictionary.GetOrDefault("produceEndTime", 0L);
+        data.produceStartTime = dictionary.GetOrDefault("produceStartTime", 0L);
         data.state = dictionary.GetOrDefault("state", 0);
         return data;
     }
