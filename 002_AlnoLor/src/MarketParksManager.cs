@@ -262,16 +262,25 @@ public class MarketParksManager : MonoBehaviour
             }
             else if (status == 25) //协议未领取
             {
-                // On status 25, another coroutine is started, and it keeps polling until SelfParks
-                // is not empty.
-                StartCoroutine(GetParksDataDelay(SuccessCallback));
+                // On status 25, a coroutine is started unless one is already polling, and it keeps
+                // polling until SelfParks is not empty.
+                if (!isPollingParks)
+                {
+                    StartCoroutine(GetParksDataDelay(SuccessCallback));
+                }
             }
         }
+    }
+
+    void OnDisable()
+    {
+        isPollingParks = false;
     }
 
     IEnumerator GetParksDataDelay(System.Action successCallback)
     {
         SuccessCallback = successCallback;
+        isPollingParks = true;
         // The loop stops only when SelfParks has data. A reply that fills only FriendParks, or
         // that never succeeds, keeps it asking every second.
         while (ParkSystemManager.Instance.SelfParks.Count == 0)
@@ -280,6 +289,7 @@ public class MarketParksManager : MonoBehaviour
 
             CustomRequest.Instance.GetParkLots(parkUid.ToString(), DisposeGetParkLots);
         }
+        isPollingParks = false;
     }
 
     /// <summary>
@@ -384,4 +394,5 @@ public class MarketParksManager : MonoBehaviour
     }
 
     private System.Action SuccessCallback;
+    private bool isPollingParks = false;
 }
