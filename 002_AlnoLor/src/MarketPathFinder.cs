@@ -36,7 +36,7 @@ public class MarketPathFinder {
             pathFinder.GetPath(srcPoint, null, srcPoint, desPoint);
 			if (pathList.Count > 0) {
 				var path = ChooseOnePath(pathFinder);
-				if (path.Count < pathList.Count) {
+				if (path.Count > 0 && path.Count < pathList.Count) {
 					pathList.Clear();
 					pathList.AddRange(path);
 				}
@@ -79,12 +79,12 @@ public class MarketPathFinder {
 				if (pathList.Count > 0) {
 					var path = ChooseOnePath(pathFinder, minPath);
 					
-					if (path.Count < pathList.Count) {
+					if (path.Count > 0 && path.Count < pathList.Count) {
 						pathList.Clear();
 						pathList.AddRange(path);
 					}
 				} else {
-					pathList.AddRange(ChooseOnePath(pathFinder));
+					pathList.AddRange(ChooseOnePath(pathFinder, minPath));
 				}
 			}
 		}
@@ -116,6 +116,10 @@ public class MarketPathFinder {
 			}
 		}
 		
+		if (pathFinder.allPath.Count == 0) {
+			return new List<MarketPathWaypoint>();
+		}
+
 		if (!minPath) {
 			//机率上50%可随机选择路线，去除可能一直是最短路线的单一性
 			float random = Random.Range(0, 100);
