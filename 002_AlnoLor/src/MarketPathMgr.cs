@@ -42,7 +42,7 @@ public class MarketPathMgr : MonoBehaviour {
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;
 		
-		MarketPathFinder.GetOneTweenPath(sourcePoint, targetPoint, go);
+		MarketPathFinder.GetOneTweenPath(source, target, go);
           
         var path = go.GetComponent<iTweenPath>();
         iTweenPath.paths.Add(path.pathName, path);
