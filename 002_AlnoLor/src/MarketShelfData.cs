@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using DalsaVan;
 
@@ -63,9 +64,9 @@ public class MarketShelfData
 
     public string GetRemainingrestockTime()
     {
-        // Counts down to hotSellEndTime rather than restockEndTime; a time already passed gives a
+        // Counts down to restockEndTime; a time already passed gives a
         // negative or zero count passed to the formatter.
-        int remainTime = (int)SVTime.SecondsUntil(this.hotSellEndTime);
+        int remainTime = (int)SVTime.SecondsUntil(this.restockEndTime);
         return SVTime.SecondsAsFormattedString(remainTime);
     }
 
@@ -268,7 +269,7 @@ public sealed class MarketNpcBuyerUnit
         dictionary.Add("quitWayPoint", quitWayPoint);
         dictionary.Add("buyerState", (int)buyerState);
         // Position is stored as "x,y,z", e.g. (1.5, 0, -2) becomes "1.5,0,-2".
-        string localPosStr = string.Format("{0},{1},{2}", localPos.x, localPos.y, localPos.z);
+        string localPosStr = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", localPos.x, localPos.y, localPos.z);
 
         dictionary.Add("localPos", localPosStr);
         dictionary.Add("hasPay", hasPay);
@@ -294,7 +295,7 @@ public sealed class MarketNpcBuyerUnit
         string[] posStrs = localPosStr.Split(new char[]{','});
         if(posStrs.Length == 3)
         {
-             data.localPos =  new Vector3(Convert.ToSingle(posStrs[0]),Convert.ToSingle(posStrs[1]),Convert.ToSingle(posStrs[2]));
+             data.localPos =  new Vector3(Convert.ToSingle(posStrs[0], CultureInfo.InvariantCulture),Convert.ToSingle(posStrs[1], CultureInfo.InvariantCulture),Convert.ToSingle(posStrs[2], CultureInfo.InvariantCulture));
         }
         
         data.hasPay = dictionary.GetOrDefault("hasPay", false);
