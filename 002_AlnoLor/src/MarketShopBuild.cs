@@ -124,7 +124,7 @@ public sealed class MarketShopConf
         conf.probability = Convert.ToInt32(node.GetValue("@probability"));
         // Only the first upgrade cost item is kept; an empty list would throw here.
         conf.upgradeConsume = Currency.Item.LoadList(node.GetValue("@upgradeConsume"))[0];
-        conf.iconScale = float.Parse(node.GetValue("@iconScale"));
+        conf.iconScale = float.Parse(node.GetValue("@iconScale"), System.Globalization.CultureInfo.InvariantCulture);
         return conf;
     }
 
