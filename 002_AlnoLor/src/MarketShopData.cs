@@ -55,8 +55,8 @@ public sealed class MarketShopData
         data.id = dictionary.GetOrDefault("id", 0);
         data.category = dictionary.GetOrDefault("category", 0);
         data.curLevel = dictionary.GetOrDefault("curLevel", 0);
-        data.outputEndTime = dictionary.GetOrDefault("outputEndTime", 0);
-        data.outputStartTime = dictionary.GetOrDefault("outputStartTime", 0);
+        data.outputEndTime = dictionary.GetOrDefault("outputEndTime", 0L);
+        data.outputStartTime = dictionary.GetOrDefault("outputStartTime", 0L);
         data.state = dictionary.GetOrDefault("state", 0);
         return data;
     }
