@@ -73,6 +73,8 @@ public class MarketShopUpGradeItem : MonoBehaviour
 
     public ParticleSystem ParticleEffect;
     public GameObject MaxLevelObj;
+
+    private Vector3? iconBaseScale;
     #region unity methods
     void Start()
     {
@@ -122,9 +124,10 @@ public class MarketShopUpGradeItem : MonoBehaviour
         
 
         UISpriteExtensions.SetSprite(icon, conf.icon, false, true);
-        // The scale multiplies each time the row refreshes, and that happens on every matching
-        // upgrade event.
-        icon.transform.localScale *= conf.iconScale;
+        // The scale is applied to the icon's original scale each time the row refreshes, and
+        // that happens on every matching upgrade event.
+        if (iconBaseScale == null) iconBaseScale = icon.transform.localScale;
+        icon.transform.localScale = iconBaseScale.Value * conf.iconScale;
 
         setUpGradeCost();
 
@@ -377,8 +380,8 @@ public class MarketShopUpGradeItem : MonoBehaviour
                     var workOut = LitJson.JsonMapper.ToObject(resultStr)["data"]["workAward"]["workTime"].ToJson();
                     long workOutTime = long.Parse(workOut);
                     // The remaining time is counted in milliseconds from a local clock whose epoch
-                    // is built as 1970-01-01 08:00 and converted to local time.
-                    selfWorkInfo.EndTime = (long)(workOutTime - (DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 8, 0, 0))).TotalSeconds) * 1000;
+                    // is built as 1970-01-01 00:00 and converted to local time.
+                    selfWorkInfo.EndTime = (long)(workOutTime - (DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0))).TotalSeconds) * 1000;
                 }
                 catch (Exception )
                 {
