@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Holoville.HOTween;
 using PlayerSuitClothHelper;
@@ -470,13 +471,13 @@ public class MarketTools
             // Capricorn. For example, Jan 5 becomes 13.05.
             if (month == 1 && day < 20)
             {
-                // float.Parse uses the current culture, so a locale that uses a comma as the
-                // decimal separator would read "13.05" differently.
-                dateFloat = float.Parse(string.Format("13.{0:D2}", day));
+                // float.Parse uses the invariant culture, so "13.05" is read the same way on
+                // every locale.
+                dateFloat = float.Parse(string.Format("13.{0:D2}", day), CultureInfo.InvariantCulture);
             }
             else
             {
-                dateFloat = float.Parse(string.Format("{0}.{1:D2}", month, day));
+                dateFloat = float.Parse(string.Format("{0}.{1:D2}", month, day), CultureInfo.InvariantCulture);
             }
             // Half-open ranges [bound i, bound i+1): Feb 19 gives 2.19, which is Pisces. A
             // malformed month leaves the result as an empty string.
