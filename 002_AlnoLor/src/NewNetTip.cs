@@ -38,6 +38,7 @@ public class NewNetTip : MonoBehaviour
     {
         if (show && SVUIManager.Instance != null)
         {
+            if (instance != null) SVUIManager.Instance.CloseDialog(instance.gameObject);
             var netTipPrefab = Resources.Load<SVDialog>("ui-prefabs-f2m/NetTip");
             GameObject NetTipObj = SVUIManager.Instance.OpenDialog(netTipPrefab);
             instance = NetTipObj.GetComponent<NewNetTip>();
