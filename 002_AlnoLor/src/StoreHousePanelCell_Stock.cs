@@ -223,6 +223,7 @@ public class StoreHousePanelCell_Stock : GridItemCreatorCellBase<int>, IComparab
 		// The price is the value from the last Refresh, so it matches the figure shown on the
 		// button.
 		int cost = upSpeedCost;
+		var speedUpStock = stock;
 
 		var dialog = SVGenericMultifunctionDialog.Open (string.Empty, 
 			                          string.Format (LanguageConfManager.Instance.GetLanguageStrByKey ("ZPurchaseFast"), 
@@ -236,6 +237,10 @@ public class StoreHousePanelCell_Stock : GridItemCreatorCellBase<int>, IComparab
 
 		Action clickOKAction = () => {
 			SVUIManager.Instance.CloseDialog(dialog.gameObject);
+
+			if (stock != speedUpStock) {
+				return;
+			}
 
 			// The balance is checked after OK is pressed, at the moment the charge is made.
 			if (InventoryHelper.Currency.GetCount (costType) < cost) {

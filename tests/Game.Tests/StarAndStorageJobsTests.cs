@@ -208,6 +208,20 @@ public class StarAndStorageJobsTests : IDisposable
     }
 
     [Fact]
+    public void AnOrderThatEndsWhileItsSpeedUpIsConfirmedCostsNothing()
+    {
+        StoreHouseManager.StockProgress order = OpenStockOrder();
+        InventoryHelper.Currency.Add("key", 100, "test");
+        int keys = InventoryHelper.Currency.GetCount("key");
+        GameObject.FindObjectOfType<StoreHousePanelCell_Stock>().transform.Find("haveItem/anniu").SendMessage("OnClick");
+        order.StockEndLeftSec = 0;
+        Run(0.5f);
+        Assert.Empty(StoreHouseManager.StoreHouseStockList);
+        GameObject.FindObjectOfType<SVGenericMultifunctionDialog>().buttons[1].SendMessage("OnClick");
+        Assert.Equal(keys, InventoryHelper.Currency.GetCount("key"));
+    }
+
+    [Fact]
     public void WithoutKeysOrAnAdShownAStockOrderKeepsItsTimeAlsoWhileALaterQuestWaits()
     {
         SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
