@@ -48,11 +48,11 @@ public class StoreHousePanelCell_Storage : GridItemCreatorCellBase<StoreHouseMan
             timeConsumingBreak = timeConsumingBreak.Replace("小时", "时");
             timeConsumingBreak = timeConsumingBreak.Replace("分钟", "分");
 
-            retockTime.text = timeConsuming;
+            retockTime.text = timeConsumingBreak;
         }
         else
         {
-            retockTime.text = MarketTools.TimeUS(timeConsuming);
+            retockTime.text = MarketTools.TimeUS(timeConsumingBreak);
         }
 
         // 出售总价
