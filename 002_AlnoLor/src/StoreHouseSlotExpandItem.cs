@@ -50,6 +50,10 @@ public class StoreHouseSlotExpandItem : MonoBehaviour
 
     public void OnClickAddStockSlot()
     {
+		// No config for the next index: every slot there can be (StockMaxCount) is bought.
+		if (config == null) {
+			return;
+		}
 
 		if (InventoryHelper.Currency.GetCount (config.unlockItem) < config.unlockCount) {
 			SVEngineNotifications.RaiseNeedMorePremiumCurrency ("AddStockSlot","AddStockSlot",config.unlockCount,null, false,config.unlockItem);
