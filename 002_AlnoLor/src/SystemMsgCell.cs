@@ -37,11 +37,10 @@ public class SystemMsgCell : MonoBehaviour
 
     void Awake()
     {
-        // Recording the id before the request lets the shared content panel know which single mail
-        // to remove when the reply arrives.
+        // The id is recorded when the reply arrives so the shared content panel knows which single
+        // mail to remove.
         listener.onClick += delegate(GameObject go)
         {
-            SystemMsgContent.instance.AwardId = this.id;
            CustomRequest.Instance.RemoveMail(id,DisposeRemoveMail);
         };
     }
@@ -58,7 +57,10 @@ public class SystemMsgCell : MonoBehaviour
                 return;
             }
             if (SystemMsgContent.instance != null)
-             SystemMsgContent.instance.UpdateAward();
+            {
+                SystemMsgContent.instance.AwardId = this.id;
+                SystemMsgContent.instance.UpdateAward();
+            }
         }
 
     }
