@@ -94,6 +94,10 @@ public class SystemMsgContent : MonoBehaviour
     {
         foreach (MessageAwardInfo ev in messages)
         {
+            if (gridDic.ContainsKey(ev.id))
+            {
+                continue;
+            }
             // The award string is built in DisposeGetMails as a small JSON object of award type to
             // count.
             Dictionary<string, object> dic = Json.Deserialize(ev.awardstr) as Dictionary<string, object>;
@@ -103,7 +107,7 @@ public class SystemMsgContent : MonoBehaviour
             cell.GetComponent<SystemMsgCell>().ClearAward();
             cell.transform.SetParent(Grid.transform, false);
             cell.GetComponent<SystemMsgCell>().SetUp(title, dic, SysMsgType.Work, ev.id, ev.time);
-            // A duplicate mail id throws here, since Add rejects an existing key.
+            // Mail ids already listed are skipped above, so Add sees each id once.
             gridDic.Add(ev.id, cell);
         }
         UpdateMsgNum();
@@ -277,7 +281,8 @@ public class SystemMsgContent : MonoBehaviour
             }
             count++;
         }
-        // AwardId is not set here, so if it is empty the reply claims every listed mail.
+        // AwardId is cleared here, so the reply claims every listed mail.
+        AwardId = string.Empty;
         CustomRequest.Instance.RemoveMail(sb.ToString(),DisposeRomoveAllMails);
     }
 
@@ -335,11 +340,10 @@ public class SystemMsgContent : MonoBehaviour
 
     private void ClearAllAwards()
     {
-        int count = Grid.transform.childCount;
-        for (int i = 0; i < count; i++)
+        foreach (GameObject go in gridDic.Values)
         {
-            // Destroy is deferred, so the child count read above stays valid for the whole loop.
-            Destroy(Grid.transform.GetChild(i).gameObject);
+            // Only listed cells are destroyed; pooled cells under the grid stay for reuse.
+            Destroy(go);
         }
         gridDic.Clear();
         // Cells are destroyed instead of pooled in the claim-all path.

@@ -125,6 +125,37 @@ public class ServiceJobsTests : IDisposable
     }
 
     [Fact]
+    public void TwoMailsEarnedAtOnceThenTheRestAllAtOnceAndANewMailListed()
+    {
+        EngineLoop.LoadScene("Main");
+        Assert.True(Pump(() => Me != null && Me.Role != null));
+        lock (server.world)
+            foreach (var (id, coin) in new[] { ("m1", 100), ("m2", 20), ("m3", 3) })
+                Me.Mails.Add(new GameServer.Mail { Id = id, Title = "work|Cy|", Coin = coin, CreateTime = GameServer.World.Now() });
+        int coins = InventoryHelper.Currency.GetCount("coin");
+        string tabs = "Dialogs/friendPanel/Container/Tabs/";
+        FriendSystemManager.OpendFriendDialog();
+        GameObject.Find(tabs + "Messages").SendMessage("OnClick");
+        SystemMsgContent mailbox = SystemMsgContent.instance;
+        Assert.True(Pump(() => mailbox.gridDic.Count == 3));
+        // Both Earn buttons before either reply: each reply claims its own mail only.
+        mailbox.gridDic["m1"].GetComponent<SystemMsgCell>().listener.gameObject.SendMessage("OnClick");
+        mailbox.gridDic["m2"].GetComponent<SystemMsgCell>().listener.gameObject.SendMessage("OnClick");
+        Assert.True(Pump(() => mailbox.gridDic.Count == 1 && mailbox.gridDic.ContainsKey("m3")));
+        Assert.Equal(coins + 120, InventoryHelper.Currency.GetCount("coin"));
+
+        GameObject.Find("Dialogs/friendPanel/Container/Pages/Messages/AllEarn").SendMessage("OnClick");
+        Assert.True(Pump(() => mailbox.gridDic.Count == 0));
+        Assert.Equal(coins + 123, InventoryHelper.Currency.GetCount("coin"));
+        // The cells of the mails earned one by one wait in the pool for the next list.
+        lock (server.world) Me.Mails.Add(new GameServer.Mail { Id = "m4", Title = "work|Cy|", Coin = 4, CreateTime = GameServer.World.Now() });
+        GameObject.Find(tabs + "Friends").SendMessage("OnClick");
+        GameObject.Find(tabs + "Messages").SendMessage("OnClick");
+        Assert.True(Pump(() => mailbox.gridDic.Count == 1));
+        Assert.True(mailbox.gridDic["m4"].activeInHierarchy);
+    }
+
+    [Fact]
     public void EveryProductTheLoadedConfigSellsHasAChargeIdOfItsOwnInThePayTable()
     {
         EngineLoop.LoadScene("Main");
