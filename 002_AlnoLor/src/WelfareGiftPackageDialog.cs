@@ -75,7 +75,7 @@ public class WelfareGiftPackageDialog : MonoBehaviour
 		{
 		case GiftLayout.Center:
 			this.UpdateMessage();
-			LanguageConfManager.Instance.GetLanguageStrByKey(this._WelfareGift.name);
+			this.gift_title_label.text = LanguageConfManager.Instance.GetLanguageStrByKey(this._WelfareGift.name);
 			this.gift_desc_label.text = this._WelfareGift.desc;
 			break;
 		case GiftLayout.Top:
