@@ -35,7 +35,7 @@ namespace AlnoLor
                 Singleton<FamilyInfoMgr>.Instance.mFamilyItem.Add(item);
             }
             // The callback gets 800 before the tip is closed.
-            if (FamilyNetTip.instance.finishCallback != null)
+            if (FamilyNetTip.instance != null && FamilyNetTip.instance.finishCallback != null)
             {
                 FamilyNetTip.instance.finishCallback(800);
             }
