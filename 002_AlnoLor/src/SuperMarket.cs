@@ -340,7 +340,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
                 long serverTime = long.Parse(jsonStr);
                 // This remaining time is measured against the device clock rather than SVTime,
                 // then converted to milliseconds.
-                selfWorkInfo.EndTime = (long)(serverTime - (DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 8, 0, 0))).TotalSeconds) * 1000;
+                selfWorkInfo.EndTime = (long)(serverTime - (DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0))).TotalSeconds) * 1000;
             }
             catch (Exception)
             {
