@@ -508,8 +508,8 @@ public class MarketDataManager : MonoBehaviour, IUserBlobCallbacks2
                 shopInfoJson = LitJson.JsonMapper.ToObject(resultStr)["data"]["workAward"]["workTime"].ToJson();
                 long baseTime = long.Parse(shopInfoJson);
                 // Milliseconds left until workTime, measured from seconds elapsed since the
-                // converted 1970-01-01 08:00 reference.
-                selfWorkInfo.EndTime = (long)(baseTime - (System.DateTime.Now - System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 8, 0, 0))).TotalSeconds) * 1000;
+                // converted 1970-01-01 00:00 reference.
+                selfWorkInfo.EndTime = (long)(baseTime - (System.DateTime.Now - System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0))).TotalSeconds) * 1000;
             }
             catch (System.Exception)
             {
