@@ -103,9 +103,9 @@ public class MarketShelfData
         data.type = dictionary.GetOrDefault("type", 10000);
         data.level = (MarketShelfLevel)dictionary.GetOrDefault<int>("level", 0);
         data.state = (MarketShelfState)dictionary.GetOrDefault<int>("state", 0);
-        data.hotSellEndTime = dictionary.GetOrDefault("hotSellEndTime", 0);
-        data.restockEndTime = dictionary.GetOrDefault("restockEndTime", 0);
-        data.upgradeEndTime = dictionary.GetOrDefault("upgradeEndTime", 0);
+        data.hotSellEndTime = dictionary.GetOrDefault("hotSellEndTime", 0L);
+        data.restockEndTime = dictionary.GetOrDefault("restockEndTime", 0L);
+        data.upgradeEndTime = dictionary.GetOrDefault("upgradeEndTime", 0L);
         // A missing key yields 0 here, while a new shelf starts at -1.
         data.cur_goodId = dictionary.GetOrDefault("cur_goodId", 0);
 
@@ -173,7 +173,7 @@ public sealed class MarketShelfGoodData
         data.id = dictionary.GetOrDefault("id", 0);
         data.shelfId = dictionary.GetOrDefault("shelfId", 0);
         data.authorize = dictionary.GetOrDefault("authorize", false);
-        data.restockEndTime = dictionary.GetOrDefault("restockEndTime", 0);
+        data.restockEndTime = dictionary.GetOrDefault("restockEndTime", 0L);
         data.totalNum = dictionary.GetOrDefault("totalNum", 0);
         data.remainNum = dictionary.GetOrDefault("remainNum", 0);
         data.isLock = dictionary.GetOrDefault("isLock", true);
