@@ -32,7 +32,7 @@ public sealed class MarketGoodsUpGradeData
         MarketGoodsUpGradeData data = new MarketGoodsUpGradeData(
              dictionary.GetOrDefault("id",1000),
              dictionary.GetOrDefault("upGradeState", 0),
-             dictionary.GetOrDefault("upGradeEndTime",0));
+             dictionary.GetOrDefault("upGradeEndTime",0L));
         return data;
     }
 
