@@ -303,9 +303,7 @@ public class MarketDecorationSetting : MonoBehaviour {
         {
             string key = m_tShelveDecorateConf.cost.key;
             int consume = m_tShelveDecorateConf.cost.amount;
-            // This uses a strict greater-than, so having exactly the price is not enough here,
-            // while setDecorationOne uses >=.
-            if (InventoryHelper.Currency.GetCount(key) > consume)
+            if (InventoryHelper.Currency.GetCount(key) >= consume)
             {
                 InventoryHelper.Currency.Remove(key, consume);
                 DalsaVan.Singleton<SuperMarketMgr>.Instance.CountForDecorate(key, consume);
