@@ -65,7 +65,7 @@ public sealed class MarketHouseConf
 		conf.population = Convert.ToInt32(node.GetValue("@population"));
 		// Only the first cost item is kept; an empty list throws.
 		conf.upGradeCost = Currency.Item.LoadList(node.GetValue("@upGradeCost"))[0];
-		conf.iconScale = float.Parse(node.GetValue("@iconScale"));
+		conf.iconScale = float.Parse(node.GetValue("@iconScale"), System.Globalization.CultureInfo.InvariantCulture);
 		conf.star = Convert.ToInt32(node.GetValue("@star"));
 
 		return conf;
