@@ -564,8 +564,8 @@ public class ParkConf
         conf.level = System.Convert.ToInt32(node.GetValue("@level"));
         conf.upgradeMarketLevel = System.Convert.ToInt32(node.GetValue("@upgradeMarketLevel"));
         conf.upgradeCurrency = Currency.Item.LoadList(node.GetValue("@upgradeCurrency"))[0];
-        conf.earnRate = float.Parse(node.GetValue("@earnRate"));
-        conf.earnAdd = float.Parse(node.GetValue("@earnAdd"));
+        conf.earnRate = float.Parse(node.GetValue("@earnRate"), System.Globalization.CultureInfo.InvariantCulture);
+        conf.earnAdd = float.Parse(node.GetValue("@earnAdd"), System.Globalization.CultureInfo.InvariantCulture);
         return conf;
     }
 }
