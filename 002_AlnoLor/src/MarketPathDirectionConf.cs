@@ -22,11 +22,9 @@ public sealed class MarketPathDirectionConf {
 		// The parentheses are stripped so "(0,90,0)" becomes "0,90,0" and splits into x, y and z.
 		string direction = Regex.Replace(node.GetValue("@direction"), "[()]", string.Empty);
 		string[] splits = direction.Split(',');
-		// Convert.ToSingle uses the current culture, so a comma-decimal locale would misread the
-		// numbers.
-		float x = Convert.ToSingle(splits[0]);
-		float y = Convert.ToSingle(splits[1]);
-		float z = Convert.ToSingle(splits[2]);
+		float x = Convert.ToSingle(splits[0], System.Globalization.CultureInfo.InvariantCulture);
+		float y = Convert.ToSingle(splits[1], System.Globalization.CultureInfo.InvariantCulture);
+		float z = Convert.ToSingle(splits[2], System.Globalization.CultureInfo.InvariantCulture);
 		conf.direction = new Vector3(x, y, z);
 		return conf;
 	}
