@@ -484,7 +484,7 @@ public class MarketStarNpcManager : MonoBehaviour, IUserBlobCallbacks2
         float[] ret = new float[arrStr.Length];
         for (var i = 0; i < arrStr.Length; ++i)
         {
-            ret[i] = Convert.ToSingle(arrStr[i]);
+            ret[i] = Convert.ToSingle(arrStr[i], System.Globalization.CultureInfo.InvariantCulture);
         }
         return ret;
     }
