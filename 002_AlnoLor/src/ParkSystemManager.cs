@@ -378,8 +378,8 @@ public class Park
         int Num = 0;
         if (ParkTimes <= car.parkTimeMax)
         {
-            // Integer division drops minutes that do not make a full hour. For example, 150
-            // minutes gives 2 hours × preEarn × rate. The time is capped at parkTimeMax.
+            // ParkTimes is in seconds; integer division drops seconds that do not make a full
+            // minute. For example, 150 seconds gives 2 × preEarn × rate. The time is capped at parkTimeMax.
             Num = System.Convert.ToInt32(ParkTimes / 60 * car.preEarn * rate);
         }
         else
@@ -483,7 +483,7 @@ public class Car
         int Num = 0;
         if (ParkTimes <= parkTimeMax)
         {
-            // Counts whole hours only. For example, 119 minutes gives 1 × preEarn. A negative
+            // Counts whole minutes of ParkTimes (seconds) only. For example, 119 seconds gives 1 × preEarn. A negative
             // result becomes 0.
             Num = ParkTimes / 60 * preEarn;
         }
