@@ -73,8 +73,7 @@ public class MarketCarsPanel : MonoBehaviour
                 // list leaves the previous tab's items in place.
                 gridChildClear();
                 
-                // Stops two entries short of the end, so the last two configs are never listed; a
-                // list of one or two entries leaves the grid empty, and it is not cleared first.
+                // Stops two entries short of the end, so the last two configs are not listed.
                 for (int i = 0; i < carConfList.Count-2; i++)
                 {
                     GameObject carItemObj = NGUITools.AddChild(Grid, CarItem);
