@@ -326,7 +326,7 @@ public class MarketGoodItem: GridItemCreatorCellBase<MarketGoodConf> {
 
         //加成效果
         int rate = MarketSkillManager.Instance.GetRate(SkillEffectType.JinhuoShijian);
-        string restockTimeText = SVTime.SecondsAsFormattedStringNew(System.Convert.ToInt32(cur_conf.timeConsuming), GameCenter.Instance.GameLanguage);
+        string restockTimeText = SVTime.SecondsAsFormattedStringNew(System.Convert.ToInt32(cur_conf.timeConsuming * (1f - rate / 100f)), GameCenter.Instance.GameLanguage);
         retockTime.text = restockTimeText;
 
         // Quantity for one restock. On a shelf it is the shelf's restockNum; elsewhere it is the
