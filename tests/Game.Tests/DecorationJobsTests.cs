@@ -62,7 +62,7 @@ public class DecorationJobsTests : IDisposable
     }
 
     [Fact]
-    public void J19_AFloorIsBoughtIntoOneSlotThenTheRestAfterTheConfirmDialog()
+    public void AFloorIsBoughtIntoOneSlotThenTheRestAfterTheConfirmDialog()
     {
         InventoryHelper.Currency.Set("coin", 1000);
         StartMarket();
@@ -98,7 +98,7 @@ public class DecorationJobsTests : IDisposable
     }
 
     [Fact]
-    public void J20_ABoughtThemeGoesOnAShelfAndTheOldOneIntoTheBox()
+    public void ABoughtThemeGoesOnAShelfAndTheOldOneIntoTheBox()
     {
         InventoryHelper.Currency.Set("coin", 1000);
         StartMarket();
@@ -121,7 +121,7 @@ public class DecorationJobsTests : IDisposable
     }
 
     [Fact]
-    public void J21_AFloorIsPlacedFromTheBoxTakenBackAndSold()
+    public void AFloorIsPlacedFromTheBoxTakenBackAndSold()
     {
         InventoryHelper.Currency.Set("coin", 0);
         SuperMarketMgr.Instance.AddDecorate(1001, 2);
@@ -158,7 +158,7 @@ public class DecorationJobsTests : IDisposable
     }
 
     [Fact]
-    public void J21_APlacedFloorDraggedOverAnotherFreeSlotIsSavedThere()
+    public void APlacedFloorDraggedOverAnotherFreeSlotIsSavedThere()
     {
         SuperMarketMgr.Instance.AddDecorate(1001, 1);
         StartMarket();

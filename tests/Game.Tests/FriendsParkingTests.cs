@@ -91,7 +91,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J4_AFingerDraggedFromAShopAHouseOrAParkingLotPansTheMarket()
+    public void AFingerDraggedFromAShopAHouseOrAParkingLotPansTheMarket()
     {
         StartMarket();
         Transform market = SuperMarket.Instance.transform;
@@ -123,7 +123,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J29_AloneThePlayerSeesTheNpcFriendVisitsItsMarketAndParksThere()
+    public void AloneThePlayerSeesTheNpcFriendVisitsItsMarketAndParksThere()
     {
         StartMarket();
         MarketHud.Instance.OpendFriendDialog();
@@ -153,7 +153,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J29_ShoppersInAVisitedMarketQueueAndPayAtItsCashier()
+    public void ShoppersInAVisitedMarketQueueAndPayAtItsCashier()
     {
         StartMarket();
         MarketVisitOthersManager.Instance.Visit(MarketVisitOthersManager.Instance.GetNpcUid(), VisitFocusArea.Parks);
@@ -172,7 +172,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J24_AVisitedLotRedrawsWithTheParkedCarTheGaragesViewNamesItsOwnerAndItsEndMailsTheOwner()
+    public void AVisitedLotRedrawsWithTheParkedCarTheGaragesViewNamesItsOwnerAndItsEndMailsTheOwner()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -214,7 +214,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J25_ACarInYourLotShowsItsEarningsAndAWaitingCarBadgesTheCarsButton()
+    public void ACarInYourLotShowsItsEarningsAndAWaitingCarBadgesTheCarsButton()
     {
         ulong me = FriendSavesAMarket();
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
@@ -246,7 +246,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J28_NewInvitesBadgeTheInvitesTabOneIsAcceptedAnotherRefused()
+    public void NewInvitesBadgeTheInvitesTabOneIsAcceptedAnotherRefused()
     {
         StartMarket();
         ulong me = GameCenter.Instance.joyId;
@@ -273,7 +273,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J27_TheWorkersCardSendsAFriendRequest()
+    public void TheWorkersCardSendsAFriendRequest()
     {
         ulong me = FriendSavesAMarket();
         int shop = SuperMarketMgr.Instance.shopDatas.First(v => v.state == 1).id;
@@ -313,7 +313,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J30_AShiftAtAFriendsShopPaysTheWorkerWhatTheShiftShowed()
+    public void AShiftAtAFriendsShopPaysTheWorkerWhatTheShiftShowed()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -337,7 +337,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J30_AfterARestartTheOwnersWorkerBadgeIsBackOnTheMarketTheLoginReopens()
+    public void AfterARestartTheOwnersWorkerBadgeIsBackOnTheMarketTheLoginReopens()
     {
         ulong me = FriendSavesAMarket();
         int shop = SuperMarketMgr.Instance.shopDatas.First(v => v.state == 1).id;
@@ -357,7 +357,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J30_AWorkInfoAnsweredBeforeTheMarketOpensPlacesTheBadgeOnceItIs()
+    public void AWorkInfoAnsweredBeforeTheMarketOpensPlacesTheBadgeOnceItIs()
     {
         ulong me = FriendSavesAMarket();
         int shop = SuperMarketMgr.Instance.shopDatas.First(v => v.state == 1).id;
@@ -376,7 +376,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J30_AShiftAtAShopAnotherWorkerTookFirstIsRefused()
+    public void AShiftAtAShopAnotherWorkerTookFirstIsRefused()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -392,7 +392,7 @@ public class FriendsParkingTests : IDisposable
     }
 
     [Fact]
-    public void J31_DuringTheAdsCooldownFiveKeysEndIt()
+    public void DuringTheAdsCooldownFiveKeysEndIt()
     {
         StartMarket();
         Assert.True(Pump(() => MarketShopsManager.Instance.GetComponentInChildren<EmployeeBtn>() != null));

@@ -323,7 +323,7 @@ public class HudScreensTests : IDisposable
     }
 
     [Fact]
-    public void J38_WhileASeasonRunsASavedPraiseLevelShowsTheEpicPassEntryAtTheStart()
+    public void WhileASeasonRunsASavedPraiseLevelShowsTheEpicPassEntryAtTheStart()
     {
         SuperMarketMgr.Instance.mPrise = 1000;
         SVGameManager.Instance.SaveUserBlob();

@@ -66,7 +66,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J22_AnOwnLotIsUnlockedThenUpgradedForItsPrice()
+    public void AnOwnLotIsUnlockedThenUpgradedForItsPrice()
     {
         StartMarket();
         MarketParkControl lot = Lot(1);
@@ -97,7 +97,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J22_BelowPraiseLevel8TheLotsShowTheTipAndOpenAtLevel8()
+    public void BelowPraiseLevel8TheLotsShowTheTipAndOpenAtLevel8()
     {
         SuperMarketMgr.Instance.mPrise = 6350;   // praise level 7
         MarketParksManager.Instance = null;
@@ -115,7 +115,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J4_ADragFromTheParkingTipPansTheMarketBelowLevel8AndAtAFriendsWithNoLots()
+    public void ADragFromTheParkingTipPansTheMarketBelowLevel8AndAtAFriendsWithNoLots()
     {
         ulong friend = FriendSavesAMarket(6350);
         SuperMarketMgr.Instance.mPrise = 6350;   // praise level 7: the player's and the friend's lots show the tip
@@ -144,7 +144,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J23_ACarIsBoughtSoldAndTheGarageExpanded()
+    public void ACarIsBoughtSoldAndTheGarageExpanded()
     {
         StartMarket();
         InventoryHelper.Currency.Set("coin", 1500);
@@ -212,7 +212,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J29_AFriendsMarketIsVisitedAndLeft()
+    public void AFriendsMarketIsVisitedAndLeft()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -235,7 +235,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J29_AVisitToAMarketWithNoGoodsIsRefusedAndThePlayerStaysAtHome()
+    public void AVisitToAMarketWithNoGoodsIsRefusedAndThePlayerStaysAtHome()
     {
         ulong friend = FriendSavesAMarket(stocked: false);
         StartMarket();
@@ -253,7 +253,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J24_ACarParksInAFriendsLotAndCollectsItsEarnings()
+    public void ACarParksInAFriendsLotAndCollectsItsEarnings()
     {
         ulong friend = FriendSavesAMarket(20000);
         StartMarket();
@@ -289,7 +289,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J25_ACarParkedInYourLotShowsWithItsOwnerAndEarnings()
+    public void ACarParkedInYourLotShowsWithItsOwnerAndEarnings()
     {
         ulong owner = FriendSavesAMarket();
         StartMarket();
@@ -315,7 +315,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J25_ACarParkedByAnotherPlayerShowsInYourLotsWithoutAFetch()
+    public void ACarParkedByAnotherPlayerShowsInYourLotsWithoutAFetch()
     {
         ulong owner = FriendSavesAMarket();
         StartMarket();
@@ -351,7 +351,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J30_AShiftIsStartedAtAFriendsShop()
+    public void AShiftIsStartedAtAFriendsShop()
     {
         ulong friend = FriendSavesAMarket();
         StartMarket();
@@ -369,7 +369,7 @@ public class ParkAndBuildJobsTests : IDisposable
     }
 
     [Fact]
-    public void J31_AHelpWantedAdGoesToWorldChat()
+    public void AHelpWantedAdGoesToWorldChat()
     {
         ulong me = FriendSavesAMarket();
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");

@@ -90,7 +90,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J17_AnOpenShopAndABuiltHouseComeBackAtTheirLevelsAndKeepWhatIsBoughtAfter()
+    public void AnOpenShopAndABuiltHouseComeBackAtTheirLevelsAndKeepWhatIsBoughtAfter()
     {
         Start();
         MarketShopControl shop = MarketShopsManager.Instance.MarketShops[0];
@@ -114,7 +114,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J52_ADeletedLocalSaveComesBackFromTheServerIntoTheMarketAlreadyOpen()
+    public void ADeletedLocalSaveComesBackFromTheServerIntoTheMarketAlreadyOpen()
     {
         Start();
         Restock("Shelf1", "cola");
@@ -171,7 +171,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J36_ADaysLoginCountsOnTheSaveThatTheLoginBringsFromTheServer()
+    public void ADaysLoginCountsOnTheSaveThatTheLoginBringsFromTheServer()
     {
         SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         Func<int> logins = () => MarketMissionManager.instance.GetMissionById(18).missonCompleteNum;
@@ -190,7 +190,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J55_J59_TheDaysRemindersAreSetOnceAndItsIncomeStartsAtZeroThoughTheLoginsRecordLoadsAfterThem()
+    public void TheDaysRemindersAreSetOnceAndItsIncomeStartsAtZeroThoughTheLoginsRecordLoadsAfterThem()
     {
         SocketManager.ESB_SERVER_ADDR_ABROAD = "127.0.0.1:" + server.SocketPort;
         Start();
@@ -227,7 +227,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J1_ShoppersInTheMarketAreCountedOnceWhenALaterLoadReopensIt()
+    public void ShoppersInTheMarketAreCountedOnceWhenALaterLoadReopensIt()
     {
         Start();
         Restock("Shelf1", "cola");
@@ -242,7 +242,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J12_AnOrderHalfDoneBeforeARestartShowsHalfItsBarAfter()
+    public void AnOrderHalfDoneBeforeARestartShowsHalfItsBarAfter()
     {
         Start();
         StoreHouseManager.RaiseStockGoods(MarketConfManager.instance.GetGoodDataById(1002));
@@ -258,7 +258,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J10_AGoodsUpgradeRunsAcrossARestartAndRaisesThePriceWhenItsTimeHasPassed()
+    public void AGoodsUpgradeRunsAcrossARestartAndRaisesThePriceWhenItsTimeHasPassed()
     {
         InventoryHelper.Currency.Set("coin", 1000);
         Start();
@@ -288,7 +288,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J19_BoughtFloorsAreOnTheirSlotsAfterARestart()
+    public void BoughtFloorsAreOnTheirSlotsAfterARestart()
     {
         InventoryHelper.Currency.Set("coin", 1000);
         Start();
@@ -305,7 +305,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J18_AnExpandedMarketReopensAtItsLevelWithItsNewShelf()
+    public void AnExpandedMarketReopensAtItsLevelWithItsNewShelf()
     {
         SuperMarketMgr.Instance.mPrise = 350;
         InventoryHelper.Currency.Set("coin", 5000);
@@ -323,7 +323,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J2_StockedShelvesAreSoldDownForAnHourAwayAndTheIncomePaid()
+    public void StockedShelvesAreSoldDownForAnHourAwayAndTheIncomePaid()
     {
         Start();
         Restock("Shelf1", "cola");
@@ -353,7 +353,7 @@ public class RestoreTests : IDisposable
     }
 
     [Fact]
-    public void J29_QuittingWhileVisitingAFriendLogsNoException()
+    public void QuittingWhileVisitingAFriendLogsNoException()
     {
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         Start();

@@ -77,7 +77,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J12_AnOrderIsConfirmedForItsPriceAndArrivesInTheStorehouseAfterItsTimeAndOnePastItsRoomIsRefused()
+    public void AnOrderIsConfirmedForItsPriceAndArrivesInTheStorehouseAfterItsTimeAndOnePastItsRoomIsRefused()
     {
         // The celebrity quest waits through the test.
         SVQuestManager.Instance.GetQuest("QST_FTUE_SuperMarket_StarNpc").runtimeState = ProtoQuestState.Ready;
@@ -148,7 +148,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J7_ALicenceBoughtInTheStorehouseOverTheRestockPanelGivesItsUnitsOnce()
+    public void ALicenceBoughtInTheStorehouseOverTheRestockPanelGivesItsUnitsOnce()
     {
         StartMarket();
         MarketGoodConf juice = MarketConfManager.instance.GetGoodDataById(1002);
@@ -163,7 +163,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J8_TheHotSaleMarkerShowsAndTheSaleEndsByItselfSoAnotherShelfMaySell()
+    public void TheHotSaleMarkerShowsAndTheSaleEndsByItselfSoAnotherShelfMaySell()
     {
         StartMarket();
         TapShelf(1, "Restock");
@@ -193,7 +193,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J9_AnUpgradeRunsItsTimeWithAReminderThenAShelfAtItsLastLevelIsRefused()
+    public void AnUpgradeRunsItsTimeWithAReminderThenAShelfAtItsLastLevelIsRefused()
     {
         StartMarket();
         MarketShelf shelf = SuperMarket.Instance.shelfList.Find(v => v.shelfId == 1);
@@ -224,7 +224,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J37_RestockingAShelfFromTheStorehouseCountsForDailyWork()
+    public void RestockingAShelfFromTheStorehouseCountsForDailyWork()
     {
         StartMarket();
         int done() => EverydayWorkManager.instance.taskData.tasksDone.TryGetValue((int)EverydayWorkManager.EverydayWorkType.超市上货, out int n) ? n : 0;
@@ -237,7 +237,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J10_TheFactoryRefusesBelowPraiseLevelSevenThenStartsThePickedGoodsUpgrade()
+    public void TheFactoryRefusesBelowPraiseLevelSevenThenStartsThePickedGoodsUpgrade()
     {
         StartMarket();
         MarketGoodConf icecream = MarketConfManager.instance.GetGoodDataById(2001);
@@ -259,7 +259,7 @@ public class ShelfStoreJobsTests : IDisposable
     }
 
     [Fact]
-    public void J14_StoredUnitsAreDiscardedFromTheMenuAndTheStockPageCloses()
+    public void StoredUnitsAreDiscardedFromTheMenuAndTheStockPageCloses()
     {
         StartMarket();
         MarketGoodConf cola = MarketConfManager.instance.GetGoodDataById(1001);

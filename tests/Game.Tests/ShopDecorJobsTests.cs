@@ -61,7 +61,7 @@ public class ShopDecorJobsTests : IDisposable
     static int Coins { get { return InventoryHelper.Currency.GetCount("coin"); } }
 
     [Fact]
-    public void J17_AHouseIsBuiltAndUpgradedForItsLevelsPriceAndRefusedAtTheTop()
+    public void AHouseIsBuiltAndUpgradedForItsLevelsPriceAndRefusedAtTheTop()
     {
         Open(MarketLevel.Market_LV_1);
         MarketHouseData house = MarketHousesManager.Instance.GetMarketHouses()[0].HouseData;
@@ -89,7 +89,7 @@ public class ShopDecorJobsTests : IDisposable
     }
 
     [Fact]
-    public void J18_TheExpandedMarketHasItsShelvesAndTakesAFloorAndATheme()
+    public void TheExpandedMarketHasItsShelvesAndTakesAFloorAndATheme()
     {
         Open(MarketLevel.Market_LV_2);
         const string market = "UI Root/Dialogs/Market_LV_2/";
@@ -115,7 +115,7 @@ public class ShopDecorJobsTests : IDisposable
     }
 
     [Fact]
-    public void J19_DecorationNamesAreShownAsText()
+    public void DecorationNamesAreShownAsText()
     {
         Open(MarketLevel.Market_LV_1);
         Tap("UI Root/HUD/MarketHud/Build");
@@ -127,7 +127,7 @@ public class ShopDecorJobsTests : IDisposable
     }
 
     [Fact]
-    public void J20_TheDefaultSkinGoesBackOnForNothingAndIsNotInTheBoxToSell()
+    public void TheDefaultSkinGoesBackOnForNothingAndIsNotInTheBoxToSell()
     {
         Open(MarketLevel.Market_LV_1);
         MarketShelf shelf = GameObject.Find("UI Root/Dialogs/Market_LV_1/Shelves/Shelf1").GetComponent<MarketShelf>();
@@ -155,7 +155,7 @@ public class ShopDecorJobsTests : IDisposable
     }
 
     [Fact]
-    public void J21_ATapOnTheMarketBackgroundMovesTheFloorCursorToTheNearestSlot()
+    public void ATapOnTheMarketBackgroundMovesTheFloorCursorToTheNearestSlot()
     {
         Open(MarketLevel.Market_LV_1);
         const string deco = "UI Root/Dialogs/Market_LV_1/Decorations/";

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J4 by the player's fingers: Unity's touches reach the market through NGUI's UICamera (OnPress/OnDrag
+// By the player's fingers: Unity's touches reach the market through NGUI's UICamera (OnPress/OnDrag
 // to the background) and the game's SVTouchManager (drag and pinch gestures to SuperMarket).
 [Collection("engine")]
 public class TouchJobsTests : IDisposable
@@ -31,7 +31,7 @@ public class TouchJobsTests : IDisposable
     }
 
     [Fact]
-    public void J4_OneFingerPansTheMarketAndTwoFingersZoomIt()
+    public void OneFingerPansTheMarketAndTwoFingersZoomIt()
     {
         Transform market = SuperMarket.Instance.transform;
         Vector3 before = market.localPosition;
