@@ -288,7 +288,7 @@ public class SVParticleEffectManager : MonoBehaviour
     public GameObject Play(Transform parent, GameObject effect, Vector3 localPosition)
     {
         if (effect == null) return null;
-        GameObject go = (GameObject)Instantiate(effect, parent);
+        GameObject go = Instantiate(effect, parent);
         go.transform.localPosition = localPosition;
         return go;
     }

@@ -209,7 +209,7 @@ public class MarketHud : MonoBehaviour
     public void OpenSuperMarket(MarketLevel level)
     {
         SVDialog prefab = Resources.Load<SVDialog>(MarketPrefabPath + level.ToString());
-        GameObject go = (GameObject)Instantiate(prefab.gameObject, SVUIManager.Instance.dialogRoot);
+        GameObject go = Instantiate(prefab.gameObject, SVUIManager.Instance.dialogRoot);
         go.name = prefab.name;
         SuperMarket market = go.GetComponent<SuperMarket>();
         if (isVisitMode) friend_Market = market;

@@ -55,7 +55,7 @@ public class SVUIManager : MonoBehaviour
     /// <summary>Puts an instance of the dialog view under the dialog root and returns it.</summary>
     public GameObject OpenDialog(SVDialog dialogPrefab, bool animate = true)
     {
-        GameObject dialog = (GameObject)Instantiate(dialogPrefab.gameObject, dialogRoot);
+        GameObject dialog = Instantiate(dialogPrefab.gameObject, dialogRoot);
         dialog.name = dialogPrefab.name;
         dialog.SetActive(true);
         openDialogs.Add(dialog);
@@ -130,7 +130,7 @@ public class SVUIManager : MonoBehaviour
         if (hudPrefab.transform.parent == hudRoot) huds[hudPrefab] = hudPrefab;
         if (!huds.TryGetValue(hudPrefab, out hud) || hud == null)
         {
-            hud = (GameObject)Instantiate(hudPrefab, hudRoot);
+            hud = Instantiate(hudPrefab, hudRoot);
             hud.name = hudPrefab.name;
             huds[hudPrefab] = hud;
         }
@@ -332,7 +332,7 @@ public class SVTooltip : MonoBehaviour
     /// <summary>Puts an instance of the tooltip view under container, with the text.</summary>
     public static SVTooltip AddTooltip(GameObject container, GameObject tooltipPrefab, string text)
     {
-        GameObject go = (GameObject)Instantiate(tooltipPrefab, container.transform);
+        GameObject go = Instantiate(tooltipPrefab, container.transform);
         go.SetActive(true);
         SVTooltip tooltip = go.GetComponent<SVTooltip>();
         UILabel textLabel = tooltip.label != null ? tooltip.label : go.GetComponentInChildren<UILabel>();

@@ -207,7 +207,7 @@ namespace GameServer
                     List<Player> friends = me.Friends.Select(world.Find).Prepend(world.Npc(me)).ToList();
                     s.Send(Lite(code, 0, w =>
                     {
-                        w.UInt16(UI_FRIEND_LIST).Byte((byte)MaxFriends).Byte((byte)friends.Count);
+                        w.UInt16(UI_FRIEND_LIST).Byte(MaxFriends).Byte((byte)friends.Count);
                         foreach (Player f in friends)
                             w.Int64((long)f.Uid).Byte((byte)f.Sex).String16(f.Name).Int32(f.Icon).Int32(f.Level).Byte((byte)(f.IsNpc ? 1 : 0))
                              .Byte(ParkState(f)).String16(f.Birthday);

@@ -7,7 +7,7 @@ public static class NGUITools
     /// <summary>An instance of prefab as a child of parent, at the parent's origin, unrotated, unscaled, on its layer.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject go = Object.Instantiate(prefab) as GameObject;
+        GameObject go = Object.Instantiate(prefab);
         if (go != null && parent != null)
         {
             Transform t = go.transform;
