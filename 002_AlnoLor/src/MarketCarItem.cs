@@ -314,7 +314,7 @@ public class MarketCarItem : MarketParkTimer {
             }
 
             MarketNotifications.RaiseCarDataChange();
-            // Unlike line 244 this call has no null check, so it assumes the cars panel is still
+            // Unlike the call in OnEndPark, this call has no null check, so it assumes the cars panel is still
             // open when the response arrives.
             MarketCarsPanel.Instance.updateStorageCarsMsg();
 
