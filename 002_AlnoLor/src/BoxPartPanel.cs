@@ -51,7 +51,7 @@ public class BoxPartPanel : MonoBehaviour {
 
 	private void OnDisable() {
 		// Saves the scroll offset of the tab being left so the next open restores it.
-		lastDragPos[(int)currentType] = dragPanel.transform.localPosition.x;
+		lastDragPos[currentType] = dragPanel.transform.localPosition.x;
 	}
 
 	public void RedPointCallBack() {
@@ -105,7 +105,7 @@ public class BoxPartPanel : MonoBehaviour {
 			// stored value.
 			if(currentType != (int)BoxBuildSecondaryTab.Theme)
 			{
-				lastDragPos[(int)currentType] = dragPanel.transform.localPosition.x;
+				lastDragPos[currentType] = dragPanel.transform.localPosition.x;
 				currentType = (int)BoxBuildSecondaryTab.Theme;
 			}
 			
@@ -158,7 +158,7 @@ public class BoxPartPanel : MonoBehaviour {
 		{
 			if(currentType != (int)type)
 			{
-				lastDragPos[(int)currentType] = dragPanel.transform.localPosition.x;
+				lastDragPos[currentType] = dragPanel.transform.localPosition.x;
 				currentType = (int)type;
 			}
 			// Same order as LoadTheme: store the old tab's offset, switch, then spring to the new

@@ -54,7 +54,7 @@ public class CGShowDialog : MonoBehaviour
 		var gender = UnityEngine.Random.Range(0, 100) < 50 ? 0 : 1;
 		string name = MarketTools.GetRolePrefabByGender(gender);
 		var prefab = SVAssetManager.Load<GameObject>("prefabs/characters/" + name);
-		var role = (GameObject)Instantiate(prefab);
+		var role = Instantiate(prefab);
 		role.transform.parent = npcParent;
 		role.transform.localPosition = Vector3.zero;
 		// The prefab's scale is copied because parenting under npcParent could otherwise leave a

@@ -289,13 +289,13 @@ public class GameCenter : MonoBehaviour
             SocialNet.UserID = joyId;
             this.token = "token";
             LtLog.Info("sdk",
-                "GameCenter GetUid1: uid=" + (ulong)realUid + ", joyId=" + (ulong)joyId + ", token=" + this.token);
+                "GameCenter GetUid1: uid=" + realUid + ", joyId=" + joyId + ", token=" + this.token);
             return;
         }
         
 
         LtLog.Info("sdk",
-            "GameCenter GetUid2: uid=" + (ulong)realUid + ", joyId=" + (ulong)joyId + ", token=" + this.token);
+            "GameCenter GetUid2: uid=" + realUid + ", joyId=" + joyId + ", token=" + this.token);
 
         if (GoogleSymble.isGoogle)
         {
@@ -323,7 +323,7 @@ public class GameCenter : MonoBehaviour
         PlayerPrefs.SetInt("LTServerRegister",1);
 		
         LtLog.Info("sdk",
-            "GameCenter GetUid3: uid=" + (ulong)realUid + ", joyId=" + (ulong)joyId + ", token=" + this.token);
+            "GameCenter GetUid3: uid=" + realUid + ", joyId=" + joyId + ", token=" + this.token);
         SocialNet.UserID = joyId;
 
         string strNow = System.DateTime.Now.ToString("yyyy-MM-dd");
@@ -361,7 +361,7 @@ public class GameCenter : MonoBehaviour
     }
     public bool IsJoyIdTokenValide()
     {
-        return (ulong)joyId > 0 && this.token != string.Empty;
+        return joyId > 0 && this.token != string.Empty;
     }
 
     public bool ShowWifiSettingPage()

@@ -20,7 +20,7 @@ public class GameProgressBar : MonoBehaviour
 	private float _deltaTime;
 
 	public static GameProgressBar CreateGameProgressBar(){
-		GameObject obj = UnityEngine.Object.Instantiate( Resources.Load<GameObject> ("prefab_res/Resources/supermarket/GameProgressBar")) as GameObject;
+		GameObject obj = UnityEngine.Object.Instantiate( Resources.Load<GameObject> ("prefab_res/Resources/supermarket/GameProgressBar"));
 		GameProgressBar game = obj.GetComponent<GameProgressBar>();
 		return game;
 	}

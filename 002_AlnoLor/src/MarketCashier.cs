@@ -216,7 +216,7 @@ public class MarketCashier : MonoBehaviour
         int sex = PlayerPrefs.GetInt("LtSex", 1);
         string suit = PlayerPrefs.GetString(GameRegister.PLAYERKEY_ROLESUIT);
         string prefabName = MarketTools.GetCashierPrefabByGender(sex);
-        AnimGo = (GameObject)Instantiate(SVAssetManager.Load<GameObject>("prefabs/characters/" + prefabName));
+        AnimGo = Instantiate(SVAssetManager.Load<GameObject>("prefabs/characters/" + prefabName));
         AnimGo.transform.parent = cashierParent;
         AnimGo.transform.localPosition = Vector3.zero;
         AnimGo.transform.localScale = new Vector3(3f, 3f, 3f);

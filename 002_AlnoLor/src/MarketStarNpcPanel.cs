@@ -57,7 +57,7 @@ public class MarketStarNpcPanel : MonoBehaviour
 
     private void AddCell(MarketStarNpcConf item)
     {
-        MarketStarNpcPanelCell cell = (MarketStarNpcPanelCell)GameObject.Instantiate(cellPrefab).GetComponent<MarketStarNpcPanelCell>();
+        MarketStarNpcPanelCell cell = GameObject.Instantiate(cellPrefab).GetComponent<MarketStarNpcPanelCell>();
         cell.transform.parent = cellPrefab.transform.parent;
         cell.transform.localScale = Vector3.one;
         cell.gameObject.SetActive(true);

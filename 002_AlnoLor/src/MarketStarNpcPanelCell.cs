@@ -81,7 +81,7 @@ public class MarketStarNpcPanelCell : MonoBehaviour
         if (!string.IsNullOrEmpty(item.prefab))
         {
             GameObject resources = UnityEngine.Resources.Load<GameObject>(item.prefab);
-            GameObject go = Instantiate(resources) as GameObject;
+            GameObject go = Instantiate(resources);
             go.transform.parent = ModelParentNode;
             go.transform.localPosition = Vector3.zero;
             go.transform.localRotation = Quaternion.identity;

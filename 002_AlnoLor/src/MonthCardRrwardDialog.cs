@@ -78,7 +78,7 @@ public class MonthCardRrwardDialog : MonoBehaviour
         for (DateTime date = startDate; date.Date <= endDate.Date; )
         {
             maxLine++;
-            GameObject newLine = GameObject.Instantiate(GridListLinePrefab) as GameObject;
+            GameObject newLine = GameObject.Instantiate(GridListLinePrefab);
             newLine.SetActive(true);
             newLine.transform.parent = GridListLinePrefab.transform.parent;
             newLine.transform.localPosition = Vector3.back * 10;
@@ -131,7 +131,7 @@ public class MonthCardRrwardDialog : MonoBehaviour
 
     void createOneItem(DateTime date, UIGrid cellParent)
     {
-        GameObject go = GameObject.Instantiate(MonthCardRewardCellPrefab) as GameObject;
+        GameObject go = GameObject.Instantiate(MonthCardRewardCellPrefab);
         go.name = date.ToString("yyyy-MM-dd");
         go.transform.parent = cellParent.transform;
         go.transform.localPosition = Vector3.back * 10;

@@ -29,7 +29,7 @@ public class StarNpcCarController : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				_instance = (GameObject.Instantiate(Resources.Load<GameObject>(starNpcCarControllerPrefabPath)) as GameObject).GetComponent<StarNpcCarController>();
+				_instance = GameObject.Instantiate(Resources.Load<GameObject>(starNpcCarControllerPrefabPath)).GetComponent<StarNpcCarController>();
 				instance.transform.parent = SuperMarket.Instance.transform.GetChild(0);
 				// Cancels the parent's offset, so the car sits at the parent's origin in the
 				// parent's space.

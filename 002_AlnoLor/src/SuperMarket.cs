@@ -1127,7 +1127,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
                 {
                     poseIndex = UnityEngine.Random.Range(0, poses.Count);
                 }
-                GameObject rubbishObj = GameObject.Instantiate(rubbish.gameObject) as GameObject;
+                GameObject rubbishObj = GameObject.Instantiate(rubbish.gameObject);
                 // A slot is taken once it has a child, so each slot holds at most one piece.
                 rubbishObj.transform.parent = poses[poseIndex];
                 rubbishObj.transform.localPosition = Vector3.zero;
@@ -1929,7 +1929,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
             return;
         }
         GameObject obj = SVAssetManager.Load<GameObject>("prefabs/characters/Role_Liyi_Girl");
-        m_LiyiGirlObj = GameObject.Instantiate(obj) as GameObject;
+        m_LiyiGirlObj = GameObject.Instantiate(obj);
         m_LiyiGirlObj.transform.parent = m_LiyiParent;
         m_LiyiGirlObj.transform.localPosition = Vector3.zero;
         m_LiyiGirlObj.transform.localScale = obj.transform.localScale;

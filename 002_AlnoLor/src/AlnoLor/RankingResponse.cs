@@ -130,7 +130,7 @@ namespace AlnoLor
 					else
 					{
 						FamilyPersonGongxianRank sgongxian = RankMgr.Instance.mSelfFamilygongxianRank;
-						sgongxian.playerRank = (int)myrank;
+						sgongxian.playerRank = myrank;
 						sgongxian.playerGongxian = reader.ReadInt32();
 					}
 				}
@@ -174,7 +174,7 @@ namespace AlnoLor
 					else
 					{
 						FamilyPersonRedPackRank sredpackInfo = RankMgr.Instance.mSelfFamilyRedPackRank;
-						sredpackInfo.playerRank = (int)myrank;
+						sredpackInfo.playerRank = myrank;
 						sredpackInfo.playerRedPack = reader.ReadInt32();
 					}
 				}
@@ -208,7 +208,7 @@ namespace AlnoLor
 					else
 					{
 						MarketRank sRankInfo = RankMgr.Instance.mSelfMarketRank;
-						sRankInfo.playerRank = (int)myrank;
+						sRankInfo.playerRank = myrank;
 						sRankInfo.marketPrise = reader.ReadInt32();
 					}
 				}
@@ -240,7 +240,7 @@ namespace AlnoLor
 					else
 					{
 						MarketSellRank sRankInfo = RankMgr.Instance.mSelfMarketSellRank;
-						sRankInfo.playerRank = (int)myrank;
+						sRankInfo.playerRank = myrank;
 						sRankInfo.marketSell = reader.ReadInt32();
 					}
 				}
