@@ -394,6 +394,8 @@ public class FriendsParkingTests : IDisposable
     [Fact]
     public void DuringTheAdsCooldownFiveKeysEndIt()
     {
+        FriendSavesAMarket();   // a market with its shops open
+        EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         StartMarket();
         Assert.True(Pump(() => MarketShopsManager.Instance.GetComponentInChildren<EmployeeBtn>() != null));
         InventoryHelper.Currency.Set("key", 7);
