@@ -6,8 +6,7 @@ public class MarketNpcBubble : MonoBehaviour {
 	public UILabel desc;
 	public UISprite sprite;
 	public UISprite jiantou;
-	private Vector3 iconScale;
-	private bool iconScaled = false;
+	private Vector3? iconScale;
 
 	public void ShowTip(string str,bool show = true){
 		desc.text = str;
@@ -23,11 +22,8 @@ public class MarketNpcBubble : MonoBehaviour {
 		}
 	}
 	public void ShowIcon(string spriteName,bool show = true){
-		if (!iconScaled) {
-			iconScale = sprite.transform.localScale;
-			iconScaled = true;
-		}
-		sprite.transform.localScale = iconScale;
+		if (iconScale == null) iconScale = sprite.transform.localScale;
+		sprite.transform.localScale = iconScale.Value;
 		sprite.SetSprite (spriteName, false, true);
 		sprite.gameObject.SetActive (show);
 		sprite.transform.localScale = sprite.transform.localScale * 0.6f;
