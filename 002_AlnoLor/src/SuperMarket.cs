@@ -151,7 +151,7 @@ public class SuperMarket : MonoBehaviour, IGestureListener
         }
 
         // 若解锁的是本市场则在开始时添加甜甜圈货架，若是解锁下个市场则添加解锁货架
-        if (((int)marketLevel) == GameRegister.NextConstructMarketLevel || MarketHud.upgrade)
+        if (!MarketHud.isVisitMode && (((int)marketLevel) == GameRegister.NextConstructMarketLevel || MarketHud.upgrade))
         {
             // 将市场解锁时添加的货架隐藏
             foreach (var v in AddedConstructMarketshelf)

@@ -186,8 +186,8 @@ public class ParkAndBuildJobsTests : IDisposable
         lock (server.world) Assert.Empty(server.world.Players.Values.Single().Cars);
     }
 
-    /// <summary>A friend plays first on a phone of its own and saves a market to the server, stocked unless told; gives its uid.</summary>
-    ulong FriendSavesAMarket(int prise = 12750, bool stocked = true)
+    /// <summary>A friend plays first on a phone of its own and saves a market to the server, stocked unless told, at the level given; gives its uid.</summary>
+    ulong FriendSavesAMarket(int prise = 12750, bool stocked = true, MarketLevel level = MarketLevel.Market_LV_1)
     {
         EngineLoop.PersistentDataPath = Path.Combine(dir, "friend");
         Directory.CreateDirectory(EngineLoop.PersistentDataPath);
@@ -197,6 +197,7 @@ public class ParkAndBuildJobsTests : IDisposable
         if (stocked) SuperMarketMgr.Instance.shelfGoodsDatas.Add(new MarketShelfGoodData { id = 1001, shelfId = 9, authorize = true, totalNum = 10, remainNum = 10 });
         ulong uid = GameCenter.Instance.joyId;
         SuperMarketMgr.Instance.mPrise = prise;
+        SuperMarketMgr.Instance.mMarketLevel = level;
         foreach (MarketShopData shop in SuperMarketMgr.Instance.shopDatas) shop.state = 1;
         bool unlocked = false;
         CustomRequest.Instance.UnlockParkLot("1", (state, msg, text) => unlocked = true);
@@ -207,6 +208,7 @@ public class ParkAndBuildJobsTests : IDisposable
         EngineLoop.Reset();
         SuperMarketMgr.Instance.shelfDatas.Clear();
         SuperMarketMgr.Instance.shelfGoodsDatas.Clear();
+        SuperMarketMgr.Instance.mMarketLevel = MarketLevel.Market_LV_1;
         EngineLoop.PersistentDataPath = dir;
         return uid;
     }
@@ -214,9 +216,10 @@ public class ParkAndBuildJobsTests : IDisposable
     [Fact]
     public void AFriendsMarketIsVisitedAndLeft()
     {
-        ulong friend = FriendSavesAMarket();
+        ulong friend = FriendSavesAMarket(level: MarketLevel.Market_LV_2);
         StartMarket();
         Assert.NotEqual(friend, GameCenter.Instance.joyId);
+        Assert.Equal(2, GameRegister.NextConstructMarketLevel);   // the player's own first market is built
 
         MarketVisitOthersManager.Instance.Visit(friend, VisitFocusArea.Parks);
         Run(10f, () => MarketHud.Instance.friend_Market != null && VisiteHudDialog.instance != null);
@@ -224,6 +227,9 @@ public class ParkAndBuildJobsTests : IDisposable
         Assert.True(MarketHud.isVisitMode);
         Assert.NotNull(MarketHud.Instance.friend_Market);
         Assert.Equal(1001, SuperMarketMgr.Instance.someoneShelfGoodsDatas[0].id);
+        // The friend's expanded market, the player's next to build, leaves the player's construction alone.
+        Assert.Equal(MarketLevel.Market_LV_2, MarketHud.Instance.friend_Market.marketLevel);
+        Assert.Equal(2, GameRegister.NextConstructMarketLevel);
         Transform hud = MarketHud.Instance.transform.Find("Store");
         Run(2f, () => false);
         Assert.Equal(-1000f, hud.localPosition.y, 1);   // moved aside for the visit's own HUD
