@@ -136,11 +136,12 @@ public class EverydayWorkRweardUIItem : MonoBehaviour
         EverydayWorkRweardUIItem[] rewardUnits = transform.parent.GetComponentsInChildren<EverydayWorkRweardUIItem>();
         foreach (EverydayWorkRweardUIItem ewrUI in rewardUnits)
         {
-            // Reads showReward on every sibling, so every sibling needs a loaded reward before
-            // this runs.
-            if (ewrUI.showReward.needPoint <= point && !EverydayWorkManager.instance.isWorkRewardGet(ewrUI.showReward.id))
+            // A sibling's reward is read from the config by its id: its Start, which loads
+            // showReward, may not have run yet.
+            EverydayWorkReward reward;
+            if (EverydayWorkConfigManager.instance.workReward.TryGetValue(ewrUI.rewardId, out reward) && reward.needPoint <= point && !EverydayWorkManager.instance.isWorkRewardGet(reward.id))
             {
-                return ewrUI.showReward.id;
+                return reward.id;
             }
         }
         return -1;
